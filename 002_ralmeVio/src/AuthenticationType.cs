@@ -1,0 +1,13 @@
+using System.Web;
+
+namespace ralmeVio
+{
+    namespace Web
+    {
+        public enum AuthenticationType
+        {
+            MyAccount,
+            Administration
+        }
+    }
+}

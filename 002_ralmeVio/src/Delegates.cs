@@ -1,0 +1,7 @@
+namespace ralmeVio
+{
+    namespace Web
+    {              
+        public delegate void SearchBaseEventEventHandler(object sender, SearchBaseEventArgs e);
+    }
+}

@@ -1,0 +1,13 @@
+namespace ralmeVio
+{
+  namespace Web
+  {
+    public interface IMapModule
+    {
+      string MapKey
+      {
+        get;
+      }
+    }
+  }
+}

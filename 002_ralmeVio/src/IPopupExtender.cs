@@ -1,0 +1,14 @@
+namespace ralmeVio
+{
+    namespace Web
+    {
+        public interface IPopupExtender
+        {
+            string TemplateArguments
+            {
+            	get;
+                set;
+            }            
+        }
+    }
+}

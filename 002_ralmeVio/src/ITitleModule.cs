@@ -1,0 +1,14 @@
+namespace ralmeVio
+{
+  namespace Web
+  {
+    public interface ITitleModule
+    {
+      string Title
+      {
+        get;
+        set;
+      }
+    }
+  }
+}

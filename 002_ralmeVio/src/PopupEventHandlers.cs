@@ -1,0 +1,3 @@
+public delegate void CatPopupEventHandler(object sender, CatPopupEventArgs e);
+
+public delegate void FeaturedPropertyBoxEventHandler(object sender, FeaturedPropertyBoxEventArgs e);

@@ -1,0 +1,89 @@
+using System;
+using System.Web;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.IO.Compression;
+using System.IO;
+using System.Net;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.Web.Handlers
+{
+    public class ImageProxy : IHttpHandler
+    {
+        public void ProcessRequest(HttpContext context)
+        {
+            // Retrieve the URL from the query string
+            string url = "";
+            string url404 = "https://www.listing-photos.example/photos_listings/photo_not_available_240x180.jpg";
+
+            if (!string.IsNullOrEmpty(context.Request.Url.PathAndQuery))
+                url = context.Request.Url.PathAndQuery.Substring(context.Request.Url.PathAndQuery.IndexOf("url=") + 4);
+            else
+                url = url404;
+
+            //-- let's throw out a few headers just to be safe
+            System.Net.WebClient wc = new System.Net.WebClient();
+            wc.Headers.Add("User-Agent", "elreRel-ImageProxy");
+
+            Bitmap img = null;
+
+            try
+            {
+                img = new Bitmap(wc.OpenRead(ToWebUri(url)));
+            }
+            catch (Exception ex)
+            {
+                img = new Bitmap(wc.OpenRead(url404));
+            }
+
+            if (img.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Gif))
+                context.Response.ContentType = "image/gif";
+            else if (img.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Jpeg))
+                context.Response.ContentType = "image/jpeg";
+            else if (img.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Png))
+                context.Response.ContentType = "image/png";
+            else if (img.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Bmp))
+                context.Response.ContentType = "image/bmp";
+            else
+                context.Response.ContentType = "image/jpeg";
+
+            // HTTP 1.1.
+            context.Response.Cache.SetCacheability(HttpCacheability.Public);
+            context.Response.Cache.SetExpires(DateTime.Now.AddDays(30));
+
+            try
+            {
+                using (MemoryStream memory = new MemoryStream())
+                {
+                    img.Save(memory, img.RawFormat);
+                    memory.WriteTo(context.Response.OutputStream);
+                }
+            }
+            catch
+            {
+                // http-partial-content issue
+                img.Dispose();
+            }
+
+            wc.Dispose(); wc = null;
+        }
+
+        private static Uri ToWebUri(string url)
+        {
+            Uri uri = new Uri(url, UriKind.Absolute);
+            if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
+                throw new WebException("Unsupported URI scheme.");
+            return uri;
+        }
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace ralmeVio.Web
+{
+    using System.Web;
+    using System.Web.UI;
+    using System.Web.UI.HtmlControls;
+    using System.Web.UI.WebControls;
+    using ralmeVio.Data.DataContext;
+    using ralmeVio.Data.LinqToSql;
+
+    /// <summary>
+    /// Summary description for HighlightSheetsHeader
+    /// </summary>
+    public class HighlightSheetsHeader : HighlightSheetsItemBase
+    {
+        
+    }
+}

@@ -1,0 +1,7 @@
+namespace ralmeVio.Web
+{
+	public interface IDefaultOrderBy
+	{
+		string DefaultOrderBy { get; set; }
+	}
+}

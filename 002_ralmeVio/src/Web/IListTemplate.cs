@@ -1,0 +1,12 @@
+using ralmeVio.CMS;
+
+namespace ralmeVio.Web
+{
+	public interface IListTemplate
+	{
+		ListTemplateType TemplateType
+		{
+			get;
+		}
+	}
+}

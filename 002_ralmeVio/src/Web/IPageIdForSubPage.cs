@@ -1,0 +1,11 @@
+namespace ralmeVio.Web
+{
+    public interface IPageIdForSubPage
+    {
+        string PageIdForSubPage
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ralmeVio.Web
+{
+  public interface IUpdatablePanel
+  {
+    void SetMyAccountMasterPageValues();
+  }
+}

@@ -1,0 +1,10 @@
+using System.Web;
+
+namespace ralmeVio.Web.Pdf
+{
+    public enum PdfPageOrientation
+    {
+        Portrait,
+        Landscape
+    }
+}

@@ -1,0 +1,7 @@
+namespace ralmeVio.Web
+{
+    public enum YoutubePlaylistItemDetailsLevel
+    {
+        contentDetails, snippet
+    }
+}
