@@ -1,0 +1,94 @@
+#!/bin/sh
+# Starts the web program: web/ (ASP.NET WebForms, ralmeVio.dll built by the .NET SDK for net48) served by
+# Debian's fastcgi-mono-server4 (Mono 6.8) behind a private nginx on 127.0.0.1.
+# Usage: ./site.sh start|stop|status      env: HTTP_PORT (8091) FCGI_PORT (9001) BUILD (auto|always|never)
+set -eu
+HERE=$(cd "$(dirname "$0")" && pwd)
+SITE=$HERE/web; RUN=$HERE/run
+HTTP_PORT=${HTTP_PORT:-8091}; FCGI_PORT=${FCGI_PORT:-9001}; BUILD=${BUILD:-auto}
+NGINX=${NGINX:-/usr/sbin/nginx}
+FCGI_EXE=/usr/lib/mono/4.5/fastcgi-mono-server4.exe      # what /usr/bin/fastcgi-mono-server4 execs
+
+alive() { p=$(cat "$1" 2>/dev/null) && [ -n "$p" ] && kill -0 "$p" 2>/dev/null; }   # nginx deletes its pid file itself on exit
+
+stop() {
+  if alive "$RUN/nginx.pid"; then kill -QUIT "$(cat "$RUN/nginx.pid")"; fi          # graceful nginx shutdown (master pid)
+  if alive "$RUN/fcgi.pid"; then
+    P=$(cat "$RUN/fcgi.pid"); kill -TERM "$P"
+    i=0; while kill -0 "$P" 2>/dev/null && [ $i -lt 100 ]; do sleep 0.1; i=$((i+1)); done
+    kill -0 "$P" 2>/dev/null && { echo "mono $P ignored SIGTERM, sending SIGKILL"; kill -KILL "$P"; }
+  fi
+  i=0; while alive "$RUN/nginx.pid" && [ $i -lt 50 ]; do sleep 0.1; i=$((i+1)); done
+  rm -f "$RUN/fcgi.pid" "$RUN/nginx.pid"; echo "stopped"
+}
+
+start() {
+  if alive "$RUN/fcgi.pid" || alive "$RUN/nginx.pid"; then echo "already running (./site.sh stop first)"; exit 1; fi
+  for port in "$HTTP_PORT" "$FCGI_PORT"; do   # else nginx may silently talk to SOMEONE ELSE's backend
+    if ss -Hltn "sport = :$port" | grep -q .; then echo "port $port already in use"; exit 1; fi
+  done
+  mkdir -p "$RUN/logs" "$RUN/tmp" "$RUN/aspnet"
+  if [ "$BUILD" = always ] || { [ "$BUILD" = auto ] && [ ! -f "$SITE/bin/ralmeVio.dll" ]; }; then
+    dotnet build "$HERE/ralmeVio.csproj" -nologo -v q
+  fi
+  cat > "$RUN/nginx.conf" <<NGX
+daemon on;
+worker_processes 1;
+pid        $RUN/nginx.pid;
+error_log  $RUN/logs/nginx-error.log warn;
+events { worker_connections 256; }
+http {
+    include       /etc/nginx/mime.types;
+    default_type  application/octet-stream;
+    access_log    $RUN/logs/nginx-access.log;
+    client_body_temp_path $RUN/tmp/client_body;
+    proxy_temp_path       $RUN/tmp/proxy;
+    fastcgi_temp_path     $RUN/tmp/fastcgi;
+    uwsgi_temp_path       $RUN/tmp/uwsgi;
+    scgi_temp_path        $RUN/tmp/scgi;
+    client_max_body_size  4m;          # nginx default 1m; ASP.NET maxRequestLength default is 4096 KB
+    server {
+        listen 127.0.0.1:$HTTP_PORT;
+        server_name localhost;
+        root $SITE;
+        # Mono itself serves App_Data/* and bin/* (200); IIS hides them (404). Block them here, any case.
+        location ~* ^/(app_data|bin)(/|\$) { return 404; }
+        location / {
+            # NO fastcgi_index: it would append Default.aspx to SCRIPT_NAME for every URI ending in "/"
+            # (Request.Path becomes /PROPERTIES/Default.aspx -> 404, RewritePath never matches).
+            # Mono maps "/" to Default.aspx by itself.
+            fastcgi_pass 127.0.0.1:$FCGI_PORT;
+            include /etc/nginx/fastcgi_params;
+            fastcgi_param PATH_INFO        "";
+            fastcgi_param SCRIPT_FILENAME  \$document_root\$fastcgi_script_name;
+        }
+    }
+}
+NGX
+  # Mono writes compiled .aspx/.master/.ascx/.asax to \$TMPDIR/<user>-temp-aspnet-0 -> keep it under run/
+  TMPDIR="$RUN/aspnet" nohup mono "$FCGI_EXE" "/applications=/:$SITE" "/socket=tcp:127.0.0.1:$FCGI_PORT" \
+      > "$RUN/logs/fcgi.log" 2>&1 < /dev/null &
+  echo $! > "$RUN/fcgi.pid"                       # nohup execs mono, so this is mono's own pid
+  if ! "$NGINX" -e "$RUN/logs/nginx-error.log" -p "$RUN/" -c "$RUN/nginx.conf"; then
+    echo "nginx failed to start"; stop; exit 1
+  fi
+  # wait for the first real answer (first hit also creates the ASP.NET AppDomain and compiles the pages)
+  i=0
+  while :; do
+    c=$(curl -s -m 60 -o /dev/null -w '%{http_code}' "http://127.0.0.1:$HTTP_PORT/" || true)
+    case "$c" in 000|502|503|504) ;; *) break ;; esac
+    alive "$RUN/fcgi.pid" || { echo "mono died:"; cat "$RUN/logs/fcgi.log"; stop; exit 1; }
+    i=$((i+1)); [ $i -gt 600 ] && { echo "timeout"; stop; exit 1; }
+    sleep 0.1
+  done
+  alive "$RUN/fcgi.pid" || { echo "mono died:"; cat "$RUN/logs/fcgi.log"; stop; exit 1; }
+  echo "up: http://127.0.0.1:$HTTP_PORT/ (GET / -> $c)  mono pid $(cat "$RUN/fcgi.pid"), nginx pid $(cat "$RUN/nginx.pid")"
+}
+
+case "${1:-}" in
+  start) start ;;
+  stop) stop ;;
+  status) alive "$RUN/fcgi.pid" && echo "mono $(cat "$RUN/fcgi.pid") running" || echo "mono not running"
+          alive "$RUN/nginx.pid" && echo "nginx $(cat "$RUN/nginx.pid") running" || echo "nginx not running" ;;
+  *) echo "usage: $0 start|stop|status"; exit 2 ;;
+esac
