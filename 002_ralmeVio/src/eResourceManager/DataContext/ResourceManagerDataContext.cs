@@ -1,0 +1,11 @@
+using ralmeVio.DataCore;
+
+namespace ralmeVio.eResourceManager.DataContext
+{
+    /// <summary>
+    /// The store of resource strings.
+    /// </summary>
+    public class ResourceManagerDataContext : DataContextBase
+    {
+    }
+}
