@@ -1,0 +1,19 @@
+namespace ralmeVio.DataCore
+{
+    /// <summary>
+    /// How a criterion compares its field with its value; the name is the operator of the criteria text
+    /// ("(Field@Equal@Value)").
+    /// </summary>
+    public enum Operand
+    {
+        None,
+        Equal,
+        NotEqual,
+        Like,
+        In,
+        GreaterThan,
+        GreaterThanOrEqual,
+        LessThan,
+        LessThanOrEqual
+    }
+}
