@@ -28,6 +28,10 @@ start() {
     if ss -Hltn "sport = :$port" | grep -q .; then echo "port $port already in use"; exit 1; fi
   done
   mkdir -p "$RUN/logs" "$RUN/tmp" "$RUN/aspnet"
+  # the live data store (ignored by git) starts as a copy of the shipped seed
+  if [ ! -d "$SITE/App_Data/live" ] || [ -z "$(ls -A "$SITE/App_Data/live")" ]; then
+    mkdir -p "$SITE/App_Data/live"; cp -R "$SITE/App_Data/seed/." "$SITE/App_Data/live/"
+  fi
   if [ "$BUILD" = always ] || { [ "$BUILD" = auto ] && [ ! -f "$SITE/bin/ralmeVio.dll" ]; }; then
     dotnet build "$HERE/ralmeVio.csproj" -nologo -v q
   fi
