@@ -1,0 +1,28 @@
+using System.Data.Linq.Mapping;
+using ralmeVio.Data.DataContext;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.Data.Entities
+{
+    /// <summary>
+    /// A school serving a community.
+    /// </summary>
+    [Table(Name = "CommunitySchool")]
+    public partial class CommunitySchool : Entity<calviNoDataContext>, IIdentifier<int>
+    {
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public int Id { get; set; }
+
+        [Column]
+        public int CommunityId { get; set; }
+
+        [Column]
+        public SchoolCategory SchoolCategory { get; set; }
+
+        [Column]
+        public string SchoolName { get; set; }
+
+        [Column]
+        public string DistrictNumber { get; set; }
+    }
+}

@@ -1,0 +1,469 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Linq;
+using System.Data.Linq.Mapping;
+using System.Globalization;
+using System.Linq;
+using ralmeVio.Data.DataContext;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.Data.Entities
+{
+    /// <summary>
+    /// A property offered for sale or rent: its MLS number (ListingName), status, price, dates, the property, its
+    /// pictures, texts and open houses. Listings of an MLS (no SiteId) are shown by every site; a site's own
+    /// listings only by that site (and its child sites). The searches take the criteria text of DataCore; besides
+    /// the members below, the criteria fields NewInLastDays, WithPhotos, WithMorePhotos, WithVirtualTours,
+    /// UpcomingOpenHouse, AgentId, AuxCity, AuxCounty and AuxZip are the methods of the same name.
+    /// </summary>
+    [Table(Name = "Listing")]
+    public partial class Listing : Entity<calviNoDataContext>, IIdentifier<int>
+    {
+        private EntityRef<Property> _Property;
+        private EntityRef<Taxes> _Taxes;
+        private EntitySet<ListingMedia> _ListingMedias = new EntitySet<ListingMedia>();
+        private EntitySet<ListingRemark> _ListingRemarks = new EntitySet<ListingRemark>();
+        private EntitySet<ListingEvent> _ListingEvents = new EntitySet<ListingEvent>();
+        private EntitySet<Income> _Incomes = new EntitySet<Income>();
+
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public int Id { get; set; }
+
+        /// <summary>
+        /// The MLS number.
+        /// </summary>
+        [Column]
+        public string ListingName { get; set; }
+
+        [Column]
+        public int? SiteId { get; set; }
+
+        [Column]
+        public int? MlsId { get; set; }
+
+        [Column]
+        public ListingStatus Status { get; set; }
+
+        [Column]
+        public ListingType ListingType { get; set; }
+
+        [Column]
+        public ListingSource ListingSource { get; set; }
+
+        [Column]
+        public int? ListingOfficeId { get; set; }
+
+        [Column]
+        public int? PropertyId { get; set; }
+
+        [Column]
+        public int? TaxesId { get; set; }
+
+        [Column]
+        public decimal? ListingPricingListPrice { get; set; }
+
+        [Column]
+        public decimal? ListingPricingOldListPrice { get; set; }
+
+        [Column]
+        public decimal? ListingPricingListPriceLow { get; set; }
+
+        [Column]
+        public decimal? ListingPricingListPriceHigh { get; set; }
+
+        [Column]
+        public bool? ListingPriceHasPriceRange { get; set; }
+
+        [Column]
+        public bool CallForPrice { get; set; }
+
+        [Column]
+        public bool? ShowOnline { get; set; }
+
+        [Column]
+        public bool? IsForeclose { get; set; }
+
+        [Column]
+        public bool? IsShortsale { get; set; }
+
+        [Column]
+        public DateTime? ListingDatesListDateTime { get; set; }
+
+        [Column]
+        public DateTime? ListingDatesExpirationDateTime { get; set; }
+
+        [Column]
+        public DateTime? PriceChangedDate { get; set; }
+
+        [Column]
+        public DateTime? ListingLastModifiedDate { get; set; }
+
+        /// <summary>
+        /// The member ids of the listing's agents, comma-separated, listing agent first.
+        /// </summary>
+        [Column]
+        public string ContactablePersons { get; set; }
+
+        /// <summary>
+        /// The listing broker's courtesy line.
+        /// </summary>
+        [Column]
+        public string BrsRltr { get; set; }
+
+        /// <summary>
+        /// The development the property belongs to.
+        /// </summary>
+        [Column]
+        public string Development { get; set; }
+
+        [Association(Storage = "_Property", ThisKey = "PropertyId", OtherKey = "Id", IsForeignKey = true)]
+        public Property Property
+        {
+            get { return _Property.Entity; }
+            set { _Property.Entity = value; PropertyId = value == null ? (int?)null : value.Id; }
+        }
+
+        [Association(Storage = "_Taxes", ThisKey = "TaxesId", OtherKey = "Id", IsForeignKey = true)]
+        public Taxes Taxes
+        {
+            get { return _Taxes.Entity; }
+            set { _Taxes.Entity = value; TaxesId = value == null ? (int?)null : value.Id; }
+        }
+
+        [Association(Storage = "_ListingMedias", ThisKey = "Id", OtherKey = "ListingId")]
+        public EntitySet<ListingMedia> ListingMedias
+        {
+            get { return _ListingMedias; }
+            set { _ListingMedias.Assign(value); }
+        }
+
+        [Association(Storage = "_ListingRemarks", ThisKey = "Id", OtherKey = "ListingId")]
+        public EntitySet<ListingRemark> ListingRemarks
+        {
+            get { return _ListingRemarks; }
+            set { _ListingRemarks.Assign(value); }
+        }
+
+        [Association(Storage = "_ListingEvents", ThisKey = "Id", OtherKey = "ListingId")]
+        public EntitySet<ListingEvent> ListingEvents
+        {
+            get { return _ListingEvents; }
+            set { _ListingEvents.Assign(value); }
+        }
+
+        [Association(Storage = "_Incomes", ThisKey = "Id", OtherKey = "ListingId")]
+        public EntitySet<Income> Incomes
+        {
+            get { return _Incomes; }
+            set { _Incomes.Assign(value); }
+        }
+
+        #region Values the lists and the criteria read
+
+        public string PropertyTypeName
+        {
+            get { return Property != null && Property.PropertyType != null ? Property.PropertyType.Name : null; }
+        }
+
+        public string PropertySubTypeName
+        {
+            get { return Property != null && Property.PropertySubType != null ? Property.PropertySubType.Name : null; }
+        }
+
+        /// <summary>
+        /// The name of the property's style.
+        /// </summary>
+        public string PropertyStyle
+        {
+            get { return Property != null && Property.PropertyStyle != null ? Property.PropertyStyle.Name : null; }
+        }
+
+        public int? Beds
+        {
+            get { return Property == null ? null : Property.TotalBeds; }
+        }
+
+        public decimal? Baths
+        {
+            get { return Property == null ? null : Property.TotalBaths; }
+        }
+
+        /// <summary>
+        /// A part of the property's address ("City", "Zip", "StreetName", ...), or null.
+        /// </summary>
+        internal string AddressPart(string name)
+        {
+            object value = ralmeVio.DataCore.QueryExtensions.Value(this, "Property.Address." + name);
+            return value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Number, direction, street and unit, e.g. "12 N Main St #4".
+        /// </summary>
+        public string StreetAddress
+        {
+            get
+            {
+                var parts = new[] { "StreetNumber", "StreetDirPrefix", "StreetName", "StreetSuffix", "StreetDirSuffix" }
+                    .Select(AddressPart).Where(p => !string.IsNullOrEmpty(p)).ToList();
+                string unit = AddressPart("UnitNumber");
+                if (!string.IsNullOrEmpty(unit))
+                    parts.Add("#" + unit);
+                return string.Join(" ", parts.ToArray());
+            }
+        }
+
+        /// <summary>
+        /// The street address, town, state and zip, e.g. "12 Main St, Salem, MA 01970".
+        /// </summary>
+        public string FullAddress
+        {
+            get
+            {
+                string state = string.Join(" ", new[] { AddressPart("StateOrProvince"), AddressPart("Zip") }.Where(p => !string.IsNullOrEmpty(p)).ToArray());
+                return string.Join(", ", new[] { StreetAddress, AddressPart("City"), state }.Where(p => !string.IsNullOrEmpty(p)).ToArray());
+            }
+        }
+
+        /// <summary>
+        /// The pictures shown online, main picture first, then in the listing's order.
+        /// </summary>
+        public List<Media> Pictures
+        {
+            get
+            {
+                return ListingMedias.Where(lm => lm.ShowOnline != false && lm.Media != null
+                        && (lm.Media.MediaType == MediaType.Picture || lm.Media.MediaType == MediaType.Image))
+                    .OrderByDescending(lm => lm.Media.IsMainPicture).ThenBy(lm => lm.ListingMediaOrder)
+                    .Select(lm => lm.Media).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The text of a kind for a site: the site's own one before the one for all sites.
+        /// </summary>
+        public string RemarkText(RemarkType type, int siteId)
+        {
+            var remark = ListingRemarks.Where(r => r.RemarkType == type && r.Remark != null && (r.SiteId == null || r.SiteId == siteId))
+                .OrderBy(r => r.SiteId == null ? 1 : 0).FirstOrDefault();
+            return remark == null ? null : remark.Remark.Value;
+        }
+
+        #endregion
+
+        #region Criteria fields
+
+        static bool Truth(string value)
+        {
+            return "true".Equals((value ?? "").Trim(), StringComparison.OrdinalIgnoreCase) || (value ?? "").Trim() == "1";
+        }
+
+        static bool Answer(string operand, bool actual, string value)
+        {
+            return "NotEqual".Equals(operand, StringComparison.OrdinalIgnoreCase) ? actual != Truth(value) : actual == Truth(value);
+        }
+
+        /// <summary>
+        /// Listed within the last (value) days.
+        /// </summary>
+        public bool NewInLastDays(string operand, string value)
+        {
+            int days;
+            if (!int.TryParse(value, out days))
+                return true;
+            return ListingDatesListDateTime.HasValue && ListingDatesListDateTime.Value >= DateTime.Now.Date.AddDays(-days);
+        }
+
+        public bool WithPhotos(string operand, string value)
+        {
+            return Answer(operand, Pictures.Count > 0, value);
+        }
+
+        public bool WithMorePhotos(string operand, string value)
+        {
+            return Answer(operand, Pictures.Count > 1, value);
+        }
+
+        public bool WithVirtualTours(string operand, string value)
+        {
+            return Answer(operand, ListingMedias.Any(lm => lm.Media != null && (lm.Media.MediaType == MediaType.VirtualTour || lm.Media.MediaType == MediaType.VirtualTourLink)), value);
+        }
+
+        /// <summary>
+        /// The open houses to come (or going on today).
+        /// </summary>
+        public List<Event> UpcomingOpenHouses
+        {
+            get
+            {
+                return ListingEvents.Select(le => le.Event)
+                    .Where(e => e != null && (e.Type == EventType.OpenHouse || e.Type == EventType.OpenHouses || e.Type == EventType.ListingConsumerOpenHouse)
+                        && (e.EndDate ?? e.StartDate) >= DateTime.Now.Date)
+                    .OrderBy(e => e.StartDate).ToList();
+            }
+        }
+
+        public bool UpcomingOpenHouse(string operand, string value)
+        {
+            return Answer(operand, UpcomingOpenHouses.Count > 0, value);
+        }
+
+        /// <summary>
+        /// The listing is one of the agent's (or, with In, of one of the agents').
+        /// </summary>
+        public bool AgentId(string operand, string value)
+        {
+            var agents = (ContactablePersons ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(a => a.Trim()).ToList();
+            bool any = (value ?? "").Split(',').Select(v => v.Trim()).Any(agents.Contains);
+            return "NotEqual".Equals(operand, StringComparison.OrdinalIgnoreCase) ? !any : any;
+        }
+
+        static bool MatchesText(string actual, string operand, string value)
+        {
+            actual = actual ?? "";
+            switch (operand)
+            {
+                case "Like":
+                    return actual.IndexOf((value ?? "").Trim('%', '*', ' '), StringComparison.OrdinalIgnoreCase) >= 0;
+                case "NotEqual":
+                    return !string.Equals(actual, (value ?? "").Trim(), StringComparison.OrdinalIgnoreCase);
+                case "In":
+                    return (value ?? "").Split(',').Any(v => string.Equals(actual, v.Trim(), StringComparison.OrdinalIgnoreCase));
+                default:
+                    return string.Equals(actual, (value ?? "").Trim(), StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
+        /// <summary>
+        /// The town of the property is (one of) the named towns.
+        /// </summary>
+        public bool AuxCity(string operand, string value)
+        {
+            return MatchesText(AddressPart("City"), operand, value);
+        }
+
+        public bool AuxCounty(string operand, string value)
+        {
+            return MatchesText(AddressPart("County"), operand, value);
+        }
+
+        public bool AuxZip(string operand, string value)
+        {
+            return MatchesText(AddressPart("Zip"), operand, value);
+        }
+
+        #endregion
+
+        #region Finders
+
+        static IEnumerable<Listing> Rows
+        {
+            get { return Factory<calviNoDataContext>.GetTable<Listing>(); }
+        }
+
+        public static Listing GetByListingId(int id)
+        {
+            return Rows.FirstOrDefault(l => l.Id == id);
+        }
+
+        /// <summary>
+        /// The listing with that MLS number in the MLS system.
+        /// </summary>
+        public static Listing GetByListingName(string listingName, int mlsId)
+        {
+            return Rows.Where(l => string.Equals(l.ListingName, listingName, StringComparison.OrdinalIgnoreCase))
+                .OrderBy(l => l.MlsId == mlsId ? 0 : 1).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// What the text typed in a keyword box is: a zip (five digits), an MLS number (digits, or starting with
+        /// '*'), a town of the site, or else a street address.
+        /// </summary>
+        public static SearchType GetKeywordSearchType(string keyword, int siteId)
+        {
+            string text = (keyword ?? "").Trim();
+            if (text.Length == 5 && text.All(char.IsDigit))
+                return SearchType.Zip;
+            if (text.StartsWith("*") || (text.Length > 0 && text.All(char.IsDigit)))
+                return SearchType.ListingName;
+            if (text.Length > 0 && Aux.GetEntityByName<City>(text, siteId) != null)
+                return SearchType.City;
+            return SearchType.Address;
+        }
+
+        /// <summary>
+        /// Whether the map of a listing is shown: not when the listing matches the criteria that hide it.
+        /// </summary>
+        public static bool DisplayMap(int listingId, string hideMapCriteria)
+        {
+            var listing = GetByListingId(listingId);
+            return listing == null || !QueryExtensions.Evaluate(hideMapCriteria, listing, typeof(Listing));
+        }
+
+        /// <summary>
+        /// The listings a site may show: the MLS ones, its own and its parent site's, not hidden from the web.
+        /// </summary>
+        static IEnumerable<Listing> Visible(int siteId, int? parentSiteId)
+        {
+            return Rows.Where(l => l.ShowOnline != false && (l.SiteId == null || l.SiteId == siteId || (parentSiteId.HasValue && l.SiteId == parentSiteId.Value)));
+        }
+
+        /// <summary>
+        /// The listings of a site matching the criteria text, sorted, with those matching firstExpression (when
+        /// given) before the others.
+        /// </summary>
+        internal static List<Listing> Search(string expression, IEnumerable<OrderByStruct> orderBy, int siteId, string firstExpression, int? parentSiteId)
+        {
+            var sorted = Visible(siteId, parentSiteId).Filter(expression).Sort(orderBy).ToList();
+            if (string.IsNullOrEmpty(firstExpression))
+                return sorted;
+            var first = sorted.Where(l => QueryExtensions.Evaluate(firstExpression, l, typeof(Listing))).ToList();
+            return first.Concat(sorted.Except(first)).ToList();
+        }
+
+        /// <summary>
+        /// One page (0-based) of the search, as rows for the list templates, with the count of all matches.
+        /// </summary>
+        internal static CustomDataSource Page(List<Listing> found, int pageIndex, int pageSize, int siteId)
+        {
+            long start = (long)Math.Max(pageIndex, 0) * Math.Max(pageSize, 0);
+            var rows = found.Skip(start > int.MaxValue ? int.MaxValue : (int)start).Take(pageSize < 0 ? int.MaxValue : pageSize)
+                .Select(l => new ListingSearchResult(l, siteId)).ToList();
+            return new CustomDataSource(rows, found.Count);
+        }
+
+        /// <summary>
+        /// The details of one listing for a site, as a one-row list (empty when the site may not show it).
+        /// </summary>
+        public static CustomDataSource ListDetails(int listingId, int siteId)
+        {
+            var found = Visible(siteId, null).Where(l => l.Id == listingId).ToList();
+            return Page(found, 0, 1, siteId);
+        }
+
+        /// <summary>
+        /// The text of a listing's property website: its own text for the site, else its description.
+        /// </summary>
+        public static string PropertyWebsiteDescription(int listingId, int siteId)
+        {
+            var listing = GetByListingId(listingId);
+            if (listing == null)
+                return null;
+            return listing.RemarkText(RemarkType.PropertyWebsite, siteId) ?? listing.RemarkText(RemarkType.ListingDescription, siteId);
+        }
+
+        /// <summary>
+        /// The price text of a list row: "Call For Price", a range "low - high", or the list price.
+        /// </summary>
+        public static string ListingPrice(object dataItem)
+        {
+            if (Utils.GetBoolValue(dataItem, "CallForPrice") || Utils.GetBoolValue(dataItem, "Listing.CallForPrice"))
+                return "Call For Price";
+            if (Utils.GetBoolValue(dataItem, "ListingPricingHasPriceRange"))
+                return string.Format("{0} - {1}", Utils.FormatListingPrice(Utils.GetValue(dataItem, "ListingPricingPriceLow")), Utils.FormatListingPrice(Utils.GetValue(dataItem, "ListingPricingPriceHigh")));
+            return Utils.FormatListingPrice(Utils.GetValue(dataItem, "ListingPricingListPrice"));
+        }
+
+        #endregion
+    }
+}

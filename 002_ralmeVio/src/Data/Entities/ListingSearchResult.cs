@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using ralmeVio.Data;
+
+namespace ralmeVio.Data.Entities
+{
+    /// <summary>
+    /// A listing as the list and details templates show it for a site (a row of the listing searches): the values
+    /// the templates read, flattened from the listing, with the listing itself.
+    /// </summary>
+    public class ListingSearchResult : IPriceModel
+    {
+        readonly int siteId;
+
+        public ListingSearchResult(Listing listing, int siteId)
+        {
+            Listing = listing;
+            this.siteId = siteId;
+        }
+
+        public Listing Listing { get; private set; }
+
+        public int Id { get { return Listing.Id; } }
+        public int ListingId { get { return Listing.Id; } }
+        public string ListingName { get { return Listing.ListingName; } }
+        public string ListingListingName { get { return Listing.ListingName; } }
+        public ListingStatus Status { get { return Listing.Status; } }
+        public ListingSource ListingListingSource { get { return Listing.ListingSource; } }
+        public string ContactablePersons { get { return Listing.ContactablePersons ?? ""; } }
+
+        public bool CallForPrice { get { return Listing.CallForPrice; } }
+        public bool? ListingPricingHasPriceRange { get { return Listing.ListingPriceHasPriceRange; } }
+        public decimal? ListingPricingListPrice { get { return Listing.ListingPricingListPrice; } }
+        public decimal? ListingPricingPriceLow { get { return Listing.ListingPricingListPriceLow; } }
+        public decimal? ListingPricingPriceHigh { get { return Listing.ListingPricingListPriceHigh; } }
+
+        public string PropertyTypeName { get { return Listing.PropertyTypeName; } }
+        public string PropertySubTypeName { get { return Listing.PropertySubTypeName; } }
+        public int? ListingPropertyTotalBeds { get { return Listing.Beds; } }
+        public decimal? ListingPropertyTotalBaths { get { return Listing.Baths; } }
+        public int? FullBaths { get { return Listing.Property == null ? null : Listing.Property.FullBaths; } }
+        public int? HalfBaths { get { return Listing.Property == null ? null : Listing.Property.HalfBaths; } }
+
+        public string ListingPropertyAddress { get { return Listing.StreetAddress; } }
+        public string ListingFullAddress { get { return Listing.FullAddress; } }
+        public string ListingPropertyAddressCity { get { return Listing.AddressPart("City"); } }
+
+        public DateTime? ListDateTime { get { return Listing.ListingDatesListDateTime; } }
+        public DateTime? ExpListDateTime { get { return Listing.ListingDatesExpirationDateTime; } }
+
+        /// <summary>
+        /// The title text the site gave the listing, or empty (the templates then build one).
+        /// </summary>
+        public string Title { get { return Listing.RemarkText(RemarkType.TitleTag, siteId) ?? ""; } }
+
+        public string Description { get { return Listing.RemarkText(RemarkType.ListingDescription, siteId) ?? ""; } }
+
+        /// <summary>
+        /// The id of the main picture (the media id GetMedia.ashx serves), or empty.
+        /// </summary>
+        public string DefaultListingMediaImage
+        {
+            get
+            {
+                var picture = Listing.Pictures.FirstOrDefault();
+                return picture == null ? "" : picture.Id.ToString();
+            }
+        }
+
+        /// <summary>
+        /// The address of the main picture, or empty.
+        /// </summary>
+        public string DefaultListingMedia
+        {
+            get { return Utils.GetMediaImage(this, "DefaultListingMediaImage") ?? ""; }
+        }
+
+        /// <summary>
+        /// The gallery as WebUtils.ListingMedias reads it: "url+++description+++status+++main" items joined by
+        /// "###".
+        /// </summary>
+        public string ListingMedias
+        {
+            get
+            {
+                return string.Join("###", Listing.Pictures.Select(m => string.Format("{0}+++{1}+++{2}+++{3}",
+                    Utils.MediaImageUrl(m.Id), m.MediaDescription, (int)Listing.Status, m.IsMainPicture ? "1" : "0")).ToArray());
+            }
+        }
+
+        /// <summary>
+        /// Set by the admin search: whether the user may edit or see the listing.
+        /// </summary>
+        public bool CanEdit { get; set; }
+
+        public bool CanView { get; set; }
+    }
+}

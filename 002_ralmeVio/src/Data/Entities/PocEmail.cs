@@ -1,0 +1,25 @@
+using System.Data.Linq.Mapping;
+using ralmeVio.Data.DataContext;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.Data.Entities
+{
+    /// <summary>
+    /// An address a point of contact is reached at; EmailType holds the number of the e-mail type.
+    /// </summary>
+    [Table(Name = "PocEmail")]
+    public partial class PocEmail : Entity<calviNoDataContext>, IIdentifier<int>
+    {
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public int Id { get; set; }
+
+        [Column]
+        public int ListingPocId { get; set; }
+
+        [Column]
+        public string EmailAddress { get; set; }
+
+        [Column]
+        public int? EmailType { get; set; }
+    }
+}
