@@ -4,6 +4,7 @@ using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Globalization;
 using System.Linq;
+using System.Xml.Linq;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -462,6 +463,153 @@ namespace ralmeVio.Data.Entities
             if (Utils.GetBoolValue(dataItem, "ListingPricingHasPriceRange"))
                 return string.Format("{0} - {1}", Utils.FormatListingPrice(Utils.GetValue(dataItem, "ListingPricingPriceLow")), Utils.FormatListingPrice(Utils.GetValue(dataItem, "ListingPricingPriceHigh")));
             return Utils.FormatListingPrice(Utils.GetValue(dataItem, "ListingPricingListPrice"));
+        }
+
+        #endregion
+
+        #region Feeds
+
+        /// <summary>
+        /// The active listings of a site for a feed, newest first.
+        /// </summary>
+        static List<Listing> FeedListings(string criteria, int siteId)
+        {
+            return Search(criteria, new[] { new OrderByStruct("ListingDatesListDateTime", OrderDirection.Descending) }, siteId, null, null);
+        }
+
+        static string Text(object value)
+        {
+            return value == null ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        string DetailsUrl(string siteUrl, string detailPageUrl)
+        {
+            return string.Format("{0}/{1}/{2}", (siteUrl ?? "").TrimEnd('/'), detailPageUrl, Uri.EscapeDataString(ListingName ?? ""));
+        }
+
+        IEnumerable<string> PictureUrls(string siteUrl)
+        {
+            return Pictures.Select(m => string.Format("{0}/Media/Image/{1}", (siteUrl ?? "").TrimEnd('/'), m.Id));
+        }
+
+        /// <summary>
+        /// The address, rooms, price and pictures of a listing as feed elements.
+        /// </summary>
+        IEnumerable<XElement> Details(Func<string, string> propertyTypeString, string siteUrl)
+        {
+            yield return new XElement("MlsId", ListingName);
+            yield return new XElement("Status", Status.ToString());
+            yield return new XElement("Price", Text(ListingPricingListPrice));
+            yield return new XElement("PropertyType", propertyTypeString(PropertyTypeName ?? ""));
+            yield return new XElement("PropertySubType", propertyTypeString(PropertySubTypeName ?? ""));
+            yield return new XElement("Bedrooms", Text(Beds));
+            yield return new XElement("Bathrooms", Text(Baths));
+            yield return new XElement("StreetAddress", StreetAddress);
+            yield return new XElement("City", AddressPart("City"));
+            yield return new XElement("State", AddressPart("StateOrProvince"));
+            yield return new XElement("Zip", AddressPart("Zip"));
+            yield return new XElement("Description", RemarkText(RemarkType.ListingDescription, 0));
+            yield return new XElement("Pictures", PictureUrls(siteUrl).Select(u => new XElement("Picture", new XElement("PictureUrl", u))));
+        }
+
+        public static List<XElement> RssFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<string, string> roomTypeString)
+        {
+            string url = siteUrl(siteId);
+            return FeedListings(criteria, siteId).Select(l => new XElement("item",
+                new XElement("title", string.Format("{0} {1} {2}", Utils.FormatListingPrice(l.ListingPricingListPrice), propertyTypeString(l.PropertySubTypeName ?? ""), l.AddressPart("City")).Trim()),
+                new XElement("link", l.DetailsUrl(url, "property")),
+                new XElement("guid", l.DetailsUrl(url, "property")),
+                new XElement("description", l.RemarkText(RemarkType.ListingDescription, siteId)),
+                new XElement("pubDate", (l.ListingDatesListDateTime ?? DateTime.Now).ToString("r")))).ToList();
+        }
+
+        public static List<XElement> XpressdocsFeed(string criteria, int siteId, string detailPageUrl, Func<int, string> siteUrl, Func<string, string> propertyTypeString, Func<string, string> roomTypeString)
+        {
+            string url = siteUrl(siteId);
+            return FeedListings(criteria, siteId).Select(l => new XElement("Listing",
+                l.Details(propertyTypeString, url), new XElement("DetailsUrl", l.DetailsUrl(url, detailPageUrl)))).ToList();
+        }
+
+        public static List<XElement> ZillowFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<string, string> roomTypeString, bool useDisplayAddress, bool useAgentEmailAddress)
+        {
+            string url = siteUrl(siteId);
+            return FeedListings(criteria, siteId).Select(l => new XElement("Listing",
+                new XElement("Location", new XElement("StreetAddress", l.StreetAddress), new XElement("City", l.AddressPart("City")),
+                    new XElement("State", l.AddressPart("StateOrProvince")), new XElement("Zip", l.AddressPart("Zip")),
+                    new XElement("DisplayAddress", useDisplayAddress ? "Yes" : "No")),
+                new XElement("ListingDetails", new XElement("Status", l.Status.ToString()), new XElement("Price", Text(l.ListingPricingListPrice)),
+                    new XElement("ListingUrl", l.DetailsUrl(url, "property")), new XElement("MlsId", l.ListingName)),
+                new XElement("BasicDetails", new XElement("PropertyType", propertyTypeString(l.PropertySubTypeName ?? "")),
+                    new XElement("Description", l.RemarkText(RemarkType.ListingDescription, siteId)),
+                    new XElement("Bedrooms", Text(l.Beds)), new XElement("Bathrooms", Text(l.Baths))),
+                new XElement("Pictures", l.PictureUrls(url).Select(u => new XElement("Picture", new XElement("PictureUrl", u)))))).ToList();
+        }
+
+        public static List<XElement> FireIslandFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<string, string> roomTypeString, bool useDisplayAddress, bool useAgentEmailAddress)
+        {
+            return ZillowFeed(criteria, siteId, propertyTypeString, siteUrl, roomTypeString, useDisplayAddress, useAgentEmailAddress);
+        }
+
+        public static List<XElement> TruliaFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<int, string> siteName, Func<string, string> roomTypeString)
+        {
+            string url = siteUrl(siteId);
+            return FeedListings(criteria, siteId).Select(l => new XElement("property",
+                new XElement("location", new XElement("street-address", l.StreetAddress), new XElement("city-name", l.AddressPart("City")),
+                    new XElement("state-code", l.AddressPart("StateOrProvince")), new XElement("zipcode", l.AddressPart("Zip"))),
+                new XElement("details", new XElement("listing-title", l.ListingName), new XElement("price", Text(l.ListingPricingListPrice)),
+                    new XElement("property-type", propertyTypeString(l.PropertySubTypeName ?? "")), new XElement("num-bedrooms", Text(l.Beds)),
+                    new XElement("num-bathrooms", Text(l.Baths)), new XElement("description", l.RemarkText(RemarkType.ListingDescription, siteId))),
+                new XElement("landing-page", new XElement("lp-url", l.DetailsUrl(url, "property"))),
+                new XElement("site", new XElement("site-url", url), new XElement("site-name", siteName(siteId))),
+                new XElement("pictures", l.PictureUrls(url).Select(u => new XElement("picture", new XElement("picture-url", u)))))).ToList();
+        }
+
+        public static List<XElement> StreetEasyFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<int, string> siteName, Func<string, string> roomTypeString)
+        {
+            string url = siteUrl(siteId);
+            return FeedListings(criteria, siteId).Select(l => new XElement("property",
+                new XAttribute("type", l.PropertyTypeName == "ForRent" ? "rental" : "sale"), new XAttribute("status", l.Status.ToString().ToLowerInvariant()),
+                new XAttribute("id", l.Id), new XAttribute("url", l.DetailsUrl(url, "property")),
+                new XElement("location", new XElement("address", l.StreetAddress), new XElement("city", l.AddressPart("City")),
+                    new XElement("state", l.AddressPart("StateOrProvince")), new XElement("zipcode", l.AddressPart("Zip"))),
+                new XElement("details", new XElement("price", Text(l.ListingPricingListPrice)), new XElement("bedrooms", Text(l.Beds)),
+                    new XElement("bathrooms", Text(l.Baths)), new XElement("propertyType", propertyTypeString(l.PropertySubTypeName ?? "")),
+                    new XElement("description", l.RemarkText(RemarkType.ListingDescription, siteId))),
+                new XElement("media", l.PictureUrls(url).Select(u => new XElement("photo", new XAttribute("url", u)))),
+                new XElement("agents", new XElement("agent", new XElement("name", siteName(siteId)))))).ToList();
+        }
+
+        public static List<XElement> LuxuryHomesFeed(string criteria, int siteId, Func<string, string> propertyTypeString)
+        {
+            return FeedListings(criteria, siteId).Select(l => new XElement("property",
+                new XElement("mls-id", l.ListingName), new XElement("status", l.Status.ToString()), new XElement("price", Text(l.ListingPricingListPrice)),
+                new XElement("property-type", propertyTypeString(l.PropertySubTypeName ?? "")), new XElement("bedrooms", Text(l.Beds)),
+                new XElement("bathrooms", Text(l.Baths)), new XElement("address", l.StreetAddress), new XElement("city", l.AddressPart("City")),
+                new XElement("state", l.AddressPart("StateOrProvince")), new XElement("zip", l.AddressPart("Zip")),
+                new XElement("description", l.RemarkText(RemarkType.ListingDescription, siteId)))).ToList();
+        }
+
+        /// <summary>
+        /// The listings of the state feed, one row of plain values each (written as CSV).
+        /// </summary>
+        public static object NYState_ListingsFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<int, string> siteName, Func<string, string> roomTypeString)
+        {
+            string url = siteUrl(siteId);
+            return FeedListings(criteria, siteId).Select(l => new
+            {
+                ListingId = l.ListingName,
+                Status = l.Status.ToString(),
+                Price = Text(l.ListingPricingListPrice),
+                PropertyType = propertyTypeString(l.PropertySubTypeName ?? ""),
+                Bedrooms = Text(l.Beds),
+                Bathrooms = Text(l.Baths),
+                Address = l.StreetAddress,
+                City = l.AddressPart("City"),
+                State = l.AddressPart("StateOrProvince"),
+                Zip = l.AddressPart("Zip"),
+                Url = l.DetailsUrl(url, "property"),
+                Office = siteName(siteId)
+            }).ToList();
         }
 
         #endregion

@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using ralmeVio.Data;
+using ralmeVio.Data.Entities;
+using Xunit;
+
+namespace ralmeVio.Tests
+{
+    public class ListingsTests
+    {
+        public ListingsTests()
+        {
+            TestStore.Reset();
+        }
+
+        [Fact]
+        public void ListingDetailsAreShownOnlyToSitesThatMayShowTheListing()
+        {
+            var details = Listing.ListDetails(1001, 1);
+            Assert.Equal(1, details.TotalItems);
+            var row = details[0];
+            Assert.Equal("$649,000", Listing.ListingPrice(row));
+            Assert.Equal("Single Family", Utils.GetValue(row, "PropertySubTypeName"));
+            Assert.Equal("3 Beds", Utils.GetValue(row, "Listing.Property.TotalBeds", "{0} Beds", true, 0, null));
+            Assert.Equal(", 1 half", Utils.GetValue(row, "HalfBaths", ", {0} half", true, 0, null));
+            Assert.Equal("", Utils.GetValue(Listing.ListDetails(1002, 1)[0], "HalfBaths", ", {0} half", true, 0, null));
+            Assert.StartsWith("Sunny colonial", (string)Utils.GetValue(row, "Description"));
+            Assert.EndsWith("/Media/Image/1001", Utils.GetMediaImage(row, "DefaultListingMediaImage"));
+
+            Assert.Equal("Call For Price", Listing.ListingPrice(Listing.ListDetails(1006, 1)[0]));
+            Assert.Equal(1, Listing.ListDetails(1008, 1).TotalItems);
+            Assert.Equal(0, Listing.ListDetails(1008, 2).TotalItems);
+        }
+
+        [Fact]
+        public void KeywordTextIsTakenForAZipAnMlsNumberATownOrAStreet()
+        {
+            Assert.Equal(SearchType.Zip, Listing.GetKeywordSearchType("01970", 1));
+            Assert.Equal(SearchType.ListingName, Listing.GetKeywordSearchType("710004", 1));
+            Assert.Equal(SearchType.ListingName, Listing.GetKeywordSearchType("*100", 1));
+            Assert.Equal(SearchType.Location, Listing.GetKeywordSearchType("salem", 1));
+            Assert.Equal(SearchType.Address, Listing.GetKeywordSearchType("12 Essex Street", 1));
+        }
+
+        [Fact]
+        public void TownListsFollowTheCountyAndThePageChoice()
+        {
+            var essex = Aux.GetEntityByName<County>("Essex", 1);
+            Assert.Equal(new[] { "Beverly", "Marblehead", "Salem" }, Aux.List<City>(essex, 1, "", 0).Select(c => c.Name));
+            Assert.Equal(new[] { "Salem" }, Aux.List<City>(essex, 1, "Salem,Lynn", 0).Select(c => c.Name));
+            Assert.IsType<County>(Aux.GetEntityById(essex.Id));
+            Assert.Equal(new[] { "Apartment", "Condo" }, PropertyTypeSubtype.List("ForRent", 1, "", new System.Collections.Generic.List<int> { 1001 }).Select(s => s.Name));
+        }
+
+        [Fact]
+        public void TheMapIsHiddenForListingsMatchingTheSiteCriteria()
+        {
+            Assert.False(Listing.DisplayMap(1001, "(Status@Equal@Active)"));
+            Assert.True(Listing.DisplayMap(1005, "(Status@Equal@Active)"));
+        }
+
+        [Fact]
+        public void AFeedListsTheMatchingListingsWithTheirPictures()
+        {
+            var items = Listing.ZillowFeed("((Status@Equal@Active)And(WithPhotos@Equal@True))", 1, s => s, id => "http://site.example", s => s, true, false);
+            Assert.Equal(new[] { "L1008", "710001", "710002", "710003", "710007" }, items.Select(i => i.Element("ListingDetails").Element("MlsId").Value));
+            Assert.Equal(3, items[1].Element("Pictures").Elements().Count());
+        }
+    }
+}
