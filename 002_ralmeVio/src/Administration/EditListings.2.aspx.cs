@@ -41,25 +41,6 @@ namespace ralmeVio.Administration
 		#region Private Methods
 
 		/// <summary>
-		/// Gets the total expenses.
-		/// </summary>
-		/// <value>
-		/// The total expenses.
-		/// </value>
-		private decimal? TotalExpenses
-		{
-			get
-			{
-				// Lifted decimal? addition gives null if any one of the four expense boxes is
-				// empty. For example, 100 + null + 20 + 5 is null, not 125.
-				return GetControlValue<decimal?>("txtRentExpense") +
-					   GetControlValue<decimal?>("txtFuelExpense") +
-					   GetControlValue<decimal?>("txtPayrollExpense") +
-					   GetControlValue<decimal?>("txtMiscellaneousExpense");
-			}
-		}
-
-		/// <summary>
 		/// Saves the listing taxes.
 		/// </summary>
 		private void SaveListingTaxes()

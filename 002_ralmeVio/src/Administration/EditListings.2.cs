@@ -24,7 +24,7 @@ using System.Web.Configuration;
 
 namespace ralmeVio.Administration
 {
-    public class EditListings : AdministrationEditListings
+    public partial class EditListings : AdministrationEditListings
     {
 
 

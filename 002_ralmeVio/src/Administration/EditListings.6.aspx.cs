@@ -16,8 +16,6 @@ namespace ralmeVio.Administration
 
     public partial class EditListings : AdministrationEditListings
     {
-        private int PropType { get; set; }
-
         protected bool OverrideOfficeMLSId
         {
             get

@@ -290,7 +290,7 @@ namespace ralmeVio.Administration
                     newCities = newCities.Substring(0, newCities.Length - 2);
 
                 //Spread the news
-                var currentSite = Site.GetSiteById(SiteId);
+                var currentSite = CMS.Data.Entities.Site.GetSiteById(SiteId);
                 var emailFrom = AdministrationModule.CurrentUser.CurrentUser.Email;
                 var emailBccERS = ConfigurationManager.AppSettings["GlobalEmailBcc"];
                 var emailSubject = currentSite.Name + " - Administration - Edit Listing: Add New Town";
@@ -321,7 +321,7 @@ namespace ralmeVio.Administration
             if (txtRequestNewTown_TownName != null && mpeRequestNewTown != null && ddlRegion != null && upPopupNewTowns != null)
             {
                 //Spread the news
-                var currentSite = Site.GetSiteById(SiteId);
+                var currentSite = CMS.Data.Entities.Site.GetSiteById(SiteId);
                 var emailFrom = AdministrationModule.CurrentUser.CurrentUser.Email;
                 var emailBccERS = ConfigurationManager.AppSettings["GlobalEmailBcc"];
                 var emailSubject = currentSite.Name + " - Administration - Edit Listing: Request New Town";

@@ -16,17 +16,11 @@ using Member = ralmeVio.Data.Entities.Member;
 
 namespace ralmeVio.Web
 {
-    public class GeneratorUI : WebsitesAdminBase
+    public partial class GeneratorUI : WebsitesAdminBase
     {
         #region Fields
 
-        protected List<Template> CurrentSiteTemplates { get; set; }
-
         protected List<Generator_Template> GTemplateList { get { return Generator_Template.List("Ordinal", OrderDirection.Ascending); } }
-
-        protected int OfficeId { get; set; }
-
-        protected string OfficeName { get; set; }
 
         #endregion Fields
 

@@ -13,7 +13,6 @@ namespace ralmeVio.Web
 {
     public partial class GeneratorUI : WebsitesAdminBase
     {
-        protected Dictionary<string, int> Categories { get; set; }
 
         /// <summary>
         /// Builds up to four admin pages for one category: the category list, the category edit,

@@ -72,7 +72,10 @@ namespace ralmeVio.Web
             get { if (ViewState["Template"] != null) return (Dictionary<string, int>)ViewState["Template"]; else return null; }
             set { ViewState["Template"] = value; }
         }
-        protected List<CMS.Data.Entities.Generator_Template> GTemplateList { get { return CMS.Data.Entities.Generator_Template.List(); } }
+        /// <summary>
+        /// Every Recreate method reads this list, so it must be filled with the current theme's
+        /// templates before any of them is called.
+        /// </summary>
         protected List<CMS.Data.Entities.Template> CurrentThemeTemplates { get; set; }
         protected GeneratorData GeneratorMainData
         {

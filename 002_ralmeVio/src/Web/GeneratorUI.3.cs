@@ -5,7 +5,7 @@ using ralmeVio.CMS.Data.Entities;
 
 namespace ralmeVio.Web
 {
-    public class GeneratorUI: WebsitesAdminBase
+    public partial class GeneratorUI: WebsitesAdminBase
     {
 		#region remove sections per page
 

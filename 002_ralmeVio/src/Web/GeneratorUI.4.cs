@@ -294,7 +294,7 @@ namespace ralmeVio.Web
                     // The results page is read without the cache, so settings written earlier in
                     // the same generation run are visible. If that page has not been generated
                     // yet, no criteria are copied.
-                    Page defaultPage = Page.GetPageByTypeNoCache(page.SiteId, PageType.PropertySearchResults);
+                    Page defaultPage = CMS.Data.Entities.Page.GetPageByTypeNoCache(page.SiteId, PageType.PropertySearchResults);
                     if (defaultPage != null)
                     {
                         // This only looks at sections of the CriteriaString module type; sections
@@ -369,7 +369,7 @@ namespace ralmeVio.Web
                     });
                     // Only DefaultCriteria is copied for sold, under-contract and open-house
                     // details; WebsiteListings is copied only for property details.
-                    Page defaultPage = Page.GetPageByTypeNoCache(page.SiteId, PageType.SoldResults);
+                    Page defaultPage = CMS.Data.Entities.Page.GetPageByTypeNoCache(page.SiteId, PageType.SoldResults);
                     if (defaultPage != null)
                     {
                         var sv = defaultPage.PageSections
@@ -395,7 +395,7 @@ namespace ralmeVio.Web
                         Value = ((int)PageType.ActiveUnderContractResults).ToString(),
                         SectionId = s.Id
                     });
-                    Page defaultPage = Page.GetPageByTypeNoCache(page.SiteId, PageType.ActiveUnderContractResults);
+                    Page defaultPage = CMS.Data.Entities.Page.GetPageByTypeNoCache(page.SiteId, PageType.ActiveUnderContractResults);
                     if (defaultPage != null)
                     {
                         var sv = defaultPage.PageSections
@@ -430,7 +430,7 @@ namespace ralmeVio.Web
                         Value = ((int)PageType.FeaturedListings).ToString(),
                         SectionId = s.Id
                     });
-                    Page defaultPage = Page.GetPageByTypeNoCache(page.SiteId, PageType.FeaturedListings);
+                    Page defaultPage = CMS.Data.Entities.Page.GetPageByTypeNoCache(page.SiteId, PageType.FeaturedListings);
                     if (defaultPage != null)
                     {
                         var sv = defaultPage.PageSections

@@ -128,7 +128,7 @@ namespace ralmeVio.Web
                 if (template != null)
                 {
                     //It Gets Already Created Pages
-                    var p = Page.GetPageByType(newSite.Id, pageType) ?? new Page();
+                    var p = CMS.Data.Entities.Page.GetPageByType(newSite.Id, pageType) ?? new Page();
 
                     //Load Generated Values
                     p.PageAlias = gPage.Alias;
@@ -146,7 +146,7 @@ namespace ralmeVio.Web
                     p.TemplateId = template.Id;
 
                     //Save The Page
-                    Page.SavePageForGenerator(p);
+                    CMS.Data.Entities.Page.SavePageForGenerator(p);
                     
                     // Makes sure later code can add to Sections when the loaded page has no set.
                     if (p.Sections == null)
@@ -254,7 +254,7 @@ namespace ralmeVio.Web
 
                     // The second save persists the page with its sections after they have all been
                     // processed.
-                    Page.SavePageForGenerator(p);
+                    CMS.Data.Entities.Page.SavePageForGenerator(p);
                 }
             }
         }
@@ -271,11 +271,11 @@ namespace ralmeVio.Web
         {
             // Looks up an existing page by type first, then by alias, compared case-insensitively,
             // so that an earlier page with the same alias is reused rather than duplicated.
-            var p = Page.GetPageByTypeNoCache(siteId, pageType);
+            var p = CMS.Data.Entities.Page.GetPageByTypeNoCache(siteId, pageType);
 
             if (p == null)
             {
-                p = Page.GetPagesBySiteNoCache(siteId).Where(p1 => p1.PageAlias.Equals(pageAlias, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                p = CMS.Data.Entities.Page.GetPagesBySiteNoCache(siteId).Where(p1 => p1.PageAlias.Equals(pageAlias, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
             }
 
             if (p == null)
@@ -325,7 +325,7 @@ namespace ralmeVio.Web
         {
             // A missing home page is not checked for null here; Id 0 is treated as a page that has
             // not been saved yet and so has no sections to clear.
-            var homePage = Page.GetPageByType(siteId, ralmeVio.CMS.PageType.HomePage);
+            var homePage = CMS.Data.Entities.Page.GetPageByType(siteId, ralmeVio.CMS.PageType.HomePage);
 
             //Clear Previous Generated Sections
             if (homePage.Id != 0)
@@ -336,7 +336,7 @@ namespace ralmeVio.Web
             // Assigns the title to itself, so the existing title is kept.
             homePage.Title = homePage.Title;
             homePage.ContentPageType = ContentPageType.TextPage;
-            Page.SavePageForGenerator(homePage);
+            CMS.Data.Entities.Page.SavePageForGenerator(homePage);
 
             if (homePage.Sections == null)
                 homePage.Sections = new EntitySet<Section>();
@@ -358,7 +358,7 @@ namespace ralmeVio.Web
         /// <param name="siteId">Site Id</param>
         protected void RecreateAboutPage(int siteId)
         {
-            var aboutPage = Page.GetPageByType(siteId, ralmeVio.CMS.PageType.AboutPage);
+            var aboutPage = CMS.Data.Entities.Page.GetPageByType(siteId, ralmeVio.CMS.PageType.AboutPage);
 
             // Picks the first current-theme template whose path contains the secondary content
             // master name; when there is none, new pages below would fail on template.Id.
@@ -408,7 +408,7 @@ namespace ralmeVio.Web
         {
             // The email template page gets no sections; on update, its old sections are cleared
             // and left empty.
-            var EmailTemplatePage = Page.GetPageByType(siteId, ralmeVio.CMS.PageType.EmailTemplate);
+            var EmailTemplatePage = CMS.Data.Entities.Page.GetPageByType(siteId, ralmeVio.CMS.PageType.EmailTemplate);
 
             var template = CurrentThemeTemplates.Where(b => b.BasePath.Contains(EmailMaster)).FirstOrDefault();
 
@@ -446,7 +446,7 @@ namespace ralmeVio.Web
 
         protected void RecreateAssociates(int siteId)
         {
-            var page = Page.GetPageByType(siteId, ralmeVio.CMS.PageType.AssociatesPage);
+            var page = CMS.Data.Entities.Page.GetPageByType(siteId, ralmeVio.CMS.PageType.AssociatesPage);
 
             var template = CurrentThemeTemplates.Where(b => b.BasePath.Contains(SecondaryMaster)).FirstOrDefault();
 
@@ -491,7 +491,7 @@ namespace ralmeVio.Web
         /// <param name="siteId">Site Id</param>
         protected void RecreateAgentPage(int siteId)
         {
-            var agentsPage = Page.GetPageByType(siteId, ralmeVio.CMS.PageType.AgentPage);
+            var agentsPage = CMS.Data.Entities.Page.GetPageByType(siteId, ralmeVio.CMS.PageType.AgentPage);
 
             var template = CurrentThemeTemplates.Where(b => b.BasePath.Contains(SecondaryContentMaster)).FirstOrDefault();
 
@@ -545,7 +545,7 @@ namespace ralmeVio.Web
 
         protected void RecreateDMCAPage(int siteId)
         {
-            var DMCAPage = Page.GetPageByType(siteId, PageType.DMCAPage);
+            var DMCAPage = CMS.Data.Entities.Page.GetPageByType(siteId, PageType.DMCAPage);
 
             var template = CurrentThemeTemplates.Where(b => b.BasePath.Contains(SecondaryContentMaster)).FirstOrDefault();
 

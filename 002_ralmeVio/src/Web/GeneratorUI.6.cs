@@ -16,25 +16,8 @@ using CmsPage = ralmeVio.CMS.Data.Entities.Page;
 
 namespace ralmeVio.Web
 {
-    public class GeneratorUI : WebsitesAdminBase
+    public partial class GeneratorUI : WebsitesAdminBase
     {
-        /// <summary>
-        /// These are master file names that are looked up inside template BasePaths by substring.
-        /// "BuyersMyAccount.master" does not match "BuyersMyAccountHome.master", and
-        /// "Secondary.master" does not match the other Secondary*.master names.
-        /// </summary>
-        private const string BuyersMyAccountMaster = "BuyersMyAccount.master"; 
-        private const string BuyersMyAccountHomeMaster = "BuyersMyAccountHome.master"; 
-        private const string PopupMaster = "Popup.master"; 
-        private const string SecondaryMaster = "Secondary.master"; 
-        private const string SecondaryContactMaster = "SecondaryContact.master"; 
-        private const string SecondaryRightMenuMaster = "SecondaryRightMenu.master"; 
-        private const string SecondarySimpleMaster = "SecondarySimple.master"; 
-        /// <summary>
-        /// Every Recreate method reads this list, so it must be filled with the current theme's
-        /// templates before any of them is called.
-        /// </summary>
-        protected List<Template> CurrentThemeTemplates { get; set; }
         /// <summary>
         /// This rebuilds the under-contract results page and its property details page. Any
         /// sections already on either page are removed and replaced.

@@ -80,7 +80,7 @@ namespace ralmeVio.Web {
 
 		protected bool PageAliasIsOK( int siteId, string pageAlias, out string error) {
 			bool pageAliasExists = true;
-			List<Page> pages = Page.GetPagesBySiteNoCache(siteId);
+			List<Page> pages = CMS.Data.Entities.Page.GetPagesBySiteNoCache(siteId);
 			foreach (Page page in pages) {
 				// The comparison ignores case, so "Home" clashes with "home". Despite its name,
 				// pageAliasExists ends up true only when no page on the site uses the alias.
@@ -125,11 +125,11 @@ namespace ralmeVio.Web {
 		}
 
 		protected void UpdateOverviewText( int siteId) {
-			Page buyersPage = Page.GetPageByTypeNoCache(siteId, PageType.Buyers);
-			Page resourcesPage = Page.GetPageByTypeNoCache(siteId, PageType.Resources);
-			Page sellersPage = Page.GetPageByTypeNoCache(siteId, PageType.Sellers);
+			Page buyersPage = CMS.Data.Entities.Page.GetPageByTypeNoCache(siteId, PageType.Buyers);
+			Page resourcesPage = CMS.Data.Entities.Page.GetPageByTypeNoCache(siteId, PageType.Resources);
+			Page sellersPage = CMS.Data.Entities.Page.GetPageByTypeNoCache(siteId, PageType.Sellers);
 			
-			List<Page> pages = Page.GetPagesBySiteNoCache(siteId);
+			List<Page> pages = CMS.Data.Entities.Page.GetPagesBySiteNoCache(siteId);
 			foreach (Page page in pages) {				
 				Generator_OverviewTexts overview = Generator_OverviewTexts.GetOverviewByPageType((int)page.PageType);
 				if (overview != null) {

@@ -30,7 +30,6 @@ namespace ralmeVio.Web
 {
 public partial class GeneratorUI : WebsitesAdminBase
 {
-    protected Dictionary<string, int> Categories { get; set; }
     
     /// <summary>
     /// Builds or refreshes every generator page for the site in order. For each page it removes

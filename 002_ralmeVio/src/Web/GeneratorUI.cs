@@ -34,6 +34,11 @@ namespace ralmeVio.Web
     {
         #region Private Fields
 
+        /// <summary>
+        /// These are master file names that are looked up inside template BasePaths by substring.
+        /// "BuyersMyAccount.master" does not match "BuyersMyAccountHome.master", and
+        /// "Secondary.master" does not match the other Secondary*.master names.
+        /// </summary>
         private const string BuyersMyAccountMaster = "BuyersMyAccount.master";
         private const string BuyersMyAccountHomeMaster = "BuyersMyAccountHome.master";
         private const string EmailMaster = "Email.master";
