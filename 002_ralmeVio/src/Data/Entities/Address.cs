@@ -1,0 +1,58 @@
+using System.Data.Linq.Mapping;
+using System.Linq;
+using ralmeVio.Data.DataContext;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.Data.Entities
+{
+    /// <summary>
+    /// A postal address (of an office, a person or a property) and its map position.
+    /// </summary>
+    [Table(Name = "Address")]
+    public partial class Address : Entity<calviNoDataContext>, IIdentifier<int>
+    {
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public int Id { get; set; }
+
+        [Column]
+        public AddressType? AddressCategory { get; set; }
+
+        [Column]
+        public string StreetNumber { get; set; }
+
+        [Column]
+        public string StreetName { get; set; }
+
+        [Column]
+        public string City { get; set; }
+
+        [Column]
+        public string StateOrProvince { get; set; }
+
+        [Column]
+        public string Zip { get; set; }
+
+        [Column]
+        public double? Latitude { get; set; }
+
+        [Column]
+        public double? Longitude { get; set; }
+
+        /// <summary>
+        /// The address on one line, e.g. "12 Main St, Springfield, NY 11111".
+        /// </summary>
+        public string GetFullAddress
+        {
+            get
+            {
+                var parts = new[] { string.Format("{0} {1}", StreetNumber, StreetName).Trim(), City, string.Format("{0} {1}", StateOrProvince, Zip).Trim() };
+                return string.Join(", ", parts.Where(p => !string.IsNullOrEmpty(p)));
+            }
+        }
+
+        public static void SaveOrUpdate(Address address)
+        {
+            address.Save();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Data.Linq.Mapping;
+using ralmeVio.Data.DataContext;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.Data.Entities
+{
+    /// <summary>
+    /// One biography text (a Remark) of a contact record, by type.
+    /// </summary>
+    [Table(Name = "ContactablePersonBiography")]
+    public partial class ContactablePersonBiography : Entity<calviNoDataContext>, IIdentifier<int>
+    {
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public int Id { get; set; }
+
+        [Column]
+        public int ContactablePersonId { get; set; }
+
+        [Column]
+        public BiographyType BiographyType { get; set; }
+
+        [Column]
+        public int? RemarkId { get; set; }
+    }
+}
