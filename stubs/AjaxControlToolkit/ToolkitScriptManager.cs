@@ -49,7 +49,7 @@ namespace AjaxControlToolkit
                 if (_written.Contains(path))
                     continue;
                 _written.Add(path);
-                ScriptManager.RegisterClientScriptInclude(this, typeof(ToolkitScriptManager), path, ResolveClientUrl(path));
+                ScriptManager.RegisterClientScriptInclude(this, typeof(ToolkitScriptManager), path, ResolveUrl(path));
             }
             CompositeScript.Scripts.Clear();
         }
