@@ -1,11 +1,14 @@
 #!/bin/sh
 # Starts the web program: web/ (ASP.NET WebForms, ralmeVio.dll built by the .NET SDK for net48) served by
 # Debian's fastcgi-mono-server4 (Mono 6.8) behind a private nginx on 127.0.0.1.
+# The outside-services stand-in (stubs/services/server.py, Python 3) starts first, on 127.0.0.1:SERVICES_PORT.
 # Usage: ./site.sh start|stop|status      env: HTTP_PORT (8091) FCGI_PORT (9001) BUILD (auto|always|never)
+#        SERVICES_PORT (8095; the service addresses in web/web.config name 8095)
 set -eu
 HERE=$(cd "$(dirname "$0")" && pwd)
 SITE=$HERE/web; RUN=$HERE/run
-HTTP_PORT=${HTTP_PORT:-8091}; FCGI_PORT=${FCGI_PORT:-9001}; BUILD=${BUILD:-auto}
+SVC=$(cd "$HERE/../stubs/services" && pwd); SVC_RUN=$SVC/run
+HTTP_PORT=${HTTP_PORT:-8091}; FCGI_PORT=${FCGI_PORT:-9001}; BUILD=${BUILD:-auto}; SERVICES_PORT=${SERVICES_PORT:-8095}
 NGINX=${NGINX:-/usr/sbin/nginx}
 FCGI_EXE=/usr/lib/mono/4.5/fastcgi-mono-server4.exe      # what /usr/bin/fastcgi-mono-server4 execs
 
@@ -18,16 +21,25 @@ stop() {
     i=0; while kill -0 "$P" 2>/dev/null && [ $i -lt 100 ]; do sleep 0.1; i=$((i+1)); done
     kill -0 "$P" 2>/dev/null && { echo "mono $P ignored SIGTERM, sending SIGKILL"; kill -KILL "$P"; }
   fi
-  i=0; while alive "$RUN/nginx.pid" && [ $i -lt 50 ]; do sleep 0.1; i=$((i+1)); done
-  rm -f "$RUN/fcgi.pid" "$RUN/nginx.pid"; echo "stopped"
+  if alive "$SVC_RUN/services.pid"; then kill -TERM "$(cat "$SVC_RUN/services.pid")"; fi   # it removes its pid file
+  i=0; while { alive "$RUN/nginx.pid" || alive "$SVC_RUN/services.pid"; } && [ $i -lt 50 ]; do sleep 0.1; i=$((i+1)); done
+  rm -f "$RUN/fcgi.pid" "$RUN/nginx.pid" "$SVC_RUN/services.pid"; echo "stopped"
 }
 
 start() {
-  if alive "$RUN/fcgi.pid" || alive "$RUN/nginx.pid"; then echo "already running (./site.sh stop first)"; exit 1; fi
-  for port in "$HTTP_PORT" "$FCGI_PORT"; do   # else nginx may silently talk to SOMEONE ELSE's backend
+  if alive "$RUN/fcgi.pid" || alive "$RUN/nginx.pid" || alive "$SVC_RUN/services.pid"; then
+    echo "already running (./site.sh stop first)"; exit 1
+  fi
+  for port in "$HTTP_PORT" "$FCGI_PORT" "$SERVICES_PORT"; do   # else nginx may silently talk to SOMEONE ELSE's backend
     if ss -Hltn "sport = :$port" | grep -q .; then echo "port $port already in use"; exit 1; fi
   done
-  mkdir -p "$RUN/logs" "$RUN/tmp" "$RUN/aspnet"
+  mkdir -p "$RUN/logs" "$RUN/tmp" "$RUN/aspnet" "$SVC_RUN"
+  # the outside-services stand-in; it writes its pid file once it listens (its store is $SVC_RUN/store.json)
+  rm -f "$SVC_RUN/services.pid"
+  SERVICES_PORT=$SERVICES_PORT SERVICES_RUN=$SVC_RUN nohup python3 "$SVC/server.py" > "$SVC_RUN/services.log" 2>&1 < /dev/null &
+  i=0; until alive "$SVC_RUN/services.pid"; do
+    i=$((i+1)); [ $i -gt 100 ] && { echo "stand-in failed:"; cat "$SVC_RUN/services.log"; stop; exit 1; }; sleep 0.1
+  done
   # the live data store (ignored by git) starts as a copy of the shipped seed
   if [ ! -d "$SITE/App_Data/live" ] || [ -z "$(ls -A "$SITE/App_Data/live")" ]; then
     mkdir -p "$SITE/App_Data/live"; cp -R "$SITE/App_Data/seed/." "$SITE/App_Data/live/"
@@ -87,12 +99,14 @@ NGX
   done
   alive "$RUN/fcgi.pid" || { echo "mono died:"; cat "$RUN/logs/fcgi.log"; stop; exit 1; }
   echo "up: http://127.0.0.1:$HTTP_PORT/ (GET / -> $c)  mono pid $(cat "$RUN/fcgi.pid"), nginx pid $(cat "$RUN/nginx.pid")"
+  echo "outside-services stand-in: http://127.0.0.1:$SERVICES_PORT/ pid $(cat "$SVC_RUN/services.pid")"
 }
 
 case "${1:-}" in
   start) start ;;
   stop) stop ;;
   status) alive "$RUN/fcgi.pid" && echo "mono $(cat "$RUN/fcgi.pid") running" || echo "mono not running"
-          alive "$RUN/nginx.pid" && echo "nginx $(cat "$RUN/nginx.pid") running" || echo "nginx not running" ;;
+          alive "$RUN/nginx.pid" && echo "nginx $(cat "$RUN/nginx.pid") running" || echo "nginx not running"
+          alive "$SVC_RUN/services.pid" && echo "stand-in $(cat "$SVC_RUN/services.pid") running" || echo "stand-in not running" ;;
   *) echo "usage: $0 start|stop|status"; exit 2 ;;
 esac

@@ -13,6 +13,11 @@ namespace ralmeVio.Web
     public class InstagramRecentMediaService
     {
         /// <summary>
+        /// The API's address, from the InstagramApiUrl appSetting.
+        /// </summary>
+        private static string ApiUrl => System.Configuration.ConfigurationManager.AppSettings["InstagramApiUrl"] ?? "https://api.instagram.com";
+
+        /// <summary>
         /// Fetches recent posts for a tag. On an OAuth token or parameter error it exchanges the
         /// stored InstagramCode for a new token, saves it and calls itself again, at most 10
         /// retries deep (retries 0 to 9 recurse). howMany is not sent in this request.
@@ -21,7 +26,7 @@ namespace ralmeVio.Web
         {
             //https://api.instagram.com/v1/tags/{tag-name}/media/recent?access_token=ACCESS-TOKEN
 
-            var client = new RestClient("https://api.instagram.com/v1/tags/" + tagName + "/media/recent?access_token=" + accessToken);
+            var client = new RestClient(ApiUrl + "/v1/tags/" + tagName + "/media/recent?access_token=" + accessToken);
             var request = new RestRequest();
             request.JsonSerializer = new RestSharp.Serializers.JsonSerializer();
             var response = client.Execute<InstagramRecentMediaResponse>(request);
@@ -56,7 +61,7 @@ namespace ralmeVio.Web
         /// </summary>
         public InstagramRecentMediaResponse GetSelfMedia(string accessToken, int howMany, int retries = 0, int? sectionId = null)
         {
-            var client = new RestClient("https://api.instagram.com/v1/users/self/media/recent/?count=" + howMany + "&access_token=" + accessToken);
+            var client = new RestClient(ApiUrl + "/v1/users/self/media/recent/?count=" + howMany + "&access_token=" + accessToken);
             var request = new RestRequest();
             request.JsonSerializer = new RestSharp.Serializers.JsonSerializer();
             var response = client.Execute<InstagramRecentMediaResponse>(request);
@@ -160,7 +165,7 @@ namespace ralmeVio.Web
 
             var profilePage = GetSettingValue("InstagramProfilePage", siteId, sectionId);
 
-            var client = new RestClient("https://api.instagram.com/oauth/access_token");
+            var client = new RestClient(ApiUrl + "/oauth/access_token");
 
             IRestRequest request = new RestRequest
             {

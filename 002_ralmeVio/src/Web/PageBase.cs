@@ -518,7 +518,7 @@ namespace ralmeVio.Web
                                     (i[r].q = i[r].q || []).push(arguments)
                                 }, i[r].l = 1 * new Date(); a = s.createElement(o),
                                 m = s.getElementsByTagName(o)[0]; a.async = 1; a.src = g; m.parentNode.insertBefore(a, m)
-                            })(window, document, 'script', 'https://www.google-analytics.com/analytics.js', 'ga');";
+                            })(window, document, 'script', '" + (ConfigurationManager.AppSettings["PageSnippetsUrl"] ?? "https://www.google-analytics.com") + "/analytics.js', 'ga');";
 
             var allSitesAnalytics = ralmeVio.CMS.SiteExtensions.Key(ralmeVio.CMS.Data.Entities.Setting.SiteSettings(CurrentSite.Id), "AllSitesAnalytics");
             var uaId = ralmeVio.CMS.SiteExtensions.Key(ralmeVio.CMS.Data.Entities.Setting.SiteSettings(CurrentSite.Id), "GoogleAnalyticsUAid");
@@ -581,7 +581,7 @@ namespace ralmeVio.Web
             var googleTracker = @"
                         <!--begin elreRel Google Tags SNIPPET//-->
                         <!-- Global site tag (gtag.js) - Google Analytics -->
-                        <script async src='https://www.googletagmanager.com/gtag/js?id=" + googleTag + @"'></script>
+                        <script async src='" + (ConfigurationManager.AppSettings["PageSnippetsUrl"] ?? "https://www.googletagmanager.com") + "/gtag/js?id=" + googleTag + @"'></script>
                         <script>
                           window.dataLayer = window.dataLayer || [];
                             function gtag() { dataLayer.push(arguments); }
@@ -677,7 +677,7 @@ namespace ralmeVio.Web
             {
                 AddCompositeScript("syriVo-syriVoCore-v25");
 
-                IncludeScriptInHeader(0, "//s7.addthis.com/js/300/addthis_widget.js#pubid=ADDTHIS_PUB_ID",
+                IncludeScriptInHeader(0, (ConfigurationManager.AppSettings["PageSnippetsUrl"] ?? "//s7.addthis.com") + "/js/300/addthis_widget.js#pubid=ADDTHIS_PUB_ID",
                     null, true, true);
             }
 
@@ -736,7 +736,7 @@ namespace ralmeVio.Web
             if (!string.IsNullOrEmpty(visitstatScript) & runningOnline)
             {
                 var visitstat = "<!--syriVo Solution SNIPPET//-->\r\n<SCRIPT TYPE=\"text/javascript\">var DID=" + visitstatScript + ";</SCRIPT>\r\n";
-                visitstat += "<SCRIPT SRC=\"//stats.sa-as.com/sniff.js\" TYPE=\"text/javascript\"></SCRIPT>\r\n<!--syriVo Solution SNIPPET//-->\r\n";
+                visitstat += "<SCRIPT SRC=\"" + (ConfigurationManager.AppSettings["PageSnippetsUrl"] ?? "//stats.sa-as.com") + "/sniff.js\" TYPE=\"text/javascript\"></SCRIPT>\r\n<!--syriVo Solution SNIPPET//-->\r\n";
 
                 Page.ClientScript.RegisterStartupScript(typeof(System.Web.UI.Page),
                         "visistatDid", visitstat, false);
@@ -775,7 +775,7 @@ namespace ralmeVio.Web
                             n.queue=[];t=b.createElement(e);t.async=!0;
                             t.src = v;s=b.getElementsByTagName(e)[0];
                             s.parentNode.insertBefore(t,s)}(window,document,'script',
-                            'https://connect.facebook.net/en_US/fbevents.js');
+                            '" + (ConfigurationManager.AppSettings["PageSnippetsUrl"] ?? "https://connect.facebook.net") + @"/en_US/fbevents.js');
                         ";
                 var fbPixelId = ralmeVio.CMS.SiteExtensions.Key(ralmeVio.CMS.Data.Entities.Setting.SiteSettings(CurrentSite.Id), "FacebookPixelId");
 
@@ -807,7 +807,7 @@ namespace ralmeVio.Web
                 if (!string.IsNullOrEmpty(fbPixelId) & runningOnline)
                 {
                     fbPixelScript += @"<noscript>
-                            <img height='1' width='1' src='https://www.facebook.com/tr?id=" + fbPixelId + @"&ev=PageView&noscript=1'/>
+                            <img height='1' width='1' src='" + (ConfigurationManager.AppSettings["PageSnippetsUrl"] ?? "https://www.facebook.com") + "/tr?id=" + fbPixelId + @"&ev=PageView&noscript=1'/>
                         </noscript>";
                 }
 

@@ -25,7 +25,7 @@ namespace ralmeVio.Web
             {
                 // The page address is appended by the caller after "url=", and name is inserted
                 // without URL encoding.
-                return "http://wd.sharethis.com/api/sharer.php?destination=" + name + "&url=";
+                return (System.Configuration.ConfigurationManager.AppSettings["ShareThisUrl"] ?? "http://wd.sharethis.com/") + "api/sharer.php?destination=" + name + "&url=";
             }
         }
     }

@@ -153,7 +153,7 @@ namespace ralmeVio.Web
         /// </summary>
         public YoutubePlaylistItems GetYouTubePlaylistItems(string playlistId, YoutubePlaylistItemDetailsLevel detailLevel, int maxResults)
         {
-            var client = new RestClient("https://www.googleapis.com/youtube/v3/");
+            var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["YouTubeApiUrl"] ?? "https://www.googleapis.com/youtube/v3/");
 
             var key = Setting.SiteSettings(RewriteUrlHelper.SiteID).Key("YouTubeApiKey");
 

@@ -139,7 +139,7 @@ namespace ralmeVio.Web
         /// <summary>
         /// Plain HTTP endpoint; the zws-id key is sent in the query string.
         /// </summary>
-        private const string ReviewsUrl = "http://www.zillow.com/webservice/";
+        private static readonly string ReviewsUrl = System.Configuration.ConfigurationManager.AppSettings["ZillowApiUrl"] ?? "http://www.zillow.com/webservice/";
 
         private const string ReviewsResource = "ProReviews.htm";
 

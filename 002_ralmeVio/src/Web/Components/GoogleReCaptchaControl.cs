@@ -26,6 +26,11 @@ namespace ralmeVio.Web.Components
 
         string ValidateResponseField = "g-recaptcha-response";
 
+        /// <summary>
+        /// The service's address (script and verification), from the ReCaptchaUrl appSetting.
+        /// </summary>
+        string ReCaptchaUrl => ConfigurationManager.AppSettings["ReCaptchaUrl"] ?? "https://www.google.com/recaptcha/";
+
         private CustomValidator fieldValidator;
 
         /// <summary>
@@ -118,7 +123,7 @@ namespace ralmeVio.Web.Components
                 if (captchaKey != null)
                 {                    
                     // Braces are doubled because this text passes through string.Format with the
-                    // site key as {0}; a single added brace makes Format throw FormatException.
+                    // site key as {0} and the service address as {1}; a single added brace makes Format throw FormatException.
                     // The script needs jQuery on the page. It renders at once if grecaptcha is
                     // loaded, and otherwise loads api.js with explicit rendering and
                     // renderReCaptcha as the onload callback.
@@ -133,7 +138,7 @@ namespace ralmeVio.Web.Components
                                 var headTag = document.getElementsByTagName('head')[0];
                                 var jqTag = document.createElement('script');
                                 jqTag.type = 'text/javascript';
-                                jqTag.src = 'https://www.google.com/recaptcha/api.js?onload=renderReCaptcha&render=explicit';
+                                jqTag.src = '{1}api.js?onload=renderReCaptcha&render=explicit';
                                 headTag.appendChild(jqTag);
                             }}
                         }}
@@ -162,7 +167,7 @@ namespace ralmeVio.Web.Components
                     ";
                     // One fixed key per page type, so several captcha controls register the script
                     // once; renderReCaptcha then renders every marked div.
-                    ScriptManager.RegisterStartupScript(this.Parent.Page,this.Parent.Page.GetType(), JsKeyValidate, string.Format(scripts, captchaKey), true);
+                    ScriptManager.RegisterStartupScript(this.Parent.Page,this.Parent.Page.GetType(), JsKeyValidate, string.Format(scripts, captchaKey, ReCaptchaUrl), true);
                 }
             }
         }
@@ -194,7 +199,7 @@ namespace ralmeVio.Web.Components
             System.Net.WebClient client = new System.Net.WebClient();
             
             // This is a blocking request on every call; network failures surface as WebException.
-            string r = client.DownloadString("https://www.google.com/recaptcha/api/siteverify?secret=" + key + "&response=" + validateResponse);
+            string r = client.DownloadString(ReCaptchaUrl + "api/siteverify?secret=" + key + "&response=" + validateResponse);
             var serializer = new JavaScriptSerializer();
 
             var jsonResult = serializer.Deserialize<GoogleVerificationResponseOutput>(r);

@@ -33,7 +33,7 @@ namespace ralmeVio.Web.Contacts
         /// <summary>
         /// Virtual so that a subclass can point at a different host.
         /// </summary>
-        protected virtual string BaseUrl { get { return "https://api.followupboss.com"; } }
+        protected virtual string BaseUrl { get { return System.Configuration.ConfigurationManager.AppSettings["FollowUpBossUrl"] ?? "https://api.followupboss.com"; } }
 
         public string ApiKey { get; private set; }
 

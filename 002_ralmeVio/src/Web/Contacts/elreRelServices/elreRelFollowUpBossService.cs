@@ -23,7 +23,7 @@ namespace ralmeVio.Web.Contacts.elreRelServices {
     /// </summary>
     public class elreRelFollowUpBossService {
 
-        protected virtual string BaseUrl => "https://services.crm-relay.example/api/";
+        protected virtual string BaseUrl => ConfigurationManager.AppSettings["elreRelFollowUpBossUrl"] ?? "https://services.crm-relay.example/api/";
         private List<Setting> SiteSettings { get; set; }
         private int SiteId { get; set; }
 
