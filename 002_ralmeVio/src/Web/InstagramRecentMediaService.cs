@@ -28,7 +28,7 @@ namespace ralmeVio.Web
 
             var client = new RestClient(ApiUrl + "/v1/tags/" + tagName + "/media/recent?access_token=" + accessToken);
             var request = new RestRequest();
-            request.JsonSerializer = new RestSharp.Serializers.JsonSerializer();
+            request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             var response = client.Execute<InstagramRecentMediaResponse>(request);
 
             // Success is judged by the RestSharp-deserialised Meta.Code, but the returned object
@@ -63,7 +63,7 @@ namespace ralmeVio.Web
         {
             var client = new RestClient(ApiUrl + "/v1/users/self/media/recent/?count=" + howMany + "&access_token=" + accessToken);
             var request = new RestRequest();
-            request.JsonSerializer = new RestSharp.Serializers.JsonSerializer();
+            request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             var response = client.Execute<InstagramRecentMediaResponse>(request);
 
             if (response?.Data?.Meta?.Code == 200)
@@ -169,7 +169,7 @@ namespace ralmeVio.Web
 
             IRestRequest request = new RestRequest
             {
-                JsonSerializer = new RestSharp.Serializers.JsonSerializer(),
+                JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer(),
                 Method = Method.POST
             };
 

@@ -13,7 +13,7 @@ using System.Linq;
 using System.Net;
 using System.Web.Configuration;
 using System.Web.Script.Serialization;
-using JsonSerializer = RestSharp.Serializers.JsonSerializer;
+using JsonSerializer = RestSharp.Serialization.Json.JsonSerializer;
 
 namespace ralmeVio.Web.Contacts.elreRelServices {
 
