@@ -7,11 +7,8 @@ using log4net;
 using ralmeVio.Log.DAO;
 using ralmeVio.Log.Data.DataContext;
 #region base-using
-using ralmeVio.Components;
-using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 using ralmeVio.Data;
-using ralmeVio.Data.Extensions;
 #endregion
 
 namespace ralmeVio.Web

@@ -1,0 +1,27 @@
+using System.Data.Linq.Mapping;
+using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.CMS.Data.Entities
+{
+    /// <summary>
+    /// A kind of section: Path is the user control (.ascx, relative to the web root) PageBase loads for it.
+    /// </summary>
+    [Table(Name = "ModuleType")]
+    public partial class ModuleType : Entity<DataCMSDataContext>, IIdentifier<int>
+    {
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public int Id { get; set; }
+
+        [Column]
+        public string Name { get; set; }
+
+        [Column]
+        public string Path { get; set; }
+
+        public static ModuleType GetModuleById(int id)
+        {
+            return Factory<DataCMSDataContext>.GetEntity<ModuleType, int>(id);
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Data.Linq;
+using System.Data.Linq.Mapping;
+using System.Linq;
+using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.CMS.Data.Entities
+{
+    /// <summary>
+    /// A website of its own for one listing, shown on the site aliases that name it, with its own theme and
+    /// template and per-page overrides.
+    /// </summary>
+    [Table(Name = "PropertyWebsite")]
+    public partial class PropertyWebsite : Entity<DataCMSDataContext>, IIdentifier<int>
+    {
+        private EntityRef<Template> _Template;
+        private EntitySet<PropertyWebsiteOverride> _PropertyWebsiteOverrides = new EntitySet<PropertyWebsiteOverride>();
+        private EntitySet<SiteAlias> _SiteAliases = new EntitySet<SiteAlias>();
+
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public int Id { get; set; }
+
+        [Column]
+        public int SiteId { get; set; }
+
+        [Column]
+        public int ListingId { get; set; }
+
+        [Column]
+        public bool Active { get; set; }
+
+        [Column]
+        public string Theme { get; set; }
+
+        [Column]
+        public int? TemplateId { get; set; }
+
+        [Association(Storage = "_Template", ThisKey = "TemplateId", OtherKey = "Id", IsForeignKey = true)]
+        public Template Template
+        {
+            get { return _Template.Entity; }
+            set { _Template.Entity = value; if (value != null) TemplateId = value.Id; }
+        }
+
+        [Association(Storage = "_PropertyWebsiteOverrides", ThisKey = "Id", OtherKey = "PropertyWebsiteId")]
+        public EntitySet<PropertyWebsiteOverride> PropertyWebsiteOverrides
+        {
+            get { return _PropertyWebsiteOverrides; }
+            set { _PropertyWebsiteOverrides.Assign(value); }
+        }
+
+        [Association(Storage = "_SiteAliases", ThisKey = "Id", OtherKey = "PropertyWebsiteId")]
+        public EntitySet<SiteAlias> SiteAliases
+        {
+            get { return _SiteAliases; }
+            set { _SiteAliases.Assign(value); }
+        }
+
+        /// <summary>
+        /// The site's active property websites, by which listing links find a listing's own website.
+        /// </summary>
+        public static Websites CurrentPropertyWebsitesCached(int siteId)
+        {
+            var websites = new Websites();
+            websites.AddRange(Factory<DataCMSDataContext>.GetTable<PropertyWebsite>().Where(w => w.SiteId == siteId && w.Active));
+            return websites;
+        }
+
+        /// <summary>
+        /// A site's property websites.
+        /// </summary>
+        public class Websites : List<PropertyWebsite>
+        {
+            /// <summary>
+            /// The address of the listing's property website (its first alias), or null when it has none.
+            /// </summary>
+            public string GetURL(object listingId)
+            {
+                int id;
+                if (listingId == null || !int.TryParse(listingId.ToString(), out id))
+                    return null;
+                var website = this.FirstOrDefault(w => w.ListingId == id);
+                var alias = website != null ? website.SiteAliases.FirstOrDefault() : null;
+                return alias != null ? alias.Url : null;
+            }
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Linq;
+using System.Data.Linq.Mapping;
+using System.Linq;
+using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.CMS.Data.Entities
+{
+    /// <summary>
+    /// A named value of a site (SiteId set) or of a section (SectionId set). Site settings configure the site
+    /// (theme, culture, rewriting, scripts and styles); section settings set properties of the section's control.
+    /// </summary>
+    [Table(Name = "Setting")]
+    public partial class Setting : Entity<DataCMSDataContext>, IIdentifier<Guid>
+    {
+        [Column(IsPrimaryKey = true)]
+        public Guid Id { get; set; }
+
+        [Column]
+        public int? SiteId { get; set; }
+
+        [Column]
+        public int? SectionId { get; set; }
+
+        [Column]
+        public string Key { get; set; }
+
+        [Column]
+        public string Value { get; set; }
+
+        /// <summary>
+        /// The row's version stamp; PageBase puts it in the address of the stylesheet a setting names.
+        /// </summary>
+        [Column]
+        public Binary LastUpdated { get; set; }
+
+        public static List<Setting> AllSetting()
+        {
+            return Factory<DataCMSDataContext>.GetTable<Setting>().ToList();
+        }
+
+        public static List<Setting> SiteSettings(int siteId)
+        {
+            return Factory<DataCMSDataContext>.GetEntities<Setting>(s => s.SiteId == siteId);
+        }
+
+        /// <summary>
+        /// The site's settings as key and value.
+        /// </summary>
+        public static List<SettingModel> GetSiteSettings(int siteId)
+        {
+            return SiteSettings(siteId).Select(s => new SettingModel { Key = s.Key, Value = s.Value }).ToList();
+        }
+
+        public static Setting SelSettingBySiteIdSettingsKey(int siteId, string key)
+        {
+            return SiteSettings(siteId).FirstOrDefault(s => s.Key == key);
+        }
+
+        /// <summary>
+        /// Whether the site's listing links go to the listing's property website ("RedirectDetailsLinkToPropertyWebsite"
+        /// setting "true").
+        /// </summary>
+        public static bool RedirectDetailsLinkToPropertyWebsite(int siteId)
+        {
+            bool redirect;
+            return bool.TryParse(SiteSettings(siteId).Key("RedirectDetailsLinkToPropertyWebsite"), out redirect) && redirect;
+        }
+    }
+}
