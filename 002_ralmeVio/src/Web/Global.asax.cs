@@ -6,7 +6,7 @@ namespace ralmeVio.Web
     /// <summary>
     /// The web program's start (web/Global.asax inherits it).
     /// </summary>
-    public class Global : HttpApplication
+    public partial class Global : HttpApplication
     {
         protected void Application_Start(object sender, EventArgs e)
         {

@@ -346,7 +346,8 @@ namespace ralmeVio.Web
             //This configuration is to combine script files and minify them
             if (ToolkitScriptManager != null)
             {
-                ToolkitScriptManager.EnableCdn = false;
+                // Mono's ScriptManager has no EnableCdn (a direct call fails there when Page_Init is compiled).
+                ToolkitScriptManager.GetType().GetProperty("EnableCdn")?.SetValue(ToolkitScriptManager, false, null);
                 // Debug mode is kept so the combined scripts work, per the comment above; the CDN
                 // is turned off.
                 ToolkitScriptManager.ScriptMode = ScriptMode.Debug; //important to work with combined scripts

@@ -10,6 +10,7 @@ using System.Web.UI.WebControls;
 using System.Xml.Xsl;
 using ralmeVio.CMS;
 using ralmeVio.CMS.Data.Entities;
+using ralmeVio.DataCore;
 using System.Text.RegularExpressions;
 using System.IO;
 
@@ -24,7 +25,7 @@ namespace ralmeVio.Web
         {
         }
 
-        public static void SetDefault(Page thisPage, TextBox textControl, WebControl defaultButton)
+        public static void SetDefault(System.Web.UI.Page thisPage, TextBox textControl, WebControl defaultButton)
         {
             textControl.Attributes.Add("onkeydown",
                 "fnTrapKD('" + defaultButton.ClientID + "', event)");
