@@ -1,5 +1,7 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Reflection;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
@@ -10,6 +12,14 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
+}
+
 namespace ralmeVio.Tests
 {
     /// <summary>
@@ -18,6 +28,20 @@ namespace ralmeVio.Tests
     /// </summary>
     public static class TestStore
     {
+        /// <summary>
+        /// Under Mono, System.Web's first use swaps the configuration system for its own, which in the tests'
+        /// application domain no longer reads the tests' App.config; this keeps the original one in place.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void KeepTheTestsConfiguration()
+        {
+            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            var configuration = field?.GetValue(null);
+            var path = System.Web.HttpRuntime.AppDomainAppVirtualPath;
+            if (configuration != null)
+                field.SetValue(null, configuration);
+        }
+
         public static string RepoRoot
         {
             get
