@@ -10,7 +10,7 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Helper = ralmeVio.CMS.Helper;
+using Helper = ralmeVio.Web.Helper;
 using Page = ralmeVio.CMS.Data.Entities.Page;
 using Member = ralmeVio.Data.Entities.Member;
 

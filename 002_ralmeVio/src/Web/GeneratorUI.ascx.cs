@@ -471,7 +471,7 @@ namespace ralmeVio.Web
             // manager, and the raw name is kept as the value.
             var auxItems = Aux.List<T>().Where(c => !String.IsNullOrEmpty(c.Name));
             ddlToBindTo.Items.Clear();
-            ddlToBindTo.Items.AddRange(auxItems.Select(l => new ListItem(eResourceManager.syriVoResourceManager.GetTitleString(l.Name), l.Name)).ToArray());
+            ddlToBindTo.Items.AddRange(auxItems.Select(l => new ListItem(syriVoResourceManager.GetTitleString(l.Name), l.Name)).ToArray());
         }
 
         protected void BindCollection<T>(Repeater rptGeneratorPages, T dataSource)
