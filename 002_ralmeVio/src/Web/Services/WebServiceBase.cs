@@ -1,10 +1,7 @@
 using ralmeVio.CMS;
-using ralmeVio.CMS.Base;
 using ralmeVio.CMS.Data;
 using ralmeVio.CMS.Data.Entities;
-using ralmeVio.Common;
 using ralmeVio.Data;
-using ralmeVio.Data.Adapters;
 using ralmeVio.Data.Entities;
 using System;
 using System.Collections.Generic;
