@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using ralmeVio.Data.Entities;
 
 public class SearchCriteria
 {

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Web.UI;
+using System.Web.UI.WebControls;
 using ralmeVio.DataCore;
 using ralmeVio.Log.Data.DataContext;
 using ralmeVio.Log.DAO;
@@ -40,6 +44,110 @@ namespace ralmeVio.Tests
             Factory<LogDataContext>.Insert(new TransactionLogDAO { PageName = "new" });
             TestStore.CloseSessions();
             Assert.Equal("kept", Factory<LogDataContext>.GetTable<TransactionLogDAO>().Single().PageName);
+        }
+
+        /// <summary>
+        /// The results URL a search pod builds (page, the controls' criteria, the order), decoded as the listing
+        /// pages and the notification sender decode it.
+        /// </summary>
+        const string ResultsUrl = "Default.aspx?PageId=12&AuxCity=Huntington,Babylon&ListingPricingListPrice=-500000&Beds=3-&PropertyTypeName=Residential&Keyword=11743&AuxZip=&orderby=ListingPricingListPrice_Desc";
+
+        [Fact]
+        public void SearchQueryStringsDecodeToCriteriaText()
+        {
+            Assert.Equal("((AuxCity@In@Huntington,Babylon)And(ListingPricingListPrice@Between@-500000)And(Beds@Between@3-)And(PropertyTypeName@Equal@Residential)And(Keyword@Equal@11743))",
+                Criteria.DecodeCriteriaToExpression(ResultsUrl));
+            Assert.Equal("", Criteria.DecodeCriteriaToExpression("Default.aspx?PageId=12&orderby=Id_Asc"));
+
+            // The listing page's handler puts the field the keyword names in place of the keyword.
+            var criteria = Criteria.DecodeCriteria(ResultsUrl, c =>
+            {
+                if (c.ObjectKey.QSValue == "Keyword")
+                    c.ObjectKey = new CriteriaStruct { DBObject = "Property.Address.Zip", Operand = Operand.Equal, QSValue = "Property.Address.Zip", IsChanged = true };
+            });
+            Assert.Equal("(Property.Address.Zip@Equal@11743)", criteria.Last().ToExpression());
+            Assert.Equal("AuxCity=Huntington,Babylon&ListingPricingListPrice=-500000&Beds=3-&PropertyTypeName=Residential&Property.Address.Zip=11743", criteria.ToQueryString());
+
+            // Criteria that callers build themselves keep their own field and operand.
+            Assert.Equal("(Contact.Email@Like@ann)", new[] { new Criteria { Key = "Contact.Email", Operand = Operand.Like, Value = "ann" } }.ToExpression());
+            Assert.Equal("MemberId", CriteriaDictionary.GetCriteriaStruct("AgentPageAgentId").DBObject);
+            Assert.Equal(new CriteriaStruct(), CriteriaDictionary.GetCriteriaStruct("ddlSortBy"));
+        }
+
+        [Fact]
+        public void OrderingsDecodeFromQueryStringsAndSettings()
+        {
+            var order = OrderByStruct.DecodeOrderBy(ResultsUrl).Single();
+            Assert.Equal("ListingPricingListPrice", order.FieldName);
+            Assert.Equal(OrderDirection.Descending, order.Direction);
+
+            var setting = OrderByStruct.DecodeOrderBy("Member.Person.FirstName_DESC,Weight");
+            Assert.Equal(new[] { "Member.Person.FirstName", "Weight" }, setting.Select(o => o.FieldName));
+            Assert.Equal(new[] { OrderDirection.Descending, OrderDirection.Ascending }, setting.Select(o => o.Direction).ToArray());
+
+            Assert.Null(OrderByStruct.DecodeOrderByNullIfNone("Default.aspx?PageId=12&AuxCity=Babylon"));
+            Assert.Empty(OrderByStruct.DecodeOrderBy("PageId=12"));
+            Assert.Null(default(OrderByStruct).FieldName);
+        }
+
+        [Fact]
+        public void CacheKeepsValuesPerSiteUntilRemovedOrTheFileChanges()
+        {
+            int calls = 0;
+            Func<string> load = () => "value " + ++calls;
+            CacheUtil.SiteId = 1;
+            var cache = new CacheUtil();
+            Assert.Equal("value 1", cache.GetFromCache("key", load));
+            Assert.Equal("value 1", cache.GetFromCache("key", load));
+            CacheUtil.SiteId = 2;
+            Assert.Equal("value 2", cache.GetFromCache("key", load));
+            cache.RemoveFromCache("key");
+            Assert.Equal("value 3", cache.GetFromCache("key", load));
+
+            string file = Path.Combine(DataContextBase.StoreFolder, "rules.xml");
+            File.WriteAllText(file, "<a/>");
+            var fileCache = new CacheUtil(file);
+            Assert.Equal("value 4", fileCache.GetFromCache("file", load));
+            File.WriteAllText(file, "<b/>");
+            File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
+            for (int i = 0; i < 50 && fileCache.GetFromCache("file", () => (string)null) != null; i++)
+                Thread.Sleep(100);
+            Assert.Equal("value 5", fileCache.GetFromCache("file", load));
+        }
+
+        /// <summary>
+        /// A row template that shows which template and which row it is.
+        /// </summary>
+        class Marker : ITemplate
+        {
+            readonly string name;
+
+            public Marker(string name)
+            {
+                this.name = name;
+            }
+
+            public void InstantiateIn(Control container)
+            {
+                var item = (RepeaterItem)container;
+                container.Controls.Add(new Literal { Text = name + ":" + ((TransactionLogDAO)item.DataItem).PageName });
+            }
+        }
+
+        [Fact]
+        public void RepeaterPicksEachRowsTemplateAndShowsOnePage()
+        {
+            var rows = Enumerable.Range(1, 5).Select(i => new TransactionLogDAO { PageName = "page" + i, SiteId = i % 2 }).ToList();
+            var repeater = new MultiTemplateRepeater { PageSize = 2, CurrentPageIndex = 1, ItemTemplate = new Marker("plain") };
+            repeater.CustomItemTemplates.Add(new CustomItemTemplate { Expression = "(SiteId@Equal@1)", ItemTemplate = new Marker("odd") });
+            repeater.DataSource = rows;
+            repeater.DataBind();
+            Assert.Equal(new[] { "odd:page3", "plain:page4" }, repeater.Items.Cast<RepeaterItem>().Select(i => ((Literal)i.Controls[0]).Text));
+
+            // A CustomDataSource is one page already: all its rows are shown.
+            repeater.DataSource = new CustomDataSource(rows.Take(2).ToList(), 5);
+            repeater.DataBind();
+            Assert.Equal(2, repeater.Items.Count);
         }
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Web;
+using System.Xml.Linq;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
@@ -31,11 +34,37 @@ namespace ralmeVio.Tests
 
         public static void Reset()
         {
+            ApplySettings();
             CloseSessions();
             string store = DataContextBase.StoreFolder;
             if (Directory.Exists(store))
                 Directory.Delete(store, true);
             Copy(Path.Combine(RepoRoot, "002_ralmeVio", "web", "App_Data", "seed"), store);
+        }
+
+        /// <summary>
+        /// Puts the tests' App.config settings back into ConfigurationManager.AppSettings: under Mono, the first
+        /// HttpContext made in the tests' AppDomain swaps in the machine's web configuration, which has none of them.
+        /// </summary>
+        public static void ApplySettings()
+        {
+            var file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            foreach (var add in XDocument.Load(file).Root.Element("appSettings").Elements("add"))
+                if (ConfigurationManager.AppSettings[(string)add.Attribute("key")] != (string)add.Attribute("value"))
+                    ConfigurationManager.AppSettings[(string)add.Attribute("key")] = (string)add.Attribute("value");
+        }
+
+        /// <summary>
+        /// A request's context for a URL, made the current one, with the tests' settings in place.
+        /// </summary>
+        public static HttpContext NewContext(string url)
+        {
+            var uri = new Uri(url);
+            var request = new HttpRequest("", url, uri.Query.TrimStart('?'));
+            var context = new HttpContext(request, new HttpResponse(new StringWriter()));
+            HttpContext.Current = context;
+            ApplySettings();
+            return context;
         }
 
         public static void CloseSessions()

@@ -2,7 +2,8 @@ namespace ralmeVio.DataCore
 {
     /// <summary>
     /// How a criterion compares its field with its value; the name is the operator of the criteria text
-    /// ("(Field@Equal@Value)").
+    /// ("(Field@Equal@Value)"). Between takes a range "min-max", where either end may be left open ("100000-",
+    /// "-200000").
     /// </summary>
     public enum Operand
     {
@@ -14,6 +15,7 @@ namespace ralmeVio.DataCore
         GreaterThan,
         GreaterThanOrEqual,
         LessThan,
-        LessThanOrEqual
+        LessThanOrEqual,
+        Between
     }
 }

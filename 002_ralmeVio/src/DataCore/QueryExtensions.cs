@@ -12,7 +12,8 @@ namespace ralmeVio.DataCore
     /// "(A)And(B)" or "(A)Or(B)", in parentheses to any depth, taken left to right. The field is a property path
     /// ("Member.Person.LastName"); where a step is a collection, any element may match. A field that is no property
     /// is a method of the row taking the operand and the value and answering whether the row matches
-    /// ("NewInLastDays@Equal@14"). "In" takes a comma-separated list; "Like" matches a part, ignoring case.
+    /// ("NewInLastDays@Equal@14"). "In" takes a comma-separated list; "Like" matches a part, ignoring case;
+    /// "Between" takes "min-max" with either end open.
     /// </summary>
     public static class QueryExtensions
     {
@@ -181,6 +182,14 @@ namespace ralmeVio.DataCore
             }
             if (actual == null)
                 return false;
+            if (operand == Operand.Between)
+            {
+                int dash = value.IndexOf('-');
+                if (dash < 0)
+                    return Equal(actual, value);
+                string low = value.Substring(0, dash).Trim(), high = value.Substring(dash + 1).Trim();
+                return (low.Length == 0 || Compare(actual, Operand.GreaterThanOrEqual, low)) && (high.Length == 0 || Compare(actual, Operand.LessThanOrEqual, high));
+            }
             int compared = ValueComparer.Instance.Compare(Comparable(actual), Comparable(Convert(value, actual.GetType())));
             switch (operand)
             {
