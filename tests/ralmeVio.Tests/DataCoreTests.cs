@@ -115,6 +115,25 @@ namespace ralmeVio.Tests
             Assert.Equal("value 5", fileCache.GetFromCache("file", load));
         }
 
+        [Fact]
+        public void CriteriaTextFiltersSortsAndPagesStoredRows()
+        {
+            new TransactionLogDAO { PageName = "/listings.aspx", SiteId = 1, TransactionDate = new DateTime(2026, 1, 1) }.Save();
+            new TransactionLogDAO { PageName = "/contacts.aspx", SiteId = 2, TransactionDate = new DateTime(2026, 1, 2) }.Save();
+            new TransactionLogDAO { PageName = "/Listings.aspx?Id=3", SiteId = 3, TransactionDate = new DateTime(2026, 1, 3) }.Save();
+            new TransactionLogDAO { PageName = "/admin.aspx", SiteId = 4, TransactionDate = new DateTime(2026, 1, 4) }.Save();
+            TestStore.CloseSessions();
+            var rows = Factory<LogDataContext>.GetTable<TransactionLogDAO>();
+
+            var page = rows.Page("(((PageName@Like@listings)Or(SiteId@In@4,5))And(SiteId@Between@2-))", new[] { new OrderByStruct("TransactionDate", OrderDirection.Desc) }, 1, 1);
+            Assert.Equal(2, page.TotalItems);
+            Assert.Equal(3, ((TransactionLogDAO)page[0]).SiteId);
+
+            Assert.Equal(new[] { 2, 3 }, rows.Filter("(SiteId@Between@-3)And(SiteId@NotEqual@1)").Select(r => r.SiteId));
+            Assert.Equal(new[] { 3, 4 }, rows.Filter("(TransactionDate@GreaterThanOrEqual@01/03/2026)").Select(r => r.SiteId));
+            Assert.Equal(new[] { 4, 3, 2, 1 }, rows.Sort(OrderByStruct.DecodeOrderBy("TransactionDate.Year_Asc,SiteId_Desc")).Select(r => r.SiteId));
+        }
+
         /// <summary>
         /// A row template that shows which template and which row it is.
         /// </summary>

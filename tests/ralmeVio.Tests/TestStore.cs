@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.IO;
-using System.Web;
 using System.Xml.Linq;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.Data.DataContext;
@@ -52,19 +51,6 @@ namespace ralmeVio.Tests
             foreach (var add in XDocument.Load(file).Root.Element("appSettings").Elements("add"))
                 if (ConfigurationManager.AppSettings[(string)add.Attribute("key")] != (string)add.Attribute("value"))
                     ConfigurationManager.AppSettings[(string)add.Attribute("key")] = (string)add.Attribute("value");
-        }
-
-        /// <summary>
-        /// A request's context for a URL, made the current one, with the tests' settings in place.
-        /// </summary>
-        public static HttpContext NewContext(string url)
-        {
-            var uri = new Uri(url);
-            var request = new HttpRequest("", url, uri.Query.TrimStart('?'));
-            var context = new HttpContext(request, new HttpResponse(new StringWriter()));
-            HttpContext.Current = context;
-            ApplySettings();
-            return context;
         }
 
         public static void CloseSessions()
