@@ -1,7 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
-using System.Xml.Linq;
+using System.Reflection;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
@@ -12,6 +12,14 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
+}
+
 namespace ralmeVio.Tests
 {
     /// <summary>
@@ -20,6 +28,20 @@ namespace ralmeVio.Tests
     /// </summary>
     public static class TestStore
     {
+        /// <summary>
+        /// Under Mono, System.Web's first use swaps the configuration system for its own, which in the tests'
+        /// application domain no longer reads the tests' App.config; this keeps the original one in place.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void KeepTheTestsConfiguration()
+        {
+            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            var configuration = field?.GetValue(null);
+            var path = System.Web.HttpRuntime.AppDomainAppVirtualPath;
+            if (configuration != null)
+                field.SetValue(null, configuration);
+        }
+
         public static string RepoRoot
         {
             get
@@ -33,24 +55,11 @@ namespace ralmeVio.Tests
 
         public static void Reset()
         {
-            ApplySettings();
             CloseSessions();
             string store = DataContextBase.StoreFolder;
             if (Directory.Exists(store))
                 Directory.Delete(store, true);
             Copy(Path.Combine(RepoRoot, "002_ralmeVio", "web", "App_Data", "seed"), store);
-        }
-
-        /// <summary>
-        /// Puts the tests' App.config settings back into ConfigurationManager.AppSettings: under Mono, the first
-        /// HttpContext made in the tests' AppDomain swaps in the machine's web configuration, which has none of them.
-        /// </summary>
-        public static void ApplySettings()
-        {
-            var file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-            foreach (var add in XDocument.Load(file).Root.Element("appSettings").Elements("add"))
-                if (ConfigurationManager.AppSettings[(string)add.Attribute("key")] != (string)add.Attribute("value"))
-                    ConfigurationManager.AppSettings[(string)add.Attribute("key")] = (string)add.Attribute("value");
         }
 
         public static void CloseSessions()

@@ -13,6 +13,11 @@ namespace ralmeVio.Web
     public class InstagramRecentMediaService
     {
         /// <summary>
+        /// The API's address, from the InstagramApiUrl appSetting.
+        /// </summary>
+        private static string ApiUrl => System.Configuration.ConfigurationManager.AppSettings["InstagramApiUrl"] ?? "https://api.instagram.com";
+
+        /// <summary>
         /// Fetches recent posts for a tag. On an OAuth token or parameter error it exchanges the
         /// stored InstagramCode for a new token, saves it and calls itself again, at most 10
         /// retries deep (retries 0 to 9 recurse). howMany is not sent in this request.
@@ -21,9 +26,9 @@ namespace ralmeVio.Web
         {
             //https://api.instagram.com/v1/tags/{tag-name}/media/recent?access_token=ACCESS-TOKEN
 
-            var client = new RestClient("https://api.instagram.com/v1/tags/" + tagName + "/media/recent?access_token=" + accessToken);
+            var client = new RestClient(ApiUrl + "/v1/tags/" + tagName + "/media/recent?access_token=" + accessToken);
             var request = new RestRequest();
-            request.JsonSerializer = new RestSharp.Serializers.JsonSerializer();
+            request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             var response = client.Execute<InstagramRecentMediaResponse>(request);
 
             // Success is judged by the RestSharp-deserialised Meta.Code, but the returned object
@@ -56,9 +61,9 @@ namespace ralmeVio.Web
         /// </summary>
         public InstagramRecentMediaResponse GetSelfMedia(string accessToken, int howMany, int retries = 0, int? sectionId = null)
         {
-            var client = new RestClient("https://api.instagram.com/v1/users/self/media/recent/?count=" + howMany + "&access_token=" + accessToken);
+            var client = new RestClient(ApiUrl + "/v1/users/self/media/recent/?count=" + howMany + "&access_token=" + accessToken);
             var request = new RestRequest();
-            request.JsonSerializer = new RestSharp.Serializers.JsonSerializer();
+            request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             var response = client.Execute<InstagramRecentMediaResponse>(request);
 
             if (response?.Data?.Meta?.Code == 200)
@@ -160,11 +165,11 @@ namespace ralmeVio.Web
 
             var profilePage = GetSettingValue("InstagramProfilePage", siteId, sectionId);
 
-            var client = new RestClient("https://api.instagram.com/oauth/access_token");
+            var client = new RestClient(ApiUrl + "/oauth/access_token");
 
             IRestRequest request = new RestRequest
             {
-                JsonSerializer = new RestSharp.Serializers.JsonSerializer(),
+                JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer(),
                 Method = Method.POST
             };
 
