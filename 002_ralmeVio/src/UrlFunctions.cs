@@ -10,7 +10,7 @@ using AjaxControlToolkit;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 using ralmeVio.Web;
-using ralmeVio.Components.Interfaces;
+using SearchType = ralmeVio.Data.Entities.SearchType;
 
 public static class UrlFunctions
 {

@@ -5,6 +5,9 @@ using System.Linq;
 using System.Threading;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using ralmeVio.Data;
+using ralmeVio.Data.DataContext;
+using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 using ralmeVio.Log.Data.DataContext;
 using ralmeVio.Log.DAO;
@@ -44,6 +47,37 @@ namespace ralmeVio.Tests
             Factory<LogDataContext>.Insert(new TransactionLogDAO { PageName = "new" });
             TestStore.CloseSessions();
             Assert.Equal("kept", Factory<LogDataContext>.GetTable<TransactionLogDAO>().Single().PageName);
+        }
+
+        [Fact]
+        public void AssociatedRowsAreInsertedWithTheirKeysThenUpdatedAndRemoved()
+        {
+            // A new lead and its inquiry, saved through the lead.
+            var lead = new Contact { SiteId = 1, ContactType = ContactType.Contact };
+            var inquiry = new ContactActivity { ActivityDate = new DateTime(2026, 12, 3), ActivityType = ContactActivityType.GeneralInquiry };
+            lead.ContactActivities.Add(inquiry);
+            lead.Save();
+            Assert.Equal(new[] { 3, 3, 3 }, new[] { lead.Id, inquiry.Id, inquiry.ContactID });
+
+            // An activity whose new contact is reached only through its reference.
+            var login = new ContactActivity { ActivityType = ContactActivityType.GeneralInquiry, Contact = new Contact { SiteId = 1 } };
+            Factory<calviNoDataContext>.Insert(login);
+            Factory<calviNoDataContext>.SubmitChanges();
+            Assert.Equal(new[] { 4, 4 }, new[] { login.Contact.Id, login.ContactID });
+
+            TestStore.CloseSessions();
+            var stored = Factory<calviNoDataContext>.GetEntity<Contact, int>(3);
+            Assert.Equal(3, stored.ContactActivities.Single().Id);
+            stored.ContactNotes = "Called back.";
+            // Removed while its contact's activities still hold it: it is not stored again through them.
+            Factory<calviNoDataContext>.Remove(stored.ContactActivities.Single());
+            Factory<calviNoDataContext>.SubmitChanges();
+
+            TestStore.CloseSessions();
+            stored = Factory<calviNoDataContext>.GetEntity<Contact, int>(3);
+            Assert.Equal("Called back.", stored.ContactNotes);
+            Assert.Empty(stored.ContactActivities);
+            Assert.Equal(new[] { 1, 2, 4 }, Factory<calviNoDataContext>.GetTable<ContactActivity>().Select(a => a.Id).ToArray());
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace ralmeVio.DataCore
 
         static string SiteKey(string key)
         {
-            return string.Format("{0}:{1}", SiteId, key);
+            return string.Format("SiteId:{0}_{1}", SiteId, key);
         }
     }
 }

@@ -126,7 +126,7 @@ namespace ralmeVio.DataCore
 
         /// <summary>
         /// Writes what this session inserted, changed and removed. New rows reached through an association of a
-        /// tracked row are inserted too; generated keys are assigned first, then the foreign keys of associated rows.
+        /// tracked row are inserted too (not those the session removed); generated keys are assigned first, then the foreign keys of associated rows.
         /// Rows that other sessions wrote meanwhile are kept: the session's changes are applied row by row to the
         /// file as it is now.
         /// </summary>
@@ -143,7 +143,7 @@ namespace ralmeVio.DataCore
                             foreach (var related in Reached(entity))
                             {
                                 var other = Tracked(related.GetType());
-                                if (!other.Contains(related))
+                                if (!other.Contains(related) && !other.IsDeleted(related))
                                 {
                                     other.Insert(related);
                                     found = true;

@@ -17,6 +17,7 @@ namespace ralmeVio.DataCore
         bool HasChanges { get; }
         bool Contains(object entity);
         bool IsNew(object entity);
+        bool IsDeleted(object entity);
         void Insert(object entity);
         void Delete(object entity);
         void Load(DataContextBase context, IEnumerable<XElement> rows);
@@ -35,6 +36,7 @@ namespace ralmeVio.DataCore
         readonly Dictionary<T, string> loaded = new Dictionary<T, string>(ReferenceComparer.Instance);
         readonly HashSet<T> inserted = new HashSet<T>(ReferenceComparer.Instance);
         readonly List<string> removed = new List<string>();
+        readonly HashSet<T> deleted = new HashSet<T>(ReferenceComparer.Instance);
 
         internal EntityTable()
         {
@@ -47,6 +49,7 @@ namespace ralmeVio.DataCore
 
         public void InsertOnSubmit(T entity)
         {
+            deleted.Remove(entity);
             if (!rows.Contains(entity, ReferenceComparer.Instance))
             {
                 rows.Add(entity);
@@ -58,6 +61,7 @@ namespace ralmeVio.DataCore
         {
             if (entity == null)
                 return;
+            deleted.Add(entity);
             rows.Remove(entity);
             if (!inserted.Remove(entity) && loaded.Remove(entity))
                 removed.Add(KeyText(entity));
@@ -101,6 +105,14 @@ namespace ralmeVio.DataCore
         bool ITrackedTable.IsNew(object entity)
         {
             return inserted.Contains((T)entity);
+        }
+
+        /// <summary>
+        /// Deleted in this session: rows that still reach it through an association don't insert it again.
+        /// </summary>
+        bool ITrackedTable.IsDeleted(object entity)
+        {
+            return deleted.Contains((T)entity);
         }
 
         void ITrackedTable.Insert(object entity)

@@ -1,13 +1,11 @@
 namespace ralmeVio.DataCore
 {
     /// <summary>
-    /// What the text typed in a keyword search names, as Listing.GetKeywordSearchType tells it.
+    /// The kinds of keyword of ralmeVio.Data.Entities.SearchType (what Listing.GetKeywordSearchType answers), under
+    /// the name the multiple-town search uses for them.
     /// </summary>
-    public enum SearchType
+    public static class SearchType
     {
-        Location,
-        Neighborhood,
-        ListingName,
-        Zip
+        public const ralmeVio.Data.Entities.SearchType Location = ralmeVio.Data.Entities.SearchType.Location;
     }
 }

@@ -11,6 +11,7 @@ using ralmeVio.Data.Entities;
 using ralmeVio.CMS.Data.Entities;
 using ralmeVio.CMS;
 using System.Configuration;
+using SearchType = ralmeVio.Data.Entities.SearchType;
 
 namespace ralmeVio.Web
 {
