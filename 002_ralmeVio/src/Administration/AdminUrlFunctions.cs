@@ -1,5 +1,4 @@
 using ralmeVio.Components;
-using ralmeVio.Components.Interfaces;
 using ralmeVio.DataCore;
 using System;
 using System.Collections;
