@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using ralmeVio.Components.Geocoding;
 using ralmeVio.Data;
 using ralmeVio.Data.DataContext;
 using ralmeVio.Data.Entities;
@@ -201,6 +203,19 @@ namespace ralmeVio.Tests
             repeater.DataSource = new CustomDataSource(rows.Take(2).ToList(), 5);
             repeater.DataBind();
             Assert.Equal(2, repeater.Items.Count);
+        }
+    }
+
+    public class GeocodingTests : IClassFixture<ServicesStandIn>
+    {
+        [Fact]
+        public void AnAddressIsPlacedByTheGeocodingServiceTheSettingNames()
+        {
+            string uri = ConfigurationManager.AppSettings["googleUri"];
+            var point = GoogleMapGeocode.GetCoordinates("12 Main St, Southampton, NY 11968", "key", uri, "json");
+            Assert.Equal(40.884342, point.Latitude);
+            Assert.Equal(-72.623407, GoogleMapGeocode.GetCoordinates("45 Dune Road, Westhampton Beach", "key", uri, "xml").Longitude);
+            Assert.Throws<InvalidOperationException>(() => GoogleMapGeocode.GetCoordinates("1 Nowhere Road, Babylon", "key", uri, "json"));
         }
     }
 }
