@@ -199,10 +199,20 @@ namespace ralmeVio.Tests
             repeater.DataBind();
             Assert.Equal(new[] { "odd:page3", "plain:page4" }, repeater.Items.Cast<RepeaterItem>().Select(i => ((Literal)i.Controls[0]).Text));
 
-            // A CustomDataSource is one page already: all its rows are shown.
+            // A CustomDataSource is one page already: all its rows are shown, and the pager counts its total.
             repeater.DataSource = new CustomDataSource(rows.Take(2).ToList(), 5);
             repeater.DataBind();
             Assert.Equal(2, repeater.Items.Count);
+            new Page().Controls.Add(repeater);
+            var html = new StringWriter();
+            repeater.RenderControl(new HtmlTextWriter(html));
+            Assert.Contains("Showing results 3 - 4 of 5", html.ToString());
+            Assert.Contains("__doPostBack", html.ToString());
+
+            int changedTo = -1;
+            repeater.PageIndexChanged += (sender, e) => changedTo = repeater.CurrentPageIndex;
+            repeater.RaisePostBackEvent("2");
+            Assert.Equal(2, changedTo);
         }
     }
 
