@@ -152,22 +152,20 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void CriteriaTextFiltersSortsAndPagesStoredRows()
+        public void CriteriaTextFiltersSortsAndPagesListingsThroughTheirAssociations()
         {
-            new TransactionLogDAO { PageName = "/listings.aspx", SiteId = 1, TransactionDate = new DateTime(2026, 1, 1) }.Save();
-            new TransactionLogDAO { PageName = "/contacts.aspx", SiteId = 2, TransactionDate = new DateTime(2026, 1, 2) }.Save();
-            new TransactionLogDAO { PageName = "/Listings.aspx?Id=3", SiteId = 3, TransactionDate = new DateTime(2026, 1, 3) }.Save();
-            new TransactionLogDAO { PageName = "/admin.aspx", SiteId = 4, TransactionDate = new DateTime(2026, 1, 4) }.Save();
-            TestStore.CloseSessions();
-            var rows = Factory<LogDataContext>.GetTable<TransactionLogDAO>();
-
-            var page = rows.Page("(((PageName@Like@listings)Or(SiteId@In@4,5))And(SiteId@Between@2-))", new[] { new OrderByStruct("TransactionDate", OrderDirection.Desc) }, 1, 1);
+            // Homes for sale, 3 bedrooms or more, 400,000 to 900,000, the dearest first; the page adds "active".
+            const string search = "Default.aspx?PageId=12&PropertyTypeName=ForSale&ListingPricingListPrice=400000-900000&Beds=3-&orderby=ListingPricingListPrice_Desc";
+            var listings = Factory<calviNoDataContext>.GetTable<Listing>();
+            var page = listings.Page("(" + Criteria.DecodeCriteriaToExpression(search) + "And(Status@Equal@Active))", OrderByStruct.DecodeOrderBy(search), 1, 1);
             Assert.Equal(2, page.TotalItems);
-            Assert.Equal(3, ((TransactionLogDAO)page[0]).SiteId);
+            Assert.Equal(1001, ((Listing)page[0]).Id);
 
-            Assert.Equal(new[] { 2, 3 }, rows.Filter("(SiteId@Between@-3)And(SiteId@NotEqual@1)").Select(r => r.SiteId));
-            Assert.Equal(new[] { 3, 4 }, rows.Filter("(TransactionDate@GreaterThanOrEqual@01/03/2026)").Select(r => r.SiteId));
-            Assert.Equal(new[] { 4, 3, 2, 1 }, rows.Sort(OrderByStruct.DecodeOrderBy("TransactionDate.Year_Asc,SiteId_Desc")).Select(r => r.SiteId));
+            Assert.Equal(new[] { 1002, 1007, 1008 }, listings.Filter("((ListingName@Like@l10)Or(AgentId@In@2002))And(Status@NotEqual@UnderContract)").Select(l => l.Id).OrderBy(id => id).ToArray());
+            // A step through a collection matches when any of its rows does.
+            Assert.Equal(new[] { 1001 }, listings.Filter("(ListingEvents.Event.StartDate@GreaterThanOrEqual@01/01/2026)").Select(l => l.Id).ToArray());
+            Assert.Equal(new[] { 1004, 1001 }, listings.Filter("(Property.TotalBeds@Between@3-4)And(ListingDatesListDateTime@LessThan@01/11/2026)")
+                .Sort(OrderByStruct.DecodeOrderBy("Property.TotalBeds_Desc")).Select(l => l.Id).ToArray());
         }
 
         /// <summary>
