@@ -27,6 +27,9 @@ namespace ralmeVio.Data.Entities
         public string City { get; set; }
 
         [Column]
+        public string County { get; set; }
+
+        [Column]
         public string StateOrProvince { get; set; }
 
         [Column]

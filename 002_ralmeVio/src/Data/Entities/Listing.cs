@@ -190,7 +190,7 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
-        /// A part of the property's address ("City", "Zip", "StreetName", ...), or null.
+        /// A part of the property's address ("City", "Zip", "County", ...), or null.
         /// </summary>
         internal string AddressPart(string name)
         {
@@ -199,23 +199,15 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
-        /// Number, direction, street and unit, e.g. "12 N Main St #4".
+        /// Number and street, e.g. "12 Essex Street".
         /// </summary>
         public string StreetAddress
         {
-            get
-            {
-                var parts = new[] { "StreetNumber", "StreetDirPrefix", "StreetName", "StreetSuffix", "StreetDirSuffix" }
-                    .Select(AddressPart).Where(p => !string.IsNullOrEmpty(p)).ToList();
-                string unit = AddressPart("UnitNumber");
-                if (!string.IsNullOrEmpty(unit))
-                    parts.Add("#" + unit);
-                return string.Join(" ", parts.ToArray());
-            }
+            get { return string.Join(" ", new[] { AddressPart("StreetNumber"), AddressPart("StreetName") }.Where(p => !string.IsNullOrEmpty(p)).ToArray()); }
         }
 
         /// <summary>
-        /// The street address, town, state and zip, e.g. "12 Main St, Salem, MA 01970".
+        /// The street address, town, state and zip, e.g. "12 Essex Street, Salem, MA 01970".
         /// </summary>
         public string FullAddress
         {

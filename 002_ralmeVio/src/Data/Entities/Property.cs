@@ -14,6 +14,7 @@ namespace ralmeVio.Data.Entities
         private EntityRef<PropertyType> _PropertyType;
         private EntityRef<PropertySubType> _PropertySubType;
         private EntityRef<Community> _Community;
+        private EntityRef<Address> _Address;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -60,6 +61,13 @@ namespace ralmeVio.Data.Entities
         {
             get { return _PropertySubType.Entity; }
             set { _PropertySubType.Entity = value; PropertySubTypeId = value == null ? (int?)null : value.Id; }
+        }
+
+        [Association(Storage = "_Address", ThisKey = "AddressId", OtherKey = "Id", IsForeignKey = true)]
+        public Address Address
+        {
+            get { return _Address.Entity; }
+            set { _Address.Entity = value; AddressId = value == null ? (int?)null : value.Id; }
         }
 
         [Association(Storage = "_Community", ThisKey = "CommunityId", OtherKey = "Id", IsForeignKey = true)]
