@@ -426,6 +426,59 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
+        /// How many of a site's listings match the criteria text; the notification asking is not needed.
+        /// </summary>
+        public static int CountListingByCriteria(ContactNotification notification, string criteria, int siteId)
+        {
+            return Search(criteria, null, siteId, null, null).Count;
+        }
+
+        /// <summary>
+        /// Since when a notification reports: its last mailing, else when its search was saved.
+        /// </summary>
+        static DateTime Since(ContactNotification notification)
+        {
+            return (notification == null ? null : notification.LastSent ?? notification.DateSaved) ?? DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// The first (count) listings of a search for a notification, those matching firstExpression first.
+        /// </summary>
+        static List<Listing> ForNotification(string criteria, List<OrderByStruct> orderBy, int count, int siteId, string firstExpression, Func<Listing, bool> which)
+        {
+            return Search(criteria, orderBy, siteId, firstExpression, null).Where(which).Take(count).ToList();
+        }
+
+        /// <summary>
+        /// The listings of a saved search listed since the notification was last sent (or, with
+        /// getUpdatedListings, changed since then).
+        /// </summary>
+        public static List<Listing> ListForNotification(ContactNotification notification, string criteria, List<OrderByStruct> orderBy, int count, int siteId, string showWebsiteListingsFirst, bool getUpdatedListings)
+        {
+            DateTime since = Since(notification);
+            return ForNotification(criteria, orderBy, count, siteId, showWebsiteListingsFirst,
+                l => l.ListingDatesListDateTime > since || (getUpdatedListings && l.ListingLastModifiedDate > since));
+        }
+
+        /// <summary>
+        /// The listings of a saved search whose price went down since the notification was last sent.
+        /// </summary>
+        public static List<Listing> ListPriceReductionForNotification(ContactNotification notification, string criteria, List<OrderByStruct> orderBy, int count, int siteId, string showWebsiteListingsFirst)
+        {
+            DateTime since = Since(notification);
+            return ForNotification(criteria, orderBy, count, siteId, showWebsiteListingsFirst,
+                l => l.PriceChangedDate > since && l.ListingPricingListPrice < l.ListingPricingOldListPrice);
+        }
+
+        /// <summary>
+        /// The listings of a saved search with an open house to come.
+        /// </summary>
+        public static List<Listing> ListOpenHousesForNotification(ContactNotification notification, string criteria, List<OrderByStruct> orderBy, int count, int siteId, string showWebsiteListingsFirst)
+        {
+            return ForNotification(criteria, orderBy, count, siteId, showWebsiteListingsFirst, l => l.UpcomingOpenHouses.Count > 0);
+        }
+
+        /// <summary>
         /// The details of one listing for a site, as a one-row list (empty when the site may not show it).
         /// </summary>
         public static CustomDataSource ListDetails(int listingId, int siteId)

@@ -136,5 +136,13 @@ namespace ralmeVio.Data.Entities
                 foreach (var key in siteMembers.Keys.Where(k => k.StartsWith(siteId + "|")).ToList())
                     siteMembers.Remove(key);
         }
+
+        /// <summary>
+        /// The points of contact a site shows on its listings.
+        /// </summary>
+        public static List<ListingPoc> SitePOCs(int siteId)
+        {
+            return Factory<calviNoDataContext>.GetTable<ListingPoc>().Where(p => p.SiteId == siteId).ToList();
+        }
     }
 }
