@@ -5,7 +5,7 @@ using ralmeVio.DataCore;
 namespace ralmeVio.Data.Entities
 {
     /// <summary>
-    /// An address a point of contact is reached at; EmailType holds the number of the e-mail type.
+    /// An address a point of contact is reached at.
     /// </summary>
     [Table(Name = "PocEmail")]
     public partial class PocEmail : Entity<calviNoDataContext>, IIdentifier<int>
@@ -20,6 +20,6 @@ namespace ralmeVio.Data.Entities
         public string EmailAddress { get; set; }
 
         [Column]
-        public int? EmailType { get; set; }
+        public EmailType? EmailType { get; set; }
     }
 }
