@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
+using ralmeVio.DataCore;
 using Xunit;
 
 namespace ralmeVio.Tests
@@ -30,6 +32,42 @@ namespace ralmeVio.Tests
             Assert.Equal("Call For Price", Listing.ListingPrice(Listing.ListDetails(1006, 1)[0]));
             Assert.Equal(1, Listing.ListDetails(1008, 1).TotalItems);
             Assert.Equal(0, Listing.ListDetails(1008, 2).TotalItems);
+        }
+
+        [Fact]
+        public void SavedSearchNotificationsListNewReducedAndOpenHouseListings()
+        {
+            var notification = new ContactNotification { LastSent = new DateTime(2026, 1, 6) };
+            var newestFirst = new List<OrderByStruct> { new OrderByStruct("ListingDatesListDateTime", OrderDirection.Descending) };
+            Assert.Equal(new[] { "L1008", "710001" },
+                Listing.ListForNotification(notification, "(AuxCity@In@Salem,Beverly)", newestFirst, 10, 1, null, false).Select(l => l.ListingName));
+            Assert.Equal(new[] { "710007" }, Listing.ListPriceReductionForNotification(notification, "", newestFirst, 10, 1, null).Select(l => l.ListingName));
+            Assert.Equal(new[] { "710001" }, Listing.ListOpenHousesForNotification(notification, "(Status@Equal@Active)", newestFirst, 10, 1, null).Select(l => l.ListingName));
+        }
+
+        [Theory]
+        [InlineData("(Status@Equal@Active)", 6)]
+        [InlineData("(Status@NotEqual@Active)", 2)]
+        [InlineData("(AuxCity@In@Salem,Marblehead)", 5)]
+        [InlineData("(ListingName@Like@7100)", 7)]
+        [InlineData("((ListingPricingListPrice@GreaterThanOrEqual@415000)And(ListingPricingListPrice@LessThan@780000))", 3)]
+        [InlineData("(Beds@GreaterThan@3)", 2)]
+        [InlineData("(Baths@LessThanOrEqual@1)", 2)]
+        [InlineData("((PropertyTypeName@Equal@ForRent)Or(PropertyTypeName@Equal@Commercial))", 2)]
+        [InlineData("(((Status@Equal@Active)And(WithPhotos@Equal@True))And(AuxZip@Equal@01915))", 2)]
+        [InlineData("(WithPhotos@Equal@False)", 1)]
+        [InlineData("(UpcomingOpenHouse@Equal@True)", 1)]
+        [InlineData("(AgentId@In@2002)", 3)]
+        public void SearchCriteriaSelectTheListingsOfTheSite(string criteria, int count)
+        {
+            Assert.Equal(count, Listing.CountListingByCriteria(null, criteria, 1));
+        }
+
+        [Fact]
+        public void ASiteSeesTheMlsListingsButNotAnotherSitesOwn()
+        {
+            Assert.Equal(8, Listing.CountListingByCriteria(null, "", 1));
+            Assert.Equal(7, Listing.CountListingByCriteria(null, "", 2));
         }
 
         [Fact]
