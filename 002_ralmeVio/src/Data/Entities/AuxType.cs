@@ -43,6 +43,7 @@ namespace ralmeVio.Data.Entities
         StreetDir = 35,
         StreetSfx = 36,
         TypeOwnership = 37,
-        Zoning = 38
+        Zoning = 38,
+        Languages = 39
     }
 }

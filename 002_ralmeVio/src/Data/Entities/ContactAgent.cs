@@ -17,6 +17,11 @@ namespace ralmeVio.Data.Entities
         public string Title { get; set; }
 
         /// <summary>
+        /// The photo's address ("~/..." or a handler's).
+        /// </summary>
+        public string MediaUrl { get; set; }
+
+        /// <summary>
         /// A member whose title is "Office" stands for its office.
         /// </summary>
         public bool IsOffice { get; set; }
@@ -44,6 +49,7 @@ namespace ralmeVio.Data.Entities
                 FullName = member.Person.FullName,
                 LastName = member.Person.LastName ?? string.Empty,
                 Title = member.Title != null ? member.Title.TitleName : null,
+                MediaUrl = contactablePerson != null && contactablePerson.Media != null ? contactablePerson.Media.MediaUrl : null,
                 IsOffice = member.Title != null && member.Title.TitleName == "Office",
                 OfficeId = member.OfficeId ?? 0,
                 Weight = memberSite.Weight,

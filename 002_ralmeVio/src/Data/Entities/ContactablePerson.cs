@@ -13,6 +13,7 @@ namespace ralmeVio.Data.Entities
     public partial class ContactablePerson : Entity<calviNoDataContext>, IIdentifier<int>
     {
         private EntityRef<Person> _Person;
+        private EntityRef<Media> _Media;
         private EntitySet<PersonEmail> _PersonEmails = new EntitySet<PersonEmail>();
         private EntitySet<PersonPhone> _PersonPhones = new EntitySet<PersonPhone>();
         private EntitySet<ContactablePersonBiography> _ContactablePersonBiographies = new EntitySet<ContactablePersonBiography>();
@@ -82,6 +83,13 @@ namespace ralmeVio.Data.Entities
         {
             get { return _Person.Entity; }
             set { _Person.Entity = value; if (value != null) PersonId = value.Id; }
+        }
+
+        [Association(Storage = "_Media", ThisKey = "MediaId", OtherKey = "Id", IsForeignKey = true)]
+        public Media Media
+        {
+            get { return _Media.Entity; }
+            set { _Media.Entity = value; MediaId = value != null ? (int?)value.Id : null; }
         }
 
         [Association(Storage = "_PersonEmails", ThisKey = "Id", OtherKey = "PersonId")]

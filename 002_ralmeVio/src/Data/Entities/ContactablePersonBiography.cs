@@ -1,3 +1,4 @@
+using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
@@ -10,6 +11,8 @@ namespace ralmeVio.Data.Entities
     [Table(Name = "ContactablePersonBiography")]
     public partial class ContactablePersonBiography : Entity<calviNoDataContext>, IIdentifier<int>
     {
+        private EntityRef<Remark> _Remark;
+
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
@@ -21,5 +24,12 @@ namespace ralmeVio.Data.Entities
 
         [Column]
         public int? RemarkId { get; set; }
+
+        [Association(Storage = "_Remark", ThisKey = "RemarkId", OtherKey = "Id", IsForeignKey = true)]
+        public Remark Remark
+        {
+            get { return _Remark.Entity; }
+            set { _Remark.Entity = value; RemarkId = value != null ? (int?)value.Id : null; }
+        }
     }
 }

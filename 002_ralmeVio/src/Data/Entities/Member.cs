@@ -1,6 +1,7 @@
 using System;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
+using System.Globalization;
 using System.Linq;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
@@ -93,14 +94,16 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
-        /// The biography of that type on the site; one is added when there is none.
+        /// The biography of that type on the site, in the current culture's language where there is one; one is
+        /// added when there is none.
         /// </summary>
         public ContactablePersonBiography ContactablePersonBioCulture(int siteId, BiographyType biographyType)
         {
             var contactablePerson = ContactablePersonForSite(siteId);
             if (contactablePerson == null)
                 return null;
-            var biography = contactablePerson.ContactablePersonBiographies.FirstOrDefault(b => b.BiographyType == biographyType);
+            var biographies = contactablePerson.ContactablePersonBiographies.Where(b => b.BiographyType == biographyType).ToList();
+            var biography = biographies.FirstOrDefault(b => b.Remark != null && b.Remark.Language == CultureInfo.CurrentCulture.Name) ?? biographies.FirstOrDefault();
             if (biography == null)
             {
                 biography = new ContactablePersonBiography { BiographyType = biographyType };
