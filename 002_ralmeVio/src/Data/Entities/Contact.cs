@@ -17,6 +17,7 @@ namespace ralmeVio.Data.Entities
     {
         private EntitySet<ContactActivity> _ContactActivities = new EntitySet<ContactActivity>();
         private EntitySet<ContactGroupContact> _ContactGroupContacts = new EntitySet<ContactGroupContact>();
+        private EntityRef<Person> _Person;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -92,6 +93,122 @@ namespace ralmeVio.Data.Entities
             set { _ContactGroupContacts.Assign(value); }
         }
 
+        [Association(Storage = "_Person", ThisKey = "PersonId", OtherKey = "Id", IsForeignKey = true)]
+        public Person Person
+        {
+            get { return _Person.Entity; }
+            set { _Person.Entity = value; if (value != null) PersonId = value.Id; }
+        }
+
+        /// <summary>
+        /// The agent the contact is assigned to, found by MemberSiteId (so it follows a changed id at once).
+        /// </summary>
+        public MemberSite MemberSite
+        {
+            get { return MemberSiteId.HasValue ? MemberSite.GetById(MemberSiteId.Value) : null; }
+            set { MemberSiteId = value != null ? value.Id : (int?)null; }
+        }
+
+        /// <summary>
+        /// All e-mail addresses of the contact (its person's record for the site), or null without a person.
+        /// </summary>
+        public EntitySet<PersonEmail> ContactEmails
+        {
+            get
+            {
+                var contactable = Contactable(false);
+                return contactable != null ? contactable.PersonEmails : null;
+            }
+        }
+
+        /// <summary>
+        /// The contact's e-mail address (one that is no text-message address); a new, empty one is added when it has
+        /// none. Null without a person.
+        /// </summary>
+        public PersonEmail ContactEmail
+        {
+            get { return EmailOfKind(false); }
+        }
+
+        /// <summary>
+        /// The address the contact's text messages are mailed to (phone number at the carrier's gateway); a new,
+        /// empty one is added when it has none.
+        /// </summary>
+        public PersonEmail TextEmail
+        {
+            get { return EmailOfKind(true); }
+        }
+
+        public List<PersonPhone> ContactPhoneNumbers
+        {
+            get
+            {
+                var contactable = Contactable(false);
+                return contactable != null ? contactable.PersonPhones.ToList() : new List<PersonPhone>();
+            }
+        }
+
+        public PersonPhone ContactPhoneNumber
+        {
+            get { return ContactPhoneNumbers.FirstOrDefault(); }
+        }
+
+        /// <summary>
+        /// The contact's address; a new, empty one is added when it has none. Null without a person.
+        /// </summary>
+        public PersonAddress ContactAddress
+        {
+            get
+            {
+                var contactable = Contactable(true);
+                if (contactable == null)
+                    return null;
+                var address = contactable.PersonAddresses.FirstOrDefault();
+                if (address == null)
+                {
+                    address = new PersonAddress { Address = new Address() };
+                    contactable.PersonAddresses.Add(address);
+                }
+                return address;
+            }
+        }
+
+        /// <summary>
+        /// The person's record for the contact's site, made when asked for and missing.
+        /// </summary>
+        ContactablePerson Contactable(bool create)
+        {
+            if (Person == null)
+                return null;
+            var contactable = Person.ContactablePerson.FirstOrDefault();
+            if (contactable == null && create)
+            {
+                contactable = new ContactablePerson { SiteId = SiteId ?? 0 };
+                Person.ContactablePerson.Add(contactable);
+            }
+            return contactable;
+        }
+
+        static bool IsText(Email email)
+        {
+            return email != null && (email.EmailType == EmailType.Text || email.EmailType == EmailType.TextMessage
+                || email.EmailType == EmailType.TextMessaging || email.EmailType == EmailType.SMS);
+        }
+
+        PersonEmail EmailOfKind(bool text)
+        {
+            var contactable = Contactable(true);
+            if (contactable == null)
+                return null;
+            var email = contactable.PersonEmails.FirstOrDefault(e => IsText(e.Email) == text && (e.Email != null || !text));
+            if (email == null)
+            {
+                email = new PersonEmail();
+                contactable.PersonEmails.Add(email);
+            }
+            return email;
+        }
+
         /// <summary>
         /// The names of the groups the contact is in (sent to the CRM as tags).
         /// </summary>
@@ -111,6 +228,46 @@ namespace ralmeVio.Data.Entities
         public static Contact GetContactById(int id)
         {
             return Factory<calviNoDataContext>.GetEntity<Contact, int>(id);
+        }
+
+        /// <summary>
+        /// The site's contact with that e-mail address (in any case), or a new contact (Id 0) when there is none.
+        /// </summary>
+        public static Contact GetContactByEmail(int siteId, string email)
+        {
+            return Factory<calviNoDataContext>.GetTable<Contact>().FirstOrDefault(c => c.SiteId == siteId && c.Addresses().Any(a => string.Equals(a, email, StringComparison.OrdinalIgnoreCase)))
+                ?? new Contact();
+        }
+
+        /// <summary>
+        /// The e-mail addresses of all contacts of the site.
+        /// </summary>
+        public static List<string> GetContactEmailsBySite(int siteId)
+        {
+            return Factory<calviNoDataContext>.GetTable<Contact>().Where(c => c.SiteId == siteId).SelectMany(c => c.Addresses()).ToList();
+        }
+
+        public static string GetContactEmail(int id)
+        {
+            var contact = GetContactById(id);
+            return contact != null ? contact.Addresses().FirstOrDefault() : null;
+        }
+
+        public static string GetContactFullName(int id)
+        {
+            var contact = GetContactById(id);
+            return contact != null && contact.Person != null ? contact.Person.FullName : null;
+        }
+
+        /// <summary>
+        /// The contact's stored e-mail addresses that are no text-message addresses (nothing is added).
+        /// </summary>
+        IEnumerable<string> Addresses()
+        {
+            var emails = ContactEmails;
+            if (emails == null)
+                return new string[0];
+            return emails.Where(e => e.Email != null && !IsText(e.Email) && !string.IsNullOrEmpty(e.Email.EmailAddres)).Select(e => e.Email.EmailAddres).ToList();
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Linq.Mapping;
 using System.Linq;
 using ralmeVio.Data.DataContext;
@@ -26,6 +27,14 @@ namespace ralmeVio.Data.Entities
 
         [Column]
         public DateTime? DateCreated { get; set; }
+
+        /// <summary>
+        /// The groups of the site: all of them without an agent, else the agent's own.
+        /// </summary>
+        public static List<ContactGroup> List(int siteId, MemberSite memberSite)
+        {
+            return Factory<calviNoDataContext>.GetEntities<ContactGroup>(g => g.SiteId == siteId && (memberSite == null || g.MemberSiteId == memberSite.Id));
+        }
 
         /// <summary>
         /// The site-wide group of that name (one no agent owns), or null.

@@ -15,6 +15,7 @@ namespace ralmeVio.Data.Entities
     public partial class ContactSavedListings : Entity<calviNoDataContext>, IIdentifier<int>
     {
         private EntityRef<Contact> _Contact;
+        private EntityRef<Listing> _Listing;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -36,6 +37,13 @@ namespace ralmeVio.Data.Entities
         {
             get { return _Contact.Entity; }
             set { _Contact.Entity = value; if (value != null) ContactId = value.Id; }
+        }
+
+        [Association(Storage = "_Listing", ThisKey = "ListingId", OtherKey = "Id", IsForeignKey = true)]
+        public Listing Listing
+        {
+            get { return _Listing.Entity; }
+            set { _Listing.Entity = value; if (value != null) ListingId = value.Id; }
         }
 
         public static ContactSavedListings GetCurrentSavedListing(int contactId, int listingId)

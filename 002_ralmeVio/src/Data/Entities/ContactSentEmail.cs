@@ -13,6 +13,7 @@ namespace ralmeVio.Data.Entities
     public partial class ContactSentEmail : Entity<calviNoDataContext>, IIdentifier<int>
     {
         private EntityRef<Contact> _Contact;
+        private EntityRef<Email> _Email;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -37,6 +38,16 @@ namespace ralmeVio.Data.Entities
         {
             get { return _Contact.Entity; }
             set { _Contact.Entity = value; if (value != null) ContactId = value.Id; }
+        }
+
+        /// <summary>
+        /// The address the message went to.
+        /// </summary>
+        [Association(Storage = "_Email", ThisKey = "EmailId", OtherKey = "Id", IsForeignKey = true)]
+        public Email Email
+        {
+            get { return _Email.Entity; }
+            set { _Email.Entity = value; if (value != null) EmailId = value.Id; }
         }
 
         public static void Save(ContactSentEmail sentEmail)

@@ -16,6 +16,7 @@ namespace ralmeVio.Data.Entities
         private EntitySet<PersonEmail> _PersonEmails = new EntitySet<PersonEmail>();
         private EntitySet<PersonPhone> _PersonPhones = new EntitySet<PersonPhone>();
         private EntitySet<ContactablePersonBiography> _ContactablePersonBiographies = new EntitySet<ContactablePersonBiography>();
+        private EntitySet<PersonAddress> _PersonAddresses = new EntitySet<PersonAddress>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -96,6 +97,13 @@ namespace ralmeVio.Data.Entities
         {
             get { return _PersonPhones; }
             set { _PersonPhones.Assign(value); }
+        }
+
+        [Association(Storage = "_PersonAddresses", ThisKey = "Id", OtherKey = "PersonId")]
+        public EntitySet<PersonAddress> PersonAddresses
+        {
+            get { return _PersonAddresses; }
+            set { _PersonAddresses.Assign(value); }
         }
 
         [Association(Storage = "_ContactablePersonBiographies", ThisKey = "Id", OtherKey = "ContactablePersonId")]

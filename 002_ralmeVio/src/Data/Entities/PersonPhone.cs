@@ -27,7 +27,16 @@ namespace ralmeVio.Data.Entities
         public ContactablePerson Person
         {
             get { return _Person.Entity; }
-            set { _Person.Entity = value; if (value != null) PersonId = value.Id; }
+            set
+            {
+                _Person.Entity = value;
+                if (value != null)
+                {
+                    PersonId = value.Id;
+                    if (!value.PersonPhones.Contains(this))
+                        value.PersonPhones.Add(this);
+                }
+            }
         }
 
         [Association(Storage = "_Phone", ThisKey = "PhoneId", OtherKey = "Id", IsForeignKey = true)]
