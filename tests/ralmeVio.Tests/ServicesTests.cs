@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Threading;
+using Newtonsoft.Json;
 using ralmeVio.Web;
 using Xunit;
 
@@ -59,6 +60,30 @@ namespace ralmeVio.Tests
             {
                 var answer = client.DownloadString(share.ShareUrl + Uri.EscapeDataString("http://127.0.0.1/property/1"));
                 Assert.Contains("http://127.0.0.1/property/1</a> on facebook", answer);
+            }
+        }
+
+        [Fact]
+        public void GoogleSignInCodeGivesTokenAndProfileOnce()
+        {
+            // As MyAccountPageBase does: the dialog's code is posted for a GoogleToken, whose token reads the GoogleInfo.
+            var signIn = ConfigurationManager.AppSettings["GoogleSignInUrl"];
+            var dialog = (HttpWebRequest)WebRequest.Create(signIn + "o/oauth2/auth?redirect_uri=http://127.0.0.1/myaccount&client_id=app");
+            dialog.AllowAutoRedirect = false;
+            string code;
+            using (var response = dialog.GetResponse())
+                code = response.Headers["Location"].Split('=')[1];
+            var form = "grant_type=authorization_code&code=" + code + "&client_id=app&client_secret=secret&redirect_uri=http://127.0.0.1/myaccount";
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                var token = JsonConvert.DeserializeObject<GoogleToken>(client.UploadString(signIn + "oauth2/token", form));
+                var info = JsonConvert.DeserializeObject<GoogleInfo>(client.DownloadString(signIn + "oauth2/v1/userinfo?access_token=" + token.AccessToken));
+                Assert.Equal("pat.buyer@example.com", info.Email);
+                Assert.Equal("Pat Buyer", info.FirstName);
+                client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                var refused = Assert.Throws<WebException>(() => client.UploadString(signIn + "oauth2/token", form));
+                Assert.Equal(HttpStatusCode.BadRequest, ((HttpWebResponse)refused.Response).StatusCode);
             }
         }
     }
