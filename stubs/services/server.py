@@ -12,6 +12,7 @@ import os
 import re
 import signal
 import sys
+import traceback
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 import common
@@ -42,6 +43,9 @@ def dispatch(req):
                     return handler(req, *match.groups())
                 except BadRequest as e:
                     return reply(e.reply, 400)
+                except Exception:
+                    traceback.print_exc()
+                    return reply({"error": "The stand-in failed; see its log."}, 500)
     return reply({"error": "Method Not Allowed" if known else "Not Found"}, 405 if known else 404)
 
 

@@ -1,12 +1,9 @@
 using System.Web;
 using System.Web.SessionState;
 using ralmeVio.CMS;
-using ralmeVio.CMS.Controllers;
 using ralmeVio.CMS.Data.Entities;
-using ralmeVio.Configuration.Common;
 using ralmeVio.Data;
 using ralmeVio.Services;
-using Microsoft.Ajax.Utilities;
 
 namespace ralmeVio.Handlers
 {

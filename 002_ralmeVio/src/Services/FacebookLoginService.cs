@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 using ralmeVio.CMS;
 using ralmeVio.CMS.Data.Entities;
-using ralmeVio.Configuration.Common;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;

@@ -1,7 +1,6 @@
 namespace ralmeVio.Web.Contacts
 {
     using ralmeVio.CMS.Data.Entities;
-    using ralmeVio.CMS.Data.Members;
     using ralmeVio.Data;
     using ralmeVio.Data.Entities;
     using ralmeVio.DataCore;
@@ -10,7 +9,6 @@ namespace ralmeVio.Web.Contacts
     using System.Collections.Generic;
     using System.Linq;
     using System.Web;
-    using ralmeVio.Contacts;
 
     /// <summary>
     /// A lead event for the Follow Up Boss service, built from a contact and one of its activities
