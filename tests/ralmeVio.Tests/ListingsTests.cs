@@ -5,6 +5,7 @@ using ralmeVio.Data;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 using Xunit;
+using SearchType = ralmeVio.Data.Entities.SearchType;
 
 namespace ralmeVio.Tests
 {
