@@ -190,7 +190,7 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
-        /// A part of the property's address ("City", "Zip", "StreetName", ...), or null.
+        /// A part of the property's address ("City", "Zip", "County", ...), or null.
         /// </summary>
         internal string AddressPart(string name)
         {
@@ -199,23 +199,15 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
-        /// Number, direction, street and unit, e.g. "12 N Main St #4".
+        /// Number and street, e.g. "12 Essex Street".
         /// </summary>
         public string StreetAddress
         {
-            get
-            {
-                var parts = new[] { "StreetNumber", "StreetDirPrefix", "StreetName", "StreetSuffix", "StreetDirSuffix" }
-                    .Select(AddressPart).Where(p => !string.IsNullOrEmpty(p)).ToList();
-                string unit = AddressPart("UnitNumber");
-                if (!string.IsNullOrEmpty(unit))
-                    parts.Add("#" + unit);
-                return string.Join(" ", parts.ToArray());
-            }
+            get { return string.Join(" ", new[] { AddressPart("StreetNumber"), AddressPart("StreetName") }.Where(p => !string.IsNullOrEmpty(p)).ToArray()); }
         }
 
         /// <summary>
-        /// The street address, town, state and zip, e.g. "12 Main St, Salem, MA 01970".
+        /// The street address, town, state and zip, e.g. "12 Essex Street, Salem, MA 01970".
         /// </summary>
         public string FullAddress
         {
@@ -431,6 +423,59 @@ namespace ralmeVio.Data.Entities
             var rows = found.Skip(start > int.MaxValue ? int.MaxValue : (int)start).Take(pageSize < 0 ? int.MaxValue : pageSize)
                 .Select(l => new ListingSearchResult(l, siteId)).ToList();
             return new CustomDataSource(rows, found.Count);
+        }
+
+        /// <summary>
+        /// How many of a site's listings match the criteria text; the notification asking is not needed.
+        /// </summary>
+        public static int CountListingByCriteria(ContactNotification notification, string criteria, int siteId)
+        {
+            return Search(criteria, null, siteId, null, null).Count;
+        }
+
+        /// <summary>
+        /// Since when a notification reports: its last mailing, else when its search was saved.
+        /// </summary>
+        static DateTime Since(ContactNotification notification)
+        {
+            return (notification == null ? null : notification.LastSent ?? notification.DateSaved) ?? DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// The first (count) listings of a search for a notification, those matching firstExpression first.
+        /// </summary>
+        static List<Listing> ForNotification(string criteria, List<OrderByStruct> orderBy, int count, int siteId, string firstExpression, Func<Listing, bool> which)
+        {
+            return Search(criteria, orderBy, siteId, firstExpression, null).Where(which).Take(count).ToList();
+        }
+
+        /// <summary>
+        /// The listings of a saved search listed since the notification was last sent (or, with
+        /// getUpdatedListings, changed since then).
+        /// </summary>
+        public static List<Listing> ListForNotification(ContactNotification notification, string criteria, List<OrderByStruct> orderBy, int count, int siteId, string showWebsiteListingsFirst, bool getUpdatedListings)
+        {
+            DateTime since = Since(notification);
+            return ForNotification(criteria, orderBy, count, siteId, showWebsiteListingsFirst,
+                l => l.ListingDatesListDateTime > since || (getUpdatedListings && l.ListingLastModifiedDate > since));
+        }
+
+        /// <summary>
+        /// The listings of a saved search whose price went down since the notification was last sent.
+        /// </summary>
+        public static List<Listing> ListPriceReductionForNotification(ContactNotification notification, string criteria, List<OrderByStruct> orderBy, int count, int siteId, string showWebsiteListingsFirst)
+        {
+            DateTime since = Since(notification);
+            return ForNotification(criteria, orderBy, count, siteId, showWebsiteListingsFirst,
+                l => l.PriceChangedDate > since && l.ListingPricingListPrice < l.ListingPricingOldListPrice);
+        }
+
+        /// <summary>
+        /// The listings of a saved search with an open house to come.
+        /// </summary>
+        public static List<Listing> ListOpenHousesForNotification(ContactNotification notification, string criteria, List<OrderByStruct> orderBy, int count, int siteId, string showWebsiteListingsFirst)
+        {
+            return ForNotification(criteria, orderBy, count, siteId, showWebsiteListingsFirst, l => l.UpcomingOpenHouses.Count > 0);
         }
 
         /// <summary>
