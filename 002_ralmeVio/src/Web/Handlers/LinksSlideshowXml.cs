@@ -3,6 +3,7 @@ using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
+using CacheUtil = ralmeVio.DataCore.CacheUtil;
 using System.Configuration;
 using System.Xml.Linq;
 
