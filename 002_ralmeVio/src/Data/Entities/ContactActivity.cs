@@ -76,7 +76,7 @@ namespace ralmeVio.Data.Entities
             var activity = GetById(id);
             if (activity == null)
                 return;
-            // Out of its contact's activities too, or the store would store it again through them.
+            // Out of its contact's activities too.
             if (activity.Contact != null)
                 activity.Contact.ContactActivities.Remove(activity);
             activity.Delete();
