@@ -13,9 +13,11 @@ namespace ralmeVio.Data.Entities
     public partial class ContactablePerson : Entity<calviNoDataContext>, IIdentifier<int>
     {
         private EntityRef<Person> _Person;
+        private EntityRef<Media> _Media;
         private EntitySet<PersonEmail> _PersonEmails = new EntitySet<PersonEmail>();
         private EntitySet<PersonPhone> _PersonPhones = new EntitySet<PersonPhone>();
         private EntitySet<ContactablePersonBiography> _ContactablePersonBiographies = new EntitySet<ContactablePersonBiography>();
+        private EntitySet<PersonAddress> _PersonAddresses = new EntitySet<PersonAddress>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -84,6 +86,13 @@ namespace ralmeVio.Data.Entities
             set { _Person.Entity = value; if (value != null) PersonId = value.Id; }
         }
 
+        [Association(Storage = "_Media", ThisKey = "MediaId", OtherKey = "Id", IsForeignKey = true)]
+        public Media Media
+        {
+            get { return _Media.Entity; }
+            set { _Media.Entity = value; MediaId = value != null ? (int?)value.Id : null; }
+        }
+
         [Association(Storage = "_PersonEmails", ThisKey = "Id", OtherKey = "PersonId")]
         public EntitySet<PersonEmail> PersonEmails
         {
@@ -96,6 +105,13 @@ namespace ralmeVio.Data.Entities
         {
             get { return _PersonPhones; }
             set { _PersonPhones.Assign(value); }
+        }
+
+        [Association(Storage = "_PersonAddresses", ThisKey = "Id", OtherKey = "PersonId")]
+        public EntitySet<PersonAddress> PersonAddresses
+        {
+            get { return _PersonAddresses; }
+            set { _PersonAddresses.Assign(value); }
         }
 
         [Association(Storage = "_ContactablePersonBiographies", ThisKey = "Id", OtherKey = "ContactablePersonId")]
