@@ -1,0 +1,331 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.Hosting;
+using ralmeVio.CMS;
+using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.CMS.Data.Entities;
+using ralmeVio.DataCore;
+using ralmeVio.eResourceManager;
+using ralmeVio.Web;
+using Xunit;
+
+namespace ralmeVio.Tests
+{
+    /// <summary>
+    /// The web program in an ASP.NET application domain of its own, over a copy of 002_ralmeVio/web (with this test
+    /// assembly in its bin and a store filled from the seed): requests go through Global, the rewriting and PageBase as
+    /// on the site.
+    /// </summary>
+    public class SiteHost : MarshalByRefObject, IDisposable
+    {
+        string webCopy;
+
+        public static SiteHost Start()
+        {
+            string web = Path.Combine(TestStore.RepoRoot, "002_ralmeVio", "web");
+            string copy = Path.Combine(Path.GetTempPath(), "ralmeVio-site-" + Guid.NewGuid().ToString("N"));
+            Copy(web, copy, Path.Combine(web, "App_Data", "live"));
+            File.Copy(typeof(SiteHost).Assembly.Location, Path.Combine(copy, "bin", Path.GetFileName(typeof(SiteHost).Assembly.Location)), true);
+            // The store lies beside the application's folder: ASP.NET restarts an application whose files change.
+            string config = Path.Combine(copy, "web.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"~/App_Data/live\"", "\"../" + Path.GetFileName(copy) + "-store\""));
+            var host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", copy);
+            host.webCopy = copy;
+            host.ResetStore();
+            return host;
+        }
+
+        static void Copy(string from, string to, string skip)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
+            foreach (var dir in Directory.GetDirectories(from).Where(d => d != skip))
+                Copy(dir, Path.Combine(to, Path.GetFileName(dir)), skip);
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The live store back to the seed, with new sessions.
+        /// </summary>
+        public void ResetStore()
+        {
+            TestStore.CloseSessions();
+            string store = DataContextBase.StoreFolder;
+            if (Directory.Exists(store))
+                Directory.Delete(store, true);
+            Copy(Path.Combine(HttpRuntime.AppDomainAppPath, "App_Data", "seed"), store, null);
+        }
+
+        /// <summary>
+        /// The answer to a GET of pathAndQuery on the host: status, Location header, body.
+        /// </summary>
+        public string[] Get(string host, string pathAndQuery)
+        {
+            var output = new StringWriter();
+            var request = new Request(host, pathAndQuery, output);
+            HttpRuntime.ProcessRequest(request);
+            request.Done.WaitOne(TimeSpan.FromSeconds(60));
+            return new[] { request.Status.ToString(), request.Location, output.ToString() };
+        }
+
+        /// <summary>
+        /// call(argument) run in the web application, inside a request for pathAndQuery on the host; the store's
+        /// sessions are closed afterwards, so what it saved is read afresh.
+        /// </summary>
+        public string InRequest(string host, string pathAndQuery, Func<string, string> call, string argument)
+        {
+            HttpContext.Current = new HttpContext(new Request(host, pathAndQuery, new StringWriter()));
+            try
+            {
+                return call(argument);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+                TestStore.CloseSessions();
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (var dir in new[] { webCopy, webCopy + "-store" })
+                if (dir != null && Directory.Exists(dir))
+                    Directory.Delete(dir, true);
+        }
+
+        class Request : SimpleWorkerRequest
+        {
+            readonly string host;
+            readonly Dictionary<string, string> headers = new Dictionary<string, string>();
+            public readonly System.Threading.ManualResetEvent Done = new System.Threading.ManualResetEvent(false);
+            public int Status = 200;
+            public string Location;
+
+            public Request(string host, string pathAndQuery, TextWriter output)
+                : base(pathAndQuery.Split('?')[0].TrimStart('/'), pathAndQuery.Contains("?") ? pathAndQuery.Substring(pathAndQuery.IndexOf('?') + 1) : "", output)
+            {
+                this.host = host;
+            }
+
+            public override string GetServerName()
+            {
+                return host;
+            }
+
+            public override void SendStatus(int statusCode, string statusDescription)
+            {
+                Status = statusCode;
+            }
+
+            public override void SendKnownResponseHeader(int index, string value)
+            {
+                if (index == HeaderLocation)
+                    Location = value;
+            }
+
+            public override void SendUnknownResponseHeader(string name, string value)
+            {
+                if (name == "Location")
+                    Location = value;
+            }
+
+            public override void EndOfRequest()
+            {
+                base.EndOfRequest();
+                Done.Set();
+            }
+        }
+    }
+
+    public class SiteFixture : IDisposable
+    {
+        public readonly SiteHost Host = SiteHost.Start();
+
+        public void Dispose()
+        {
+            Host.Dispose();
+        }
+    }
+
+    public class CmsTests : IClassFixture<SiteFixture>
+    {
+        readonly SiteHost site;
+
+        public CmsTests(SiteFixture fixture)
+        {
+            TestStore.Reset();
+            site = fixture.Host;
+            site.ResetStore();
+        }
+
+        string FromSeoUrl(string url, string host = "127.0.0.1")
+        {
+            return site.InRequest(host, url, u => RewriterUrlUtil.FromSeoUrl(HttpContext.Current.Request), url);
+        }
+
+        /// <summary>
+        /// The SEO form of an address, as a page of site 1 writes it.
+        /// </summary>
+        string ToSeoUrl(string url)
+        {
+            return site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&CurrentSiteAliasId=3", RewriterUrlUtil.ToSeoUrl, url);
+        }
+
+        [Fact(Skip = "PageBase.cs is not in the build yet: it waits for the CRM relay (elreRelFollowUpBossService)")]
+        public void PagesAreServedAtTheirSeoAddresses()
+        {
+            var home = site.Get("127.0.0.1", "/");
+            Assert.Equal("200", home[0]);
+            Assert.Contains("<title>\n\tSeaside Realty - Homes on the coast\n</title>", home[2].Replace("\r", ""));
+            Assert.Contains("Welcome to Seaside Realty", home[2]);
+            Assert.Contains("12 Harbour Road", home[2]);
+            // Stored links to Default.aspx?SiteId=..&PageId=.. are written in their SEO form.
+            Assert.Contains("<a href=\"/about-us\">About us</a>", home[2]);
+
+            var about = site.Get("localhost", "/about-us");
+            Assert.Contains("About Seaside Realty", about[2]);
+            Assert.DoesNotContain("Welcome to Seaside Realty", about[2]);
+
+            // An address that names no page shows the site's default page.
+            Assert.Contains("Welcome to Seaside Realty", site.Get("127.0.0.1", "/no-such-page")[2]);
+
+            var moved = site.Get("127.0.0.1", "/about.aspx");
+            Assert.Equal("301", moved[0]);
+            Assert.EndsWith("/about-us", moved[1]);
+        }
+
+        [Fact(Skip = "PageBase.cs is not in the build yet: it waits for the CRM relay (elreRelFollowUpBossService)")]
+        public void SectionsGoToTheirPlaceholdersInOrderAndThoseTheMasterLacksAreLeftOut()
+        {
+            site.InRequest("127.0.0.1", "/", _ =>
+            {
+                var about = Page.GetPageById(2);
+                about.PageSections.Add(new Section { PlaceHolderId = 3, ModuleTypeId = 252, Position = 0, SectionHtml = new StaticHtml { Content = "<p>First in Content</p>" } });
+                about.PageSections.Add(new Section { PlaceHolderId = 2, ModuleTypeId = 252, Position = 2, SectionHtml = new StaticHtml { Content = "<p>In Right</p>" } });
+                about.Save();
+                return null;
+            }, null);
+
+            string html = site.Get("127.0.0.1", "/about-us")[2];
+            Assert.True(html.IndexOf("First in Content") < html.IndexOf("A family agency"));
+            // The about page's master (Secondary.master) has no "Right" placeholder.
+            Assert.DoesNotContain("In Right", html);
+        }
+
+        [Fact]
+        public void SeoAddressesAreRewrittenToThePageAndItsQuery()
+        {
+            // The application path ("/") and "/" come before the page, as FromSeoUrl joins them.
+            const string site1 = "//Default.aspx?SiteId=1&CurrentSiteAliasId=3";
+            Assert.Equal(site1, FromSeoUrl("/"));
+            Assert.Equal(site1 + "&PageId=2", FromSeoUrl("/about-us.aspx"));
+            // Longest alias, then "key_value", a rule segment (its stored value) and the site's state as AuxState.
+            Assert.Equal(site1 + "&PageId=2&Page=3&PropertyType=1&AuxState=NY", FromSeoUrl("/about-us/Page_3/residential/NY"));
+            Assert.Equal(site1 + "&PageId=2&OpenHouse=True", FromSeoUrl("/about-us/OpenHouse"));
+            // Segments no rule takes are dropped; the original query comes last.
+            Assert.Equal(site1 + "&PageId=1&Ref=mail", FromSeoUrl("/home/unknown?Ref=mail"));
+            Assert.Equal(site1 + "&PageId=0", FromSeoUrl("/HighlightSheets"));
+            Assert.Equal("//Administration/Main.aspx?SiteId=1&CurrentSiteAliasId=4&PageId=", FromSeoUrl("/administration", "localhost"));
+            Assert.Equal("/login.aspx?ReturnUrl=x&SiteId=1&CurrentSiteAliasId=3", FromSeoUrl("/login.aspx?ReturnUrl=x"));
+            // A host no site answers to gets no site.
+            Assert.Equal("//Default.aspx", FromSeoUrl("/about-us", "www.elsewhere.example"));
+
+            Assert.Equal("/about-us/residential?Zip=01970&", ToSeoUrl("Default.aspx?SiteId=1&PageId=2&PropertyType=1&Zip=01970"));
+            Assert.Equal("/about-us/OpenHouse", ToSeoUrl("Default.aspx?SiteId=1&PageId=2&OpenHouse=True"));
+        }
+
+        [Fact]
+        public void QueriesStoredForASiteTravelAsQsSegments()
+        {
+            site.InRequest("127.0.0.1", "/", _ =>
+            {
+                var setting = Setting.SelSettingBySiteIdSettingsKey(1, "SEORewriteQS");
+                setting.Value = "true";
+                setting.Save();
+                return null;
+            }, null);
+            string seo = ToSeoUrl("Default.aspx?SiteId=1&PageId=2&Zip=01970");
+            Assert.Equal("/about-us/QS-1", seo);
+            Assert.EndsWith("&PageId=2&Zip=01970&", FromSeoUrl(seo));
+        }
+
+        [Fact]
+        public void RedirectRulesAndStaticFiles()
+        {
+            Assert.Equal("/", site.InRequest("127.0.0.1", "/", RedirectUtils.CheckRequestedURL, "/index.html"));
+            Assert.Equal("/about-us?x=1", site.InRequest("127.0.0.1", "/", RedirectUtils.CheckRequestedURL, "/about.aspx?x=1"));
+            Assert.Equal("/about-us", site.InRequest("127.0.0.1", "/", RedirectUtils.CheckRequestedURL, "/about-us"));
+            Assert.Equal("True", site.InRequest("127.0.0.1", "/", u => RewriterUrlUtil.IsStaticFile(u).ToString(), "/App_Themes/Agency/Agency.css"));
+            Assert.Equal("False", site.InRequest("127.0.0.1", "/", u => RewriterUrlUtil.IsStaticFile(u).ToString(), "/about-us"));
+        }
+
+        [Fact]
+        public void NewRowsGetTheirKeysAndThoseOfTheRowsTheyHold()
+        {
+            var site = new Site { Name = "Harbour Homes", HomeUrl = "http://harbour.example" };
+            var page = new Page { PageAlias = "home", PageType = PageType.HomePage, Title = "Harbour Homes" };
+            var section = new Section { PlaceHolderId = 1, ModuleTypeId = 252, SectionHtml = new StaticHtml { Name = "Welcome", Content = "<p>Hi</p>" } };
+            section.Settings.Add(new Setting { Key = "ShowTitle", Value = "true" });
+            page.PageSections.Add(section);
+            site.SitePages.Add(page);
+            site.SiteAlias.Add(new SiteAlias { Url = "http://harbour.example/" });
+            site.Save();
+
+            Assert.Equal(2, site.Id);
+            Assert.Equal(site.Id, page.SiteId);
+            Assert.Equal(3, page.Id);
+            Assert.Equal(page.Id, section.PageId);
+            Assert.Equal(section.SectionHtml.Id, section.StaticHtmlId);
+            Assert.NotEqual(Guid.Empty, section.Settings.Single().Id);
+
+            TestStore.CloseSessions();
+            var stored = Site.GetSiteById(2);
+            Assert.Equal("home", stored.SitePages.Single().PageAlias);
+            var model = Section.GetSections(3).Single();
+            Assert.Equal("Content", model.ContentPlaceHolderId);
+            Assert.Equal("ModulesCustomTools/StaticHtml.ascx", model.ModulePath);
+            Assert.Equal("true", model.SectionSettings.Key("ShowTitle"));
+            Assert.Contains(SiteAlias.SitesAliasCollection(), a => a.Key == "HTTP://HARBOUR.EXAMPLE" && a.Value.Key == 5 && a.Value.Value == 2);
+            Assert.Equal(3, Page.PagesAlias(2)["HOME"]);
+        }
+
+        [Fact]
+        public void ChangedAndRemovedRowsAreStored()
+        {
+            var about = Page.GetPageById(2);
+            about.Title = "Our story";
+            Factory<DataCMSDataContext>.Remove(SiteAlias.GetSitesAliasByID(4));
+            Factory<DataCMSDataContext>.SubmitChanges();
+
+            TestStore.CloseSessions();
+            Assert.Equal("Our story", Page.GetPageById(2).Title);
+            Assert.Null(SiteAlias.GetSitesAliasByID(4));
+            Assert.Equal(3, Site.GetSiteById(1).SiteAlias.Count);
+            Assert.Null(Setting.SiteSettings(1).Key("NoSuchSetting"));
+        }
+
+        [Fact]
+        public void ResourceTextsComeFromTheSiteThenFromEverySiteAndAMissingOneIsAnError()
+        {
+            Factory<ralmeVio.eResourceManager.DataContext.ResourceManagerDataContext>.Insert(new ralmeVio.eResourceManager.Data.Entities.StringResource { SiteId = 1, ResourceType = "Listing", ResourceKey = "Price", CultureCode = "en-US", ResourceValue = "Asking price" });
+            Factory<ralmeVio.eResourceManager.DataContext.ResourceManagerDataContext>.SubmitChanges();
+
+            var provider = new syriVoResourceProviderFactory().CreateGlobalResourceProvider("Listing");
+            ResourceProvider.SiteId = 1;
+            Assert.Equal("Asking price", provider.GetObject("Price", new CultureInfo("en-US")));
+            Assert.Equal("Price", provider.GetObject("Price", new CultureInfo("fr-FR")));
+            ResourceProvider.SiteId = 2;
+            Assert.Equal("Price", provider.GetObject("Price", new CultureInfo("en-US")));
+            Assert.Throws<KeyNotFoundException>(() => provider.GetObject("Bedrooms", new CultureInfo("en-US")));
+        }
+    }
+}
