@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -13,6 +14,7 @@ using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 using ralmeVio.Log.Data.DataContext;
 using ralmeVio.Log.DAO;
+using ralmeVio.Web;
 using Xunit;
 
 namespace ralmeVio.Tests
@@ -166,6 +168,34 @@ namespace ralmeVio.Tests
             Assert.Equal(new[] { 1001 }, listings.Filter("(ListingEvents.Event.StartDate@GreaterThanOrEqual@01/01/2026)").Select(l => l.Id).ToArray());
             Assert.Equal(new[] { 1004, 1001 }, listings.Filter("(Property.TotalBeds@Between@3-4)And(ListingDatesListDateTime@LessThan@01/11/2026)")
                 .Sort(OrderByStruct.DecodeOrderBy("Property.TotalBeds_Desc")).Select(l => l.Id).ToArray());
+        }
+
+        [Fact]
+        public void RangesOfTheDualSearchControlsBecomeTheCriteriaOfTheirFields()
+        {
+            var listings = Factory<calviNoDataContext>.GetTable<Listing>();
+            // A highest price typed with group separators; the lowest is left open.
+            var prices = new DualPrice();
+            "txtMax".SetValue(prices, string.Format("{0:n0}", 600000));
+            var price = new Criteria { ObjectKey = CriteriaDictionary.GetCriteriaStruct("ddlPrices"), Value = prices.GetValue() };
+            Assert.Equal("(ListingPricingListPrice@Between@-600000)", price.ToExpression());
+            Assert.Equal(new[] { 1002, 1003, 1007 }, listings.Filter(price.ToExpression()).Select(l => l.Id).OrderBy(id => id).ToArray());
+
+            // Dates typed where short dates hold dashes ("28-12-2025") still give one range.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("nl-NL");
+            try
+            {
+                var dates = new DualDates();
+                "txtFrom".SetValue(dates, new DateTime(2025, 12, 28));
+                "txtTo".SetValue(dates, new DateTime(2026, 1, 10));
+                var listed = new Criteria { Key = "ListingDatesListDateTime", Operand = Operand.Between, Value = dates.GetValue() };
+                Assert.Equal(new[] { 1001, 1002, 1006 }, listings.Filter(listed.ToExpression()).Select(l => l.Id).OrderBy(id => id).ToArray());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         /// <summary>
