@@ -123,6 +123,13 @@ namespace ralmeVio.Tests
             Assert.Equal(new[] { "Member.Person.FirstName", "Weight" }, setting.Select(o => o.FieldName));
             Assert.Equal(new[] { OrderDirection.Descending, OrderDirection.Ascending }, setting.Select(o => o.Direction).ToArray());
 
+            // A listing page: the URL's ordering of a field beats the page's own; the page default goes in front.
+            var page = OrderByStruct.DecodeOrderBy(ResultsUrl);
+            page.CombineWith(OrderByStruct.DecodeOrderBy("ListingPricingListPrice_Asc,Id_Desc"));
+            page.AddFirst(OrderByStruct.DecodeOrderBy("IsFeatured_Desc"));
+            Assert.Equal(new[] { "IsFeatured", "ListingPricingListPrice", "Id" }, page.Select(o => o.FieldName));
+            Assert.All(page, o => Assert.Equal(OrderDirection.Descending, o.Direction));
+
             Assert.Null(OrderByStruct.DecodeOrderByNullIfNone("Default.aspx?PageId=12&AuxCity=Babylon"));
             Assert.Empty(OrderByStruct.DecodeOrderBy("PageId=12"));
             Assert.Null(default(OrderByStruct).FieldName);

@@ -14,6 +14,14 @@ namespace ralmeVio.DataCore
         }
 
         /// <summary>
+        /// The criteria as a part of a cache key: equal criteria give equal keys.
+        /// </summary>
+        public static string CacheKey(this List<Criteria> criteriaList)
+        {
+            return criteriaList.ToQueryString();
+        }
+
+        /// <summary>
         /// The criteria joined with And: "" for none, "(A)" for one, "((A)And(B))" for more.
         /// </summary>
         public static string ToExpression(this IEnumerable<Criteria> criteriaList)
