@@ -148,16 +148,20 @@ namespace ralmeVio.Tests
             Assert.Equal("value 2", cache.GetFromCache("key", load));
             cache.RemoveFromCache("key");
             Assert.Equal("value 3", cache.GetFromCache("key", load));
+            // The CMS code's name of the cache is the same cache: what one removes, the other loads again.
+            ralmeVio.CMS.Data.CacheUtil.SiteId = 2;
+            new ralmeVio.CMS.Data.CacheUtil().RemoveFromCache("key");
+            Assert.Equal("value 4", cache.GetFromCache("key", load));
 
             string file = Path.Combine(DataContextBase.StoreFolder, "rules.xml");
             File.WriteAllText(file, "<a/>");
             var fileCache = new CacheUtil(file);
-            Assert.Equal("value 4", fileCache.GetFromCache("file", load));
+            Assert.Equal("value 5", fileCache.GetFromCache("file", load));
             File.WriteAllText(file, "<b/>");
             File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
             for (int i = 0; i < 50 && fileCache.GetFromCache("file", () => (string)null) != null; i++)
                 Thread.Sleep(100);
-            Assert.Equal("value 5", fileCache.GetFromCache("file", load));
+            Assert.Equal("value 6", fileCache.GetFromCache("file", load));
         }
 
         [Fact]
