@@ -36,6 +36,22 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void SearchResultsComeFromTheQueryCriteriaInOrderAndByPage()
+        {
+            var criteria = Criteria.DecodeCriteria("AuxCity=Salem,Beverly&ListingPricingListPrice=400000-900000", null);
+            var orderBy = OrderByStruct.DecodeOrderBy("orderby=ListingPricingListPrice_DESC");
+            var first = Listing.ListSearchResults(criteria, "(Status@Equal@Active)", orderBy, 0, 2, 1, null, "", false, false, "", "", null);
+            Assert.Equal(3, first.TotalItems);
+            Assert.Equal(new object[] { "L1008", "710001" }, first.Cast<object>().Select(r => Utils.GetValue(r, "ListingName")));
+            var second = Listing.ListSearchResults(criteria, "(Status@Equal@Active)", orderBy, 1, 2, 1, null, "", false, false, "", "", null);
+            Assert.Equal(new object[] { "710002" }, second.Cast<object>().Select(r => Utils.GetValue(r, "ListingName")));
+
+            var agentFirst = Listing.ListSearchResults(criteria, "(Status@Equal@Active)", orderBy, 0, 3, 1, "(AgentId@Equal@2002)", "", false, false, "", "", null);
+            Assert.Equal("710002", Utils.GetValue(agentFirst[0], "ListingName"));
+            Assert.Equal(0, Listing.ListSearchResults(null, "(AuxCity@In@Lynn)", orderBy, 0, 10, 1, null, "", false, false, "", "", null).TotalItems);
+        }
+
+        [Fact]
         public void SavedSearchNotificationsListNewReducedAndOpenHouseListings()
         {
             var notification = new ContactNotification { LastSent = new DateTime(2026, 1, 6) };
@@ -74,11 +90,11 @@ namespace ralmeVio.Tests
         [Fact]
         public void KeywordTextIsTakenForAZipAnMlsNumberATownOrAStreet()
         {
-            Assert.Equal(SearchType.Zip, Listing.GetKeywordSearchType("01970", 1));
-            Assert.Equal(SearchType.ListingName, Listing.GetKeywordSearchType("710004", 1));
-            Assert.Equal(SearchType.ListingName, Listing.GetKeywordSearchType("*100", 1));
-            Assert.Equal(SearchType.Location, Listing.GetKeywordSearchType("salem", 1));
-            Assert.Equal(SearchType.Address, Listing.GetKeywordSearchType("12 Essex Street", 1));
+            Assert.Equal(ralmeVio.Data.Entities.SearchType.Zip, Listing.GetKeywordSearchType("01970", 1));
+            Assert.Equal(ralmeVio.Data.Entities.SearchType.ListingName, Listing.GetKeywordSearchType("710004", 1));
+            Assert.Equal(ralmeVio.Data.Entities.SearchType.ListingName, Listing.GetKeywordSearchType("*100", 1));
+            Assert.Equal(ralmeVio.Data.Entities.SearchType.Location, Listing.GetKeywordSearchType("salem", 1));
+            Assert.Equal(ralmeVio.Data.Entities.SearchType.Address, Listing.GetKeywordSearchType("12 Essex Street", 1));
         }
 
         [Fact]

@@ -426,6 +426,78 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
+        /// One page (0-based) of a site's listings matching the search criteria and the page's criteria text,
+        /// sorted by the page's order (customOrderString, e.g. "ListingPricingListPrice_DESC") and then orderBy;
+        /// listings matching firstWebsiteListingsExpression, then firstAgentListingsExpression, come first. The
+        /// rows tell the templates whether to show the address (ShowAddress): only when showAddressForListings is
+        /// set and, unless showAddressForBRSListings is, the listing matches brsListingsExpression.
+        /// </summary>
+        public static CustomDataSource ListSearchResults(List<Criteria> searchCriteria, string defaultExpression, List<OrderByStruct> orderBy,
+            int pageIndex, int pageSize, int siteId, string firstWebsiteListingsExpression, string firstAgentListingsExpression,
+            bool showAddressForListings, bool showAddressForBRSListings, string brsListingsExpression, string customOrderString, int? parentSiteId)
+        {
+            var found = Search(Join(searchCriteria, defaultExpression), Orderings(customOrderString, orderBy), siteId, firstAgentListingsExpression, parentSiteId);
+            if (!string.IsNullOrEmpty(firstWebsiteListingsExpression))
+                found = found.Where(l => QueryExtensions.Evaluate(firstWebsiteListingsExpression, l, typeof(Listing)))
+                    .Concat(found.Where(l => !QueryExtensions.Evaluate(firstWebsiteListingsExpression, l, typeof(Listing)))).ToList();
+            var page = Page(found, pageIndex, pageSize, siteId);
+            foreach (ListingSearchResult row in page)
+                row.ShowAddress = showAddressForListings && (showAddressForBRSListings || QueryExtensions.Evaluate(brsListingsExpression, row.Listing, typeof(Listing), true));
+            return page;
+        }
+
+        /// <summary>
+        /// The criteria of a search form joined with the page's own criteria text.
+        /// </summary>
+        static string Join(List<Criteria> searchCriteria, string defaultExpression)
+        {
+            string search = searchCriteria == null ? "" : searchCriteria.ToExpression();
+            if (string.IsNullOrEmpty(search))
+                return defaultExpression;
+            if (string.IsNullOrEmpty(defaultExpression))
+                return search;
+            return "(" + search + "And" + defaultExpression + ")";
+        }
+
+        /// <summary>
+        /// A page's own order ("Field_DESC,...") before the asked one.
+        /// </summary>
+        static List<OrderByStruct> Orderings(string customOrderString, List<OrderByStruct> orderBy)
+        {
+            var orderings = string.IsNullOrEmpty(customOrderString) ? new List<OrderByStruct>() : OrderByStruct.DecodeOrderBy(customOrderString);
+            orderings.AddRange(orderBy ?? new List<OrderByStruct>());
+            return orderings;
+        }
+
+        /// <summary>
+        /// One page of the listings of a site for the administration (shown online or not) matching the search;
+        /// each row tells whether the user may edit it (canEditCondition) and see it (canViewCondition). With
+        /// agentListingsFirst, the ones the user may edit come first.
+        /// </summary>
+        public static CustomDataSource AdminListSearchResults(List<Criteria> searchCriteria, string defaultExpression, string canEditCondition, string canViewCondition,
+            List<OrderByStruct> orderBy, int pageIndex, int pageSize, int siteId, string featuredOrderString, bool agentListingsFirst, int? parentSiteId)
+        {
+            var found = Rows.Where(l => l.SiteId == null || l.SiteId == siteId || (parentSiteId.HasValue && l.SiteId == parentSiteId.Value))
+                .Filter(Join(searchCriteria, defaultExpression)).Sort(Orderings(featuredOrderString, orderBy)).ToList();
+            if (agentListingsFirst && !string.IsNullOrEmpty(canEditCondition))
+                found = found.Where(l => QueryExtensions.Evaluate(canEditCondition, l, typeof(Listing)))
+                    .Concat(found.Where(l => !QueryExtensions.Evaluate(canEditCondition, l, typeof(Listing)))).ToList();
+            var page = Page(found, pageIndex, pageSize, siteId);
+            foreach (ListingSearchResult row in page)
+            {
+                row.CanEdit = QueryExtensions.Evaluate(canEditCondition, row.Listing, typeof(Listing), true);
+                row.CanView = QueryExtensions.Evaluate(canViewCondition, row.Listing, typeof(Listing), true);
+            }
+            return page;
+        }
+
+        public static CustomDataSource AdminListSearchResults(List<Criteria> searchCriteria, string defaultExpression, List<OrderByStruct> orderBy,
+            int pageIndex, int pageSize, int siteId, bool agentListingsFirst, int? parentSiteId)
+        {
+            return AdminListSearchResults(searchCriteria, defaultExpression, null, null, orderBy, pageIndex, pageSize, siteId, null, agentListingsFirst, parentSiteId);
+        }
+
+        /// <summary>
         /// How many of a site's listings match the criteria text; the notification asking is not needed.
         /// </summary>
         public static int CountListingByCriteria(ContactNotification notification, string criteria, int siteId)

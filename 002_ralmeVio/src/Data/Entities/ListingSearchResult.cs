@@ -89,6 +89,11 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
+        /// Set by the public search: whether the templates show the listing's address.
+        /// </summary>
+        public bool ShowAddress { get; set; }
+
+        /// <summary>
         /// Set by the admin search: whether the user may edit or see the listing.
         /// </summary>
         public bool CanEdit { get; set; }
