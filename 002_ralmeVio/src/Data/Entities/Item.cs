@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
@@ -22,7 +23,19 @@ namespace ralmeVio.Data.Entities
         public string Name { get; set; }
 
         [Column]
-        public string Picture { get; set; }
+        public string Description { get; set; }
+
+        /// <summary>
+        /// The address the link goes to.
+        /// </summary>
+        [Column]
+        public string Link { get; set; }
+
+        /// <summary>
+        /// The file id of the link's picture.
+        /// </summary>
+        [Column]
+        public int? Picture { get; set; }
 
         [Column]
         public bool? ShowLink { get; set; }
@@ -48,6 +61,17 @@ namespace ralmeVio.Data.Entities
         {
             get { return _ItemDocuments; }
             set { _ItemDocuments.Assign(value); }
+        }
+
+        /// <summary>
+        /// The first (maxItems) links of a site matching the criteria text, in order, for a slide show; with
+        /// includeItemsWithNoPhotos unset, only links with a picture.
+        /// </summary>
+        public static CustomDataSource GetItemsSlideShow(string expression, List<OrderByStruct> orderBy, int siteId, int maxItems, bool includeItemsWithNoPhotos)
+        {
+            var items = Factory<calviNoDataContext>.GetTable<Item>()
+                .Where(i => (i.SiteID == null || i.SiteID == siteId) && (includeItemsWithNoPhotos || !string.IsNullOrEmpty(i.Picture)));
+            return items.Page(expression, orderBy, 0, maxItems);
         }
 
         public static Item GetItemByID(int id)
