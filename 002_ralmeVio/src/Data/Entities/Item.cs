@@ -70,7 +70,7 @@ namespace ralmeVio.Data.Entities
         public static CustomDataSource GetItemsSlideShow(string expression, List<OrderByStruct> orderBy, int siteId, int maxItems, bool includeItemsWithNoPhotos)
         {
             var items = Factory<calviNoDataContext>.GetTable<Item>()
-                .Where(i => (i.SiteID == null || i.SiteID == siteId) && (includeItemsWithNoPhotos || !string.IsNullOrEmpty(i.Picture)));
+                .Where(i => (i.SiteID == null || i.SiteID == siteId) && (includeItemsWithNoPhotos || i.Picture != null));
             return items.Page(expression, orderBy, 0, maxItems);
         }
 
