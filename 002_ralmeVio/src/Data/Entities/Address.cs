@@ -42,6 +42,14 @@ namespace ralmeVio.Data.Entities
         public double? Longitude { get; set; }
 
         /// <summary>
+        /// The street part of the address, e.g. "12 Main St".
+        /// </summary>
+        public string GetStreet
+        {
+            get { return string.Format("{0} {1}", StreetNumber, StreetName).Trim(); }
+        }
+
+        /// <summary>
         /// The address on one line, e.g. "12 Main St, Springfield, NY 11111".
         /// </summary>
         public string GetFullAddress

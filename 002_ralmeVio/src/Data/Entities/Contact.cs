@@ -231,6 +231,68 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
+        /// One page of the site's contacts that match the search criteria and the criteria text (fields of Contact;
+        /// a search key "Contact.Email" looks in the contact's e-mail addresses), that have an activity of the given
+        /// type (a ContactActivityType name) and the given agent (a MemberSite id), when those are set.
+        /// </summary>
+        public static CustomDataSource AdminList(List<Criteria> searchCriteria, string criteria, List<OrderByStruct> orderBy, int pageIndex, int pageSize, int siteId, string activityType, int managingAgentId)
+        {
+            return Matching(searchCriteria, criteria, siteId)
+                .Where(c => string.IsNullOrEmpty(activityType) || c.ContactActivities.Any(a => a.ActivityType.ToString() == activityType))
+                .Where(c => managingAgentId == 0 || c.MemberSiteId == managingAgentId)
+                .Page(null, orderBy, pageIndex * pageSize, pageSize);
+        }
+
+        /// <summary>
+        /// The site's contacts that match, as the rows of the contacts export (names, e-mail, title, address and the
+        /// contact itself).
+        /// </summary>
+        public static System.Collections.IList ListForImport(List<Criteria> searchCriteria, string criteria, List<OrderByStruct> orderBy, int siteId)
+        {
+            return Matching(searchCriteria, criteria, siteId).Sort(orderBy).Select(c => new
+            {
+                Contact = c,
+                ContactFirstName = c.Person != null ? c.Person.FirstName : null,
+                ContactLastName = c.Person != null ? c.Person.LastName : null,
+                ContactEmail = c.Addresses().FirstOrDefault(),
+                ContactPersonalTitle = c.Person != null ? c.Person.PersonalTitle : null,
+                StreetName = c.StoredAddress != null ? c.StoredAddress.StreetName : null,
+                City = c.StoredAddress != null ? c.StoredAddress.City : null,
+                State = c.StoredAddress != null ? c.StoredAddress.StateOrProvince : null,
+                Zip = c.StoredAddress != null ? c.StoredAddress.Zip : null
+            }).ToList();
+        }
+
+        static IEnumerable<Contact> Matching(List<Criteria> searchCriteria, string criteria, int siteId)
+        {
+            var search = (searchCriteria ?? new List<Criteria>()).Select(c => c.Key == "Contact.Email"
+                ? new Criteria { Key = "ContactEmails.Email.EmailAddres", Operand = c.Operand, Value = c.Value } : c).ToList();
+            return Factory<calviNoDataContext>.GetTable<Contact>().Where(c => c.SiteId == siteId).Filter(JoinCriteria(search, criteria));
+        }
+
+        /// <summary>
+        /// The search criteria and the criteria text as one criteria text, both to hold.
+        /// </summary>
+        internal static string JoinCriteria(List<Criteria> searchCriteria, string criteria)
+        {
+            var parts = new[] { (searchCriteria ?? new List<Criteria>()).ToExpression(), criteria }.Where(p => !string.IsNullOrEmpty(p)).ToList();
+            return parts.Count > 1 ? string.Format("(({0})And({1}))", parts[0], parts[1]) : parts.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The contact's stored address (nothing is added), or null.
+        /// </summary>
+        Address StoredAddress
+        {
+            get
+            {
+                var contactable = Contactable(false);
+                var address = contactable != null ? contactable.PersonAddresses.FirstOrDefault() : null;
+                return address != null ? address.Address : null;
+            }
+        }
+
+        /// <summary>
         /// The site's contact with that e-mail address (in any case), or a new contact (Id 0) when there is none.
         /// </summary>
         public static Contact GetContactByEmail(int siteId, string email)

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.Data.DataContext;
@@ -69,6 +71,18 @@ namespace ralmeVio.Data.Entities
         public static ContactActivity GetById(int id)
         {
             return Factory<calviNoDataContext>.GetEntity<ContactActivity, int>(id);
+        }
+
+        /// <summary>
+        /// One page of the contact's activities that match the criteria, newest first unless an order is given.
+        /// </summary>
+        public static CustomDataSource List(List<Criteria> searchCriteria, string defaultCriteria, List<OrderByStruct> orderBy, int pageIndex, int pageSize, int contactId)
+        {
+            var orderings = (orderBy ?? new List<OrderByStruct>()).Where(o => !string.IsNullOrEmpty(o.FieldName)).ToList();
+            if (orderings.Count == 0)
+                orderings.Add(new OrderByStruct("ActivityDate", OrderDirection.Descending));
+            return Factory<calviNoDataContext>.GetTable<ContactActivity>().Where(a => a.ContactID == contactId)
+                .Page(Contact.JoinCriteria(searchCriteria, defaultCriteria), orderings, pageIndex * pageSize, pageSize);
         }
 
         public static void Delete(int id)

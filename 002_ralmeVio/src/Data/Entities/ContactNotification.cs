@@ -58,6 +58,23 @@ namespace ralmeVio.Data.Entities
             set { _ContactSavedSearch.Entity = value; if (value != null) ContactSavedSearchId = value.Id; }
         }
 
+        /// <summary>
+        /// All notifications that match the criteria (fields of ContactNotification).
+        /// </summary>
+        public static List<ContactNotification> ListNotifications(List<Criteria> searchCriteria, string defaultCriteria)
+        {
+            return Factory<calviNoDataContext>.GetTable<ContactNotification>().Filter(Contact.JoinCriteria(searchCriteria, defaultCriteria)).ToList();
+        }
+
+        /// <summary>
+        /// The same as one data source whose DataSource is a List&lt;ContactNotification&gt;.
+        /// </summary>
+        public static CustomDataSource ListAllNotifications(List<Criteria> searchCriteria, string defaultCriteria)
+        {
+            var notifications = ListNotifications(searchCriteria, defaultCriteria);
+            return new CustomDataSource(notifications, notifications.Count);
+        }
+
         public static ContactNotification GetNotificationById(int id)
         {
             return Factory<calviNoDataContext>.GetEntity<ContactNotification, int>(id);

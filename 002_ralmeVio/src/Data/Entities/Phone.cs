@@ -40,6 +40,14 @@ namespace ralmeVio.Data.Entities
         [Column]
         public int? SiteId { get; set; }
 
+        /// <summary>
+        /// The number with its area code and extension, e.g. "518 555-0100 x12".
+        /// </summary>
+        public string FullPhoneNumber
+        {
+            get { return string.Format("{0} {1}", AreaCode, LocalNumber).Trim() + (string.IsNullOrEmpty(Extension) ? "" : " x" + Extension); }
+        }
+
         public static Phone GetPhoneByID(int id)
         {
             return Factory<calviNoDataContext>.GetEntity<Phone, int>(id);
