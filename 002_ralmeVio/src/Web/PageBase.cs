@@ -1139,9 +1139,9 @@ namespace ralmeVio.Web
 
                     // Only bool and int are converted; every other property gets the raw string.
                     if (propertyInfo.PropertyType == typeof(bool))
-                        propertyInfo.SetValue(target, Converter.ConvertData<bool>(section.Value), null);
+                        propertyInfo.SetValue(target, section.Value.Convert<bool>(), null);
                     else if (propertyInfo.PropertyType == typeof(int))
-                        propertyInfo.SetValue(target, Converter.ConvertData<int>(section.Value), null);
+                        propertyInfo.SetValue(target, section.Value.Convert<int>(), null);
                     else
                         propertyInfo.SetValue(target, section.Value, null);
                 }

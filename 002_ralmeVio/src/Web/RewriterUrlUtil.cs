@@ -1005,7 +1005,7 @@ namespace ralmeVio.Web
                     {
                         var key = (string)el.Element("Key");
                         var values = new RuleValue(el.Element("Values"));
-                        var useKey = Converter.ConvertData<bool>(((string)el.Element("UseKey")));
+                        var useKey = Extensions.Convert<bool>(((string)el.Element("UseKey")));
                         Rule r = new Rule(key, values, useKey);
                         retVal.Add(r);
                     }
