@@ -8,11 +8,8 @@ using System.Configuration;
 using ralmeVio.Data.Entities;
 using ralmeVio.Web;
 using ralmeVio.DataCore;
-using ralmeVio.DataProviders;
-using ralmeVio.DataProviders.Integtration;
 using ralmeVio.Components;
 using ralmeVio.CMS;
-using ralmeVio.Web.Helpers.Statics;
 
 
 public class ItemBase : ModalPopupTriggerControl

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using ralmeVio.Web;
 using ralmeVio.CMS;
-using ralmeVio.Web.Enumerations;
 using System.Web;
 using System.Configuration;
 using ralmeVio.Web.Contacts.elreRelServices;
@@ -536,7 +535,7 @@ public class ListingsSearchBase : SearchFunctions, ICallbackEventHandler, ITitle
                         listPriceMin = range.Length == 2 ? Int32.TryParse(range[0], out listPriceMin) ? listPriceMin : 0 : 0;
                         listPriceMax = range.Length == 2 ? Int32.TryParse(range[1], out listPriceMax) ? listPriceMax : 0 : 0;
                     }
-                    string des = LocalEvent.SearchEvent
+                    var des = LocalEvent.SearchEvent
                         (RewriteUrlHelper.GetQueryString(returnUrl, "PropertyType"),
                          RewriteUrlHelper.GetQueryString(returnUrl, "AuxCity"),
                          listPriceMax,

@@ -5,7 +5,6 @@ namespace ralmeVio.Web
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
     using ralmeVio.Data.DataContext;
-    using ralmeVio.Data.LinqToSql;
 
     /// <summary>
     /// Summary description for HighlightSheetsHeader

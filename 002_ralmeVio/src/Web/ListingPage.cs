@@ -141,7 +141,7 @@ namespace ralmeVio.Web
     /// </summary>
     /// <param name="searchType">type SearchType: The search type of the object</param>
     /// <returns>type String: the field to search by</returns>
-    private static string SearchByKeyword(SearchType searchType)
+    private static string SearchByKeyword(Data.Entities.SearchType searchType)
     {
       switch (searchType)
       {
@@ -225,7 +225,7 @@ namespace ralmeVio.Web
 
       var searchCriteria = Criteria.DecodeCriteria(queryString, HandleCriteria);
 
-      Page.ClientScript.RegisterClientScriptBlock(typeof(Page), "MySearch",
+      Page.ClientScript.RegisterClientScriptBlock(typeof(System.Web.UI.Page), "MySearch",
           string.Format("var MySearch='{0}'", HttpUtility.JavaScriptStringEncode(searchCriteria.ToQueryString())),
           true);
 

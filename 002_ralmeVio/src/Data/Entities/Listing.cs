@@ -729,6 +729,44 @@ namespace ralmeVio.Data.Entities
             }).ToList();
         }
 
+        /// <summary>
+        /// The offices of the listings of the state feed, one row each.
+        /// </summary>
+        public static object NYState_OfficesFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<int, string> siteName, string fallbackUrl)
+        {
+            return FeedListings(criteria, siteId).Where(l => l.ListingOfficeId.HasValue).Select(l => l.ListingOfficeId.Value).Distinct()
+                .Select(Office.GetByOfficeId).Where(o => o != null).Select(o => new
+                {
+                    OfficeId = o.Id,
+                    Name = o.OfficeName,
+                    Address = o.DisplayAddress == null ? "" : string.Join(" ", new[] { o.DisplayAddress.StreetNumber, o.DisplayAddress.StreetName }),
+                    City = o.DisplayAddress == null ? "" : o.DisplayAddress.City,
+                    State = o.DisplayAddress == null ? "" : o.DisplayAddress.StateOrProvince,
+                    Zip = o.DisplayAddress == null ? "" : o.DisplayAddress.Zip,
+                    Email = o.DisplayEmail == null ? "" : o.DisplayEmail.EmailAddres,
+                    Url = siteUrl(siteId),
+                    Logo = fallbackUrl
+                }).ToList();
+        }
+
+        /// <summary>
+        /// The agents of the listings of the state feed, one row each.
+        /// </summary>
+        public static object NYState_AgentsFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<int, string> siteName, Func<string, string> roomTypeString)
+        {
+            return FeedListings(criteria, siteId)
+                .SelectMany(l => (l.ContactablePersons ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                .Select(a => { int id; return int.TryParse(a.Trim(), out id) ? Member.GetByMemberId(id) : null; })
+                .Where(m => m != null).GroupBy(m => m.Id).Select(g => g.First()).Select(m => new
+                {
+                    AgentId = m.Id,
+                    FirstName = m.Person == null ? "" : m.Person.FirstName,
+                    LastName = m.Person == null ? "" : m.Person.LastName,
+                    OfficeId = m.OfficeId,
+                    Office = siteName(siteId)
+                }).ToList();
+        }
+
         #endregion
     }
 }
