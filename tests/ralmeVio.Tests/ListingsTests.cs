@@ -81,6 +81,16 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void NewInLastDaysCountsFromToday()
+        {
+            Assert.Equal(0, Listing.CountListingByCriteria(null, "(NewInLastDays@Equal@14)", 1));
+            new Listing { ListingName = "710009", Status = ListingStatus.Active, ListingDatesListDateTime = DateTime.Today.AddDays(-3) }.Save();
+            TestStore.CloseSessions();
+            Assert.Equal(1, Listing.CountListingByCriteria(null, "(NewInLastDays@Equal@14)", 1));
+            Assert.Equal(0, Listing.CountListingByCriteria(null, "(NewInLastDays@Equal@2)", 1));
+        }
+
+        [Fact]
         public void ASiteSeesTheMlsListingsButNotAnotherSitesOwn()
         {
             Assert.Equal(8, Listing.CountListingByCriteria(null, "", 1));
