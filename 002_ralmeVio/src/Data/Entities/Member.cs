@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Globalization;
@@ -74,6 +75,23 @@ namespace ralmeVio.Data.Entities
         public static Member GetByMemberId(int memberId)
         {
             return Factory<calviNoDataContext>.GetEntityOrNewNotForPersistence<Member, int>(memberId);
+        }
+
+        /// <summary>
+        /// One page (pageIndex, pageSize) of the site's agents that match the criteria, as MemberSite.List gives them.
+        /// </summary>
+        public static CustomDataSource List(List<Criteria> criteria, List<OrderByStruct> orderings, int pageIndex, int pageSize, int siteId)
+        {
+            return List(criteria, null, orderings, pageIndex, pageSize, siteId);
+        }
+
+        /// <summary>
+        /// One page (pageIndex, pageSize) of the site's agents that match the criteria and the criteria text (fields
+        /// of MemberSite.List's rows: "Member.Person.FirstName", "Member.OfficeId", "MemberId", ...).
+        /// </summary>
+        public static CustomDataSource List(List<Criteria> criteria, string expression, List<OrderByStruct> orderings, int pageIndex, int pageSize, int siteId)
+        {
+            return MemberSite.List(criteria, expression, orderings, pageIndex, pageSize, siteId, false, null, false);
         }
 
         /// <summary>
