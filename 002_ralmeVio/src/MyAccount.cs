@@ -8,8 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Security.Principal;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
-using ralmeVio.Converters;
-using ralmeVio.Http;
 
 using ralmeVio.CMS;
 using ralmeVio.Web;

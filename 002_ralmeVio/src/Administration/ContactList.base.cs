@@ -11,7 +11,6 @@ using System.Web.UI.HtmlControls;
 using ralmeVio.Components;
 using ralmeVio.DataCore;
 using ralmeVio.Data.Entities;
-using ralmeVio.Web.Settings;
 using System.Text;
 using System.Web.Services;
 using System.Data.SqlClient;

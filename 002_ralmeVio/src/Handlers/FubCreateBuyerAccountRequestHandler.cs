@@ -4,12 +4,9 @@ using System.Web.SessionState;
 using CsvHelper;
 using ralmeVio.CMS;
 using ralmeVio.CMS.Data.Entities;
-using ralmeVio.Configuration.Common;
-using ralmeVio.Controls;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 using ralmeVio.Web;
-using NReco.ImageGenerator;
 using NReco.PdfGenerator;
 using Task = System.Threading.Tasks.Task;
 

@@ -19,7 +19,6 @@ namespace ralmeVio.Web
     using ralmeVio.DataCore;
     using ralmeVio.Web.Contacts;
     using ralmeVio.Web.Contacts.elreRelServices;
-    using ralmeVio.Data.LinqToSql;
 
     using Newtonsoft.Json;    
 

@@ -7,7 +7,6 @@ namespace ralmeVio.Web.Office.Contacts
     using System.Web.UI.WebControls;
     using ralmeVio.DataCore;
     using ralmeVio.Data.DataContext;
-    using ralmeVio.Data.LinqToSql;
 
     public partial class ContactsUnAssignedGridViewForSite : MetroAjaxControlBase
     {
