@@ -5,6 +5,7 @@ using ralmeVio.Data;
 using ralmeVio.Data.DataContext;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
+using ralmeVio.Web;
 using Xunit;
 
 namespace ralmeVio.Tests
@@ -16,12 +17,75 @@ namespace ralmeVio.Tests
             TestStore.Reset();
         }
 
-        [Fact]
-        public void AReturningContactIsFoundByItsEmailInAnyCaseOnItsOwnSite()
+        static ContactToSave Inquiry(string email, string firstName)
         {
-            Assert.Equal(1, Contact.GetContactByEmail(1, "Buyer@Example.com").Id);
-            Assert.Equal(0, Contact.GetContactByEmail(2, "buyer@example.com").Id);
-            Assert.Equal(0, Contact.GetContactByEmail(1, "someone@example.com").Id);
+            return new ContactToSave
+            {
+                SiteId = 1, Email = email, FirstName = firstName, LastName = "Asker", ContactPhone = "978-555-0400",
+                ActivityType = ContactActivityType.GeneralInquiry, ContactType = ContactType.Contact, ActivityDescription = "General Inquiry",
+                Message = "Please call me", ContactActivityDate = DateTime.Now, UseForLeadRotation = true,
+                OtherDetails = new SerializableDictionary<string, string> { { "Message", "Please call me" } }
+            };
+        }
+
+        /// <summary>
+        /// Saves the form. The tests have no mail host, so the last step, the mail, fails in SmtpClient.Send ("The
+        /// SMTP host was not specified"): that failure is let pass.
+        /// </summary>
+        static void Submit(ContactToSave form)
+        {
+            try
+            {
+                form.SaveContact();
+            }
+            catch (InvalidOperationException e) when (e.StackTrace.Contains("EmailUtilities.SendEmail"))
+            {
+            }
+        }
+
+        [Fact]
+        public void AContactFormStoresTheLeadWithItsActivityAndARepeatJoinsItByEmail()
+        {
+            var first = Inquiry("ann@example.com", "Ann");
+            Submit(first);
+            var again = Inquiry("ANN@Example.com", "Annie");
+            Submit(again);
+            TestStore.CloseSessions();
+            var contact = Contact.GetContactByEmail(1, "ann@example.com");
+            Assert.Equal(first.ThisContact.Id, contact.Id);
+            Assert.Equal(contact.Id, again.ThisContact.Id);
+            Assert.Equal("Ann", contact.Person.FirstName);
+            Assert.Equal("978-555-0400", contact.ContactPhoneNumber.Phone.LocalNumber);
+            Assert.Equal(2, contact.ContactActivities.Count(a => a.ActivityType == ContactActivityType.GeneralInquiry && a.ActivityDescription == "Please call me"));
+        }
+
+        [Fact]
+        public void NewLeadsGoToTheSiteAgentsInTurnAndAKnownLeadKeepsItsAgent()
+        {
+            var a = Inquiry("a@example.com", "A");
+            Submit(a);
+            var b = Inquiry("b@example.com", "B");
+            Submit(b);
+            var again = Inquiry("a@example.com", "A");
+            Submit(again);
+            TestStore.CloseSessions();
+            Assert.Equal(2001, Contact.GetContactById(a.ThisContact.Id).MemberSiteId);
+            Assert.Equal(2002, Contact.GetContactById(b.ThisContact.Id).MemberSiteId);
+            Assert.Equal(1, MemberAssignedContact.GetByMemberId(2001, 1).NumberContactsAssigned);
+        }
+
+        [Fact]
+        public void ABuyerAccountIsMadeOnceWithTheEmailAsUserName()
+        {
+            Assert.False(ContactBase.HasMyAccount(2));
+            ContactBase.SaveBuyersAccount(2, 1, 0);
+            TestStore.CloseSessions();
+            var contact = Contact.GetContactById(2);
+            Assert.True(ContactBase.HasMyAccount(contact));
+            Assert.Equal("lead@example.com", contact.ContactUsername);
+            Assert.Matches("^[0-9]{8}$", contact.ContactPassword);
+            Assert.Equal(1, ContactBase.SaveBuyersAccount(1, 1, 0));
+            Assert.Equal("20261201", Contact.GetContactById(1).ContactPassword);
         }
 
         [Fact]
