@@ -10,7 +10,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Components;
-using ralmeVio.Components.Interfaces;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 using ralmeVio.Web;

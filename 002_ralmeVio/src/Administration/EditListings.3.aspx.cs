@@ -1,6 +1,4 @@
 using ralmeVio;
-using ralmeVio.Admin;
-using ralmeVio.Attributes;
 using ralmeVio.CMS;
 using ralmeVio.Data;
 using ralmeVio.Data.DataContext;

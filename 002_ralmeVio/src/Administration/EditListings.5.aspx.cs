@@ -7,24 +7,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using ralmeVio.CMS;
-using ralmeVio.CMS.Presenter;
-using ralmeVio.CMS.Controller;
-using ralmeVio.CMS.View;
-using ralmeVio.Data.Result;
-using ralmeVio.Components.PowerTools;
-using ralmeVio.Data.Const;
 using ralmeVio.Data.DataContext;
 using ralmeVio.Data.Entities;
-using ralmeVio.Data.Enum;
 using ralmeVio.DataCore;
-using ralmeVio.Components.PowerTools.WurflAPI;
-using ralmeVio.Components.Utility;
-using ralmeVio.Components.Resources;
 using ralmeVio.Components;
-using ralmeVio.CMS.Presenters;
-using ralmeVio.Data.Repository;
 using ralmeVio.CMS.Data.Entities;
-using ralmeVio.Data.CustomEntities;
 
 namespace ralmeVio.Administration
 {

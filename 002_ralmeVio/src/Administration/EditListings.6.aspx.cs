@@ -541,7 +541,7 @@ namespace ralmeVio.Administration
         {
             // The script text also serves as the registration key. Each tab therefore registers at
             // most one startup script per request, and different tabs do not replace each other.
-            this.Page.ClientScript.RegisterStartupScript(typeof(Page),
+            this.Page.ClientScript.RegisterStartupScript(typeof(System.Web.UI.Page),
                                                             string.Format("ShowListingScreen('{0}');", tabId),
                                                             string.Format("ShowListingScreen('{0}');", tabId), true);
         }

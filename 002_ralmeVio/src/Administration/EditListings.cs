@@ -3,7 +3,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ralmeVio.Administration.BaseClasses;
 using ralmeVio.CMS;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
@@ -11,7 +10,6 @@ using ralmeVio.Data.DataContext;
 using ralmeVio.Data;
 using ralmeVio.eResourceManager;
 using ralmeVio.Web;
-using ralmeVio.Controls.Web;
 
 namespace ralmeVio.Administration
 {

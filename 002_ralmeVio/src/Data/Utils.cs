@@ -18,7 +18,7 @@ namespace ralmeVio.Data
         /// The value at a property path of a row ("Listing.Property.TotalBeds"); empty text when a step is
         /// missing or null, so callers can always call ToString on it.
         /// </summary>
-        public static object GetValue(object item, string path)
+        public static object GetValue(this object item, string path)
         {
             return ralmeVio.DataCore.QueryExtensions.Value(item, path) ?? string.Empty;
         }

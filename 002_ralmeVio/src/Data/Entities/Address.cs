@@ -41,6 +41,20 @@ namespace ralmeVio.Data.Entities
         [Column]
         public double? Longitude { get; set; }
 
+        // What the listing editor reads and writes.
+        [Column] public bool? DisplayAddress { get; set; }
+        [Column] public bool? UseLatLongForMapping { get; set; }
+        [Column] public string StreetDirPrefix { get; set; }
+        [Column] public string StreetSuffix { get; set; }
+        [Column] public string StreetAdditionalInfo { get; set; }
+        [Column] public string UnitNumber { get; set; }
+        [Column] public string Zip4 { get; set; }
+        [Column] public string SecArea { get; set; }
+        [Column] public string Zoning { get; set; }
+        [Column] public string District { get; set; }
+        [Column] public string Section { get; set; }
+        [Column] public string CompassPoints { get; set; }
+
         /// <summary>
         /// The street part of the address, e.g. "12 Main St".
         /// </summary>

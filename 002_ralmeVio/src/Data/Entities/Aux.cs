@@ -84,6 +84,11 @@ namespace ralmeVio.Data.Entities
             return Rows<T>().Where(a => a.ParentId == parentId).OrderBy(a => a.Name).ToList();
         }
 
+        public static List<T> List<T>(int parentId, int? siteId) where T : Aux
+        {
+            return ForSite(Rows<T>().Where(a => a.ParentId == parentId), siteId).OrderBy(a => a.Name).ToList();
+        }
+
         public static List<T> List<T>(Aux parent, int? siteId) where T : Aux
         {
             var rows = Rows<T>();

@@ -1,3 +1,4 @@
+using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
@@ -10,6 +11,8 @@ namespace ralmeVio.Data.Entities
     [Table(Name = "CommunitySchool")]
     public partial class CommunitySchool : Entity<calviNoDataContext>, IIdentifier<int>
     {
+        private EntityRef<Community> _Community;
+
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
@@ -23,6 +26,9 @@ namespace ralmeVio.Data.Entities
         public string SchoolName { get; set; }
 
         [Column]
-        public string DistrictNumber { get; set; }
+        public int? DistrictNumber { get; set; }
+
+        [Association(Storage = "_Community", ThisKey = "CommunityId", OtherKey = "Id", IsForeignKey = true)]
+        public Community Community { get { return _Community.Entity; } set { _Community.Entity = value; if (value != null) CommunityId = value.Id; } }
     }
 }

@@ -25,7 +25,16 @@ namespace ralmeVio.Data.Entities
 
         public static EnhancedListing GetEnhancedListingBySiteId(Listing listing, int siteId)
         {
-            return Factory<calviNoDataContext>.GetTable<EnhancedListing>().FirstOrDefault(e => e.ListingId == listing.Id && e.SiteId == siteId);
+            var enhanced = Factory<calviNoDataContext>.GetTable<EnhancedListing>().FirstOrDefault(e => e.ListingId == listing.Id && e.SiteId == siteId);
+            if (enhanced == null && listing.Id == 0)
+                enhanced = listing.EnhancedListings.FirstOrDefault(e => e.SiteId == siteId);
+            if (enhanced == null)
+            {
+                // A listing's first enhanced data for the site: stored with the listing when it is saved.
+                enhanced = new EnhancedListing { ListingId = listing.Id, SiteId = siteId };
+                listing.EnhancedListings.Add(enhanced);
+            }
+            return enhanced;
         }
     }
 }

@@ -33,7 +33,7 @@ namespace ralmeVio.Data.Entities
         public Listing Listing
         {
             get { return _Listing.Entity; }
-            set { _Listing.Entity = value; if (value != null) ListingId = value.Id; }
+            set { _Listing.Entity = value; if (value != null) { ListingId = value.Id; if (!value.Incomes.Contains(this)) value.Incomes.Add(this); } }
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace ralmeVio.Data.Entities
         /// </summary>
         public static Income GetIncomeByIncomeOrder(Listing listing, int incomeOrder)
         {
-            return listing.Incomes.FirstOrDefault(i => i.IncomeOrder == incomeOrder);
+            return listing.Incomes.FirstOrDefault(i => i.IncomeOrder == incomeOrder) ?? new Income { IncomeOrder = incomeOrder };
         }
     }
 }

@@ -26,6 +26,14 @@ namespace ralmeVio.Data.Entities
         private EntitySet<ListingRemark> _ListingRemarks = new EntitySet<ListingRemark>();
         private EntitySet<ListingEvent> _ListingEvents = new EntitySet<ListingEvent>();
         private EntitySet<Income> _Incomes = new EntitySet<Income>();
+        private EntityRef<Business> _Business;
+        private EntityRef<Approval> _Approval;
+        private EntityRef<ContractInformation> _ContractInformation;
+        private EntityRef<MortgageInformation> _MortgageInformation;
+        private EntityRef<Remark> _Remark;
+        private EntityRef<Office> _Office;
+        private EntitySet<Participant> _ListingParticipants = new EntitySet<Participant>();
+        private EntitySet<EnhancedListing> _EnhancedListings = new EntitySet<EnhancedListing>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -158,6 +166,64 @@ namespace ralmeVio.Data.Entities
             get { return _Incomes; }
             set { _Incomes.Assign(value); }
         }
+
+        // What the listing editor reads and writes.
+        [Column] public int? BusinessId { get; set; }
+        [Column] public int? ApprovalId { get; set; }
+        [Column] public int? ContractInformationId { get; set; }
+        [Column] public int? MortgageInformationId { get; set; }
+        [Column] public int? RemarkId { get; set; }
+        [Column] public ListingStatus? SubStatus { get; set; }
+        [Column] public bool? AlsoForRent { get; set; }
+        [Column] public bool? HideFromZillow { get; set; }
+        [Column] public bool? ShowPriceOnline { get; set; }
+        [Column] public bool? Supersedes { get; set; }
+        [Column] public string SupersedesMLnr { get; set; }
+        [Column] public string CashDown { get; set; }
+        [Column] public string Excluded { get; set; }
+        [Column] public string Exclusions { get; set; }
+        [Column] public string Foreclosure { get; set; }
+        [Column] public DateTime? ForeclosureChangedDateTime { get; set; }
+        [Column] public string PrivateAddress { get; set; }
+        [Column] public string RentalType { get; set; }
+        [Column] public string SaleOrRent { get; set; }
+        [Column] public string ShowingAccessLockbox { get; set; }
+        [Column] public int? RentPerSqFt { get; set; }
+        [Column] public decimal? DaysOnMarket { get; set; }
+        [Column] public decimal? ContractInformationAdditionalTaxes { get; set; }
+        [Column] public decimal? ListRentIncome { get; set; }
+        [Column] public decimal? ListingPriceRentalPrice { get; set; }
+        [Column] public decimal? ListingPricingClosePrice { get; set; }
+        [Column] public decimal? ListingPricingListPricePerUnit { get; set; }
+        [Column] public DateTime? ListingDatesCloseDateTime { get; set; }
+        [Column] public DateTime? ListingDatesStatusChangeDateTime { get; set; }
+
+        [Association(Storage = "_Business", ThisKey = "BusinessId", OtherKey = "Id", IsForeignKey = true)]
+        public Business Business { get { return _Business.Entity; } set { _Business.Entity = value; BusinessId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_Approval", ThisKey = "ApprovalId", OtherKey = "Id", IsForeignKey = true)]
+        public Approval Approval { get { return _Approval.Entity; } set { _Approval.Entity = value; ApprovalId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_ContractInformation", ThisKey = "ContractInformationId", OtherKey = "Id", IsForeignKey = true)]
+        public ContractInformation ContractInformation { get { return _ContractInformation.Entity; } set { _ContractInformation.Entity = value; ContractInformationId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_MortgageInformation", ThisKey = "MortgageInformationId", OtherKey = "Id", IsForeignKey = true)]
+        public MortgageInformation MortgageInformation { get { return _MortgageInformation.Entity; } set { _MortgageInformation.Entity = value; MortgageInformationId = value == null ? (int?)null : value.Id; } }
+
+        /// <summary>
+        /// The showing instructions.
+        /// </summary>
+        [Association(Storage = "_Remark", ThisKey = "RemarkId", OtherKey = "Id", IsForeignKey = true)]
+        public Remark Remark { get { return _Remark.Entity; } set { _Remark.Entity = value; RemarkId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_Office", ThisKey = "ListingOfficeId", OtherKey = "Id", IsForeignKey = true)]
+        public Office Office { get { return _Office.Entity; } set { _Office.Entity = value; ListingOfficeId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_ListingParticipants", ThisKey = "Id", OtherKey = "ListingId")]
+        public EntitySet<Participant> ListingParticipants { get { return _ListingParticipants; } set { _ListingParticipants.Assign(value); } }
+
+        [Association(Storage = "_EnhancedListings", ThisKey = "Id", OtherKey = "ListingId")]
+        public EntitySet<EnhancedListing> EnhancedListings { get { return _EnhancedListings; } set { _EnhancedListings.Assign(value); } }
 
         #region Values the lists and the criteria read
 
@@ -727,6 +793,50 @@ namespace ralmeVio.Data.Entities
                 Url = l.DetailsUrl(url, "property"),
                 Office = siteName(siteId)
             }).ToList();
+        }
+
+        #endregion
+
+        #region Listing editor
+
+        /// <summary>
+        /// The stored listing, or a new one (Id 0) that nothing stores unless it is inserted.
+        /// </summary>
+        public static Listing GetByListingIdNotForPersistence(int id)
+        {
+            return Factory<calviNoDataContext>.GetEntityOrNewNotForPersistence<Listing, int>(id);
+        }
+
+        /// <summary>
+        /// Stores a new listing of the site with all it reaches (property, building, rooms, remarks, ...).
+        /// </summary>
+        public static void Insert(Listing listing, int siteId)
+        {
+            if (!listing.SiteId.HasValue)
+                listing.SiteId = siteId;
+            listing.Save(siteId);
+        }
+
+        /// <summary>
+        /// Stores the listing's changes, stamping the time it was last modified.
+        /// </summary>
+        public void Save(int siteId)
+        {
+            ListingLastModifiedDate = DateTime.Now;
+            Save();
+        }
+
+        /// <summary>
+        /// The participant in that role, or a new empty one (Id 0) when there is none.
+        /// </summary>
+        public Participant GetParticipantByRole(ParticipantRole role)
+        {
+            return ListingParticipants.FirstOrDefault(p => p.ParticipantRole == role) ?? new Participant { ParticipantRole = role };
+        }
+
+        public EnhancedListing GetEnhancedListing(int siteId)
+        {
+            return EnhancedListing.GetEnhancedListingBySiteId(this, siteId);
         }
 
         #endregion

@@ -33,7 +33,7 @@ namespace ralmeVio.Data.Entities
         public Listing Listing
         {
             get { return _Listing.Entity; }
-            set { _Listing.Entity = value; if (value != null) ListingId = value.Id; }
+            set { _Listing.Entity = value; if (value != null) { ListingId = value.Id; if (!value.ListingRemarks.Contains(this)) value.ListingRemarks.Add(this); } }
         }
 
         [Association(Storage = "_Remark", ThisKey = "RemarkId", OtherKey = "Id", IsForeignKey = true)]

@@ -22,6 +22,8 @@ namespace ralmeVio.Data.Entities
         [Column]
         public string OfficeName { get; set; }
 
+        [Column] public int? NRDSMLSId { get; set; }
+
         [Column]
         public string BranchMLSCode { get; set; }
 

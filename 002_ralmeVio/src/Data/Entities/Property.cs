@@ -15,6 +15,11 @@ namespace ralmeVio.Data.Entities
         private EntityRef<PropertySubType> _PropertySubType;
         private EntityRef<Community> _Community;
         private EntityRef<Address> _Address;
+        private EntityRef<Building> _Building;
+        private EntityRef<Lot> _Lot;
+        private EntityRef<AreaTotal> _AreaTotal;
+        private EntityRef<ContactablePerson> _Owner;
+        private EntityRef<ContactablePerson> _Occupant;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -76,6 +81,44 @@ namespace ralmeVio.Data.Entities
             get { return _Community.Entity; }
             set { _Community.Entity = value; CommunityId = value == null ? (int?)null : value.Id; }
         }
+
+        // What the listing editor reads and writes.
+        [Column] public int? BuildingId { get; set; }
+        [Column] public int? LotId { get; set; }
+        [Column] public int? AreaTotalId { get; set; }
+        [Column] public int? OwnerId { get; set; }
+        [Column] public int? OccupantId { get; set; }
+        [Column] public int? NumberOfFamilies { get; set; }
+        [Column] public int? NumberOfUnits { get; set; }
+        [Column] public int? GeographicDataExposure { get; set; }
+        [Column] public decimal? PriceAnnualTax { get; set; }
+        [Column] public bool? AreAnimalsPermitted { get; set; }
+        [Column] public string AnimalPolicyPermittedTypes { get; set; }
+        [Column] public string DetachedAttached { get; set; }
+        [Column] public string TypeOwnership { get; set; }
+        [Column] public string ModelName { get; set; }
+        [Column] public string TypeSale { get; set; }
+        [Column] public string PresentUse { get; set; }
+        [Column] public string PropertyTypeOther { get; set; }
+        [Column] public string Occupancy { get; set; }
+        [Column] public string SubwayStations { get; set; }
+        [Column] public string SubwayLines { get; set; }
+        [Column] public string BusStops { get; set; }
+
+        [Association(Storage = "_Building", ThisKey = "BuildingId", OtherKey = "Id", IsForeignKey = true)]
+        public Building Building { get { return _Building.Entity; } set { _Building.Entity = value; BuildingId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_Lot", ThisKey = "LotId", OtherKey = "Id", IsForeignKey = true)]
+        public Lot Lot { get { return _Lot.Entity; } set { _Lot.Entity = value; LotId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_AreaTotal", ThisKey = "AreaTotalId", OtherKey = "Id", IsForeignKey = true)]
+        public AreaTotal AreaTotal { get { return _AreaTotal.Entity; } set { _AreaTotal.Entity = value; AreaTotalId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_Owner", ThisKey = "OwnerId", OtherKey = "Id", IsForeignKey = true)]
+        public ContactablePerson Owner { get { return _Owner.Entity; } set { _Owner.Entity = value; OwnerId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_Occupant", ThisKey = "OccupantId", OtherKey = "Id", IsForeignKey = true)]
+        public ContactablePerson Occupant { get { return _Occupant.Entity; } set { _Occupant.Entity = value; OccupantId = value == null ? (int?)null : value.Id; } }
 
         /// <summary>
         /// The property's style (an Aux row).

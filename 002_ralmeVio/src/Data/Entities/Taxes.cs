@@ -14,18 +14,18 @@ namespace ralmeVio.Data.Entities
         public int Id { get; set; }
 
         [Column] public decimal? CommonCharges { get; set; }
-        [Column] public decimal? Electric { get; set; }
+        [Column] public string Electric { get; set; }
         [Column] public decimal? Fuel { get; set; }
-        [Column] public decimal? Heating { get; set; }
-        [Column] public decimal? Insurance { get; set; }
+        [Column] public string Heating { get; set; }
+        [Column] public string Insurance { get; set; }
         [Column] public decimal? Maintenance { get; set; }
-        [Column] public decimal? ManagementTax { get; set; }
+        [Column] public string ManagementTax { get; set; }
         [Column] public decimal? Miscellaneous { get; set; }
         [Column] public decimal? ParkingCharges { get; set; }
         [Column] public decimal? Payroll { get; set; }
         [Column] public decimal? Rent { get; set; }
-        [Column] public decimal? Reserve { get; set; }
-        [Column] public decimal? Sewer { get; set; }
+        [Column] public string Reserve { get; set; }
+        [Column] public string Sewer { get; set; }
         [Column] public decimal? TotalExpenses { get; set; }
     }
 }

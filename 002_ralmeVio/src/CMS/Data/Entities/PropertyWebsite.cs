@@ -33,6 +33,23 @@ namespace ralmeVio.CMS.Data.Entities
         [Column]
         public string Theme { get; set; }
 
+        [Column] public string MetaTitle { get; set; }
+        [Column] public string MetaDescription { get; set; }
+        [Column] public string MetaKeywords { get; set; }
+
+        public static PropertyWebsite Get(int id)
+        {
+            return Factory<DataCMSDataContext>.GetEntity<PropertyWebsite, int>(id);
+        }
+
+        /// <summary>
+        /// The website of the listing on the site.
+        /// </summary>
+        public static PropertyWebsite Get(int listingId, int siteId)
+        {
+            return Factory<DataCMSDataContext>.GetTable<PropertyWebsite>().FirstOrDefault(w => w.ListingId == listingId && w.SiteId == siteId);
+        }
+
         [Column]
         public int? TemplateId { get; set; }
 

@@ -1,0 +1,6 @@
+namespace ralmeVio.Web
+{
+    public static class Maps
+    {
+    }
+}
