@@ -171,7 +171,7 @@ namespace ralmeVio.Administration
             if ( !String.IsNullOrEmpty( addedTowns ) )
                addedTowns = addedTowns.Substring( 0, addedTowns.Length - 2 );
 
-            CMS.Data.Entities.Site s = Site.GetSiteById( SiteId );
+            CMS.Data.Entities.Site s = CMS.Data.Entities.Site.GetSiteById( SiteId );
             String fromEmail = CurrentUser.CurrentUser.Email;
             String toEmail = System.Configuration.ConfigurationManager.AppSettings["GlobalEmailBcc"];
             String subject = s.Name + " - Administration - Edit Listing: Add New Town";
@@ -201,7 +201,7 @@ namespace ralmeVio.Administration
 
          if ( tbRequestNewTown_TownName != null && popupExtender != null && ddlRegion != null && upPopupNewTowns != null )
          {
-            CMS.Data.Entities.Site s = Site.GetSiteById( SiteId );
+            CMS.Data.Entities.Site s = CMS.Data.Entities.Site.GetSiteById( SiteId );
             String fromEmail = CurrentUser.CurrentUser.Email;
             String toEmail = System.Configuration.ConfigurationManager.AppSettings["GlobalEmailBcc"];
             String subject = s.Name + " - Administration - Edit Listing: Request New Town";

@@ -501,8 +501,8 @@ namespace ralmeVio.Administration
             TotalItems = dataSource.TotalItems;
             // The export links are shown only when the setting is exactly "On", with matching
             // case.
-            ShowHide("lnkExportListings", this, Setting.SiteSettings(SiteId).Key("AllowExportListingsToExcel") == "On");
-            ShowHide("lnkExportListingsPDF", this, Setting.SiteSettings(SiteId).Key("AllowExportListingsToPDF") == "On");
+            Extensions.ShowHide("lnkExportListings", this, Setting.SiteSettings(SiteId).Key("AllowExportListingsToExcel") == "On");
+            Extensions.ShowHide("lnkExportListingsPDF", this, Setting.SiteSettings(SiteId).Key("AllowExportListingsToPDF") == "On");
             // Bug #8193
             HideSaveSearchButtonForFeaturedView();
             // The panel is refreshed explicitly so that partial postbacks show the new results.

@@ -6,6 +6,7 @@ using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ralmeVio.Web;
+using ralmeVio.CMS;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
 using ralmeVio.Components;

@@ -800,16 +800,16 @@ namespace ralmeVio.Administration
                         case "Delete":
                             int success = DeleteListing(int.Parse(e.CommandArgument.ToString()), SiteId);
                             if (success == 1)
-                                ScriptManager.RegisterStartupScript(Page, typeof(Page), "DeleteOK", "alert('Listing removed succesfully!')", true);
+                                ScriptManager.RegisterStartupScript(Page, typeof(System.Web.UI.Page), "DeleteOK", "alert('Listing removed succesfully!')", true);
                             else
-                                ScriptManager.RegisterStartupScript(Page, typeof(Page), "DeleteBAD", "alert('Listing not removed!')", true);
+                                ScriptManager.RegisterStartupScript(Page, typeof(System.Web.UI.Page), "DeleteBAD", "alert('Listing not removed!')", true);
                             break;
                         case "WithdrawListing":
                             bool oksuccess = WithdrawListing(int.Parse(e.CommandArgument.ToString()), SiteId);
                             if (oksuccess)
-                                ScriptManager.RegisterStartupScript(Page, typeof(Page), "ChangedOK", "alert('Listing Status Changed succesfully.')", true);
+                                ScriptManager.RegisterStartupScript(Page, typeof(System.Web.UI.Page), "ChangedOK", "alert('Listing Status Changed succesfully.')", true);
                             else
-                                ScriptManager.RegisterStartupScript(Page, typeof(Page), "ChangedBAD", "alert('Listing Status NOT Changed!')", true);
+                                ScriptManager.RegisterStartupScript(Page, typeof(System.Web.UI.Page), "ChangedBAD", "alert('Listing Status NOT Changed!')", true);
                             break;
                         case "Facebook":
                             // Opens the key popup only when no key is configured. With a key set,
@@ -1183,7 +1183,7 @@ namespace ralmeVio.Administration
 
                 BindData(QuickSearchCriteria);
 
-                ScriptManager.RegisterStartupScript(Page, typeof(Page), "DeleteOK", "alert('Bulk delete operation was successful!')", true);
+                ScriptManager.RegisterStartupScript(Page, typeof(System.Web.UI.Page), "DeleteOK", "alert('Bulk delete operation was successful!')", true);
 
                 //UPDATE PANEL
                 UpdatePanel up = Web.Helper.FindControlRecursive(Page, "up1") as UpdatePanel;
@@ -1193,7 +1193,7 @@ namespace ralmeVio.Administration
             catch (Exception ex)
             {
                 ObjectDumper.Error("Bulk Delete Listings error: ", ex);
-                ScriptManager.RegisterStartupScript(Page, typeof(Page), "DeleteBAD", "alert('Bulk delete operation did not complete successfully!')", true);
+                ScriptManager.RegisterStartupScript(Page, typeof(System.Web.UI.Page), "DeleteBAD", "alert('Bulk delete operation did not complete successfully!')", true);
             }
 
         }
@@ -1215,7 +1215,7 @@ namespace ralmeVio.Administration
 
                         string url = string.Empty;
                         
-                        var currentSite = Site.GetSiteById(SiteId);
+                        var currentSite = CMS.Data.Entities.Site.GetSiteById(SiteId);
                         url = currentSite.HomeUrl;
 
                         // Ids that do not parse, or listings that are not found, throw here. Items

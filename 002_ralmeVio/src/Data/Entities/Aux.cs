@@ -180,6 +180,27 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
+        /// The towns of the region (county) that other sites have and the site has not yet, by name.
+        /// </summary>
+        public static List<string> ListEligibleCityNames(string regionName, int siteId)
+        {
+            var regionIds = Rows<County>().Where(c => string.Equals(c.Name, regionName, StringComparison.OrdinalIgnoreCase)).Select(c => c.Id).ToList();
+            var towns = Rows<City>().Where(c => c.ParentId.HasValue && regionIds.Contains(c.ParentId.Value)).ToList();
+            var own = ForSite(towns, siteId).Select(c => c.Name).ToList();
+            return towns.Select(c => c.Name).Where(n => !own.Contains(n, StringComparer.OrdinalIgnoreCase))
+                .Distinct(StringComparer.OrdinalIgnoreCase).OrderBy(n => n).ToList();
+        }
+
+        /// <summary>
+        /// Adds a town of the region (county) to the site.
+        /// </summary>
+        public static void InsertCityForSite(string cityName, string regionName, int siteId)
+        {
+            var region = GetEntityByName<County>(regionName, siteId);
+            SaveOrUpdateEntity(new City { Name = cityName, ParentId = region == null ? (int?)null : region.Id, SiteId = siteId });
+        }
+
+        /// <summary>
         /// The text a town (or other value) has in a friendly URL: lower case, spaces as dashes.
         /// </summary>
         static string SeoText(string name)

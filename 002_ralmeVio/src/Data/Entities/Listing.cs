@@ -839,6 +839,94 @@ namespace ralmeVio.Data.Entities
             return EnhancedListing.GetEnhancedListingBySiteId(this, siteId);
         }
 
+        /// <summary>
+        /// A page of the print-flyer list: the search of the public lists, with the agent's or the website's
+        /// first listings first and the address shown as the site's settings say.
+        /// </summary>
+        public static CustomDataSource AdministrationFlyerListDetails(List<Criteria> searchCriteria, string defaultExpression, List<OrderByStruct> orderBy,
+            int pageIndex, int pageSize, int siteId, string firstListingsExpression, string brsListingsExpression, bool showAddressForListings,
+            bool showAddressForBRSListings, string openHouseExpression, string customOrderString, int customAgentPoc, int? parentSiteId)
+        {
+            return ListSearchResults(searchCriteria, defaultExpression, orderBy, pageIndex, pageSize, siteId, firstListingsExpression, null,
+                showAddressForListings, showAddressForBRSListings, brsListingsExpression, customOrderString, parentSiteId);
+        }
+
+        /// <summary>
+        /// The listing's MLS number (its name), or its id when it has none.
+        /// </summary>
+        public static string FindListingName(int listingId)
+        {
+            var listing = GetByListingId(listingId);
+            if (listing == null)
+                return null;
+            return string.IsNullOrEmpty(listing.ListingName) || listing.ListingName == "0" ? listing.Id.ToString() : listing.ListingName;
+        }
+
+        /// <summary>
+        /// Whether the listing meets the edit rule of the site and the user (a criteria text).
+        /// </summary>
+        public static bool CanEditListing(int listingId, string canEditCondition, int siteId)
+        {
+            var listing = GetByListingId(listingId);
+            return listing != null && ListingExtenssions.EvaluateListing<Listing>(canEditCondition, listing, false, siteId);
+        }
+
+        /// <summary>
+        /// Gives a listing of the site a new status; false when there is no such listing.
+        /// </summary>
+        public static bool ChangeStatus(int siteId, int listingId, ListingStatus status)
+        {
+            var listing = GetByListingId(listingId);
+            if (listing == null || (listing.SiteId.HasValue && listing.SiteId != siteId))
+                return false;
+            if (listing.Status != status)
+                listing.ListingDatesStatusChangeDateTime = DateTime.Now;
+            listing.Status = status;
+            listing.Save(siteId);
+            return true;
+        }
+
+        /// <summary>
+        /// Deletes a listing; 1 when it was deleted, 0 when there was none.
+        /// </summary>
+        public static int DeleteListing(int listingId)
+        {
+            var listing = GetByListingId(listingId);
+            if (listing == null)
+                return 0;
+            listing.Delete();
+            return 1;
+        }
+
+        /// <summary>
+        /// Removes a picture (the listing medium and its medium) from the listing; false when the listing has
+        /// no such medium.
+        /// </summary>
+        public bool RemovePicture(long listingMediaId)
+        {
+            var listingMedia = ListingMedias.FirstOrDefault(lm => lm.Id == listingMediaId);
+            if (listingMedia == null)
+                return false;
+            ListingMedias.Remove(listingMedia);
+            Factory<calviNoDataContext>.Remove(listingMedia);
+            Factory<calviNoDataContext>.Remove(listingMedia.Media);
+            Factory<calviNoDataContext>.SubmitChanges();
+            return true;
+        }
+
+        /// <summary>
+        /// Shows a picture of the listing online or hides it; false when the listing has no such medium.
+        /// </summary>
+        public bool ChangePictureVisibilty(long listingMediaId, bool showOnline)
+        {
+            var listingMedia = ListingMedias.FirstOrDefault(lm => lm.Id == listingMediaId);
+            if (listingMedia == null)
+                return false;
+            listingMedia.ShowOnline = showOnline;
+            Factory<calviNoDataContext>.SubmitChanges();
+            return true;
+        }
+
         #endregion
     }
 }

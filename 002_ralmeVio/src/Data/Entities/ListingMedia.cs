@@ -26,16 +26,16 @@ namespace ralmeVio.Data.Entities
         public int MediaId { get; set; }
 
         [Column]
-        public int ListingMediaOrder { get; set; }
+        public int? ListingMediaOrder { get; set; }
 
         [Column]
-        public bool? ShowOnline { get; set; }
+        public bool ShowOnline { get; set; }
 
         [Association(Storage = "_Listing", ThisKey = "ListingId", OtherKey = "Id", IsForeignKey = true)]
         public Listing Listing
         {
             get { return _Listing.Entity; }
-            set { _Listing.Entity = value; if (value != null) ListingId = value.Id; }
+            set { _Listing.Entity = value; if (value != null) { ListingId = value.Id; if (!value.ListingMedias.Contains(this)) value.ListingMedias.Add(this); } }
         }
 
         [Association(Storage = "_Media", ThisKey = "MediaId", OtherKey = "Id", IsForeignKey = true)]
@@ -59,6 +59,44 @@ namespace ralmeVio.Data.Entities
         public static List<ListingMedia> GetListingMediaList(int listingId, MediaType mediaType)
         {
             return GetListingMediaList(listingId).Where(lm => lm.Media.MediaType == mediaType).ToList();
+        }
+
+        public static ListingMedia GetListingMediaByMediaID(long id)
+        {
+            return Factory<calviNoDataContext>.GetTable<ListingMedia>().FirstOrDefault(lm => lm.Id == id);
+        }
+
+        /// <summary>
+        /// The listing medium, read as it is stored (the flag asks for a copy the caller does not track;
+        /// the store's session gives the tracked one either way).
+        /// </summary>
+        public static ListingMedia GetListingMediaByMediaID(long id, bool tracked)
+        {
+            return GetListingMediaByMediaID(id);
+        }
+
+        /// <summary>
+        /// Stores a new caption of the listing medium's picture.
+        /// </summary>
+        public static void UpdateDescription(string description, long id)
+        {
+            var listingMedia = GetListingMediaByMediaID(id);
+            if (listingMedia == null || listingMedia.Media == null)
+                return;
+            listingMedia.Media.MediaDescription = description;
+            Factory<calviNoDataContext>.SubmitChanges();
+        }
+
+        /// <summary>
+        /// Stores a new place of the listing medium in the listing's order.
+        /// </summary>
+        public static void UpdateWeight(int weight, long id)
+        {
+            var listingMedia = GetListingMediaByMediaID(id);
+            if (listingMedia == null)
+                return;
+            listingMedia.ListingMediaOrder = weight;
+            Factory<calviNoDataContext>.SubmitChanges();
         }
     }
 }

@@ -84,7 +84,7 @@ namespace ralmeVio.Data.Entities
             get
             {
                 return string.Join("###", Listing.Pictures.Select(m => string.Format("{0}+++{1}+++{2}+++{3}",
-                    Utils.MediaImageUrl(m.Id), m.MediaDescription, (int)Listing.Status, m.IsMainPicture ? "1" : "0")).ToArray());
+                    Utils.MediaImageUrl(m.Id), m.MediaDescription, (int)Listing.Status, m.IsMainPicture == true ? "1" : "0")).ToArray());
             }
         }
 

@@ -31,7 +31,7 @@ namespace ralmeVio.Data.Entities
         public string MediaDescription { get; set; }
 
         [Column]
-        public bool IsMainPicture { get; set; }
+        public bool? IsMainPicture { get; set; }
 
         [Column]
         public int? ResourceId { get; set; }

@@ -47,6 +47,14 @@ namespace ralmeVio.CMS.Data.Entities
         }
 
         /// <summary>
+        /// The value of one setting of the site, or null when it has none.
+        /// </summary>
+        public static string SiteSettings(int siteId, string key)
+        {
+            return SiteSettings(siteId).Key(key);
+        }
+
+        /// <summary>
         /// The site's settings as key and value.
         /// </summary>
         public static List<SettingModel> GetSiteSettings(int siteId)

@@ -34,6 +34,8 @@ namespace ralmeVio.CMS.Data.Entities
         [Column]
         public bool IsEnabled { get; set; }
 
+        [Column] public bool EnableAdvertising { get; set; }
+
         [Column]
         public bool IsSuspended { get; set; }
 

@@ -32,6 +32,8 @@ namespace ralmeVio.CMS.Data.Entities
         [Column]
         public string DefaultPage { get; set; }
 
+        [Column] public string FacebookKey { get; set; }
+
         /// <summary>
         /// Query text ("&amp;Key=Value...") FromSeoUrl appends to every address of this alias.
         /// </summary>
