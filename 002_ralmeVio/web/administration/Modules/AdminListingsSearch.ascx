@@ -1,0 +1,42 @@
+<%@ Control Language="C#" AutoEventWireup="true" Inherits="ralmeVio.Administration.AdminListingsSearchBase" %>
+<div class="admin-listings-search">
+  <div>
+    <asp:LinkButton ID="lnkTabMyListings" runat="server" Text="MyListings" CommandArgument="MyListings" OnCommand="ChangeTab" />
+    <asp:LinkButton ID="lnkTabOfficeListings" runat="server" Text="OfficeListings" CommandArgument="OfficeListings" OnCommand="ChangeTab" />
+    <asp:LinkButton ID="lnkTabMLSSearch" runat="server" Text="MLSSearch" CommandArgument="MLSSearch" OnCommand="ChangeTab" />
+    <asp:LinkButton ID="lnkTabSearchById" runat="server" Text="SearchById" CommandArgument="SearchById" OnCommand="ChangeTab" />
+  </div>
+  <div id="divSearchComplete" runat="server">
+    <div>Counties <asp:DropDownList ID="ddlCounties" runat="server" AutoPostBack="true" OnSelectedIndexChanged="dlCounties_SelectedIndexChanged" /></div>
+    <div>Towns <asp:ListBox ID="ddlTowns" runat="server" SelectionMode="Multiple" /></div>
+    <div>Zip <asp:TextBox ID="txtZip" runat="server" /></div>
+    <div>PropertyTypes <asp:DropDownList ID="ddlPropertyTypes" runat="server" /></div>
+    <div>Agents <asp:DropDownList ID="ddlAgents" runat="server" /></div>
+    <div>Prices <asp:DropDownList ID="ddlPrices" runat="server" /></div>
+    <div>SortBy <asp:DropDownList ID="ddlSortBy" runat="server" /> <asp:DropDownList ID="ddlSortDirection" runat="server" /></div>
+    <asp:Button ID="SearchButton" runat="server" Text="Search" OnClick="SearchButton_Click" />
+  </div>
+  <div id="divSearchById" runat="server">
+    <asp:TextBox ID="txtMLS1" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS2" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS3" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS4" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS5" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS6" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS7" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS8" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS9" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS10" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS11" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS12" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS13" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS14" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS15" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS16" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS17" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS18" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS19" runat="server" Columns="10" />
+    <asp:TextBox ID="txtMLS20" runat="server" Columns="10" />
+    <asp:Button ID="lnkSearchMLS" runat="server" Text="SearchMLS" OnClick="lnkSearchMLS_Click" />
+  </div>
+</div>
