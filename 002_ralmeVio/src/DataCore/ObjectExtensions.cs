@@ -10,9 +10,10 @@ namespace ralmeVio.DataCore
     public static class ObjectExtensions
     {
         /// <summary>
-        /// The items of a sequence; a single value as a sequence of one, null as an empty one.
+        /// The items of a sequence (read late-bound, as the useful links read their categories' ids); a single
+        /// value as a sequence of one, null as an empty one.
         /// </summary>
-        public static IEnumerable<object> AsIEnumerable(this object value)
+        public static IEnumerable<dynamic> AsIEnumerable(this object value)
         {
             if (value == null)
                 return Enumerable.Empty<object>();
