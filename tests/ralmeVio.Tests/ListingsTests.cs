@@ -98,6 +98,17 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void UsefulLinksListTheCategoriesOfASiteAndTheirItemsByWeight()
+        {
+            var categories = Category.GetCategories(1, 1001, string.Empty, 0, int.MaxValue);
+            Assert.Equal(new[] { "Town Services", "Moving and Mortgages" }, categories.AsIEnumerable().Select(c => (string)c.Name));
+            var items = Category.GetCategoriesByID(1002).Items.Where(i => i.SiteID.Equals(1)).AsQueryable()
+                .AddOrder(new List<OrderByStruct> { new OrderByStruct("Weight", OrderDirection.Ascending) }).AddCriteriaTree(null, true).ToList();
+            Assert.Equal(new[] { "Beverly Public Library", "Salem City Hall" }, items.Select(i => i.Name));
+            Assert.Empty(Category.GetCategoriesByID(1002).Items.AsQueryable().AddCriteriaTree("(Name@Like@Mortgage)", true));
+        }
+
+        [Fact]
         public void KeywordTextIsTakenForAZipAnMlsNumberATownOrAStreet()
         {
             Assert.Equal(ralmeVio.Data.Entities.SearchType.Zip, Listing.GetKeywordSearchType("01970", 1));
