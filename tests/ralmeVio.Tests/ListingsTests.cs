@@ -40,6 +40,7 @@ namespace ralmeVio.Tests
         {
             var criteria = Criteria.DecodeCriteria("AuxCity=Salem,Beverly&ListingPricingListPrice=400000-900000", null);
             var orderBy = OrderByStruct.DecodeOrderBy("orderby=ListingPricingListPrice_DESC");
+            orderBy.Insert(0, new OrderByStruct("Id", OrderDirection.DESC));
             var first = Listing.ListSearchResults(criteria, "(Status@Equal@Active)", orderBy, 0, 2, 1, null, "", false, false, "", "", null);
             Assert.Equal(3, first.TotalItems);
             Assert.Equal(new object[] { "L1008", "710001" }, first.Cast<object>().Select(r => Utils.GetValue(r, "ListingName")));

@@ -526,13 +526,14 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
-        /// A page's own order ("Field_DESC,...") before the asked one.
+        /// A page's own order ("Field_DESC,...") before the asked one; the listing id only breaks ties, wherever
+        /// the list puts it.
         /// </summary>
         static List<OrderByStruct> Orderings(string customOrderString, List<OrderByStruct> orderBy)
         {
             var orderings = string.IsNullOrEmpty(customOrderString) ? new List<OrderByStruct>() : OrderByStruct.DecodeOrderBy(customOrderString);
             orderings.AddRange(orderBy ?? new List<OrderByStruct>());
-            return orderings;
+            return orderings.Where(o => o.FieldName != "Id").Concat(orderings.Where(o => o.FieldName == "Id")).ToList();
         }
 
         /// <summary>
