@@ -1,0 +1,10 @@
+<%@ Control Language="C#" Inherits="ralmeVio.Web.syriVoGuideUsefulLinksBase" %>
+<%@ Register TagPrefix="dc" Namespace="ralmeVio.DataCore" Assembly="ralmeVio" %>
+<asp:Repeater ID="rptCategories" runat="server" OnItemDataBound="rptCategories_ItemDataBound">
+    <ItemTemplate>
+        <h3><%# Eval("Name") %></h3>
+        <dc:MultiTemplateRepeater ID="rptItems" runat="server" AllowPaging="false">
+            <ItemTemplate><div class="link-item"><a href="<%# Eval("Link") %>"><%# Eval("Name") %></a></div></ItemTemplate>
+        </dc:MultiTemplateRepeater>
+    </ItemTemplate>
+</asp:Repeater>
