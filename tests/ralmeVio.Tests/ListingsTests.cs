@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
@@ -137,11 +138,14 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void AFeedListsTheMatchingListingsWithTheirPictures()
+        public void ASitesFeedIsBuiltFromItsActiveListingsAndKept()
         {
-            var items = Listing.ZillowFeed("((Status@Equal@Active)And(WithPhotos@Equal@True))", 1, s => s, id => "http://site.example", s => s, true, false);
-            Assert.Equal(new[] { "L1008", "710001", "710002", "710003", "710007" }, items.Select(i => i.Element("ListingDetails").Element("MlsId").Value));
-            Assert.Equal(3, items[1].Element("Pictures").Elements().Count());
+            string zillow = ralmeVio.Web.ListingFeeds.FeedContent(1, FeedType.Zillow);
+            Assert.Contains("<MlsId>710001</MlsId>", zillow);
+            Assert.DoesNotContain("<MlsId>710005</MlsId>", zillow);
+            Assert.Equal(3, XElement.Parse(zillow).Elements("Listing").Single(l => l.Descendants("MlsId").First().Value == "710001").Element("Pictures").Elements().Count());
+            TestStore.CloseSessions();
+            Assert.Equal(zillow, Feed.GetFeedBySiteIdFeedType(1, FeedType.ZillowFeed).FeedContent);
         }
     }
 }

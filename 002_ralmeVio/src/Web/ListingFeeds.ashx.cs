@@ -73,7 +73,7 @@ namespace ralmeVio.Web
 					Section section = p.PageSections.FirstOrDefault();
 					if (section != null)
 					{
-						Setting setting = Setting.SectionSettings(section.Id);
+						var setting = Setting.SectionSettings(section.Id);
 						// WebsiteListings holds the id of a saved SearchExpression; when set and
 						// found, that expression fully replaces the default criteria, including
 						// the Active status filter. A non-numeric value makes int.Parse throw,
@@ -286,7 +286,7 @@ namespace ralmeVio.Web
 					Section section = p.PageSections.FirstOrDefault();
 					if (section != null)
 					{
-						Setting setting = Setting.SectionSettings(section.Id);
+						var setting = Setting.SectionSettings(section.Id);
 						string listings = setting.Key("WebsiteListings");
 						if (!string.IsNullOrEmpty(listings))
 						{
@@ -323,7 +323,7 @@ namespace ralmeVio.Web
 					Section section = p.PageSections.FirstOrDefault();
 					if (section != null)
 					{
-						Setting setting = Setting.SectionSettings(section.Id);
+						var setting = Setting.SectionSettings(section.Id);
 						string listings = setting.Key("WebsiteListings");
 						if (!string.IsNullOrEmpty(listings))
 						{
@@ -360,7 +360,7 @@ namespace ralmeVio.Web
 					Section section = p.PageSections.FirstOrDefault();
 					if (section != null)
 					{
-						Setting setting = Setting.SectionSettings(section.Id);
+						var setting = Setting.SectionSettings(section.Id);
 						string listings = setting.Key("WebsiteListings");
 						if (!string.IsNullOrEmpty(listings))
 						{
