@@ -180,7 +180,7 @@ namespace ralmeVio.Tests
             return site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&CurrentSiteAliasId=3", RewriterUrlUtil.ToSeoUrl, url);
         }
 
-        [Fact(Skip = "PageBase.cs is not in the build yet: it waits for the CRM relay (elreRelFollowUpBossService)")]
+        [Fact]
         public void PagesAreServedAtTheirSeoAddresses()
         {
             var home = site.Get("127.0.0.1", "/");
@@ -203,7 +203,7 @@ namespace ralmeVio.Tests
             Assert.EndsWith("/about-us", moved[1]);
         }
 
-        [Fact(Skip = "PageBase.cs is not in the build yet: it waits for the CRM relay (elreRelFollowUpBossService)")]
+        [Fact]
         public void SectionsGoToTheirPlaceholdersInOrderAndThoseTheMasterLacksAreLeftOut()
         {
             site.InRequest("127.0.0.1", "/", _ =>
