@@ -45,6 +45,7 @@ namespace ralmeVio.Data.Entities
         [Column] public bool? DisplayAddress { get; set; }
         [Column] public bool? UseLatLongForMapping { get; set; }
         [Column] public string StreetDirPrefix { get; set; }
+        [Column] public string StreetDirSuffix { get; set; }
         [Column] public string StreetSuffix { get; set; }
         [Column] public string StreetAdditionalInfo { get; set; }
         [Column] public string UnitNumber { get; set; }
