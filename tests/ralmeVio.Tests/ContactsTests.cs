@@ -5,6 +5,7 @@ using ralmeVio.Data;
 using ralmeVio.Data.DataContext;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
+using ralmeVio.Notifications;
 using ralmeVio.Web;
 using Xunit;
 
@@ -120,6 +121,68 @@ namespace ralmeVio.Tests
             Assert.DoesNotContain(Factory<calviNoDataContext>.GetTable<ContactActivity>(), a => a.ContactID == 1);
             Assert.Empty(Factory<calviNoDataContext>.GetTable<ContactNotification>());
             Assert.Equal(0, ContactSavedSearch.GetSavedSearchesCountForContact(1));
+        }
+
+        /// <summary>
+        /// Changes the seed's daily notification, runs it as the manual call does and tells whether it went out (its
+        /// activity is logged before the mail is made).
+        /// </summary>
+        static bool Sends(Action<ContactNotification> change)
+        {
+            TestStore.Reset();
+            var notification = ContactNotification.GetNotificationById(1);
+            change(notification);
+            notification.Save();
+            TestStore.CloseSessions();
+            Notifications.Notifications.SendNotifications(new List<string> { "1", "99" }, false);
+            TestStore.CloseSessions();
+            return Factory<calviNoDataContext>.GetTable<ContactActivity>().Any(a => a.ActivityDescription == "Sent Notification for saved search: Homes for sale");
+        }
+
+        [Fact]
+        public void NotificationsGoOutAtTheirFrequencyUntilTheyExpire()
+        {
+            var today = DateTime.Today;
+            Assert.True(Sends(n => { }));
+            Assert.False(Sends(n => n.LastSent = today));
+            Assert.True(Sends(n => n.LastSent = today.AddDays(-1)));
+            Assert.True(Sends(n => { n.Frequency = "Weekly"; n.FrequencyDays = today.DayOfWeek.ToString(); n.LastSent = today.AddDays(-7); }));
+            Assert.False(Sends(n => { n.Frequency = "Weekly"; n.FrequencyDays = today.AddDays(1).DayOfWeek.ToString(); n.LastSent = today.AddDays(-7); }));
+            Assert.False(Sends(n => { n.Frequency = "Weekly"; n.FrequencyDays = today.DayOfWeek.ToString(); }));
+            Assert.Equal(today.Day == 1, Sends(n => { n.Frequency = "Monthly"; n.FrequencyDays = "FirstDay"; n.LastSent = today.AddMonths(-1); }));
+            Assert.Equal(today.Day == 15, Sends(n => { n.Frequency = "Monthly"; n.FrequencyDays = "MiddleOfTheMonth"; n.LastSent = today.AddMonths(-1); }));
+            Assert.False(Sends(n => { n.DateSaved = today.AddDays(-10); n.ExpireIn = 5; }));
+            Assert.False(Sends(n => n.ExpiryDate = today));
+            Assert.False(Sends(n => n.AutoUpdates = false));
+            Assert.Equal(new DateTime(2036, 11, 28), ContactNotification.GetNotificationById(1).ExpiryDate);
+        }
+
+        [Fact]
+        public void AContactsRunTurnsOffItsExpiredNotificationsAndTheAutomatedRunCountsDaysDown()
+        {
+            var notification = ContactNotification.GetNotificationById(1);
+            notification.DateSaved = DateTime.Today.AddDays(-10);
+            notification.ExpireIn = 5;
+            notification.Save();
+            Notifications.Notifications.SendToContact(1, false, string.Empty);
+            TestStore.CloseSessions();
+            Assert.False(ContactNotification.GetNotificationById(1).AutoUpdates);
+            Notifications.Notifications.SendAll();
+            TestStore.CloseSessions();
+            Assert.Equal(4, ContactNotification.GetNotificationById(1).ExpireIn);
+        }
+
+        [Fact]
+        public void EachCampaignContactGetsTheDueMailOnceAndTheCampaignEnds()
+        {
+            Notifications.Notifications.SendCampaignEmails();
+            Notifications.Notifications.SendCampaignEmails();
+            TestStore.CloseSessions();
+            var sent = Factory<calviNoDataContext>.GetTable<CampaignSentEmail>().OrderBy(e => e.ContactId).ToList();
+            Assert.Equal(new[] { "New homes for Bob Buyer", "New homes for Lisa Lead" }, sent.Select(e => e.Subject));
+            Assert.Contains("Best regards", sent[0].Body);
+            Assert.True(CampaignScheduledEmail.List(1).Single().Sent);
+            Assert.False(Factory<calviNoDataContext>.GetEntity<Campaign, int>(1).Active);
         }
     }
 }
