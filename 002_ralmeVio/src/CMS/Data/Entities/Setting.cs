@@ -62,6 +62,26 @@ namespace ralmeVio.CMS.Data.Entities
             return SiteSettings(siteId).Select(s => new SettingModel { Key = s.Key, Value = s.Value }).ToList();
         }
 
+        public static List<Setting> SectionSettings(int sectionId)
+        {
+            return Factory<DataCMSDataContext>.GetEntities<Setting>(s => s.SectionId == sectionId);
+        }
+
+        /// <summary>
+        /// Stores the value in the row with this id, or in a new row when the id is empty; a site or section id that
+        /// is empty or "0" stays unset (section "0" is the site level).
+        /// </summary>
+        public static void SaveOrUpdate(Guid id, string siteId, string sectionId, string key, string value)
+        {
+            var setting = (id != Guid.Empty ? Factory<DataCMSDataContext>.GetEntity<Setting, Guid>(id) : null) ?? new Setting();
+            int number;
+            setting.SiteId = int.TryParse(siteId, out number) && number != 0 ? number : (int?)null;
+            setting.SectionId = int.TryParse(sectionId, out number) && number != 0 ? number : (int?)null;
+            setting.Key = key;
+            setting.Value = value;
+            setting.Save();
+        }
+
         public static Setting SelSettingBySiteIdSettingsKey(int siteId, string key)
         {
             return SiteSettings(siteId).FirstOrDefault(s => s.Key == key);
