@@ -8,7 +8,9 @@ namespace ralmeVio.Data.Entities
         OpenHouse = 0,
         OpenHouseBroker = 1,
         OpenHouses = 2,
-        ListingConsumerOpenHouse = 3,
-        ListingBrokerOpenHouse = 4
+        // The listing editor saves a listing's open houses under these names and reads them back under the ones
+        // above: each pair is one value.
+        ListingConsumerOpenHouse = OpenHouse,
+        ListingBrokerOpenHouse = OpenHouseBroker
     }
 }

@@ -93,8 +93,12 @@
   <div>Basement <asp:DropDownList ID="ddlBasement" runat="server" /></div>
   <div>Attic <asp:DropDownList ID="ddlAttic" runat="server" /></div>
   <div>BsmtSubfloorDesc <asp:TextBox ID="txtBsmtSubfloorDesc" runat="server" /></div>
+  <div>firstFloorDesc <asp:TextBox ID="txtfirstFloorDesc" runat="server" /></div>
+  <div>secondFloorDesc <asp:TextBox ID="txtsecondFloorDesc" runat="server" /></div>
+  <div>thirdFloorDesc <asp:TextBox ID="txtthirdFloorDesc" runat="server" /></div>
 </fieldset>
 <fieldset id="tabRemarks"><legend>Remarks</legend>
+  <div>Description <asp:TextBox ID="txtDescription" runat="server" TextMode="MultiLine" /></div>
   <div>EnhancedDescription <asp:TextBox ID="txtEnhancedDescription" runat="server" TextMode="MultiLine" /></div>
   <div>TitleTag <asp:TextBox ID="txtTitleTag" runat="server" /></div>
   <div>AdvertisingTag <asp:TextBox ID="txtAdvertisingTag" runat="server" /></div>
@@ -339,6 +343,9 @@
   <div>WaterfrontDesc <asp:TextBox ID="txtWaterfrontDesc" runat="server" /></div>
   <div>WeeklyRentAmount <asp:TextBox ID="txtWeeklyRentAmount" runat="server" /></div>
   <div>YearRentAmount <asp:TextBox ID="txtYearRentAmount" runat="server" /></div>
+  <div>firstAssumPrc <asp:TextBox ID="txtfirstAssumPrc" runat="server" /></div>
+  <div>secondAssumPrc <asp:TextBox ID="txtsecondAssumPrc" runat="server" /></div>
+  <div>thirdAssumPrc <asp:TextBox ID="txtthirdAssumPrc" runat="server" /></div>
 </fieldset>
 <fieldset id="tabMedia"><legend>Media</legend>
   <asp:Repeater ID="rptEnhancedVirtualTours" runat="server"><ItemTemplate><div><asp:HiddenField ID="hidEnhancedVirtualTourId" runat="server" Value='<%# Eval("Id") %>' /><asp:TextBox ID="txtEnhancedVirtualTourLink" runat="server" Text='<%# Eval("Media.MediaUrl") %>' /><asp:CheckBox ID="chkShowEnhancedVirtualTourOnline" runat="server" Checked='<%# Eval("ShowOnline") %>' /></div></ItemTemplate></asp:Repeater>
