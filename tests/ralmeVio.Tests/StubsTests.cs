@@ -1,5 +1,10 @@
 using System.Diagnostics;
 using System.IO;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using AjaxControlToolkit;
 using ralmeVio.Web;
 using Xunit;
 
@@ -8,8 +13,15 @@ namespace ralmeVio.Tests
     /// <summary>
     /// The stand-ins of stubs/ doing their jobs through the program's callers.
     /// </summary>
-    public class StubsTests
+    public class StubsTests : IClassFixture<SiteFixture>
     {
+        readonly SiteHost site;
+
+        public StubsTests(SiteFixture fixture)
+        {
+            site = fixture.Host;
+        }
+
         [Fact]
         public void HtmlTurnsIntoALetterPdfThroughWkhtmltopdf()
         {
@@ -25,6 +37,54 @@ namespace ralmeVio.Tests
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void SearchDefaultsOpenTheFoldedPanelOfTheFieldTheyFill()
+        {
+            string html = site.InRequest("127.0.0.1", "/search.aspx", defaults => new SearchPage().Render(defaults), "Keyword=pool");
+
+            Assert.Contains("value=\"pool\"", html);
+            Assert.Contains("('pnlKeyword', 'lblKeyword', 'lblKeyword', false)", html);
+        }
+
+        /// <summary>
+        /// A search form with a folded panel around its keyword field, filled from default criteria by the program's
+        /// UrlFunctions (run in the web application's domain).
+        /// </summary>
+        class SearchPage : System.Web.UI.Page
+        {
+            string defaults;
+
+            public string Render(string defaultValues)
+            {
+                defaults = defaultValues;
+                var output = new StringWriter();
+                var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("search.aspx", "", output));
+                HttpContext.Current = context;
+                ((IHttpHandler)this).ProcessRequest(context);
+                context.Response.Flush();
+                return output.ToString();
+            }
+
+            protected override void OnInit(System.EventArgs e)
+            {
+                var form = new HtmlForm { ID = "form1" };
+                Controls.Add(form);
+                form.Controls.Add(new ToolkitScriptManager { ID = "sm" });
+                form.Controls.Add(new Label { ID = "lblKeyword", Text = "Keyword" });
+                var panel = new Panel { ID = "pnlKeyword" };
+                panel.Controls.Add(new TextBox { ID = "txtKeyword" });
+                form.Controls.Add(panel);
+                form.Controls.Add(new CollapsiblePanelExtender { ID = "cpeKeyword", TargetControlID = "pnlKeyword", CollapseControlID = "lblKeyword", ExpandControlID = "lblKeyword", Collapsed = true });
+                base.OnInit(e);
+            }
+
+            protected override void OnLoad(System.EventArgs e)
+            {
+                base.OnLoad(e);
+                UrlFunctions.FillControls(Controls, defaults);
             }
         }
 
