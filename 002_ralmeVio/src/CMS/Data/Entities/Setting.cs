@@ -47,14 +47,6 @@ namespace ralmeVio.CMS.Data.Entities
         }
 
         /// <summary>
-        /// The settings of a section (of its module).
-        /// </summary>
-        public static List<Setting> SectionSettings(int sectionId)
-        {
-            return Factory<DataCMSDataContext>.GetEntities<Setting>(s => s.SectionId == sectionId);
-        }
-
-        /// <summary>
         /// The value of one setting of the site, or null when it has none.
         /// </summary>
         public static string SiteSettings(int siteId, string key)
