@@ -1,0 +1,59 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ralmeVio.Tests
+{
+    /// <summary>
+    /// The listing pages of the seed site, requested through the site's own page host.
+    /// </summary>
+    public class ListingsSiteTests : IClassFixture<SiteFixture>
+    {
+        readonly SiteHost site;
+
+        public ListingsSiteTests(SiteFixture fixture)
+        {
+            TestStore.Reset();
+            site = fixture.Host;
+            site.ResetStore();
+        }
+
+        string[] Prices(string html)
+        {
+            return Regex.Matches(html, "listing-price\">([^<]*)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        [Fact]
+        public void TheHomePageShowsFeaturedAndNewListings()
+        {
+            var home = site.Get("127.0.0.1", "/");
+            Assert.Equal("200", home[0]);
+            var featured = home[2].Substring(home[2].IndexOf("featured-listings"), home[2].IndexOf("new-listings") - home[2].IndexOf("featured-listings"));
+            Assert.Equal(new[] { "$885,000", "$649,000", "$529,000", "$415,000" }, Prices(featured));
+            Assert.Contains("/property?ListingName=710001", featured);
+            Assert.Contains("/Media/Image/1001?Width=240", featured);
+            Assert.Equal(new[] { "$885,000", "$649,000", "$415,000", "$2,400" }, Prices(home[2].Substring(home[2].IndexOf("new-listings"))));
+        }
+
+        [Fact]
+        public void SearchResultsFollowTheQueryInOrderAndPages()
+        {
+            var results = site.Get("127.0.0.1", "/results?AuxCity=Beverly,Salem&ListingPricingListPrice=400000-900000&orderby=ListingPricingListPrice_ASC")[2];
+            Assert.Equal(new[] { "$415,000", "$649,000", "$885,000" }, Prices(results));
+            Assert.Equal(new[] { "$2,400", "$415,000", "$529,000" }, Prices(site.Get("127.0.0.1", "/results?orderby=ListingPricingListPrice_ASC")[2]));
+            Assert.Contains("Showing results 1 - 3 of 7", site.Get("127.0.0.1", "/results?orderby=ListingPricingListPrice_ASC")[2]);
+            Assert.Contains("No listings match your search.", site.Get("127.0.0.1", "/results?AuxCity=Lynn")[2]);
+        }
+
+        [Fact]
+        public void AListingsDetailsSearchAndLinksPagesAnswer()
+        {
+            var details = site.Get("127.0.0.1", "/property?ListingName=710001")[2];
+            Assert.Contains("12 Essex Street, Salem, MA 01970", details);
+            Assert.Contains("Sunny colonial near Salem Common", details);
+            Assert.Equal(3, Regex.Matches(details, "/Media/Image/100[123]\\?Width=480").Count);
+            Assert.Contains("<option value=\"Marblehead\">Marblehead</option>", site.Get("127.0.0.1", "/search")[2]);
+            Assert.Contains("<a href=\"https://www.salem.example/\">Salem City Hall</a>", site.Get("127.0.0.1", "/useful-links")[2]);
+        }
+    }
+}
