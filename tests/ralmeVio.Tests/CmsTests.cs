@@ -95,11 +95,15 @@ namespace ralmeVio.Tests
             }
         }
 
+        /// <summary>
+        /// Removes the host's store. The copy of the web root stays: deleting it under the running application
+        /// makes ASP.NET unload the application's domain, and Mono's domain unloader can crash the test run.
+        /// </summary>
         public void Dispose()
         {
-            foreach (var dir in new[] { webCopy, webCopy + "-store" })
-                if (dir != null && Directory.Exists(dir))
-                    Directory.Delete(dir, true);
+            string store = webCopy + "-store";
+            if (webCopy != null && Directory.Exists(store))
+                Directory.Delete(store, true);
         }
 
         class Request : SimpleWorkerRequest
@@ -152,11 +156,14 @@ namespace ralmeVio.Tests
 
         public void Dispose()
         {
-            Host.Dispose();
+            // Mono may have unloaded the host's application domain already; then there is nothing left to close.
+            try { Host.Dispose(); }
+            catch (AppDomainUnloadedException) { }
         }
     }
 
-    public class CmsTests : IClassFixture<SiteFixture>
+    [Collection("Site")]
+    public class CmsTests
     {
         readonly SiteHost site;
 

@@ -5,9 +5,18 @@ using Xunit;
 namespace ralmeVio.Tests
 {
     /// <summary>
+    /// The test classes that request pages share one page host (one ASP.NET application domain a run).
+    /// </summary>
+    [CollectionDefinition("Site")]
+    public class SiteCollection : ICollectionFixture<SiteFixture>
+    {
+    }
+
+    /// <summary>
     /// The listing pages of the seed site, requested through the site's own page host.
     /// </summary>
-    public class ListingsSiteTests : IClassFixture<SiteFixture>
+    [Collection("Site")]
+    public class ListingsSiteTests
     {
         readonly SiteHost site;
 
