@@ -225,7 +225,7 @@ namespace ralmeVio.Web
 
       var searchCriteria = Criteria.DecodeCriteria(queryString, HandleCriteria);
 
-      Page.ClientScript.RegisterClientScriptBlock(typeof(Page), "MySearch",
+      Page.ClientScript.RegisterClientScriptBlock(typeof(System.Web.UI.Page), "MySearch",
           string.Format("var MySearch='{0}'", HttpUtility.JavaScriptStringEncode(searchCriteria.ToQueryString())),
           true);
 
