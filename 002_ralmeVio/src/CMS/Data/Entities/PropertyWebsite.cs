@@ -27,8 +27,32 @@ namespace ralmeVio.CMS.Data.Entities
         [Column]
         public int ListingId { get; set; }
 
+        /// <summary>
+        /// The listing's name (its MLS number) as the website's pages show it.
+        /// </summary>
+        [Column]
+        public string ListingName { get; set; }
+
+        /// <summary>
+        /// Whether an agent's website (rather than the listing's own) shows the listing.
+        /// </summary>
+        [Column]
+        public bool AgentWebsite { get; set; }
+
+        [Column]
+        public int? OwnerMemberId { get; set; }
+
         [Column]
         public bool Active { get; set; }
+
+        [Column]
+        public string MetaTitle { get; set; }
+
+        [Column]
+        public string MetaDescription { get; set; }
+
+        [Column]
+        public string MetaKeywords { get; set; }
 
         [Column]
         public string Theme { get; set; }
@@ -55,6 +79,15 @@ namespace ralmeVio.CMS.Data.Entities
         {
             get { return _SiteAliases; }
             set { _SiteAliases.Assign(value); }
+        }
+
+        /// <summary>
+        /// The property website a site alias shows, or null.
+        /// </summary>
+        public static PropertyWebsite GetBySiteAlias(int siteAliasId)
+        {
+            var alias = SiteAlias.GetSitesAliasByID(siteAliasId);
+            return alias != null ? alias.PropertyWebsite : null;
         }
 
         /// <summary>
