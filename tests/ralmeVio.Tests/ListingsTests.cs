@@ -40,6 +40,7 @@ namespace ralmeVio.Tests
         {
             var criteria = Criteria.DecodeCriteria("AuxCity=Salem,Beverly&ListingPricingListPrice=400000-900000", null);
             var orderBy = OrderByStruct.DecodeOrderBy("orderby=ListingPricingListPrice_DESC");
+            orderBy.Insert(0, new OrderByStruct("Id", OrderDirection.DESC));
             var first = Listing.ListSearchResults(criteria, "(Status@Equal@Active)", orderBy, 0, 2, 1, null, "", false, false, "", "", null);
             Assert.Equal(3, first.TotalItems);
             Assert.Equal(new object[] { "L1008", "710001" }, first.Cast<object>().Select(r => Utils.GetValue(r, "ListingName")));
@@ -95,6 +96,17 @@ namespace ralmeVio.Tests
         {
             Assert.Equal(8, Listing.CountListingByCriteria(null, "", 1));
             Assert.Equal(7, Listing.CountListingByCriteria(null, "", 2));
+        }
+
+        [Fact]
+        public void UsefulLinksListTheCategoriesOfASiteAndTheirItemsByWeight()
+        {
+            var categories = Category.GetCategories(1, 1001, string.Empty, 0, int.MaxValue);
+            Assert.Equal(new[] { "Town Services", "Moving and Mortgages" }, categories.AsIEnumerable().Select(c => (string)c.Name));
+            var items = Category.GetCategoriesByID(1002).Items.Where(i => i.SiteID.Equals(1)).AsQueryable()
+                .AddOrder(new List<OrderByStruct> { new OrderByStruct("Weight", OrderDirection.Ascending) }).AddCriteriaTree(null, true).ToList();
+            Assert.Equal(new[] { "Beverly Public Library", "Salem City Hall" }, items.Select(i => i.Name));
+            Assert.Empty(Category.GetCategoriesByID(1002).Items.AsQueryable().AddCriteriaTree("(Name@Like@Mortgage)", true));
         }
 
         [Fact]
