@@ -34,9 +34,18 @@ namespace ralmeVio
         [Column]
         public string Description { get; set; }
 
+        [Column]
+        public int? AddedById { get; set; }
+
+        [Column]
+        public int? SiteId { get; set; }
+
+        /// <summary>
+        /// The event with that id; a new event (Id 0) when there is none.
+        /// </summary>
         public static Event GetEventById(int id)
         {
-            return Factory<calviNoDataContext>.GetTable<Event>().FirstOrDefault(e => e.Id == id);
+            return Factory<calviNoDataContext>.GetTable<Event>().FirstOrDefault(e => e.Id == id) ?? new Event();
         }
     }
 }

@@ -179,7 +179,7 @@ namespace ralmeVio.Administration
                 currentContact = new Data.Entities.Contact();
             // An existing contact must match the profile criteria. Empty criteria mean no
             // restriction.
-            if (ContactId != 0 && !string.IsNullOrEmpty(ContactsCriteria) && !QueryExtensions.Evaluate(ContactsCriteria, currentContact, currentContact.GetType())) InvalidRequestOrAccessDenied();
+            if (ContactId != 0 && !string.IsNullOrEmpty(ContactsCriteria) && !DataCore.QueryExtensions.Evaluate(ContactsCriteria, currentContact, currentContact.GetType())) InvalidRequestOrAccessDenied();
             if (!currentContact.SiteId.HasValue)
             {
                 // Creating a contact needs Global and Create access. The new contact is then bound

@@ -107,7 +107,7 @@ namespace ralmeVio.Administration
             {
                 if (currentSite == null)
                 {
-                    currentSite = Site.GetSiteById(SiteId);
+                    currentSite = CMS.Data.Entities.Site.GetSiteById(SiteId);
                 }
                 return currentSite;
             }

@@ -15,7 +15,6 @@ using ralmeVio.CMS.Data.Entities;
 using ralmeVio.DataCore;
 using ralmeVio.Web;
 using ralmeVio.Log.DAO;
-using ralmeVio.CMS.Data.AdManagement;
 using ralmeVio.Files;
 
 using System.Data.Linq.SqlClient;
@@ -23,11 +22,10 @@ using System.Xml.XPath;
 using System.Xml.Serialization;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
-using ralmeVio.Data.Entities.Leads;
 
 namespace ralmeVio.Administration
 {
-    public class AdministrationPageBase : Page, IDefaultWebPage
+    public class AdministrationPageBase : System.Web.UI.Page, IDefaultWebPage
     {
         #region variables
 
@@ -84,7 +82,7 @@ namespace ralmeVio.Administration
             {
                 if (_currentSite == null)
                 {
-                    _currentSite = Site.GetSiteById(SiteId);
+                    _currentSite = CMS.Data.Entities.Site.GetSiteById(SiteId);
                 }
                 return _currentSite;
             }

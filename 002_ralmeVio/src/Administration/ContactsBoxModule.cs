@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ralmeVio.CMS.Data.Entities;
-using ralmeVio.Components.AdvancedSearch;
 using ralmeVio.Data.Entities;
 
 namespace ralmeVio.Administration

@@ -4,7 +4,6 @@ namespace ralmeVio.Administration
     using System.Web.UI.WebControls;
     using DataCore;
     using System.Linq;
-    using ralmeVio.CMS.Data.Objects;
     using ralmeVio.CMS.Data.Entities;
     using ralmeVio.CMS;
     using ralmeVio.Data.Entities;
@@ -18,7 +17,7 @@ namespace ralmeVio.Administration
             get
             {
                 if (listings == null)
-                { listings = Factory<Data.DataContext.calviNoDataContext>.GetEntities<Data.Entities.Listing>(null); }
+                { listings = Factory<Data.DataContext.calviNoDataContext>.GetEntities<Data.Entities.Listing>(null).AsQueryable(); }
 
                 // Queries are built lazily; the site's AdminViewListings criteria are applied on
                 // every access.

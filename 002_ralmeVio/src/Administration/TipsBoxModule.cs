@@ -2,7 +2,6 @@ namespace ralmeVio.Administration
 {
     using ralmeVio.DataCore;
     using ralmeVio.Web;
-    using ralmeVio.CMS.Data.Interfaces;
     using ralmeVio.CMS;
     using System.Web.UI.WebControls;
 

@@ -28,7 +28,7 @@ namespace ralmeVio.Web
         /// </summary>
         public static void SignOut()
         {
-            Authentication.Logout();
+            ralmeVio.Administration.Authentication.Logout();
             HttpContext.Current.Response.End();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace ralmeVio.Data.Entities
 {
@@ -19,6 +20,14 @@ namespace ralmeVio.Data.Entities
         public static bool EvaluateListing<T>(string criteria, T listing, bool whenEmpty, int siteId)
         {
             return EvaluateListing(criteria, listing, typeof(T), whenEmpty, siteId);
+        }
+
+        /// <summary>
+        /// The listings matching a site's criteria text; with no text, all of them.
+        /// </summary>
+        public static IQueryable<Listing> AddListingCriteriaTree(this IQueryable<Listing> listings, string criteria, int siteId)
+        {
+            return listings.AddCriteriaTree(criteria, true);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
 using ralmeVio.CMS.Data.DataContext;
@@ -12,6 +13,8 @@ namespace ralmeVio.CMS.Data.Entities
     [Table(Name = "AdminPage")]
     public partial class AdminPage : Entity<DataCMSDataContext>, IIdentifier<int>
     {
+        private EntityRef<AdminTemplate> _AdminTemplate;
+
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
@@ -20,6 +23,42 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public string PageAlias { get; set; }
+
+        [Column]
+        public int TemplateId { get; set; }
+
+        [Column]
+        public string Title { get; set; }
+
+        [Column]
+        public PageVersion PageVersion { get; set; }
+
+        [Association(Storage = "_AdminTemplate", ThisKey = "TemplateId", OtherKey = "Id", IsForeignKey = true)]
+        public AdminTemplate AdminTemplate
+        {
+            get { return _AdminTemplate.Entity; }
+            set { _AdminTemplate.Entity = value; if (value != null) TemplateId = value.Id; }
+        }
+
+        /// <summary>
+        /// The site's administration page with that id, or null.
+        /// </summary>
+        public static AdminPageModel Get(int pageId, int siteId)
+        {
+            var page = Factory<DataCMSDataContext>.GetTable<AdminPage>().FirstOrDefault(p => p.Id == pageId && p.SiteId == siteId);
+            if (page == null)
+                return null;
+            return new AdminPageModel { PageId = page.Id, TemplateId = page.TemplateId, Title = page.Title, PageVersion = page.PageVersion, PageTemplate = page.AdminTemplate };
+        }
+
+        /// <summary>
+        /// The id of the site's administration page with that alias (in any case), or -1.
+        /// </summary>
+        public static int GetIdByPageAlias(string pageAlias, int siteId)
+        {
+            var id = AdminPagesAlias(siteId)[(pageAlias ?? "").ToUpper()];
+            return id != null ? (int)id : -1;
+        }
 
         /// <summary>
         /// The site's administration page ids by upper-case alias ("DEFAULT.ASPX" is the start page).

@@ -23,6 +23,14 @@ namespace ralmeVio.CMS.Data.Entities
         }
 
         /// <summary>
+        /// As GetSearchExpressionById(id); the store keeps no cache of expressions across requests.
+        /// </summary>
+        public static SearchExpression GetSearchExpressionByIdNoCache(int id)
+        {
+            return GetSearchExpressionById(id);
+        }
+
+        /// <summary>
         /// The expression whose id a setting holds; a value that is no id gives null.
         /// </summary>
         public static SearchExpression GetSearchExpressionById(string id)

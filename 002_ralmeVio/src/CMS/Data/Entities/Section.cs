@@ -14,6 +14,7 @@ namespace ralmeVio.CMS.Data.Entities
     [Table(Name = "Section")]
     public partial class Section : Entity<DataCMSDataContext>, IIdentifier<int>
     {
+        private EntityRef<Page> _Page;
         private EntityRef<PlaceHolder> _PlaceHolder;
         private EntityRef<ModuleType> _ModuleType;
         private EntityRef<StaticHtml> _SectionHtml;
@@ -42,6 +43,13 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public bool ShowTitle { get; set; }
+
+        [Association(Storage = "_Page", ThisKey = "PageId", OtherKey = "Id", IsForeignKey = true)]
+        public Page Page
+        {
+            get { return _Page.Entity; }
+            set { _Page.Entity = value; if (value != null) PageId = value.Id; }
+        }
 
         [Association(Storage = "_PlaceHolder", ThisKey = "PlaceHolderId", OtherKey = "Id", IsForeignKey = true)]
         public PlaceHolder PlaceHolder

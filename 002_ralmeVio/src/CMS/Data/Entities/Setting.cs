@@ -15,6 +15,8 @@ namespace ralmeVio.CMS.Data.Entities
     [Table(Name = "Setting")]
     public partial class Setting : Entity<DataCMSDataContext>, IIdentifier<Guid>
     {
+        private EntityRef<Section> _Section;
+
         [Column(IsPrimaryKey = true)]
         public Guid Id { get; set; }
 
@@ -35,6 +37,13 @@ namespace ralmeVio.CMS.Data.Entities
         /// </summary>
         [Column]
         public Binary LastUpdated { get; set; }
+
+        [Association(Storage = "_Section", ThisKey = "SectionId", OtherKey = "Id", IsForeignKey = true)]
+        public Section Section
+        {
+            get { return _Section.Entity; }
+            set { _Section.Entity = value; if (value != null) SectionId = value.Id; }
+        }
 
         public static List<Setting> AllSetting()
         {

@@ -1,0 +1,37 @@
+using System.Data.Linq;
+using System.Data.Linq.Mapping;
+using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.DataCore;
+
+namespace ralmeVio.CMS.Data.Entities
+{
+    /// <summary>
+    /// An account on a site: what signs in there (CMSUser.Id is this row's id), with its rights groups and settings.
+    /// </summary>
+    [Table(Name = "UserSite")]
+    public partial class UserSite : Entity<DataCMSDataContext>, IIdentifier<int>
+    {
+        private EntityRef<User> _User;
+
+        [Column(IsPrimaryKey = true, IsDbGenerated = true)]
+        public int Id { get; set; }
+
+        [Column]
+        public int UserId { get; set; }
+
+        [Column]
+        public int SiteId { get; set; }
+
+        [Association(Storage = "_User", ThisKey = "UserId", OtherKey = "Id", IsForeignKey = true)]
+        public User User
+        {
+            get { return _User.Entity; }
+            set { _User.Entity = value; if (value != null) UserId = value.Id; }
+        }
+
+        public static UserSite GetUserSiteById(int id)
+        {
+            return Factory<DataCMSDataContext>.GetEntity<UserSite, int>(id);
+        }
+    }
+}
