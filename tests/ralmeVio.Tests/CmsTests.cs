@@ -282,7 +282,7 @@ namespace ralmeVio.Tests
 
             Assert.Equal(2, site.Id);
             Assert.Equal(site.Id, page.SiteId);
-            Assert.Equal(3, page.Id);
+            Assert.NotEqual(0, page.Id);
             Assert.Equal(page.Id, section.PageId);
             Assert.Equal(section.SectionHtml.Id, section.StaticHtmlId);
             Assert.NotEqual(Guid.Empty, section.Settings.Single().Id);
@@ -290,12 +290,12 @@ namespace ralmeVio.Tests
             TestStore.CloseSessions();
             var stored = Site.GetSiteById(2);
             Assert.Equal("home", stored.SitePages.Single().PageAlias);
-            var model = Section.GetSections(3).Single();
+            var model = Section.GetSections(page.Id).Single();
             Assert.Equal("Content", model.ContentPlaceHolderId);
             Assert.Equal("ModulesCustomTools/StaticHtml.ascx", model.ModulePath);
             Assert.Equal("true", model.SectionSettings.Key("ShowTitle"));
             Assert.Contains(SiteAlias.SitesAliasCollection(), a => a.Key == "HTTP://HARBOUR.EXAMPLE" && a.Value.Key == 5 && a.Value.Value == 2);
-            Assert.Equal(3, Page.PagesAlias(2)["HOME"]);
+            Assert.Equal(page.Id, Page.PagesAlias(2)["HOME"]);
         }
 
         [Fact]

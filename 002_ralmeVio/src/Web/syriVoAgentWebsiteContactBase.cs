@@ -155,7 +155,7 @@ namespace ralmeVio.Web
                 {
                     // int.Parse throws on a non-numeric ListingOfficeId. An office without a
                     // display email gives an empty string.
-                    Office office = Office.GetByOfficeId(int.Parse(Request.QueryString["ListingOfficeId"]));
+                    Data.Entities.Office office = Data.Entities.Office.GetByOfficeId(int.Parse(Request.QueryString["ListingOfficeId"]));
                     if (office != null && office.DisplayEmail != null)
                         listingOfficeEmail = office.DisplayEmail.EmailAddres;
                 }
