@@ -8,12 +8,48 @@ using Xunit;
 
 namespace ralmeVio.Tests
 {
-    public class MembersTests
+    public class MembersTests : IClassFixture<SiteFixture>
     {
-        public MembersTests()
+        readonly SiteHost site;
+
+        public MembersTests(SiteFixture fixture)
         {
             TestStore.Reset();
             MemberSite.SiteMembersClearCache(1);
+            site = fixture.Host;
+            site.ResetStore();
+        }
+
+        [Fact]
+        public void AnAgentsVCardHasTheNamePhonesEmailAndOfficeAddressItShowsOnline()
+        {
+            var card = site.Get("127.0.0.1", "/DownloadVCard.ashx?SiteId=1&AgentId=2001");
+            Assert.Equal("200", card[0]);
+            var lines = card[2].Replace("\r", "").Split('\n');
+            Assert.Equal(new[] { "BEGIN:VCARD", "VERSION:2.1", "N:Doe;Jane", "FN:Jane Doe", "TEL;CELL;VOICE:978-555-0112", "TEL;WORK;VOICE:978-555-0111",
+                "EMAIL;WORK;INTERNET:jane.doe@example.com", "ADR;WORK;ENCODING=QUOTED-PRINTABLE:;;12 Washington St;Salem;MA;01970" }, lines.Take(8));
+            Assert.StartsWith("REV:", lines[8]);
+            Assert.Equal("END:VCARD", lines[9]);
+
+            // A phone hidden online and a missing work e-mail leave their lines out.
+            var maria = site.Get("127.0.0.1", "/DownloadVCard.ashx?SiteId=1&AgentId=2003")[2];
+            Assert.DoesNotContain("TEL;CELL", maria);
+            Assert.DoesNotContain("EMAIL", maria);
+            Assert.Contains("ADR;WORK;ENCODING=QUOTED-PRINTABLE:;;40 Cabot St;Beverly;MA;01915", maria);
+            // The site comes from the host; an agent not on it gets an empty card, and without an agent nothing is written.
+            Assert.Equal("", site.Get("127.0.0.1", "/DownloadVCard.ashx?SiteId=1&AgentId=9999")[2]);
+            Assert.Equal("", site.Get("127.0.0.1", "/DownloadVCard.ashx?SiteId=1")[2]);
+        }
+
+        [Fact]
+        public void TheAgentsSlideshowShowsTheSectionsAgentsWithTheirPhotos()
+        {
+            var xml = System.Xml.Linq.XDocument.Parse(site.Get("127.0.0.1", "/AgentsSlideShowXml.ashx?SiteId=1&SectionId=2003")[2]);
+            var thumbs = xml.Root.Elements("thumb").ToList();
+            Assert.Equal(new[] { "Jane Doe", "John Smith", "Maria Garcia" }, thumbs.Select(t => (string)t.Element("description")));
+            Assert.EndsWith("/Images/Agents/jane-doe.jpg", (string)thumbs[0].Element("thumbURL"));
+            Assert.Contains("mailto:john.smith@example.com", (string)thumbs[1].Element("caption"));
+            Assert.Contains("Office:</span> 978-555-0231", (string)thumbs[2].Element("caption"));
         }
 
         [Fact]
