@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
 using ralmeVio.Data;
 using ralmeVio.Data.DataContext;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
+using ralmeVio.Web;
 using Xunit;
 
 namespace ralmeVio.Tests
@@ -41,6 +44,32 @@ namespace ralmeVio.Tests
             Assert.Equal("", site.Get("127.0.0.1", "/DownloadVCard.ashx?SiteId=1")[2]);
         }
 
+        const string Directory = "~/ModulesAgents/AgentDirectory.ascx";
+
+        static string[] AgentNames(string html)
+        {
+            return Regex.Matches(html, "<span class=\"name\">([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        [Fact]
+        public void TheAgentDirectoryFiltersByLastNameInitialAndByOfficeAndPages()
+        {
+            var all = site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1", Module.Render, Directory);
+            Assert.Equal(new[] { "Jane Doe", "John Smith" }, AgentNames(all));
+            Assert.Contains(">Salem Office<", all);
+            Assert.Contains(">Beverly Office<", all);
+            Assert.Contains("978-555-0112", all);
+            Assert.Contains("DownloadVCard.ashx?SiteId=1&amp;AgentId=2001", all);
+
+            Assert.Equal(new[] { "John Smith" }, AgentNames(site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&NameStartsWith=s", Module.Render, Directory)));
+            Assert.Empty(AgentNames(site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&NameStartsWith=x", Module.Render, Directory)));
+            var beverly = site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&Office=2002", Module.Render, Directory);
+            Assert.Equal(new[] { "Maria Garcia" }, AgentNames(beverly));
+            Assert.Contains("978-555-0231", beverly);
+            Assert.DoesNotContain("978-555-0232", beverly);
+            Assert.Equal(new[] { "Jane Doe" }, AgentNames(site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&Office=2001&AgentName=jane-doe", Module.Render, Directory)));
+        }
+
         [Fact]
         public void TheAgentsSlideshowShowsTheSectionsAgentsWithTheirPhotos()
         {
@@ -53,27 +82,18 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void TheAgentDirectoryListsTheSitesAgentsWithWhatTheyShowOnline()
+        public void AnAgentSubsiteShowsTheAgentItsAddressNames()
         {
-            var agents = MemberSite.SiteMembers(1, "(ShowOnAgentDirectory@Equal@True)", "Weight_DESC,Member.Person.LastName_ASC");
-            Assert.Equal(new[] { 2003, 2002, 2001 }, agents.Select(a => a.AgentId));
-            var maria = agents[0];
-            Assert.Equal(new[] { "978-555-0231" }, maria.Phones.Select(p => p.PhoneNumber));
-            Assert.Equal(new[] { "maria.garcia@example.com" }, maria.Emails.Select(e => e.EmailAddress));
-            Assert.Equal("~/Images/Agents/maria-garcia.jpg", maria.MediaUrl);
-            Assert.Equal(2002, maria.OfficeId);
-        }
-
-        [Fact]
-        public void AnAgentPageFindsItsAgentByTheAgentPageCriterion()
-        {
-            var criteria = new List<Criteria> { new Criteria { ObjectKey = CriteriaDictionary.GetCriteriaStruct("AgentPageAgentId"), Value = 2001 } };
-            var agent = (MemberListRow)Member.List(criteria, new List<OrderByStruct>(), 0, 1, 1)[0];
-            Assert.Equal("Jane Doe", agent.Name);
-            Assert.Equal("jane.doe@example.com", agent.OfficeEmail);
-            Assert.Equal("", agent.PersonalEmail);
-            Assert.StartsWith("Jane has sold", agent.Description);
-            Assert.Equal(0, Member.List(new List<Criteria> { new Criteria { ObjectKey = criteria[0].ObjectKey, Value = 99 } }, new List<OrderByStruct>(), 0, 1, 1).TotalItems);
+            const string profile = "~/ModulesAgentWebsites/AgentWebsite-Profile.ascx";
+            var jane = site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&CustomAgentPOC=2001", Module.Render, profile);
+            Assert.Contains("<h1 class=\"name\">Jane Doe</h1>", jane);
+            Assert.Contains("<p class=\"email\">jane.doe@example.com</p>", jane);
+            Assert.Contains("Jane has sold homes", jane);
+            Assert.Contains("/Images/Agents/jane-doe.jpg", jane);
+            // An agent the site does not have shows the placeholder agent.
+            var none = site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&CustomAgentPOC=99", Module.Render, profile);
+            Assert.Contains("<h1 class=\"name\"></h1>", none);
+            Assert.Contains("/images/white.jpg", none);
         }
 
         [Theory]
@@ -117,6 +137,33 @@ namespace ralmeVio.Tests
             TestStore.CloseSessions();
             Assert.Null(MemberSite.GetByMemberIdSiteId(2001, 1));
             Assert.Empty(DesignationMemberSite.GetByMemberSiteId(2001));
+        }
+    }
+
+    /// <summary>
+    /// Runs in the site's application domain (so it names nothing of xunit).
+    /// </summary>
+    public static class Module
+    {
+        /// <summary>
+        /// A module (the agent directory with the our-team section's settings) rendered in the current request.
+        /// </summary>
+        public static string Render(string module)
+        {
+            var page = new System.Web.UI.Page();
+            var control = page.LoadControl(module);
+            var directory = control as AgentDirectory;
+            if (directory != null)
+            {
+                directory.DefaultAgentsCriteria = "(ShowOnAgentDirectory@Equal@True)";
+                directory.DefaultPageSize = 2;
+            }
+            var form = new System.Web.UI.HtmlControls.HtmlForm();
+            page.Controls.Add(form);
+            form.Controls.Add(control);
+            var html = new System.IO.StringWriter();
+            HttpContext.Current.Server.Execute(page, html, true);
+            return html.ToString();
         }
     }
 }
