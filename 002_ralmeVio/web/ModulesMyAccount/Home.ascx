@@ -1,0 +1,46 @@
+<%@ Control Language="C#" Inherits="MyAccount" %>
+<%@ Import Namespace="ralmeVio.CMS" %>
+<%@ Import Namespace="ralmeVio.Data.Entities" %>
+<%@ Import Namespace="ralmeVio.Web" %>
+<script runat="server">
+    // The signed-in buyer's account: the saved searches (with their notifications) and saved listings, and
+    // signing out. Without a buyer signed in, the sign-in page opens.
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!Authenticated)
+        {
+            Response.Redirect(RewriterUrlUtil.ToSeoUrl(RewriteUrlHelper.GetPage(PageType.BuyersLogin)));
+            return;
+        }
+        litName.Text = HttpUtility.HtmlEncode(CurrentContact.Person.FullName);
+        litSearches.Text = GetNumberOfSavedSearches();
+        litListings.Text = GetNumberOfSavedListings();
+        litNotifications.Text = GetNumberOfNotifications();
+        rptSearches.DataSource = ContactSavedSearch.GetSavedSearchesForContact(CurrentContact.Id);
+        rptSearches.DataBind();
+        rptListings.DataSource = ContactSavedListings.GetListingsForContact(CurrentContact.Id);
+        rptListings.DataBind();
+    }
+
+    protected void lnkSignOut_Click(object sender, EventArgs e)
+    {
+        SignOut();
+    }
+</script>
+<div class="myaccount-home">
+    <h3>Welcome, <asp:Literal ID="litName" runat="server" /></h3>
+    <h4>Saved searches <asp:Literal ID="litSearches" runat="server" /></h4>
+    <ul>
+        <asp:Repeater ID="rptSearches" runat="server"><ItemTemplate>
+            <li><a href="/results?<%# HttpUtility.HtmlAttributeEncode((string)Eval("SearchCriteria")) %>"><%# HttpUtility.HtmlEncode((string)Eval("SearchName")) %></a></li>
+        </ItemTemplate></asp:Repeater>
+    </ul>
+    <p>Notifications <asp:Literal ID="litNotifications" runat="server" /></p>
+    <h4>Saved listings <asp:Literal ID="litListings" runat="server" /></h4>
+    <ul>
+        <asp:Repeater ID="rptListings" runat="server"><ItemTemplate>
+            <li><a href="/property/?ListingName=<%# Eval("Listing.ListingName") %>">ML# <%# Eval("Listing.ListingName") %></a></li>
+        </ItemTemplate></asp:Repeater>
+    </ul>
+    <asp:LinkButton ID="lnkSignOut" runat="server" Text="Sign out" OnClick="lnkSignOut_Click" />
+</div>
