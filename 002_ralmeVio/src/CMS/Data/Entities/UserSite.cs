@@ -1,4 +1,5 @@
 using System.Data.Linq;
+using System.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
@@ -32,6 +33,14 @@ namespace ralmeVio.CMS.Data.Entities
         public static UserSite GetUserSiteById(int id)
         {
             return Factory<DataCMSDataContext>.GetEntity<UserSite, int>(id);
+        }
+
+        /// <summary>
+        /// The user's account on the site.
+        /// </summary>
+        public static UserSite GetUserSiteByUserId(int userId, int siteId)
+        {
+            return Factory<DataCMSDataContext>.GetTable<UserSite>().FirstOrDefault(us => us.UserId == userId && us.SiteId == siteId);
         }
     }
 }
