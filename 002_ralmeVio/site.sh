@@ -73,6 +73,9 @@ http {
             # NO fastcgi_index: it would append Default.aspx to SCRIPT_NAME for every URI ending in "/"
             # (Request.Path becomes /PROPERTIES/Default.aspx -> 404, RewritePath never matches).
             # Mono maps "/" to Default.aspx by itself.
+            # A folder's address without its "/" (/administration, where web/administration holds modules) is passed
+            # on with it: Mono would answer it with its own redirect before Global's rewriting sees it.
+            if (-d \$request_filename) { rewrite ^(.*[^/])\$ \$1/ break; }
             fastcgi_pass 127.0.0.1:$FCGI_PORT;
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO        "";

@@ -234,7 +234,7 @@ namespace ralmeVio.Tests
             // Segments no rule takes are dropped; the original query comes last.
             Assert.Equal(site1 + "&PageId=1&Ref=mail", FromSeoUrl("/home/unknown?Ref=mail"));
             Assert.Equal(site1 + "&PageId=0", FromSeoUrl("/HighlightSheets"));
-            Assert.Equal("//Administration/Main.aspx?SiteId=1&CurrentSiteAliasId=4&PageId=", FromSeoUrl("/administration", "localhost"));
+            Assert.Equal("//Administration/Main.aspx?SiteId=1&CurrentSiteAliasId=4&PageId=6001", FromSeoUrl("/administration", "localhost"));
             Assert.Equal("/login.aspx?ReturnUrl=x&SiteId=1&CurrentSiteAliasId=3", FromSeoUrl("/login.aspx?ReturnUrl=x"));
             // A host no site answers to gets no site.
             Assert.Equal("//Default.aspx", FromSeoUrl("/about-us", "www.elsewhere.example"));

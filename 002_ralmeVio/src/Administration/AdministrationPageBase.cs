@@ -349,7 +349,8 @@ namespace ralmeVio.Administration
             //Reference Sections
             if (ToolkitScriptManager != null)
             {
-                ToolkitScriptManager.EnableCdn = false;
+                // Mono's ScriptManager has no EnableCdn (a direct call fails there when Page_Init is compiled).
+                ToolkitScriptManager.GetType().GetProperty("EnableCdn")?.SetValue(ToolkitScriptManager, false, null);
                 ToolkitScriptManager.ScriptMode = ScriptMode.Debug;
 
                 if(CurrentPage.PageVersion == PageVersion.Version1)
@@ -373,7 +374,9 @@ namespace ralmeVio.Administration
                     ToolkitScriptManager.CompositeScript.Scripts.Add(new ScriptReference() { Name = "syriVo-jQuery-V3" });
                     ToolkitScriptManager.CompositeScript.Scripts.Add(new ScriptReference() { Name = "bootstrap-V3" });
 
-                    ScriptResourceDefinition navigationJsonDefinition = ScriptManager.ScriptResourceMapping.GetDefinition(string.Format("syriVo-Navigation-navigationJSON-{0}", SiteId));
+                    // Mono has no ScriptResourceMapping/ScriptResourceDefinition (naming them fails when Page_Init is compiled).
+                    object scriptResourceMapping = typeof(ScriptManager).GetProperty("ScriptResourceMapping")?.GetValue(null, null);
+                    object navigationJsonDefinition = scriptResourceMapping?.GetType().GetMethod("GetDefinition", new[] { typeof(string) }).Invoke(scriptResourceMapping, new object[] { string.Format("syriVo-Navigation-navigationJSON-{0}", SiteId) });
 
                     if (navigationJsonDefinition != null)
                         ToolkitScriptManager.CompositeScript.Scripts.Add(new ScriptReference() { Name = string.Format("syriVo-Navigation-navigationJSON-{0}", SiteId) });
