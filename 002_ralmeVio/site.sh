@@ -4,11 +4,12 @@
 # The outside-services stand-in (stubs/services/server.py, Python 3) starts first, on 127.0.0.1:SERVICES_PORT.
 # Usage: ./site.sh start|stop|status      env: HTTP_PORT (8091) FCGI_PORT (9001) BUILD (auto|always|never)
 #        SERVICES_PORT (8095; the service addresses in web/web.config name 8095)
+#        SMTP_PORT (2525; web.config's mailSettings name it): the stand-in's mail server writes each mail to web/App_Data/mail/
 set -eu
 HERE=$(cd "$(dirname "$0")" && pwd)
 SITE=$HERE/web; RUN=$HERE/run
 SVC=$(cd "$HERE/../stubs/services" && pwd); SVC_RUN=$SVC/run
-HTTP_PORT=${HTTP_PORT:-8091}; FCGI_PORT=${FCGI_PORT:-9001}; BUILD=${BUILD:-auto}; SERVICES_PORT=${SERVICES_PORT:-8095}
+HTTP_PORT=${HTTP_PORT:-8091}; FCGI_PORT=${FCGI_PORT:-9001}; BUILD=${BUILD:-auto}; SERVICES_PORT=${SERVICES_PORT:-8095}; SMTP_PORT=${SMTP_PORT:-2525}
 NGINX=${NGINX:-/usr/sbin/nginx}
 FCGI_EXE=/usr/lib/mono/4.5/fastcgi-mono-server4.exe      # what /usr/bin/fastcgi-mono-server4 execs
 
@@ -30,13 +31,13 @@ start() {
   if alive "$RUN/fcgi.pid" || alive "$RUN/nginx.pid" || alive "$SVC_RUN/services.pid"; then
     echo "already running (./site.sh stop first)"; exit 1
   fi
-  for port in "$HTTP_PORT" "$FCGI_PORT" "$SERVICES_PORT"; do   # else nginx may silently talk to SOMEONE ELSE's backend
+  for port in "$HTTP_PORT" "$FCGI_PORT" "$SERVICES_PORT" "$SMTP_PORT"; do   # else nginx may silently talk to SOMEONE ELSE's backend
     if ss -Hltn "sport = :$port" | grep -q .; then echo "port $port already in use"; exit 1; fi
   done
   mkdir -p "$RUN/logs" "$RUN/tmp" "$RUN/aspnet" "$SVC_RUN"
   # the outside-services stand-in; it writes its pid file once it listens (its store is $SVC_RUN/store.json)
   rm -f "$SVC_RUN/services.pid"
-  SERVICES_PORT=$SERVICES_PORT SERVICES_RUN=$SVC_RUN nohup python3 "$SVC/server.py" > "$SVC_RUN/services.log" 2>&1 < /dev/null &
+  SERVICES_PORT=$SERVICES_PORT SERVICES_RUN=$SVC_RUN SMTP_PORT=$SMTP_PORT MAIL_DIR="$SITE/App_Data/mail" nohup python3 "$SVC/server.py" > "$SVC_RUN/services.log" 2>&1 < /dev/null &
   i=0; until alive "$SVC_RUN/services.pid"; do
     i=$((i+1)); [ $i -gt 100 ] && { echo "stand-in failed:"; cat "$SVC_RUN/services.log"; stop; exit 1; }; sleep 0.1
   done

@@ -2,11 +2,13 @@
 """Stand-in, on 127.0.0.1, for the outside services the program calls over the internet, which a run here can't
 reach: the FollowUpBoss CRM and the CRM relay (crm.py), Facebook, Google and Instagram sign-in (oauth.py), Instagram
 media, YouTube playlists and Zillow reviews (media.py), Google reCAPTCHA (recaptcha.py), Google's URL shortener
-(shortener.py), Google geocoding and Street View metadata (maps.py), ShareThis and the page snippets' scripts (web.py).
+(shortener.py), Google geocoding and Street View metadata (maps.py), ShareThis and the page snippets' scripts (web.py),
+and, where SMTP_PORT is set, the mail server (smtp.py: each message becomes a .eml file in MAIL_DIR).
 This file is the HTTP server: it hands each request to the route that matches its method and path, and keeps the
 state in run/store.json; run/services.pid holds its pid while it runs.
 
-    python3 stubs/services/server.py      env: SERVICES_PORT (8095), SERVICES_RUN (stubs/services/run)
+    python3 stubs/services/server.py      env: SERVICES_PORT (8095), SERVICES_RUN (stubs/services/run),
+                                          SMTP_PORT (none), MAIL_DIR (SERVICES_RUN/mail)
 """
 import os
 import re
@@ -22,6 +24,7 @@ import media
 import oauth
 import recaptcha
 import shortener
+import smtp
 import web
 from common import BadRequest, Request, reply
 
@@ -76,6 +79,8 @@ def main():
     os.makedirs(run, exist_ok=True)
     common.STORE = common.Store(os.path.join(run, "store.json"))
     server = ThreadingHTTPServer(("127.0.0.1", port), Handler)
+    if os.environ.get("SMTP_PORT"):
+        smtp.start(int(os.environ["SMTP_PORT"]), os.environ.get("MAIL_DIR") or os.path.join(run, "mail"))
     # The pid file names this process (a launcher such as a version shim may have another pid).
     pid_file = os.path.join(run, "services.pid")
     with open(pid_file, "w") as f:
