@@ -20,21 +20,20 @@ namespace ralmeVio.Tests
     /// assembly in its bin and a store filled from the seed): requests go through Global, the rewriting and PageBase as
     /// on the site.
     /// </summary>
-    public class SiteHost : MarshalByRefObject, IDisposable
+    public class SiteHost : MarshalByRefObject
     {
-        string webCopy;
-
-        public static SiteHost Start()
+        /// <summary>
+        /// A host over a new copy (in copy, with its store in copy + "-store").
+        /// </summary>
+        public static SiteHost Start(string copy)
         {
             string web = Path.Combine(TestStore.RepoRoot, "002_ralmeVio", "web");
-            string copy = Path.Combine(Path.GetTempPath(), "ralmeVio-site-" + Guid.NewGuid().ToString("N"));
             Copy(web, copy, Path.Combine(web, "App_Data", "live"));
             File.Copy(typeof(SiteHost).Assembly.Location, Path.Combine(copy, "bin", Path.GetFileName(typeof(SiteHost).Assembly.Location)), true);
             // The store lies beside the application's folder: ASP.NET restarts an application whose files change.
             string config = Path.Combine(copy, "web.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"~/App_Data/live\"", "\"../" + Path.GetFileName(copy) + "-store\""));
             var host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", copy);
-            host.webCopy = copy;
             host.ResetStore();
             return host;
         }
@@ -95,13 +94,6 @@ namespace ralmeVio.Tests
             }
         }
 
-        public void Dispose()
-        {
-            foreach (var dir in new[] { webCopy, webCopy + "-store" })
-                if (dir != null && Directory.Exists(dir))
-                    Directory.Delete(dir, true);
-        }
-
         class Request : SimpleWorkerRequest
         {
             readonly string host;
@@ -148,11 +140,19 @@ namespace ralmeVio.Tests
 
     public class SiteFixture : IDisposable
     {
-        public readonly SiteHost Host = SiteHost.Start();
+        readonly string copy = Path.Combine(Path.GetTempPath(), "ralmeVio-site-" + Guid.NewGuid().ToString("N"));
+        public readonly SiteHost Host;
+
+        public SiteFixture()
+        {
+            Host = SiteHost.Start(copy);
+        }
 
         public void Dispose()
         {
-            Host.Dispose();
+            foreach (var dir in new[] { copy, copy + "-store" })
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
         }
     }
 
