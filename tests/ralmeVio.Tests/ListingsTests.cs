@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
@@ -40,6 +41,7 @@ namespace ralmeVio.Tests
         {
             var criteria = Criteria.DecodeCriteria("AuxCity=Salem,Beverly&ListingPricingListPrice=400000-900000", null);
             var orderBy = OrderByStruct.DecodeOrderBy("orderby=ListingPricingListPrice_DESC");
+            orderBy.Insert(0, new OrderByStruct("Id", OrderDirection.DESC));
             var first = Listing.ListSearchResults(criteria, "(Status@Equal@Active)", orderBy, 0, 2, 1, null, "", false, false, "", "", null);
             Assert.Equal(3, first.TotalItems);
             Assert.Equal(new object[] { "L1008", "710001" }, first.Cast<object>().Select(r => Utils.GetValue(r, "ListingName")));
@@ -81,10 +83,31 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void NewInLastDaysCountsFromToday()
+        {
+            Assert.Equal(0, Listing.CountListingByCriteria(null, "(NewInLastDays@Equal@14)", 1));
+            new Listing { ListingName = "710009", Status = ListingStatus.Active, ListingDatesListDateTime = DateTime.Today.AddDays(-3) }.Save();
+            TestStore.CloseSessions();
+            Assert.Equal(1, Listing.CountListingByCriteria(null, "(NewInLastDays@Equal@14)", 1));
+            Assert.Equal(0, Listing.CountListingByCriteria(null, "(NewInLastDays@Equal@2)", 1));
+        }
+
+        [Fact]
         public void ASiteSeesTheMlsListingsButNotAnotherSitesOwn()
         {
             Assert.Equal(8, Listing.CountListingByCriteria(null, "", 1));
             Assert.Equal(7, Listing.CountListingByCriteria(null, "", 2));
+        }
+
+        [Fact]
+        public void UsefulLinksListTheCategoriesOfASiteAndTheirItemsByWeight()
+        {
+            var categories = Category.GetCategories(1, 1001, string.Empty, 0, int.MaxValue);
+            Assert.Equal(new[] { "Town Services", "Moving and Mortgages" }, categories.AsIEnumerable().Select(c => (string)c.Name));
+            var items = Category.GetCategoriesByID(1002).Items.Where(i => i.SiteID.Equals(1)).AsQueryable()
+                .AddOrder(new List<OrderByStruct> { new OrderByStruct("Weight", OrderDirection.Ascending) }).AddCriteriaTree(null, true).ToList();
+            Assert.Equal(new[] { "Beverly Public Library", "Salem City Hall" }, items.Select(i => i.Name));
+            Assert.Empty(Category.GetCategoriesByID(1002).Items.AsQueryable().AddCriteriaTree("(Name@Like@Mortgage)", true));
         }
 
         [Fact]
@@ -115,11 +138,14 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void AFeedListsTheMatchingListingsWithTheirPictures()
+        public void ASitesFeedIsBuiltFromItsActiveListingsAndKept()
         {
-            var items = Listing.ZillowFeed("((Status@Equal@Active)And(WithPhotos@Equal@True))", 1, s => s, id => "http://site.example", s => s, true, false);
-            Assert.Equal(new[] { "L1008", "710001", "710002", "710003", "710007" }, items.Select(i => i.Element("ListingDetails").Element("MlsId").Value));
-            Assert.Equal(3, items[1].Element("Pictures").Elements().Count());
+            string zillow = ralmeVio.Web.ListingFeeds.FeedContent(1, FeedType.Zillow);
+            Assert.Contains("<MlsId>710001</MlsId>", zillow);
+            Assert.DoesNotContain("<MlsId>710005</MlsId>", zillow);
+            Assert.Equal(3, XElement.Parse(zillow).Elements("Listing").Single(l => l.Descendants("MlsId").First().Value == "710001").Element("Pictures").Elements().Count());
+            TestStore.CloseSessions();
+            Assert.Equal(zillow, Feed.GetFeedBySiteIdFeedType(1, FeedType.ZillowFeed).FeedContent);
         }
     }
 }

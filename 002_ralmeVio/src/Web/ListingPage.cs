@@ -141,7 +141,7 @@ namespace ralmeVio.Web
     /// </summary>
     /// <param name="searchType">type SearchType: The search type of the object</param>
     /// <returns>type String: the field to search by</returns>
-    private static string SearchByKeyword(SearchType searchType)
+    private static string SearchByKeyword(Data.Entities.SearchType searchType)
     {
       switch (searchType)
       {

@@ -26,6 +26,14 @@ namespace ralmeVio.Data.Entities
         private EntitySet<ListingRemark> _ListingRemarks = new EntitySet<ListingRemark>();
         private EntitySet<ListingEvent> _ListingEvents = new EntitySet<ListingEvent>();
         private EntitySet<Income> _Incomes = new EntitySet<Income>();
+        private EntityRef<Business> _Business;
+        private EntityRef<Approval> _Approval;
+        private EntityRef<ContractInformation> _ContractInformation;
+        private EntityRef<MortgageInformation> _MortgageInformation;
+        private EntityRef<Remark> _Remark;
+        private EntityRef<Office> _Office;
+        private EntitySet<Participant> _ListingParticipants = new EntitySet<Participant>();
+        private EntitySet<EnhancedListing> _EnhancedListings = new EntitySet<EnhancedListing>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -158,6 +166,64 @@ namespace ralmeVio.Data.Entities
             get { return _Incomes; }
             set { _Incomes.Assign(value); }
         }
+
+        // What the listing editor reads and writes.
+        [Column] public int? BusinessId { get; set; }
+        [Column] public int? ApprovalId { get; set; }
+        [Column] public int? ContractInformationId { get; set; }
+        [Column] public int? MortgageInformationId { get; set; }
+        [Column] public int? RemarkId { get; set; }
+        [Column] public ListingStatus? SubStatus { get; set; }
+        [Column] public bool? AlsoForRent { get; set; }
+        [Column] public bool? HideFromZillow { get; set; }
+        [Column] public bool? ShowPriceOnline { get; set; }
+        [Column] public bool? Supersedes { get; set; }
+        [Column] public string SupersedesMLnr { get; set; }
+        [Column] public string CashDown { get; set; }
+        [Column] public string Excluded { get; set; }
+        [Column] public string Exclusions { get; set; }
+        [Column] public string Foreclosure { get; set; }
+        [Column] public DateTime? ForeclosureChangedDateTime { get; set; }
+        [Column] public string PrivateAddress { get; set; }
+        [Column] public string RentalType { get; set; }
+        [Column] public string SaleOrRent { get; set; }
+        [Column] public string ShowingAccessLockbox { get; set; }
+        [Column] public int? RentPerSqFt { get; set; }
+        [Column] public decimal? DaysOnMarket { get; set; }
+        [Column] public decimal? ContractInformationAdditionalTaxes { get; set; }
+        [Column] public decimal? ListRentIncome { get; set; }
+        [Column] public decimal? ListingPriceRentalPrice { get; set; }
+        [Column] public decimal? ListingPricingClosePrice { get; set; }
+        [Column] public decimal? ListingPricingListPricePerUnit { get; set; }
+        [Column] public DateTime? ListingDatesCloseDateTime { get; set; }
+        [Column] public DateTime? ListingDatesStatusChangeDateTime { get; set; }
+
+        [Association(Storage = "_Business", ThisKey = "BusinessId", OtherKey = "Id", IsForeignKey = true)]
+        public Business Business { get { return _Business.Entity; } set { _Business.Entity = value; BusinessId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_Approval", ThisKey = "ApprovalId", OtherKey = "Id", IsForeignKey = true)]
+        public Approval Approval { get { return _Approval.Entity; } set { _Approval.Entity = value; ApprovalId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_ContractInformation", ThisKey = "ContractInformationId", OtherKey = "Id", IsForeignKey = true)]
+        public ContractInformation ContractInformation { get { return _ContractInformation.Entity; } set { _ContractInformation.Entity = value; ContractInformationId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_MortgageInformation", ThisKey = "MortgageInformationId", OtherKey = "Id", IsForeignKey = true)]
+        public MortgageInformation MortgageInformation { get { return _MortgageInformation.Entity; } set { _MortgageInformation.Entity = value; MortgageInformationId = value == null ? (int?)null : value.Id; } }
+
+        /// <summary>
+        /// The showing instructions.
+        /// </summary>
+        [Association(Storage = "_Remark", ThisKey = "RemarkId", OtherKey = "Id", IsForeignKey = true)]
+        public Remark Remark { get { return _Remark.Entity; } set { _Remark.Entity = value; RemarkId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_Office", ThisKey = "ListingOfficeId", OtherKey = "Id", IsForeignKey = true)]
+        public Office Office { get { return _Office.Entity; } set { _Office.Entity = value; ListingOfficeId = value == null ? (int?)null : value.Id; } }
+
+        [Association(Storage = "_ListingParticipants", ThisKey = "Id", OtherKey = "ListingId")]
+        public EntitySet<Participant> ListingParticipants { get { return _ListingParticipants; } set { _ListingParticipants.Assign(value); } }
+
+        [Association(Storage = "_EnhancedListings", ThisKey = "Id", OtherKey = "ListingId")]
+        public EntitySet<EnhancedListing> EnhancedListings { get { return _EnhancedListings; } set { _EnhancedListings.Assign(value); } }
 
         #region Values the lists and the criteria read
 
@@ -460,13 +526,14 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
-        /// A page's own order ("Field_DESC,...") before the asked one.
+        /// A page's own order ("Field_DESC,...") before the asked one; the listing id only breaks ties, wherever
+        /// the list puts it.
         /// </summary>
         static List<OrderByStruct> Orderings(string customOrderString, List<OrderByStruct> orderBy)
         {
             var orderings = string.IsNullOrEmpty(customOrderString) ? new List<OrderByStruct>() : OrderByStruct.DecodeOrderBy(customOrderString);
             orderings.AddRange(orderBy ?? new List<OrderByStruct>());
-            return orderings;
+            return orderings.Where(o => o.FieldName != "Id").Concat(orderings.Where(o => o.FieldName == "Id")).ToList();
         }
 
         /// <summary>
@@ -727,6 +794,176 @@ namespace ralmeVio.Data.Entities
                 Url = l.DetailsUrl(url, "property"),
                 Office = siteName(siteId)
             }).ToList();
+        }
+
+        /// <summary>
+        /// The offices of the listings of the state feed, one row each.
+        /// </summary>
+        public static object NYState_OfficesFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<int, string> siteName, string fallbackUrl)
+        {
+            return FeedListings(criteria, siteId).Where(l => l.ListingOfficeId.HasValue).Select(l => l.ListingOfficeId.Value).Distinct()
+                .Select(Office.GetByOfficeId).Where(o => o != null).Select(o => new
+                {
+                    OfficeId = o.Id,
+                    Name = o.OfficeName,
+                    Address = o.DisplayAddress == null ? "" : string.Join(" ", new[] { o.DisplayAddress.StreetNumber, o.DisplayAddress.StreetName }),
+                    City = o.DisplayAddress == null ? "" : o.DisplayAddress.City,
+                    State = o.DisplayAddress == null ? "" : o.DisplayAddress.StateOrProvince,
+                    Zip = o.DisplayAddress == null ? "" : o.DisplayAddress.Zip,
+                    Email = o.DisplayEmail == null ? "" : o.DisplayEmail.EmailAddres,
+                    Url = siteUrl(siteId),
+                    Logo = fallbackUrl
+                }).ToList();
+        }
+
+        /// <summary>
+        /// The agents of the listings of the state feed, one row each.
+        /// </summary>
+        public static object NYState_AgentsFeed(string criteria, int siteId, Func<string, string> propertyTypeString, Func<int, string> siteUrl, Func<int, string> siteName, Func<string, string> roomTypeString)
+        {
+            return FeedListings(criteria, siteId)
+                .SelectMany(l => (l.ContactablePersons ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                .Select(a => { int id; return int.TryParse(a.Trim(), out id) ? Member.GetByMemberId(id) : null; })
+                .Where(m => m != null).GroupBy(m => m.Id).Select(g => g.First()).Select(m => new
+                {
+                    AgentId = m.Id,
+                    FirstName = m.Person == null ? "" : m.Person.FirstName,
+                    LastName = m.Person == null ? "" : m.Person.LastName,
+                    OfficeId = m.OfficeId,
+                    Office = siteName(siteId)
+                }).ToList();
+        }
+
+        #endregion
+
+        #region Listing editor
+
+        /// <summary>
+        /// The stored listing, or a new one (Id 0) that nothing stores unless it is inserted.
+        /// </summary>
+        public static Listing GetByListingIdNotForPersistence(int id)
+        {
+            return Factory<calviNoDataContext>.GetEntityOrNewNotForPersistence<Listing, int>(id);
+        }
+
+        /// <summary>
+        /// Stores a new listing of the site with all it reaches (property, building, rooms, remarks, ...).
+        /// </summary>
+        public static void Insert(Listing listing, int siteId)
+        {
+            if (!listing.SiteId.HasValue)
+                listing.SiteId = siteId;
+            listing.Save(siteId);
+        }
+
+        /// <summary>
+        /// Stores the listing's changes, stamping the time it was last modified.
+        /// </summary>
+        public void Save(int siteId)
+        {
+            ListingLastModifiedDate = DateTime.Now;
+            Save();
+        }
+
+        /// <summary>
+        /// The participant in that role, or a new empty one (Id 0) when there is none.
+        /// </summary>
+        public Participant GetParticipantByRole(ParticipantRole role)
+        {
+            return ListingParticipants.FirstOrDefault(p => p.ParticipantRole == role) ?? new Participant { ParticipantRole = role };
+        }
+
+        public EnhancedListing GetEnhancedListing(int siteId)
+        {
+            return EnhancedListing.GetEnhancedListingBySiteId(this, siteId);
+        }
+
+        /// <summary>
+        /// A page of the print-flyer list: the search of the public lists, with the agent's or the website's
+        /// first listings first and the address shown as the site's settings say.
+        /// </summary>
+        public static CustomDataSource AdministrationFlyerListDetails(List<Criteria> searchCriteria, string defaultExpression, List<OrderByStruct> orderBy,
+            int pageIndex, int pageSize, int siteId, string firstListingsExpression, string brsListingsExpression, bool showAddressForListings,
+            bool showAddressForBRSListings, string openHouseExpression, string customOrderString, int customAgentPoc, int? parentSiteId)
+        {
+            return ListSearchResults(searchCriteria, defaultExpression, orderBy, pageIndex, pageSize, siteId, firstListingsExpression, null,
+                showAddressForListings, showAddressForBRSListings, brsListingsExpression, customOrderString, parentSiteId);
+        }
+
+        /// <summary>
+        /// The listing's MLS number (its name), or its id when it has none.
+        /// </summary>
+        public static string FindListingName(int listingId)
+        {
+            var listing = GetByListingId(listingId);
+            if (listing == null)
+                return null;
+            return string.IsNullOrEmpty(listing.ListingName) || listing.ListingName == "0" ? listing.Id.ToString() : listing.ListingName;
+        }
+
+        /// <summary>
+        /// Whether the listing meets the edit rule of the site and the user (a criteria text).
+        /// </summary>
+        public static bool CanEditListing(int listingId, string canEditCondition, int siteId)
+        {
+            var listing = GetByListingId(listingId);
+            return listing != null && ListingExtenssions.EvaluateListing<Listing>(canEditCondition, listing, false, siteId);
+        }
+
+        /// <summary>
+        /// Gives a listing of the site a new status; false when there is no such listing.
+        /// </summary>
+        public static bool ChangeStatus(int siteId, int listingId, ListingStatus status)
+        {
+            var listing = GetByListingId(listingId);
+            if (listing == null || (listing.SiteId.HasValue && listing.SiteId != siteId))
+                return false;
+            if (listing.Status != status)
+                listing.ListingDatesStatusChangeDateTime = DateTime.Now;
+            listing.Status = status;
+            listing.Save(siteId);
+            return true;
+        }
+
+        /// <summary>
+        /// Deletes a listing; 1 when it was deleted, 0 when there was none.
+        /// </summary>
+        public static int DeleteListing(int listingId)
+        {
+            var listing = GetByListingId(listingId);
+            if (listing == null)
+                return 0;
+            listing.Delete();
+            return 1;
+        }
+
+        /// <summary>
+        /// Removes a picture (the listing medium and its medium) from the listing; false when the listing has
+        /// no such medium.
+        /// </summary>
+        public bool RemovePicture(long listingMediaId)
+        {
+            var listingMedia = ListingMedias.FirstOrDefault(lm => lm.Id == listingMediaId);
+            if (listingMedia == null)
+                return false;
+            ListingMedias.Remove(listingMedia);
+            Factory<calviNoDataContext>.Remove(listingMedia);
+            Factory<calviNoDataContext>.Remove(listingMedia.Media);
+            Factory<calviNoDataContext>.SubmitChanges();
+            return true;
+        }
+
+        /// <summary>
+        /// Shows a picture of the listing online or hides it; false when the listing has no such medium.
+        /// </summary>
+        public bool ChangePictureVisibilty(long listingMediaId, bool showOnline)
+        {
+            var listingMedia = ListingMedias.FirstOrDefault(lm => lm.Id == listingMediaId);
+            if (listingMedia == null)
+                return false;
+            listingMedia.ShowOnline = showOnline;
+            Factory<calviNoDataContext>.SubmitChanges();
+            return true;
         }
 
         #endregion

@@ -15,6 +15,8 @@ namespace ralmeVio.CMS.Data.Entities
     [Table(Name = "Setting")]
     public partial class Setting : Entity<DataCMSDataContext>, IIdentifier<Guid>
     {
+        private EntityRef<Section> _Section;
+
         [Column(IsPrimaryKey = true)]
         public Guid Id { get; set; }
 
@@ -36,6 +38,13 @@ namespace ralmeVio.CMS.Data.Entities
         [Column]
         public Binary LastUpdated { get; set; }
 
+        [Association(Storage = "_Section", ThisKey = "SectionId", OtherKey = "Id", IsForeignKey = true)]
+        public Section Section
+        {
+            get { return _Section.Entity; }
+            set { _Section.Entity = value; if (value != null) SectionId = value.Id; }
+        }
+
         public static List<Setting> AllSetting()
         {
             return Factory<DataCMSDataContext>.GetTable<Setting>().ToList();
@@ -47,11 +56,39 @@ namespace ralmeVio.CMS.Data.Entities
         }
 
         /// <summary>
+        /// The value of one setting of the site, or null when it has none.
+        /// </summary>
+        public static string SiteSettings(int siteId, string key)
+        {
+            return SiteSettings(siteId).Key(key);
+        }
+
+        /// <summary>
         /// The site's settings as key and value.
         /// </summary>
         public static List<SettingModel> GetSiteSettings(int siteId)
         {
             return SiteSettings(siteId).Select(s => new SettingModel { Key = s.Key, Value = s.Value }).ToList();
+        }
+
+        public static List<Setting> SectionSettings(int sectionId)
+        {
+            return Factory<DataCMSDataContext>.GetEntities<Setting>(s => s.SectionId == sectionId);
+        }
+
+        /// <summary>
+        /// Stores the value in the row with this id, or in a new row when the id is empty; a site or section id that
+        /// is empty or "0" stays unset (section "0" is the site level).
+        /// </summary>
+        public static void SaveOrUpdate(Guid id, string siteId, string sectionId, string key, string value)
+        {
+            var setting = (id != Guid.Empty ? Factory<DataCMSDataContext>.GetEntity<Setting, Guid>(id) : null) ?? new Setting();
+            int number;
+            setting.SiteId = int.TryParse(siteId, out number) && number != 0 ? number : (int?)null;
+            setting.SectionId = int.TryParse(sectionId, out number) && number != 0 ? number : (int?)null;
+            setting.Key = key;
+            setting.Value = value;
+            setting.Save();
         }
 
         public static Setting SelSettingBySiteIdSettingsKey(int siteId, string key)
