@@ -23,25 +23,6 @@ namespace ralmeVio.CMS.Data.Entities
         public string Alias { get; set; }
 
         /// <summary>
-        /// The criteria text that selects the development's listings.
-        /// </summary>
-        [Column]
-        public string Criteria { get; set; }
-
-        /// <summary>
-        /// A listing page's criteria narrowed to the listings of the site's development (joined as ListingPage joins
-        /// criteria, "(AAndB)"); unchanged when the site has no such development or it names no criteria. The
-        /// development's listings are the same on listing pages of every type.
-        /// </summary>
-        public static string UpdateWebsiteListingCriteria(int developmentSiteId, int siteId, int pageType, string criteria)
-        {
-            var development = Factory<DataCMSDataContext>.GetTable<DevelopmentSite>().FirstOrDefault(d => d.Id == developmentSiteId && d.SiteId == siteId);
-            if (development == null || string.IsNullOrEmpty(development.Criteria))
-                return criteria;
-            return string.IsNullOrEmpty(criteria) ? development.Criteria : '(' + criteria + "And" + development.Criteria + ')';
-        }
-
-        /// <summary>
         /// The ids of the sites that have developments.
         /// </summary>
         public static List<int> ListSites()

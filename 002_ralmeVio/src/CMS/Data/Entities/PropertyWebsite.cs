@@ -57,10 +57,6 @@ namespace ralmeVio.CMS.Data.Entities
         [Column]
         public string Theme { get; set; }
 
-        [Column] public string MetaTitle { get; set; }
-        [Column] public string MetaDescription { get; set; }
-        [Column] public string MetaKeywords { get; set; }
-
         public static PropertyWebsite Get(int id)
         {
             return Factory<DataCMSDataContext>.GetEntity<PropertyWebsite, int>(id);
