@@ -141,6 +141,24 @@ namespace ralmeVio.Data
         }
 
         /// <summary>
+        /// The e-mail type a list control's value (its name) stands for; UnKnown for any other text.
+        /// </summary>
+        public static EmailType GetEmailTypeForValue(string value)
+        {
+            EmailType emailType;
+            return Enum.TryParse(value, out emailType) ? emailType : EmailType.UnKnown;
+        }
+
+        /// <summary>
+        /// The phone type a list control's value (its name) stands for; Other for any other text.
+        /// </summary>
+        public static PhoneType GetPhoneTypeForValue(string value)
+        {
+            PhoneType phoneType;
+            return Enum.TryParse(value, out phoneType) ? phoneType : PhoneType.Other;
+        }
+
+        /// <summary>
         /// The members of an enum as name pairs (Key, Value) for binding a list control.
         /// </summary>
         public static List<KeyValuePair<string, string>> EnumToList(this Type enumType)

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
 using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.CMS.Data.Entities;
 using ralmeVio.DataCore;
 
 namespace ralmeVio.Data.Entities
@@ -13,6 +15,8 @@ namespace ralmeVio.Data.Entities
     [Table(Name = "UserGroup")]
     public partial class UserGroup : Entity<DataCMSDataContext>, IIdentifier<int>
     {
+        private EntityRef<Group> _Group;
+
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
@@ -27,6 +31,13 @@ namespace ralmeVio.Data.Entities
 
         [Column]
         public DateTime LastUpdated { get; set; }
+
+        [Association(Storage = "_Group", ThisKey = "GroupId", OtherKey = "Id", IsForeignKey = true)]
+        public Group Group
+        {
+            get { return _Group.Entity; }
+            set { _Group.Entity = value; if (value != null) GroupId = value.Id; }
+        }
 
         public static UserGroup GetByUserIdGroupId(int userSiteId, int groupId)
         {

@@ -1,3 +1,4 @@
+using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
@@ -10,6 +11,8 @@ namespace ralmeVio.CMS.Data.Entities
     [Table(Name = "Group")]
     public partial class Group : Entity<DataCMSDataContext>, IIdentifier<int>
     {
+        private EntitySet<ralmeVio.Data.Entities.GroupDefaultSettings> _GroupDefaultSettings = new EntitySet<ralmeVio.Data.Entities.GroupDefaultSettings>();
+
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
@@ -18,5 +21,12 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public PermissionLevel PermissionLevel { get; set; }
+
+        [Association(Storage = "_GroupDefaultSettings", ThisKey = "Id", OtherKey = "GroupId")]
+        public EntitySet<ralmeVio.Data.Entities.GroupDefaultSettings> GroupDefaultSettings
+        {
+            get { return _GroupDefaultSettings; }
+            set { _GroupDefaultSettings.Assign(value); }
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace ralmeVio.CMS.Data.Entities
     public partial class UserSite : Entity<DataCMSDataContext>, IIdentifier<int>
     {
         private EntityRef<User> _User;
+        private EntitySet<ralmeVio.Data.Entities.UserSetting> _UserSettings = new EntitySet<ralmeVio.Data.Entities.UserSetting>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -28,6 +29,13 @@ namespace ralmeVio.CMS.Data.Entities
         {
             get { return _User.Entity; }
             set { _User.Entity = value; if (value != null) UserId = value.Id; }
+        }
+
+        [Association(Storage = "_UserSettings", ThisKey = "Id", OtherKey = "UserSiteId")]
+        public EntitySet<ralmeVio.Data.Entities.UserSetting> UserSettings
+        {
+            get { return _UserSettings; }
+            set { _UserSettings.Assign(value); }
         }
 
         public static UserSite GetUserSiteById(int id)
