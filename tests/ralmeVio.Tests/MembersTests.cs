@@ -30,7 +30,7 @@ namespace ralmeVio.Tests
             Assert.Equal("200", card[0]);
             var lines = card[2].Replace("\r", "").Split('\n');
             Assert.Equal(new[] { "BEGIN:VCARD", "VERSION:2.1", "N:Doe;Jane", "FN:Jane Doe", "TEL;CELL;VOICE:978-555-0112", "TEL;WORK;VOICE:978-555-0111",
-                "EMAIL;WORK;INTERNET:jane.doe@example.com", "ADR;WORK;ENCODING=QUOTED-PRINTABLE:;;12 Washington St;Salem;MA;01970" }, lines.Take(8));
+                "EMAIL;WORK;INTERNET:jdoe@example.com", "ADR;WORK;ENCODING=QUOTED-PRINTABLE:;;12 Washington St;Salem;MA;01970" }, lines.Take(8));
             Assert.StartsWith("REV:", lines[8]);
             Assert.Equal("END:VCARD", lines[9]);
 
