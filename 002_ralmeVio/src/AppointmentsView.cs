@@ -4,7 +4,6 @@ using ralmeVio.Web;
 
 using ralmeVio.Data.DataContext;
 using ralmeVio.Data.Entities;
-using ralmeVio.DataCore.Data;
 
 namespace ralmeVio
 {
