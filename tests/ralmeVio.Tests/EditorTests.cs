@@ -18,11 +18,16 @@ using Xunit;
 
 namespace ralmeVio.Tests
 {
-    public class EditorTests
+    public partial class EditorTests : IDisposable
     {
         public EditorTests()
         {
             TestStore.Reset();
+        }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
         }
 
         /// <summary>
