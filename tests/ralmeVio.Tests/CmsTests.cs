@@ -146,13 +146,23 @@ namespace ralmeVio.Tests
         }
     }
 
+    /// <summary>
+    /// The web application the test classes share: Mono hosts no second ASP.NET application in the process once a
+    /// first one has been, and the classes run one at a time. It is removed when the tests' domain unloads.
+    /// </summary>
     public class SiteFixture : IDisposable
     {
-        public readonly SiteHost Host = SiteHost.Start();
+        static readonly Lazy<SiteHost> shared = new Lazy<SiteHost>(() =>
+        {
+            var host = SiteHost.Start();
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => host.Dispose();
+            return host;
+        });
+
+        public readonly SiteHost Host = shared.Value;
 
         public void Dispose()
         {
-            Host.Dispose();
         }
     }
 

@@ -21,6 +21,7 @@ namespace ralmeVio.Tests
         public StubsTests(SiteFixture fixture)
         {
             site = fixture.Host;
+            site.ResetStore();
         }
 
         [Fact]
