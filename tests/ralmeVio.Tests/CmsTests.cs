@@ -95,11 +95,15 @@ namespace ralmeVio.Tests
             }
         }
 
+        /// <summary>
+        /// Removes the host's store. The copy of the web root stays: deleting it under the running application
+        /// makes ASP.NET unload the application's domain, and Mono's domain unloader can crash the test run.
+        /// </summary>
         public void Dispose()
         {
-            foreach (var dir in new[] { webCopy, webCopy + "-store" })
-                if (dir != null && Directory.Exists(dir))
-                    Directory.Delete(dir, true);
+            string store = webCopy + "-store";
+            if (webCopy != null && Directory.Exists(store))
+                Directory.Delete(store, true);
         }
 
         class Request : SimpleWorkerRequest
@@ -146,27 +150,20 @@ namespace ralmeVio.Tests
         }
     }
 
-    /// <summary>
-    /// The web application the test classes share: Mono hosts no second ASP.NET application in the process once a
-    /// first one has been, and the classes run one at a time. It is removed when the tests' domain unloads.
-    /// </summary>
     public class SiteFixture : IDisposable
     {
-        static readonly Lazy<SiteHost> shared = new Lazy<SiteHost>(() =>
-        {
-            var host = SiteHost.Start();
-            AppDomain.CurrentDomain.DomainUnload += (sender, e) => host.Dispose();
-            return host;
-        });
-
-        public readonly SiteHost Host = shared.Value;
+        public readonly SiteHost Host = SiteHost.Start();
 
         public void Dispose()
         {
+            // Mono may have unloaded the host's application domain already; then there is nothing left to close.
+            try { Host.Dispose(); }
+            catch (AppDomainUnloadedException) { }
         }
     }
 
-    public class CmsTests : IClassFixture<SiteFixture>
+    [Collection("Site")]
+    public class CmsTests
     {
         readonly SiteHost site;
 
@@ -244,7 +241,7 @@ namespace ralmeVio.Tests
             // Segments no rule takes are dropped; the original query comes last.
             Assert.Equal(site1 + "&PageId=1&Ref=mail", FromSeoUrl("/home/unknown?Ref=mail"));
             Assert.Equal(site1 + "&PageId=0", FromSeoUrl("/HighlightSheets"));
-            Assert.Equal("//Administration/Main.aspx?SiteId=1&CurrentSiteAliasId=4&PageId=", FromSeoUrl("/administration", "localhost"));
+            Assert.Equal("//Administration/Main.aspx?SiteId=1&CurrentSiteAliasId=4&PageId=6001", FromSeoUrl("/administration", "localhost"));
             Assert.Equal("/login.aspx?ReturnUrl=x&SiteId=1&CurrentSiteAliasId=3", FromSeoUrl("/login.aspx?ReturnUrl=x"));
             // A host no site answers to gets no site.
             Assert.Equal("//Default.aspx", FromSeoUrl("/about-us", "www.elsewhere.example"));

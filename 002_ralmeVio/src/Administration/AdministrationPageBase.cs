@@ -15,7 +15,6 @@ using ralmeVio.CMS.Data.Entities;
 using ralmeVio.DataCore;
 using ralmeVio.Web;
 using ralmeVio.Log.DAO;
-using ralmeVio.CMS.Data.AdManagement;
 using ralmeVio.Files;
 
 using System.Data.Linq.SqlClient;
@@ -23,11 +22,10 @@ using System.Xml.XPath;
 using System.Xml.Serialization;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
-using ralmeVio.Data.Entities.Leads;
 
 namespace ralmeVio.Administration
 {
-    public class AdministrationPageBase : Page, IDefaultWebPage
+    public class AdministrationPageBase : System.Web.UI.Page, IDefaultWebPage
     {
         #region variables
 
@@ -84,7 +82,7 @@ namespace ralmeVio.Administration
             {
                 if (_currentSite == null)
                 {
-                    _currentSite = Site.GetSiteById(SiteId);
+                    _currentSite = CMS.Data.Entities.Site.GetSiteById(SiteId);
                 }
                 return _currentSite;
             }
@@ -351,7 +349,8 @@ namespace ralmeVio.Administration
             //Reference Sections
             if (ToolkitScriptManager != null)
             {
-                ToolkitScriptManager.EnableCdn = false;
+                // Mono's ScriptManager has no EnableCdn (a direct call fails there when Page_Init is compiled).
+                ToolkitScriptManager.GetType().GetProperty("EnableCdn")?.SetValue(ToolkitScriptManager, false, null);
                 ToolkitScriptManager.ScriptMode = ScriptMode.Debug;
 
                 if(CurrentPage.PageVersion == PageVersion.Version1)
@@ -375,7 +374,9 @@ namespace ralmeVio.Administration
                     ToolkitScriptManager.CompositeScript.Scripts.Add(new ScriptReference() { Name = "syriVo-jQuery-V3" });
                     ToolkitScriptManager.CompositeScript.Scripts.Add(new ScriptReference() { Name = "bootstrap-V3" });
 
-                    ScriptResourceDefinition navigationJsonDefinition = ScriptManager.ScriptResourceMapping.GetDefinition(string.Format("syriVo-Navigation-navigationJSON-{0}", SiteId));
+                    // Mono has no ScriptResourceMapping/ScriptResourceDefinition (naming them fails when Page_Init is compiled).
+                    object scriptResourceMapping = typeof(ScriptManager).GetProperty("ScriptResourceMapping")?.GetValue(null, null);
+                    object navigationJsonDefinition = scriptResourceMapping?.GetType().GetMethod("GetDefinition", new[] { typeof(string) }).Invoke(scriptResourceMapping, new object[] { string.Format("syriVo-Navigation-navigationJSON-{0}", SiteId) });
 
                     if (navigationJsonDefinition != null)
                         ToolkitScriptManager.CompositeScript.Scripts.Add(new ScriptReference() { Name = string.Format("syriVo-Navigation-navigationJSON-{0}", SiteId) });
