@@ -20,20 +20,21 @@ namespace ralmeVio.Tests
     /// assembly in its bin and a store filled from the seed): requests go through Global, the rewriting and PageBase as
     /// on the site.
     /// </summary>
-    public class SiteHost : MarshalByRefObject
+    public class SiteHost : MarshalByRefObject, IDisposable
     {
-        /// <summary>
-        /// A host over a new copy (in copy, with its store in copy + "-store").
-        /// </summary>
-        public static SiteHost Start(string copy)
+        string webCopy;
+
+        public static SiteHost Start()
         {
             string web = Path.Combine(TestStore.RepoRoot, "002_ralmeVio", "web");
+            string copy = Path.Combine(Path.GetTempPath(), "ralmeVio-site-" + Guid.NewGuid().ToString("N"));
             Copy(web, copy, Path.Combine(web, "App_Data", "live"));
             File.Copy(typeof(SiteHost).Assembly.Location, Path.Combine(copy, "bin", Path.GetFileName(typeof(SiteHost).Assembly.Location)), true);
             // The store lies beside the application's folder: ASP.NET restarts an application whose files change.
             string config = Path.Combine(copy, "web.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"~/App_Data/live\"", "\"../" + Path.GetFileName(copy) + "-store\""));
             var host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", copy);
+            host.webCopy = copy;
             host.ResetStore();
             return host;
         }
@@ -151,13 +152,7 @@ namespace ralmeVio.Tests
 
     public class SiteFixture : IDisposable
     {
-        readonly string copy = Path.Combine(Path.GetTempPath(), "ralmeVio-site-" + Guid.NewGuid().ToString("N"));
-        public readonly SiteHost Host;
-
-        public SiteFixture()
-        {
-            Host = SiteHost.Start(copy);
-        }
+        public readonly SiteHost Host = SiteHost.Start();
 
         public void Dispose()
         {
