@@ -20,20 +20,21 @@ namespace ralmeVio.Tests
     /// assembly in its bin and a store filled from the seed): requests go through Global, the rewriting and PageBase as
     /// on the site.
     /// </summary>
-    public class SiteHost : MarshalByRefObject
+    public class SiteHost : MarshalByRefObject, IDisposable
     {
-        /// <summary>
-        /// A host over a new copy (in copy, with its store in copy + "-store").
-        /// </summary>
-        public static SiteHost Start(string copy)
+        string webCopy;
+
+        public static SiteHost Start()
         {
             string web = Path.Combine(TestStore.RepoRoot, "002_ralmeVio", "web");
+            string copy = Path.Combine(Path.GetTempPath(), "ralmeVio-site-" + Guid.NewGuid().ToString("N"));
             Copy(web, copy, Path.Combine(web, "App_Data", "live"));
             File.Copy(typeof(SiteHost).Assembly.Location, Path.Combine(copy, "bin", Path.GetFileName(typeof(SiteHost).Assembly.Location)), true);
             // The store lies beside the application's folder: ASP.NET restarts an application whose files change.
             string config = Path.Combine(copy, "web.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"~/App_Data/live\"", "\"../" + Path.GetFileName(copy) + "-store\""));
             var host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", copy);
+            host.webCopy = copy;
             host.ResetStore();
             return host;
         }
@@ -94,6 +95,17 @@ namespace ralmeVio.Tests
             }
         }
 
+        /// <summary>
+        /// Removes the host's store. The copy of the web root stays: deleting it under the running application
+        /// makes ASP.NET unload the application's domain, and Mono's domain unloader can crash the test run.
+        /// </summary>
+        public void Dispose()
+        {
+            string store = webCopy + "-store";
+            if (webCopy != null && Directory.Exists(store))
+                Directory.Delete(store, true);
+        }
+
         class Request : SimpleWorkerRequest
         {
             readonly string host;
@@ -140,23 +152,18 @@ namespace ralmeVio.Tests
 
     public class SiteFixture : IDisposable
     {
-        readonly string copy = Path.Combine(Path.GetTempPath(), "ralmeVio-site-" + Guid.NewGuid().ToString("N"));
-        public readonly SiteHost Host;
-
-        public SiteFixture()
-        {
-            Host = SiteHost.Start(copy);
-        }
+        public readonly SiteHost Host = SiteHost.Start();
 
         public void Dispose()
         {
-            foreach (var dir in new[] { copy, copy + "-store" })
-                if (Directory.Exists(dir))
-                    Directory.Delete(dir, true);
+            // Mono may have unloaded the host's application domain already; then there is nothing left to close.
+            try { Host.Dispose(); }
+            catch (AppDomainUnloadedException) { }
         }
     }
 
-    public class CmsTests : IClassFixture<SiteFixture>
+    [Collection("Site")]
+    public class CmsTests
     {
         readonly SiteHost site;
 
@@ -234,7 +241,7 @@ namespace ralmeVio.Tests
             // Segments no rule takes are dropped; the original query comes last.
             Assert.Equal(site1 + "&PageId=1&Ref=mail", FromSeoUrl("/home/unknown?Ref=mail"));
             Assert.Equal(site1 + "&PageId=0", FromSeoUrl("/HighlightSheets"));
-            Assert.Equal("//Administration/Main.aspx?SiteId=1&CurrentSiteAliasId=4&PageId=", FromSeoUrl("/administration", "localhost"));
+            Assert.Equal("//Administration/Main.aspx?SiteId=1&CurrentSiteAliasId=4&PageId=6001", FromSeoUrl("/administration", "localhost"));
             Assert.Equal("/login.aspx?ReturnUrl=x&SiteId=1&CurrentSiteAliasId=3", FromSeoUrl("/login.aspx?ReturnUrl=x"));
             // A host no site answers to gets no site.
             Assert.Equal("//Default.aspx", FromSeoUrl("/about-us", "www.elsewhere.example"));

@@ -17,7 +17,9 @@ namespace ralmeVio.Web
             string redirectTo = RedirectUtils.CheckRequestedURL(requestedUrl);
             if (redirectTo != requestedUrl)
             {
-                Response.RedirectPermanent(redirectTo, true);
+                // Ended without Response.End: Mono answers the ThreadAbortException that End throws with a 500 at times.
+                Response.RedirectPermanent(redirectTo, false);
+                CompleteRequest();
                 return;
             }
 
