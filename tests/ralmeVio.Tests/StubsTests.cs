@@ -14,7 +14,8 @@ namespace ralmeVio.Tests
     /// <summary>
     /// The stand-ins of stubs/ doing their jobs through the program's callers.
     /// </summary>
-    public class StubsTests : IClassFixture<SiteFixture>
+    [Collection("Site")]
+    public class StubsTests
     {
         readonly SiteHost site;
 
