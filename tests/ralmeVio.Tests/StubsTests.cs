@@ -182,6 +182,95 @@ namespace ralmeVio.Tests
             }
         }
 
+        [Fact]
+        public void TheHtmlEditorShowsItsHtmlInATextAreaAndTakesBackWhatIsPosted()
+        {
+            string shown = site.InRequest("127.0.0.1", "/edit.aspx", html => new EditorPage().Render(html, null), "<p>Sea view</p>");
+            string posted = site.InRequest("127.0.0.1", "/edit.aspx", html => new EditorPage().Render(null, html), "<p>Pool &amp; dock</p>");
+
+            Assert.Contains("<textarea id=\"txtDescription\" name=\"txtDescription\"", shown);
+            Assert.Contains("&lt;p&gt;Sea view&lt;/p&gt;</textarea>", shown);
+            Assert.Equal("<p>Pool &amp; dock</p>", posted);
+        }
+
+        /// <summary>
+        /// A form with an HTML editor, set and read by the program's Extensions (run in the web application's domain).
+        /// </summary>
+        class EditorPage : System.Web.UI.Page
+        {
+            string shown, posted;
+
+            /// <summary>
+            /// The page shown with the HTML, or, given a posted HTML, the editor's value after the post.
+            /// </summary>
+            public string Render(string html, string postedHtml)
+            {
+                shown = html;
+                var output = new StringWriter();
+                var context = new HttpContext(new FormRequest(postedHtml, output));
+                HttpContext.Current = context;
+                ((IHttpHandler)this).ProcessRequest(context);
+                context.Response.Flush();
+                return postedHtml == null ? output.ToString() : posted;
+            }
+
+            protected override void OnInit(System.EventArgs e)
+            {
+                var form = new HtmlForm { ID = "form1" };
+                Controls.Add(form);
+                form.Controls.Add(new FredCK.FCKeditorV2.FCKeditor { ID = "txtDescription" });
+                base.OnInit(e);
+            }
+
+            protected override void OnLoad(System.EventArgs e)
+            {
+                base.OnLoad(e);
+                if (IsPostBack)
+                    posted = "txtDescription".GetValue<string>(Form);
+                else
+                    "txtDescription".SetValue(Form, shown);
+            }
+        }
+
+        /// <summary>
+        /// A GET of the form, or a POST of its editor's field when there is posted HTML.
+        /// </summary>
+        class FormRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            readonly byte[] body;
+
+            public FormRequest(string postedHtml, TextWriter output)
+                : base("edit.aspx", "", output)
+            {
+                if (postedHtml != null)
+                    body = System.Text.Encoding.UTF8.GetBytes("__EVENTTARGET=&__EVENTARGUMENT=&txtDescription=" + HttpUtility.UrlEncode(postedHtml));
+            }
+
+            public override string GetHttpVerbName()
+            {
+                return body == null ? "GET" : "POST";
+            }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (body != null && index == HeaderContentType)
+                    return "application/x-www-form-urlencoded";
+                if (body != null && index == HeaderContentLength)
+                    return body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+
+            public override byte[] GetPreloadedEntityBody()
+            {
+                return body;
+            }
+
+            public override bool IsEntireEntityBodyIsPreloaded()
+            {
+                return true;
+            }
+        }
+
         /// <summary>
         /// What a Debian program prints for the arguments.
         /// </summary>
