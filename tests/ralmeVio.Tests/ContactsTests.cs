@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using ralmeVio.Data;
 using ralmeVio.Data.DataContext;
 using ralmeVio.Data.Entities;
@@ -121,6 +123,29 @@ namespace ralmeVio.Tests
             Assert.DoesNotContain(Factory<calviNoDataContext>.GetTable<ContactActivity>(), a => a.ContactID == 1);
             Assert.Empty(Factory<calviNoDataContext>.GetTable<ContactNotification>());
             Assert.Equal(0, ContactSavedSearch.GetSavedSearchesCountForContact(1));
+        }
+
+        [Fact]
+        public void TheImportMapTakesTheFourteenColumnsByTheirHeadersAndRefusesAFileWithoutOne()
+        {
+            var import = typeof(ralmeVio.Administration.AdministrationImportContacts);
+            var map = import.GetNestedType("ImportContactMap", BindingFlags.NonPublic);
+            var record = import.GetNestedType("ImportContact", BindingFlags.NonPublic);
+            const string header = "First Name,Last Name,Email,Work,Cell,Fax,Notes,Title,Address,City,State,Zip,Group,Agent\n";
+            using (var csv = new CsvHelper.CsvReader(new StringReader(header + "Ida,Irwin,ida@example.com,,978-555-0405,,Met at the open house,Dr,2 Elm St,Salem,MA,01970,Buyers;Spring,Jane Doe\n")))
+            {
+                csv.Configuration.RegisterClassMap(map);
+                var row = csv.GetRecords(record).Cast<object>().Single();
+                Assert.Equal("Ida", DataCore.QueryExtensions.Value(row, "FirstName"));
+                Assert.Equal("Irwin", DataCore.QueryExtensions.Value(row, "LastName"));
+                Assert.Equal("Buyers;Spring", DataCore.QueryExtensions.Value(row, "Group"));
+                Assert.Equal("", DataCore.QueryExtensions.Value(row, "Work"));
+            }
+            using (var csv = new CsvHelper.CsvReader(new StringReader("First Name,Last Name,Email\nIda,Irwin,ida@example.com\n")))
+            {
+                csv.Configuration.RegisterClassMap(map);
+                Assert.ThrowsAny<Exception>(() => csv.GetRecords(record).Cast<object>().ToList());
+            }
         }
 
         /// <summary>
