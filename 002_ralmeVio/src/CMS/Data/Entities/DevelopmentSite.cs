@@ -59,15 +59,5 @@ namespace ralmeVio.CMS.Data.Entities
                 .Select(d => new DevelopmentSiteModel { Id = d.Id, SiteId = d.SiteId, Alias = d.Alias })
                 .ToList();
         }
-
-        /// <summary>
-        /// A page's listing criteria limited to the listings of a development (their Development is its id);
-        /// pageType names the page asking.
-        /// </summary>
-        public static string UpdateWebsiteListingCriteria(int developmentSiteId, int siteId, int pageType, string criteria)
-        {
-            string development = string.Format("(Development@Equal@{0})", developmentSiteId);
-            return string.IsNullOrEmpty(criteria) ? development : "(" + criteria + "And" + development + ")";
-        }
     }
 }
