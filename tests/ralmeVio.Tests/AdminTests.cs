@@ -14,7 +14,8 @@ using Xunit;
 
 namespace ralmeVio.Tests
 {
-    public class AdminTests : IClassFixture<SiteFixture>
+    [Collection("Site")]
+    public class AdminTests
     {
         const string HostPageWaits = "Administration/Main.aspx waits for AdministrationPageBase (it waits for ResponseRedirectUtils)";
 
