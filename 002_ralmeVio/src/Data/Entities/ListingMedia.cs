@@ -11,13 +11,16 @@ namespace ralmeVio.Data.Entities
     /// A media item of a listing, in the listing's order.
     /// </summary>
     [Table(Name = "ListingMedia")]
-    public partial class ListingMedia : Entity<calviNoDataContext>, IIdentifier<int>
+    public partial class ListingMedia : Entity<calviNoDataContext>, IIdentifier<long>
     {
         private EntityRef<Listing> _Listing;
         private EntityRef<Media> _Media;
 
+        /// <summary>
+        /// A long, as the listing pictures' editor keeps it.
+        /// </summary>
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
-        public int Id { get; set; }
+        public long Id { get; set; }
 
         [Column]
         public int ListingId { get; set; }
