@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using ralmeVio.Administration;
 using ralmeVio.CMS;
 using ralmeVio.CMS.Data.DataContext;
 using Group = ralmeVio.CMS.Data.Entities.Group;
@@ -83,6 +84,32 @@ namespace ralmeVio.Tests
             flyers.Controls.Add(new System.Web.UI.HtmlControls.HtmlTable { ID = "divNoResults" });
             var found = flyers.DataSource(rptData, Criteria.DecodeCriteria("UpcomingOpenHouse=True", null), null, new System.Collections.Generic.List<OrderByStruct>());
             Assert.Equal(new[] { "710001" }, found.DataSource.Cast<ListingSearchResult>().Select(r => r.Listing.ListingName).ToArray());
+        }
+
+        [Fact]
+        public void APictureOfTheListingIsMadeItsDefault()
+        {
+            var pictures = new EditListingPictures();
+            Request("EditListing.aspx", "SiteId=1&ListingId=1001", PermissionLevel.EmployeeEdit | PermissionLevel.Write).Controls.Add(pictures);
+            pictures.Controls.Add(new Repeater { ID = "rptPictures" });
+            pictures.Controls.Add(new darrenjohnstone.net.FileUpload.DJFileUpload { ID = "fuNewPicture" });
+            pictures.Controls.Add(new TextBox { ID = "txtDescription" });
+            foreach (var button in "butChangeExistent butChangeDescription butMoveForward butMoveBackward butDelete butSetAsDefault butShowOnline".Split(' '))
+                pictures.Controls.Add(new Button { ID = button });
+            Invoke(pictures, "Page_Load", null, EventArgs.Empty);
+
+            var second = Listing.GetByListingId(1001).ListingMedias.Single(lm => lm.ListingMediaOrder == 2);
+            Invoke(pictures, "lnkSelect_Command", null, new CommandEventArgs("Select", second.Id.ToString()));
+            Invoke(pictures, "butSetAsDefault_Click", null, EventArgs.Empty);
+
+            TestStore.CloseSessions();
+            var main = Listing.GetByListingId(1001).ListingMedias.Where(lm => lm.Media.IsMainPicture == true).ToList();
+            Assert.Equal(new[] { second.Id }, main.Select(lm => lm.Id).ToArray());
+        }
+
+        static void Invoke(object control, string method, params object[] args)
+        {
+            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(control, args);
         }
     }
 }
