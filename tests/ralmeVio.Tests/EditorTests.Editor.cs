@@ -132,12 +132,6 @@ namespace ralmeVio.Tests
             Assert.False(editor.FindControl("lnkAddListing").Visible);
         }
 
-        static T Property<T>(EditListings editor, string name)
-        {
-            var property = typeof(EditListings).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return (T)property.GetValue(editor, null);
-        }
-
         /// <summary>
         /// The listing results module as the admin's search pages hold it.
         /// </summary>

@@ -111,5 +111,19 @@ namespace ralmeVio.Tests
         {
             control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(control, args);
         }
+
+        [Fact]
+        public void TheDuplicateListingsScreenGetsTheSiteDefaultOfficeAndMls()
+        {
+            var duplicates = new ralmeVio.Administration.Advertising.AdministrationDuplicateListings();
+            Request("DuplicateListings.aspx", "SiteId=1", PermissionLevel.Administrator).Controls.Add(duplicates);
+            Assert.Equal(2001, Property<int>(duplicates, "OfficeId"));
+            Assert.Equal(1001, Property<int>(duplicates, "MlsId"));
+        }
+
+        static T Property<T>(object control, string name)
+        {
+            return (T)control.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(control, null);
+        }
     }
 }
