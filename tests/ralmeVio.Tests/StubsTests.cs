@@ -1,11 +1,16 @@
+using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using AjaxControlToolkit;
 using ralmeVio.CMS.Data.Entities;
+using ralmeVio.Data;
+using ralmeVio.Data.Entities;
 using ralmeVio.Web;
 using Xunit;
 
@@ -268,6 +273,114 @@ namespace ralmeVio.Tests
             public override bool IsEntireEntityBodyIsPreloaded()
             {
                 return true;
+            }
+        }
+
+        [Fact]
+        public void AContactFormAboutAListingShortensTheListingsLink()
+        {
+            using (var shortener = new ShortenerStandIn())
+            {
+                try
+                {
+                    site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&CurrentSiteAliasId=3&PageId=1003", ContactForm.SendAbout710001, shortener.BaseUri);
+                }
+                finally
+                {
+                    site.ResetStore();
+                }
+
+                Assert.Contains(shortener.LongUrls(), url => url.Contains("/property?ListingName=710001"));
+            }
+        }
+
+        /// <summary>
+        /// A contact form about a listing (run in the web application's domain).
+        /// </summary>
+        static class ContactForm
+        {
+            /// <summary>
+            /// Sends the form about listing 710001, made an active listing whose details the site's property page
+            /// shows, with its text message, the URL shortener at the base address given; the mail, last, finds no
+            /// mail server and fails.
+            /// </summary>
+            public static string SendAbout710001(string shortenerBaseUri)
+            {
+                string setting = ConfigurationManager.AppSettings["UrlshortenerService.BaseUri"];
+                ConfigurationManager.AppSettings["UrlshortenerService.BaseUri"] = shortenerBaseUri;
+                try
+                {
+                    var listing = Listing.GetByListingName("710001", 0);
+                    listing.Status = ListingStatus.ActiveListing;
+                    listing.Save();
+                    var details = ralmeVio.CMS.Data.Entities.Page.GetPageById(1003);
+                    details.PageType = ralmeVio.CMS.PageType.VisitorPropertyDetails;
+                    details.Save();
+                    new ContactToSave
+                    {
+                        SiteId = 1, Email = "bea@example.com", FirstName = "Bea", LastName = "Buyer", ContactPhone = "978-555-0401",
+                        ActivityType = ContactActivityType.GeneralInquiry, ContactType = ContactType.Contact, ActivityDescription = "Listing Inquiry",
+                        Message = "Is it still for sale?", ContactActivityDate = System.DateTime.Now, SendTextTo = "9785550100@text.example",
+                        OtherDetails = new SerializableDictionary<string, string> { { "ListingName", "710001" } }
+                    }.SaveContact();
+                }
+                catch (System.Net.Mail.SmtpException)
+                {
+                }
+                finally
+                {
+                    ConfigurationManager.AppSettings["UrlshortenerService.BaseUri"] = setting;
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The outside-services stand-in (stubs/services/server.py) on a free port, with its store in a temporary folder.
+        /// </summary>
+        sealed class ShortenerStandIn : System.IDisposable
+        {
+            readonly string run = Path.Combine(Path.GetTempPath(), "shortener-" + System.Guid.NewGuid().ToString("N"));
+            readonly Process process;
+
+            public ShortenerStandIn()
+            {
+                var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                free.Start();
+                int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+                BaseUri = string.Format("http://127.0.0.1:{0}/urlshortener/v1/", port);
+                var start = new ProcessStartInfo("python3", "\"" + Path.Combine(TestStore.RepoRoot, "stubs", "services", "server.py") + "\"") { UseShellExecute = false };
+                start.EnvironmentVariables["SERVICES_PORT"] = port.ToString();
+                start.EnvironmentVariables["SERVICES_RUN"] = run;
+                process = Process.Start(start);
+                for (int i = 0; i < 100 && !File.Exists(PidFile); i++)
+                    System.Threading.Thread.Sleep(100);
+            }
+
+            public string BaseUri { get; private set; }
+
+            string PidFile => Path.Combine(run, "services.pid");
+
+            /// <summary>
+            /// The long URLs of the short links it holds.
+            /// </summary>
+            public IEnumerable<string> LongUrls()
+            {
+                string store = Path.Combine(run, "store.json");
+                if (!File.Exists(store))
+                    return new string[0];
+                var links = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(store))["short_links"];
+                return links == null ? new string[0] : links.Properties().Select(p => (string)p.Value).ToList();
+            }
+
+            public void Dispose()
+            {
+                if (File.Exists(PidFile))
+                    Process.GetProcessById(int.Parse(File.ReadAllText(PidFile).Trim())).Kill();
+                if (!process.HasExited)
+                    process.Kill();
+                Directory.Delete(run, true);
             }
         }
 
