@@ -2,7 +2,8 @@
 """Stand-in, on 127.0.0.1, for the outside services the program calls over the internet, which a run here can't
 reach: the FollowUpBoss CRM and the CRM relay (crm.py), Facebook, Google and Instagram sign-in (oauth.py), Instagram
 media, YouTube playlists and Zillow reviews (media.py), Google reCAPTCHA (recaptcha.py), Google's URL shortener
-(shortener.py), Google geocoding and Street View metadata (maps.py), ShareThis and the page snippets' scripts (web.py).
+(shortener.py), Google geocoding and Street View metadata (maps.py), ShareThis and the page snippets' scripts (web.py),
+the remote photo hosts (images.py).
 This file is the HTTP server: it hands each request to the route that matches its method and path, and keeps the
 state in run/store.json; run/services.pid holds its pid while it runs.
 
@@ -17,6 +18,7 @@ from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 import common
 import crm
+import images
 import maps
 import media
 import oauth
@@ -26,7 +28,7 @@ import web
 from common import BadRequest, Request, reply
 
 ROUTES = [(method, re.compile("^" + pattern + "$"), handler)
-          for module in (crm, oauth, media, recaptcha, shortener, maps, web)
+          for module in (crm, oauth, media, recaptcha, shortener, maps, web, images)
           for method, pattern, handler in module.ROUTES]
 
 

@@ -88,7 +88,8 @@ namespace ralmeVio.Handlers
 
             var bmPhoto = new Bitmap(destWidth, destHeight, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 
-            bmPhoto.SetResolution(imgPhoto.HorizontalResolution, imgPhoto.VerticalResolution);
+            // Mono's libgdiplus reports 0 dpi for a JPEG whose header has only an aspect ratio; GDI+ reports 96.
+            bmPhoto.SetResolution(imgPhoto.HorizontalResolution > 0 ? imgPhoto.HorizontalResolution : 96, imgPhoto.VerticalResolution > 0 ? imgPhoto.VerticalResolution : 96);
 
             var grPhoto = Graphics.FromImage((Image)bmPhoto);
             grPhoto.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;

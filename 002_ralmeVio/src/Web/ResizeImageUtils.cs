@@ -50,9 +50,10 @@ namespace ralmeVio.Web
             }
 
             // A 24-bit RGB bitmap has no alpha channel, so transparency is dropped. The source DPI
-            // is kept.
+            // is kept; where the decoder reports none (Mono's libgdiplus gives 0 for a JPEG whose
+            // header has only an aspect ratio), it is 96, as GDI+ reports.
             Bitmap newImage = new Bitmap(destX, destY, PixelFormat.Format24bppRgb);
-            newImage.SetResolution(imgPhoto.HorizontalResolution, imgPhoto.VerticalResolution);
+            newImage.SetResolution(imgPhoto.HorizontalResolution > 0 ? imgPhoto.HorizontalResolution : 96, imgPhoto.VerticalResolution > 0 ? imgPhoto.VerticalResolution : 96);
 
 
             Graphics grPhoto = Graphics.FromImage(newImage);

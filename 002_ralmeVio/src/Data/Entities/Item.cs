@@ -49,6 +49,9 @@ namespace ralmeVio.Data.Entities
         [Column]
         public int Weight { get; set; }
 
+        [Column]
+        public OpenIn OpenIn { get; set; }
+
         [Association(Storage = "_Category", ThisKey = "CategoryID", OtherKey = "Id", IsForeignKey = true)]
         public Category Category
         {

@@ -44,6 +44,16 @@ namespace ralmeVio.Data.Entities
         public string ListingPropertyAddress { get { return Listing.StreetAddress; } }
         public string ListingFullAddress { get { return Listing.FullAddress; } }
         public string ListingPropertyAddressCity { get { return Listing.AddressPart("City"); } }
+        public string ListingPropertyAddressStateOrProvince { get { return Listing.AddressPart("StateOrProvince"); } }
+        public ListingStatus ListingStatus { get { return Listing.Status; } }
+
+        /// <summary>
+        /// The first day, last day and hours of the listing's next open house (the slideshows mark a listing with
+        /// one within 30 days); null when it has none.
+        /// </summary>
+        public DateTime? OpenHouseStartDate { get { return Listing.UpcomingOpenHouses.Select(e => e.StartDate).FirstOrDefault(); } }
+        public DateTime? OpenHouseEndDate { get { return Listing.UpcomingOpenHouses.Select(e => e.EndDate).FirstOrDefault(); } }
+        public string OpenHouseHouseTime { get { return Listing.UpcomingOpenHouses.Select(e => e.Time).FirstOrDefault(); } }
 
         public DateTime? ListDateTime { get { return Listing.ListingDatesListDateTime; } }
         public DateTime? ExpListDateTime { get { return Listing.ListingDatesExpirationDateTime; } }
@@ -54,6 +64,7 @@ namespace ralmeVio.Data.Entities
         public string Title { get { return Listing.RemarkText(RemarkType.TitleTag, siteId) ?? ""; } }
 
         public string Description { get { return Listing.RemarkText(RemarkType.ListingDescription, siteId) ?? ""; } }
+        public string AdvertisingDescription { get { return Listing.RemarkText(RemarkType.AdvertisingData, siteId) ?? ""; } }
 
         /// <summary>
         /// The id of the main picture (the media id GetMedia.ashx serves), or empty.

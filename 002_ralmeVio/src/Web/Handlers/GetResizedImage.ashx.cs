@@ -28,7 +28,7 @@ namespace ralmeVio.Web.Handlers
             int.TryParse(height, out width_i);
             int.TryParse(width, out height_i);
 
-            string url404 = "https://www.listing-photos.example/photos_listings/photo_not_available_240x180.jpg";
+            string url404 = System.Configuration.ConfigurationManager.AppSettings["PhotoNotAvailableUrl"] ?? "https://www.listing-photos.example/photos_listings/photo_not_available_240x180.jpg";
 
             if (context.Request.QueryString["status"] != null && context.Request.QueryString["status"] != "") status = context.Request.QueryString["status"].ToString();
             if (context.Request.QueryString["url"] != null && context.Request.QueryString["url"] != "") url = context.Request.QueryString["url"].ToString();

@@ -16,7 +16,7 @@ namespace ralmeVio.Web.Handlers
         {
             // Retrieve the URL from the query string
             string url = "";
-            string url404 = "https://www.listing-photos.example/photos_listings/photo_not_available_240x180.jpg";
+            string url404 = System.Configuration.ConfigurationManager.AppSettings["PhotoNotAvailableUrl"] ?? "https://www.listing-photos.example/photos_listings/photo_not_available_240x180.jpg";
 
             if (!string.IsNullOrEmpty(context.Request.Url.PathAndQuery))
                 url = context.Request.Url.PathAndQuery.Substring(context.Request.Url.PathAndQuery.IndexOf("url=") + 4);

@@ -25,7 +25,7 @@ namespace ralmeVio.Web.Handlers
 
 
             rawURL = Regex.Replace(rawURL, "/v=.*", "", RegexOptions.IgnoreCase);
-            string url = string.Format("http://mls.sibor.com/{0}", rawURL);           
+            string url = string.Format((System.Configuration.ConfigurationManager.AppSettings["SIBORPhotosUrl"] ?? "http://mls.sibor.com") + "/{0}", rawURL);           
             System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             var response = (HttpWebResponse)request.GetResponse();
 

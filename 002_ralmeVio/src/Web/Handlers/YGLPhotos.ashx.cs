@@ -25,7 +25,7 @@ namespace ralmeVio.Web.Handlers
 
 
             rawURL = Regex.Replace(rawURL, "/v=.*", "", RegexOptions.IgnoreCase);
-            string url = string.Format("http://ygl-photos.s3.amazonaws.com{0}", rawURL).Replace("ygl-photos/", "");           
+            string url = string.Format((System.Configuration.ConfigurationManager.AppSettings["YGLPhotosUrl"] ?? "http://ygl-photos.s3.amazonaws.com") + "{0}", rawURL).Replace("ygl-photos/", "");           
 
             var request = WebRequest.Create(url);
             var response = (HttpWebResponse)request.GetResponse();
