@@ -8,7 +8,7 @@ namespace ralmeVio.Web
     /// <summary>
     /// Thin lookups into named global resource sets, resolved for the current thread's UI culture.
     /// </summary>
-    public class syriVoResourceManager
+    public static class syriVoResourceManager
     {
         public static string GetCategoryTypeString(string resourceKey)
         {
@@ -90,12 +90,12 @@ namespace ralmeVio.Web
             return GetString("MeasurementUnit", resourceKey);
         }
 
-        public static string GetContactActivityString(string resourceKey)
+        public static string GetContactActivityString(this string resourceKey)
         {
             return GetString("ContactActivityType", resourceKey);
         }
 
-        public static string GetContactTypeString(string resourceKey)
+        public static string GetContactTypeString(this string resourceKey)
         {
             return GetString("ContactType", resourceKey);
         }
@@ -105,12 +105,12 @@ namespace ralmeVio.Web
             return GetString("Contact", resourceKey);
         }
 
-        public static string GetTipsCategoryString(string resourceKey)
+        public static string GetTipsCategoryString(this string resourceKey)
         {
             return GetString("Admin_TipsCategory", resourceKey);
         }
 
-        public static string GetActivityStatusString(string resourceKey)
+        public static string GetActivityStatusString(this string resourceKey)
         {
             return GetString("ActivityStatus", resourceKey);
         }
@@ -189,7 +189,7 @@ namespace ralmeVio.Web
             return GetString("ListingStatus", resourceKey);
         }
 
-        public static string GetAppointmentsViewString(string resourceKey)
+        public static string GetAppointmentsViewString(this string resourceKey)
         {
             return GetString("AppointmentsView", resourceKey);
         }

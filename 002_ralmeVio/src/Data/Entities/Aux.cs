@@ -126,7 +126,7 @@ namespace ralmeVio.Data.Entities
         /// <summary>
         /// The row of that name (case ignored), the site's own before a shared one.
         /// </summary>
-        public static T GetEntityByName<T>(string name, int? siteId) where T : Aux
+        public static T GetEntityByName<T>(string name, int? siteId = null) where T : Aux
         {
             return ForSite(Rows<T>(), siteId)
                 .Where(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase))
