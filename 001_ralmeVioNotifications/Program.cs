@@ -1,16 +1,40 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace ralmeVio.Notifications
 {
     /// <summary>
-    /// The notification sender's start, run by a scheduler.
+    /// The notification sender's start, run by a scheduler: with no arguments it does the scheduled run (the
+    /// saved-search notifications that are due, then the due campaign mails); with arguments, a manual run for one
+    /// contact or for given notification ids, "--ignore-period" sending whatever the frequency says.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            Console.WriteLine("ralmeVio.Notifications: Notifications.cs is not in the build yet (see README).");
-            return 1;
+            bool ignorePeriod = args.Contains("--ignore-period");
+            List<string> rest = args.Where(a => a != "--ignore-period").ToList();
+            int contactId;
+            if (rest.Count == 0)
+            {
+                Notifications.SendAll();
+                Notifications.SendCampaignEmails();
+            }
+            else if (rest.Count == 2 && rest[0] == "contact" && int.TryParse(rest[1], out contactId))
+            {
+                Notifications.SendToContact(contactId, ignorePeriod, string.Empty);
+            }
+            else if (rest.Count > 1 && rest[0] == "notifications")
+            {
+                Notifications.SendNotifications(rest.Skip(1).ToList(), ignorePeriod);
+            }
+            else
+            {
+                Console.Error.WriteLine("usage: ralmeVio.Notifications.exe [contact <contactId> | notifications <notificationId>...] [--ignore-period]");
+                return 2;
+            }
+            return 0;
         }
     }
 }
