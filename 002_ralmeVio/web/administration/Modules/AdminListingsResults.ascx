@@ -10,7 +10,7 @@
     <asp:DropDownList ID="ddlBulkAction" runat="server" />
     <asp:Button ID="btnMembersBulkAction" runat="server" Text="Go" OnClick="btnListingsBulkAction_Click" />
   </div>
-  <asp:UpdatePanel ID="up1" runat="server" UpdateMode="Conditional"><ContentTemplate>
+  
   <rv:MultiTemplateRepeater ID="rptData" runat="server" AllowPaging="true" OnItemDataBound="rptData_ItemDataBound" OnPageIndexChanged="rptData_OnPageIndexChanged">
     <HeaderTemplate><table class="listings"><tr><th></th><th>ML#</th><th>Town</th><th>Address</th><th>Price</th><th>Status</th><th></th></tr></HeaderTemplate>
     <ItemTemplate>
@@ -30,5 +30,5 @@
     </ItemTemplate>
     <FooterTemplate></table></FooterTemplate>
   </rv:MultiTemplateRepeater>
-  </ContentTemplate></asp:UpdatePanel>
+  
 </div>

@@ -358,13 +358,13 @@
 <asp:PlaceHolder ID="trForecloseShortSale" runat="server" />
 <asp:LinkButton ID="lnkAddNewTowns" runat="server" Text="AddNewTowns" OnClick="lnkAddNewTowns_Click" />
 <asp:Panel ID="pnlPopupNewTowns" runat="server" style="display:none">
-  <asp:UpdatePanel ID="upPopupNewTowns" runat="server" UpdateMode="Conditional"><ContentTemplate>
+  
     <asp:Literal ID="ltPopupNewTownsTitle" runat="server" />
     <asp:Panel ID="pnlNewTowns_TownsList" runat="server"><asp:Repeater ID="rptPopupNewTowns" runat="server"><ItemTemplate><div><asp:CheckBox ID="chkNewTown" runat="server" Text='<%# Container.DataItem %>' /></div></ItemTemplate></asp:Repeater></asp:Panel>
     <asp:Panel ID="pnlNewTowns_NoTownsFound" runat="server" Visible="false">NoTownsFound</asp:Panel>
     <asp:LinkButton ID="lnkAddSelectedTowns" runat="server" Text="AddSelectedTowns" OnClick="lnkAddSelectedTowns_Click" />
     <asp:LinkButton ID="lnkPopupNewTownsClose" runat="server" Text="Close" OnClick="lnkPopupNewTownsClose_Click" />
-  </ContentTemplate></asp:UpdatePanel>
+  
 </asp:Panel>
 <act:ModalPopupExtender ID="mpeNewTowns" runat="server" TargetControlID="lnkAddNewTowns" PopupControlID="pnlPopupNewTowns" />
 <asp:Panel ID="pnlRequestNewTown" runat="server" style="display:none">
