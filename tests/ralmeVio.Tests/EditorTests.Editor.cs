@@ -61,6 +61,12 @@ namespace ralmeVio.Tests
             {
                 return m.Invoke(editor, args);
             }
+            catch (TargetInvocationException e) when (e.InnerException.StackTrace.Contains("ResponseRedirectUtils"))
+            {
+                // A save ends by sending the browser on to the list or the listing; a test request has no
+                // browser to follow it.
+                return null;
+            }
             catch (TargetInvocationException e)
             {
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
