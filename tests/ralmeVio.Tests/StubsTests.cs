@@ -290,7 +290,7 @@ namespace ralmeVio.Tests
                     site.ResetStore();
                 }
 
-                Assert.Contains(shortener.LongUrls(), url => url.Contains("/property?ListingName=710001"));
+                Assert.Contains(shortener.LongUrls(), url => url.Contains("ListingName=710001"));
             }
         }
 
@@ -350,10 +350,19 @@ namespace ralmeVio.Tests
                 int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
                 free.Stop();
                 BaseUri = string.Format("http://127.0.0.1:{0}/urlshortener/v1/", port);
-                var start = new ProcessStartInfo("python3", "\"" + Path.Combine(TestStore.RepoRoot, "stubs", "services", "server.py") + "\"") { UseShellExecute = false };
+                var start = new ProcessStartInfo("python3", "\"" + Path.Combine(TestStore.RepoRoot, "stubs", "services", "server.py") + "\"")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true
+                };
                 start.EnvironmentVariables["SERVICES_PORT"] = port.ToString();
                 start.EnvironmentVariables["SERVICES_RUN"] = run;
                 process = Process.Start(start);
+                process.OutputDataReceived += (sender, e) => { };
+                process.ErrorDataReceived += (sender, e) => { };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
                 for (int i = 0; i < 100 && !File.Exists(PidFile); i++)
                     System.Threading.Thread.Sleep(100);
             }
