@@ -11,7 +11,8 @@ using Xunit;
 
 namespace ralmeVio.Tests
 {
-    public class MembersTests : IClassFixture<SiteFixture>
+    [Collection("Site")]
+    public class MembersTests
     {
         readonly SiteHost site;
 
