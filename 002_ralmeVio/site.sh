@@ -78,6 +78,8 @@ http {
             if (-d \$request_filename) { rewrite ^(.*[^/])\$ \$1/ break; }
             fastcgi_pass 127.0.0.1:$FCGI_PORT;
             include /etc/nginx/fastcgi_params;
+            # The host asked (not nginx's server_name): a site, or a listing's property website, is found by it.
+            fastcgi_param SERVER_NAME      \$host;
             fastcgi_param PATH_INFO        "";
             fastcgi_param SCRIPT_FILENAME  \$document_root\$fastcgi_script_name;
         }

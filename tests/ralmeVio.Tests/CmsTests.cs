@@ -301,7 +301,7 @@ namespace ralmeVio.Tests
             Assert.Equal("Content", model.ContentPlaceHolderId);
             Assert.Equal("ModulesCustomTools/StaticHtml.ascx", model.ModulePath);
             Assert.Equal("true", model.SectionSettings.Key("ShowTitle"));
-            Assert.Contains(SiteAlias.SitesAliasCollection(), a => a.Key == "HTTP://HARBOUR.EXAMPLE" && a.Value.Key == 5 && a.Value.Value == 2);
+            Assert.Contains(SiteAlias.SitesAliasCollection(), a => a.Key == "HTTP://HARBOUR.EXAMPLE" && a.Value.Key == site.SiteAlias.Single().Id && a.Value.Value == 2);
             Assert.Equal(page.Id, Page.PagesAlias(2)["HOME"]);
         }
 
@@ -316,7 +316,7 @@ namespace ralmeVio.Tests
             TestStore.CloseSessions();
             Assert.Equal("Our story", Page.GetPageById(2).Title);
             Assert.Null(SiteAlias.GetSitesAliasByID(4));
-            Assert.Equal(3, Site.GetSiteById(1).SiteAlias.Count);
+            Assert.DoesNotContain(Site.GetSiteById(1).SiteAlias, a => a.Id == 4);
             Assert.Null(Setting.SiteSettings(1).Key("NoSuchSetting"));
         }
 

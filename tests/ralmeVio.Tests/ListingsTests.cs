@@ -20,20 +20,18 @@ namespace ralmeVio.Tests
         [Fact]
         public void ListingDetailsAreShownOnlyToSitesThatMayShowTheListing()
         {
-            var details = Listing.ListDetails(1001, 1);
-            Assert.Equal(1, details.TotalItems);
-            var row = details[0];
+            var row = Listing.ListDetails(1001, 1);
             Assert.Equal("$649,000", Listing.ListingPrice(row));
             Assert.Equal("Single Family", Utils.GetValue(row, "PropertySubTypeName"));
             Assert.Equal("3 Beds", Utils.GetValue(row, "Listing.Property.TotalBeds", "{0} Beds", true, 0, null));
             Assert.Equal(", 1 half", Utils.GetValue(row, "HalfBaths", ", {0} half", true, 0, null));
-            Assert.Equal("", Utils.GetValue(Listing.ListDetails(1002, 1)[0], "HalfBaths", ", {0} half", true, 0, null));
+            Assert.Equal("", Utils.GetValue(Listing.ListDetails(1002, 1), "HalfBaths", ", {0} half", true, 0, null));
             Assert.StartsWith("Sunny colonial", (string)Utils.GetValue(row, "Description"));
             Assert.EndsWith("/Media/Image/1001", Utils.GetMediaImage(row, "DefaultListingMediaImage"));
 
-            Assert.Equal("Call For Price", Listing.ListingPrice(Listing.ListDetails(1006, 1)[0]));
-            Assert.Equal(1, Listing.ListDetails(1008, 1).TotalItems);
-            Assert.Equal(0, Listing.ListDetails(1008, 2).TotalItems);
+            Assert.Equal("Call For Price", Listing.ListingPrice(Listing.ListDetails(1006, 1)));
+            Assert.NotNull(Listing.ListDetails(1008, 1));
+            Assert.Null(Listing.ListDetails(1008, 2));
         }
 
         [Fact]

@@ -71,6 +71,20 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void AListingsPropertyWebsiteAnswersAtItsOwnAddressWithTheListingAndItsContacts()
+        {
+            var page = site.Get("ocean-avenue.example", "/property-website");
+            Assert.Equal("200", page[0]);
+            Assert.Contains("8 Ocean Avenue, Marblehead</title>", page[2].Replace("\r", "").Replace("\n", "").Replace("\t", ""));
+            Assert.Contains("<h1 class=\"listing\">710004</h1>", page[2]);
+            Assert.Contains("$1,250,000", page[2]);
+            Assert.Contains("var latitude = '42.492'; var longitude = '-70.843';", page[2]);
+            // The contacts of the listing's agents (only Jane has one) come before the office's own.
+            Assert.Equal(new[] { "Jane Doe" }, AgentNames(page[2]));
+            Assert.True(page[2].IndexOf("agent2001@northshore-realty.example") < page[2].IndexOf("info@northshore-realty.example"));
+        }
+
+        [Fact]
         public void TheAgentsSlideshowShowsTheSectionsAgentsWithTheirPhotos()
         {
             var xml = System.Xml.Linq.XDocument.Parse(site.Get("127.0.0.1", "/AgentsSlideShowXml.ashx?SiteId=1&SectionId=2003")[2]);

@@ -618,12 +618,13 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
-        /// The details of one listing for a site, as a one-row list (empty when the site may not show it).
+        /// The details of one listing for a site (the row a property website's modules read), or null when the site
+        /// may not show it.
         /// </summary>
-        public static CustomDataSource ListDetails(int listingId, int siteId)
+        public static ListingSearchResult ListDetails(int listingId, int siteId)
         {
             var found = Visible(siteId, null).Where(l => l.Id == listingId).ToList();
-            return Page(found, 0, 1, siteId);
+            return Page(found, 0, 1, siteId).Cast<ListingSearchResult>().FirstOrDefault();
         }
 
         /// <summary>

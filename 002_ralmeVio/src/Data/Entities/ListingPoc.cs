@@ -42,6 +42,18 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
+        /// The agent's name; null for the office's own contact (AgentId 0) or an agent the store lacks.
+        /// </summary>
+        public string FullName
+        {
+            get
+            {
+                var agent = AgentId != 0 ? Factory<calviNoDataContext>.GetEntity<Member, int>(AgentId) : null;
+                return agent != null && agent.Person != null ? agent.Person.FullName : null;
+            }
+        }
+
+        /// <summary>
         /// Where this contact comes among the listing's contacts: the place of its agent in the listing's
         /// ContactablePersons (its agents in order), or after them all, by Weight, when the agent is not there.
         /// </summary>

@@ -28,6 +28,11 @@ namespace ralmeVio.Data.Entities
         public ListingSource ListingListingSource { get { return Listing.ListingSource; } }
         public string ContactablePersons { get { return Listing.ContactablePersons ?? ""; } }
 
+        /// <summary>
+        /// Criteria field "AgentId" (the points of contact's expressions), as the listing answers it.
+        /// </summary>
+        public bool AgentId(string operand, string value) { return Listing.AgentId(operand, value); }
+
         public bool CallForPrice { get { return Listing.CallForPrice; } }
         public bool? ListingPricingHasPriceRange { get { return Listing.ListingPriceHasPriceRange; } }
         public decimal? ListingPricingListPrice { get { return Listing.ListingPricingListPrice; } }
