@@ -16,10 +16,8 @@ using ralmeVio.DataCore;
 using System.Collections.Generic;
 using System.Globalization;
 using ralmeVio.Web;
-using ralmeVio.Web.UserControls;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.CMS;
-using ralmeVio.Data.Helpers;
 
 namespace ralmeVio.Administration
 {

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Data.Linq.Mapping;
+using System.Linq;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -15,5 +17,14 @@ namespace ralmeVio.Data.Entities
 
         [Column]
         public string Name { get; set; }
+
+        /// <summary>
+        /// The designations the site offers, by name.
+        /// </summary>
+        public static List<Designation> GetDesignationsForSite(int siteId)
+        {
+            var offered = Factory<calviNoDataContext>.GetTable<DesignationsSite>().Where(ds => ds.SiteId == siteId).Select(ds => ds.DesignationId).ToList();
+            return Factory<calviNoDataContext>.GetTable<Designation>().Where(d => offered.Contains(d.Id)).OrderBy(d => d.Name).ToList();
+        }
     }
 }

@@ -38,6 +38,27 @@ namespace ralmeVio.CMS.Data.Entities
             set { _UserSettings.Assign(value); }
         }
 
+        /// <summary>
+        /// The account signing in with that name, or null.
+        /// </summary>
+        public static User GetUserByUsername(string userName)
+        {
+            return Factory<DataCMSDataContext>.GetTable<User>().FirstOrDefault(u => u.UserName == userName);
+        }
+
+        /// <summary>
+        /// Puts the account on the site (a new UserSite when userSiteId is 0) and gives its id; the rights the list
+        /// holds are given by the caller's groups.
+        /// </summary>
+        public static int SaveChanges(int userSiteId, System.Web.UI.WebControls.DropDownList ddlRights, int siteId, int userId)
+        {
+            var userSite = Factory<DataCMSDataContext>.GetEntityOrNewNotForPersistence<UserSite, int>(userSiteId);
+            userSite.SiteId = siteId;
+            userSite.UserId = userId;
+            userSite.Save();
+            return userSite.Id;
+        }
+
         public static UserSite GetUserSiteById(int id)
         {
             return Factory<DataCMSDataContext>.GetEntity<UserSite, int>(id);
