@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -110,6 +111,23 @@ namespace ralmeVio.Tests
             Assert.Contains("/images/white.jpg", none);
         }
 
+        [Fact]
+        public void TheAgentEditorShowsAnAgentAndSavesItsPhoneAndBiographyForTheDirectory()
+        {
+            var editor = site.InRequest("localhost", "/Default.aspx?SiteId=1&AgentId=2001", Module.EditAgent, null);
+            Assert.Contains("value=\"Jane\"", editor);
+            Assert.Contains("value=\"978-555-0111\"", editor);
+            Assert.Contains("Jane has sold homes", editor);
+            Assert.Contains(">Agent Rights</option>", editor);
+            Assert.Contains(">GRI</label>", editor);
+
+            site.InRequest("localhost", "/Default.aspx?SiteId=1&AgentId=2001", Module.EditAgent, "978-555-0199|Jane now sells on Cape Ann too.");
+            var directory = site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1", Module.Render, Directory);
+            Assert.Contains("978-555-0199", directory);
+            Assert.DoesNotContain("978-555-0111", directory);
+            Assert.Contains("Jane now sells on Cape Ann too.", site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&CustomAgentPOC=2001", Module.Render, "~/ModulesAgentWebsites/AgentWebsite-Profile.ascx"));
+        }
+
         [Theory]
         [InlineData("((((Member.Person.FirstName@Like@gar)Or(Member.Person.LastName@Like@gar))Or(Member.Email@Like@gar))Or(Member.Phone@Like@gar))", "Maria Garcia")]
         [InlineData("(Member.Email@Like@jane.home)", "Jane Doe")]
@@ -174,7 +192,36 @@ namespace ralmeVio.Tests
             }
             var form = new System.Web.UI.HtmlControls.HtmlForm();
             page.Controls.Add(form);
+            form.Controls.Add(new System.Web.UI.ScriptManager());
             form.Controls.Add(control);
+            var html = new System.IO.StringWriter();
+            HttpContext.Current.Server.Execute(page, html, true);
+            return html.ToString();
+        }
+
+        /// <summary>
+        /// The agent editor as the site's administrator has it; with a phone number and a biography ("number|text"),
+        /// it saves those as the first phone and the biography, as its Save link does.
+        /// </summary>
+        public static string EditAgent(string change)
+        {
+            AdminRequests.SignIn("admin seaside-admin 1");
+            var page = new System.Web.UI.Page();
+            var editor = page.LoadControl("~/administration/Modules/EditAgent.ascx");
+            if (!string.IsNullOrEmpty(change))
+                page.LoadComplete += (sender, e) =>
+                {
+                    var values = change.Split('|');
+                    var phones = (System.Web.UI.WebControls.Repeater)editor.FindControl("rptContactPhones");
+                    ((System.Web.UI.WebControls.TextBox)phones.Items[0].FindControl("txtLocalNumber")).Text = values[0];
+                    ((System.Web.UI.WebControls.TextBox)editor.FindControl("txtBio")).Text = values[1];
+                    editor.GetType().GetMethod("lnkSave_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+                        .Invoke(editor, new object[] { editor, EventArgs.Empty });
+                };
+            var form = new System.Web.UI.HtmlControls.HtmlForm();
+            page.Controls.Add(form);
+            form.Controls.Add(new System.Web.UI.ScriptManager());
+            form.Controls.Add(editor);
             var html = new System.IO.StringWriter();
             HttpContext.Current.Server.Execute(page, html, true);
             return html.ToString();
