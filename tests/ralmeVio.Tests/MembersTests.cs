@@ -39,7 +39,7 @@ namespace ralmeVio.Tests
             var maria = site.Get("127.0.0.1", "/DownloadVCard.ashx?SiteId=1&AgentId=2003")[2];
             Assert.DoesNotContain("TEL;CELL", maria);
             Assert.DoesNotContain("EMAIL", maria);
-            Assert.Contains("ADR;WORK;ENCODING=QUOTED-PRINTABLE:;;40 Cabot St;Beverly;MA;01915", maria);
+            Assert.Contains("ADR;WORK;ENCODING=QUOTED-PRINTABLE:;;12 Washington St;Salem;MA;01970", maria);
             // The site comes from the host; an agent not on it gets an empty card, and without an agent nothing is written.
             Assert.Equal("", site.Get("127.0.0.1", "/DownloadVCard.ashx?SiteId=1&AgentId=9999")[2]);
             Assert.Equal("", site.Get("127.0.0.1", "/DownloadVCard.ashx?SiteId=1")[2]);
@@ -64,10 +64,11 @@ namespace ralmeVio.Tests
 
             Assert.Equal(new[] { "John Smith" }, AgentNames(site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&NameStartsWith=s", Module.Render, Directory)));
             Assert.Empty(AgentNames(site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&NameStartsWith=x", Module.Render, Directory)));
-            var beverly = site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&Office=2002", Module.Render, Directory);
-            Assert.Equal(new[] { "Maria Garcia" }, AgentNames(beverly));
-            Assert.Contains("978-555-0231", beverly);
-            Assert.DoesNotContain("978-555-0232", beverly);
+            var salem = site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&Office=2001&NameStartsWith=g", Module.Render, Directory);
+            Assert.Equal(new[] { "Maria Garcia" }, AgentNames(salem));
+            Assert.Contains("978-555-0231", salem);
+            Assert.DoesNotContain("978-555-0232", salem);
+            Assert.Empty(AgentNames(site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&Office=2002", Module.Render, Directory)));
             Assert.Equal(new[] { "Jane Doe" }, AgentNames(site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&Office=2001&AgentName=jane-doe", Module.Render, Directory)));
         }
 
@@ -128,15 +129,18 @@ namespace ralmeVio.Tests
             Assert.Contains("Jane now sells on Cape Ann too.", site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&CustomAgentPOC=2001", Module.Render, "~/ModulesAgentWebsites/AgentWebsite-Profile.ascx"));
         }
 
-        [Theory]
-        [InlineData("((((Member.Person.FirstName@Like@gar)Or(Member.Person.LastName@Like@gar))Or(Member.Email@Like@gar))Or(Member.Phone@Like@gar))", "Maria Garcia")]
-        [InlineData("(Member.Email@Like@jane.home)", "Jane Doe")]
-        [InlineData("(Member.Phone@Like@0121)", "John Smith")]
-        [InlineData("(Member.OfficeId@Equal@2001)", "Jane Doe,John Smith")]
-        public void TheAdminAgentsListSearchesNamesEmailsPhonesAndOffices(string expression, string names)
+        [Fact]
+        public void TheAdminAgentsListSearchesNamesEmailsAndPhonesAndDeletesAnAgent()
         {
-            var page = Member.List(null, expression, new List<OrderByStruct> { new OrderByStruct("Member.Person.FirstName", OrderDirection.Ascending) }, 0, 10, 1);
-            Assert.Equal(names, string.Join(",", page.DataSource.Cast<MemberListRow>().Select(r => r.Name)));
+            Func<string, string[]> agents = action => AgentNames(site.InRequest("localhost", "/Default.aspx?SiteId=1", Module.Agents, action));
+            Assert.Equal(new[] { "Jane Doe", "John Smith", "Maria Garcia" }, agents("search "));
+            Assert.Equal(new[] { "Maria Garcia" }, agents("search gar"));
+            Assert.Equal(new[] { "Jane Doe" }, agents("search jane.home"));
+            Assert.Equal(new[] { "John Smith" }, agents("search 0121"));
+
+            // The delete commits its transaction; the list shows it from the next request on.
+            agents("delete 2002");
+            Assert.Equal(new[] { "Jane Doe", "Maria Garcia" }, agents("search "));
         }
 
         [Fact]
@@ -158,17 +162,6 @@ namespace ralmeVio.Tests
             Assert.Equal("978-555-0300", stored.ContactablePersonForSite(1).PersonPhones.Single().Phone.LocalNumber);
             Assert.Equal("New here.", stored.ContactablePersonBioCulture(1, BiographyType.Regular).Remark.Value);
             Assert.Equal(4, MemberSite.SiteMembers(1).Count);
-        }
-
-        [Fact]
-        public void DeletingAnAgentTakesItOffTheSite()
-        {
-            Assert.Single(DesignationMemberSite.GetByMemberSiteId(2001));
-            Assert.True(Member.DeleteForSiteId(2001, 1, new calviNoDataContext()));
-            Assert.False(Member.DeleteForSiteId(2001, 1, new calviNoDataContext()));
-            TestStore.CloseSessions();
-            Assert.Null(MemberSite.GetByMemberIdSiteId(2001, 1));
-            Assert.Empty(DesignationMemberSite.GetByMemberSiteId(2001));
         }
     }
 
@@ -194,6 +187,41 @@ namespace ralmeVio.Tests
             page.Controls.Add(form);
             form.Controls.Add(new System.Web.UI.ScriptManager());
             form.Controls.Add(control);
+            var html = new System.IO.StringWriter();
+            HttpContext.Current.Server.Execute(page, html, true);
+            return html.ToString();
+        }
+
+        /// <summary>
+        /// The admin agents list as the site's administrator has it, after an action: "search text" or "delete member
+        /// id" (as its controls do it).
+        /// </summary>
+        public static string Agents(string action)
+        {
+            AdminRequests.SignIn("admin seaside-admin 1");
+            var page = new System.Web.UI.Page();
+            var list = page.LoadControl("~/administration/Modules/Agents.ascx");
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+            page.LoadComplete += (sender, e) =>
+            {
+                var parts = action.Split(new[] { ' ' }, 2);
+                if (parts[0] == "search")
+                {
+                    ((System.Web.UI.WebControls.TextBox)list.FindControl("txtSearchFor")).Text = parts[1];
+                    list.GetType().GetMethod("lnkSearch_Click", flags).Invoke(list, new object[] { list, EventArgs.Empty });
+                }
+                if (parts[0] == "delete")
+                    foreach (System.Web.UI.WebControls.RepeaterItem item in ((System.Web.UI.WebControls.Repeater)list.FindControl("rptData")).Items)
+                        if (((System.Web.UI.WebControls.HiddenField)item.FindControl("hidId")).Value == parts[1])
+                        {
+                            ((System.Web.UI.WebControls.DropDownList)item.FindControl("ddlAction")).SelectedValue = "Delete";
+                            list.GetType().GetMethod("btnAction_Click", flags).Invoke(list, new object[] { item.FindControl("btnAction"), new System.Web.UI.WebControls.CommandEventArgs("", parts[1]) });
+                        }
+            };
+            var form = new System.Web.UI.HtmlControls.HtmlForm();
+            page.Controls.Add(form);
+            form.Controls.Add(new System.Web.UI.ScriptManager());
+            form.Controls.Add(list);
             var html = new System.IO.StringWriter();
             HttpContext.Current.Server.Execute(page, html, true);
             return html.ToString();

@@ -522,7 +522,7 @@ namespace ralmeVio.Administration
         }
         private void template_SelectItem(object sender, EventArgs e)
         {
-            Page.ClientScript.RegisterClientScriptBlock(typeof(Page), "alertkey", "alert('lala');", true);
+            Page.ClientScript.RegisterClientScriptBlock(typeof(System.Web.UI.Page), "alertkey", "alert('lala');", true);
         }
         protected void rptData_OnPageIndexChanged(object sender, PagingRepeaterPageChangedEventArgs e)
         {

@@ -41,6 +41,21 @@ namespace ralmeVio.DataCore
             get { return Path.Combine(StoreFolder, GetType().Name); }
         }
 
+        StoreConnection connection;
+
+        /// <summary>
+        /// The connection callers open to begin a transaction around the session's changes.
+        /// </summary>
+        public System.Data.Common.DbConnection Connection
+        {
+            get { return connection ?? (connection = new StoreConnection(this)); }
+        }
+
+        /// <summary>
+        /// While set, SubmitChanges writes nothing: the transaction's Commit writes the changes, its Rollback drops them.
+        /// </summary>
+        public System.Data.Common.DbTransaction Transaction { get; set; }
+
         public EntityTable<T> GetTable<T>() where T : class
         {
             return (EntityTable<T>)Tracked(typeof(T));
@@ -128,10 +143,12 @@ namespace ralmeVio.DataCore
         /// Writes what this session inserted, changed and removed. New rows reached through an association of a
         /// tracked row are inserted too (not those the session removed); generated keys are assigned first, then the foreign keys of associated rows.
         /// Rows that other sessions wrote meanwhile are kept: the session's changes are applied row by row to the
-        /// file as it is now.
+        /// file as it is now. While a Transaction is set, this waits for its Commit.
         /// </summary>
         public void SubmitChanges()
         {
+            if (Transaction != null)
+                return;
             lock (fileLock)
             {
                 bool found = true;

@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace ralmeVio.Data.Entities
 {
     /// <summary>
@@ -10,6 +12,11 @@ namespace ralmeVio.Data.Entities
         public Member Member { get; set; }
 
         public int MemberId { get; set; }
+
+        /// <summary>
+        /// The member's id (what the account rules name: "(Id@Equal@2001)").
+        /// </summary>
+        public int Id { get { return MemberId; } }
 
         public int SiteId { get; set; }
 
@@ -40,5 +47,13 @@ namespace ralmeVio.Data.Entities
         public string Alias { get; set; }
 
         public bool ShowOnAgentDirectory { get; set; }
+
+        /// <summary>
+        /// Whether the member takes part in a listing.
+        /// </summary>
+        public bool HasListings
+        {
+            get { return Participant.All().Any(p => p.MemberId == MemberId); }
+        }
     }
 }

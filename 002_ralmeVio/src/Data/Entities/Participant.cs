@@ -1,4 +1,5 @@
 using System.Data.Linq.Mapping;
+using System.Linq;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -17,5 +18,13 @@ namespace ralmeVio.Data.Entities
         [Column] public ParticipantRole ParticipantRole { get; set; }
         [Column] public ParticipantType ParticipantType { get; set; }
         [Column] public int? MemberId { get; set; }
+
+        /// <summary>
+        /// Every listing's participants (the agents list asks whether an agent has listings).
+        /// </summary>
+        public static IQueryable<Participant> All()
+        {
+            return Factory<calviNoDataContext>.GetTable<Participant>();
+        }
     }
 }

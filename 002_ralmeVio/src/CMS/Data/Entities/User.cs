@@ -59,20 +59,31 @@ namespace ralmeVio.CMS.Data.Entities
         /// </summary>
         public static bool DeleteUser(int userSiteId, int replaceWithUserSiteId, int siteId)
         {
-            var userSite = Factory<DataCMSDataContext>.GetTable<UserSite>().FirstOrDefault(us => us.Id == userSiteId && us.SiteId == siteId);
-            if (userSite == null)
+            if (!DeleteUser(userSiteId, replaceWithUserSiteId, siteId, Factory<DataCMSDataContext>.Session))
                 return false;
-            foreach (var group in UserGroup.GetUserGroupByUserSite(userSiteId))
-                Factory<DataCMSDataContext>.Remove(group);
-            foreach (var setting in Factory<DataCMSDataContext>.GetEntities<UserSetting>(us => us.UserSiteId == userSiteId))
-                Factory<DataCMSDataContext>.Remove(setting);
-            foreach (var folder in Factory<DataCMSDataContext>.GetEntities<ResourceCategory>(rc => rc.CreatedById == userSiteId))
-                folder.CreatedById = replaceWithUserSiteId;
-            Factory<DataCMSDataContext>.Remove(userSite);
-            Factory<DataCMSDataContext>.SubmitChanges();
             foreach (var memberUser in Factory<calviNoDataContext>.GetEntities<MemberUser>(mu => mu.UserId == userSiteId && mu.SiteId == siteId))
                 Factory<calviNoDataContext>.Remove(memberUser);
             Factory<calviNoDataContext>.SubmitChanges();
+            return true;
+        }
+
+        /// <summary>
+        /// As DeleteUser, through the given context (and its transaction, if any); the member link is left to the
+        /// caller.
+        /// </summary>
+        public static bool DeleteUser(int userSiteId, int replaceWithUserSiteId, int siteId, DataCMSDataContext db)
+        {
+            var userSite = db.GetTable<UserSite>().FirstOrDefault(us => us.Id == userSiteId && us.SiteId == siteId);
+            if (userSite == null)
+                return false;
+            foreach (var group in db.GetTable<UserGroup>().Where(ug => ug.UserSiteId == userSiteId).ToList())
+                db.GetTable<UserGroup>().DeleteOnSubmit(group);
+            foreach (var setting in db.GetTable<UserSetting>().Where(us => us.UserSiteId == userSiteId).ToList())
+                db.GetTable<UserSetting>().DeleteOnSubmit(setting);
+            foreach (var folder in db.GetTable<ResourceCategory>().Where(rc => rc.CreatedById == userSiteId))
+                folder.CreatedById = replaceWithUserSiteId;
+            db.GetTable<UserSite>().DeleteOnSubmit(userSite);
+            db.SubmitChanges();
             return true;
         }
     }
