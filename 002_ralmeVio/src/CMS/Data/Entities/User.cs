@@ -1,5 +1,8 @@
 using System.Data.Linq.Mapping;
+using System.Linq;
 using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.Data.DataContext;
+using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 
 namespace ralmeVio.CMS.Data.Entities
@@ -28,5 +31,60 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public string Email { get; set; }
+
+        public void SaveUser()
+        {
+            Save();
+        }
+
+        /// <summary>
+        /// Stores the account (a new one when id is 0) and gives its id; phone, active and approved are the agent
+        /// editor's account details that this store's accounts do not keep.
+        /// </summary>
+        public static int SaveChanges(int id, string userName, string firstName, string lastName, string email, string password, string phone, bool isActive, bool isApproved)
+        {
+            var user = Factory<DataCMSDataContext>.GetEntityOrNewNotForPersistence<User, int>(id);
+            user.UserName = userName;
+            user.FirstName = firstName;
+            user.LastName = lastName;
+            user.Email = email;
+            user.Password = password;
+            user.Save();
+            return user.Id;
+        }
+
+        /// <summary>
+        /// Takes the account (its UserSite) off the site with its rights groups, settings and member link; the
+        /// resource folders it created pass to replaceWithUserSiteId. False when it is not on the site.
+        /// </summary>
+        public static bool DeleteUser(int userSiteId, int replaceWithUserSiteId, int siteId)
+        {
+            if (!DeleteUser(userSiteId, replaceWithUserSiteId, siteId, Factory<DataCMSDataContext>.Session))
+                return false;
+            foreach (var memberUser in Factory<calviNoDataContext>.GetEntities<MemberUser>(mu => mu.UserId == userSiteId && mu.SiteId == siteId))
+                Factory<calviNoDataContext>.Remove(memberUser);
+            Factory<calviNoDataContext>.SubmitChanges();
+            return true;
+        }
+
+        /// <summary>
+        /// As DeleteUser, through the given context (and its transaction, if any); the member link is left to the
+        /// caller.
+        /// </summary>
+        public static bool DeleteUser(int userSiteId, int replaceWithUserSiteId, int siteId, DataCMSDataContext db)
+        {
+            var userSite = db.GetTable<UserSite>().FirstOrDefault(us => us.Id == userSiteId && us.SiteId == siteId);
+            if (userSite == null)
+                return false;
+            foreach (var group in db.GetTable<UserGroup>().Where(ug => ug.UserSiteId == userSiteId).ToList())
+                db.GetTable<UserGroup>().DeleteOnSubmit(group);
+            foreach (var setting in db.GetTable<UserSetting>().Where(us => us.UserSiteId == userSiteId).ToList())
+                db.GetTable<UserSetting>().DeleteOnSubmit(setting);
+            foreach (var folder in db.GetTable<ResourceCategory>().Where(rc => rc.CreatedById == userSiteId))
+                folder.CreatedById = replaceWithUserSiteId;
+            db.GetTable<UserSite>().DeleteOnSubmit(userSite);
+            db.SubmitChanges();
+            return true;
+        }
     }
 }
