@@ -39,7 +39,7 @@ namespace ralmeVio.Web
         protected void BindHomepagePlaceHolders(Repeater rptHomePlaceholders)
         {
             // Placeholders are matched to the home template through Equals.
-            Template homeTemplate = Generator_Template.GetByTemplateName("[SiteName] Home");
+            Generator_Template homeTemplate = Generator_Template.GetByTemplateName("[SiteName] Home");
             List<Generator_PlaceHolder> gph =
                 Generator_PlaceHolder.AllGeneratorPlaceHolders().Where(m => m.Template.Equals(homeTemplate)).ToList();
             rptHomePlaceholders.DataSource = gph;

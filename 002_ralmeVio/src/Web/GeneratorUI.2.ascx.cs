@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using ralmeVio.CMS.Data.Entities;
-using ralmeVio.CMS.Data.Entities.Exceptions;
 using ralmeVio.Data.Entities;
 
 /// <summary>

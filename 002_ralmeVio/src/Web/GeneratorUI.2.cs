@@ -16,14 +16,9 @@ using System.Security.AccessControl;
 using ralmeVio.eResourceManager;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Ghostscript.NET;
-using Ghostscript.NET.Processor;
-using NReco.ImageGenerator;
-using WURFLManager;
 using ralmeVio.DataCore;
 using System.Data.SqlClient;
 using ralmeVio.CMS;
-using ralmeVio.CMS.Template.BL;
 
 namespace ralmeVio.Web
 {
@@ -141,7 +136,7 @@ namespace ralmeVio.Web
                             // Each unchecked row drops exactly one page, the first one whose
                             // PageType matches the row's hidden value. First() throws if no such
                             // page is left, and int.Parse throws on a non-numeric hidden value.
-                            ralmeVio.CMS.Data.Entities.Page currPage = pages.Where(p => p.PageType == int.Parse(hidPageType.Value)).First();
+                            ralmeVio.CMS.Data.Entities.Page currPage = pages.Where(p => (int)p.PageType == int.Parse(hidPageType.Value)).First();
                             pages.Remove(currPage);
                         }
                     }
@@ -176,7 +171,7 @@ namespace ralmeVio.Web
                 OpenInNewWindow = p.OpenInNewWindow,
 
                 InsertedOn = p.InsertTimeStamp.HasValue ? p.InsertTimeStamp.Value : DateTime.Now,
-                UpdatedOn = p.UpdateTimeStamp.HasValue ? p.UpdateTimeStamp.Value : DateTime.Now,
+                UpdatedOn = p.UpdateTimeStamp,
                 HideInLeftMenu = p.HideInLeftMenu,
                 HideInRightMenu = p.HideInRightMenu,
                 HideInFooterMenu = p.HideInLeftMenu,
@@ -347,7 +342,7 @@ namespace ralmeVio.Web
                     var ph = AdminPlaceHolder.ListByAdminTemplateId(gPage.TemplateId).ToList();
                     AdminPlaceHolder adminPlaceHolder = ph.Find(b => b.ContentPlaceHolderId == gSection.PlaceHolder);
                     if (adminPlaceHolder == null)
-                        adminPlaceHolder = AdminPlaceHolder.SaveChanges(new Guid(), gSection.PlaceHolder, currPage.TemplateId);
+                        adminPlaceHolder = AdminPlaceHolder.SaveChanges(0, gSection.PlaceHolder, currPage.TemplateId);
 
 
                     // Sections are matched within the page by title, ignoring case. Two imported

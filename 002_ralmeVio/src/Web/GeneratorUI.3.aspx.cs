@@ -16,12 +16,9 @@ using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
-using ralmeVio.Web.eWorldUI;
-using ralmeVio.ContraintModels.Sites;
 using System.Web.Services;
 using System.Xml.Serialization;
 using RestSharp;
-using ralmeVio.Web.GeneratorWS;
 
 namespace ralmeVio.Web
 {

@@ -258,7 +258,7 @@ namespace ralmeVio.Web
 
                 // At most one question form per page. If PageSections already holds a section of
                 // this module, nothing is added, though the page is still saved.
-                Section questionForm = page.PageSections.Find(b => b.ModuleTypeId == customExpressionSearchModuleId);
+                Section questionForm = page.PageSections.FirstOrDefault(b => b.ModuleTypeId == customExpressionSearchModuleId);
                 if (questionForm == null)
                 {
                     Section sectionContactUs = new Section()

@@ -3,7 +3,6 @@ using ralmeVio.Data;
 using ralmeVio.Data.Entities;
 using Google.Apis.Urlshortener.v1.Data;
 using Microsoft.SqlServer.Server;
-using NReco.ImageGenerator;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -367,6 +366,32 @@ namespace ralmeVio.Web
         public bool? ShowOnGroup { get; set; }
 
         public List<G_Section> Sections { get; set; }
+
+        public string Content { get; set; }
+        public bool IsIncludedInMenu { get; set; }
+        public PageType PageType { get; set; }
+        public bool HideInAllPropertyInformation { get; set; }
+        public int? PostOrder { get; set; }
+        public bool EnableSocialSharing { get; set; }
+        public string Url { get; set; }
+        public bool OnlyDisplayPopup { get; set; }
+        public int? PopupTimeout { get; set; }
+        public bool CreditsCreateCollection { get; set; }
+        public string ShortTitle { get; set; }
+        public string KeyWords { get; set; }
+        public string MetaDescription { get; set; }
+        public int? TemplateId { get; set; }
+        public bool HideInPrintAndMail { get; set; }
+        public bool HideInFavoriteList { get; set; }
+        public bool OpenInNewWindow { get; set; }
+        public DateTime InsertedOn { get; set; }
+        public DateTime UpdatedOn { get; set; }
+        public bool HideInLeftMenu { get; set; }
+        public bool HideInRightMenu { get; set; }
+        public bool HideInFooterMenu { get; set; }
+        public bool RobotsNoFollow { get; set; }
+        public bool RobotsNoIndex { get; set; }
+        public bool HideInAggregateSites { get; set; }
     }
 
     [Serializable]
@@ -384,7 +409,7 @@ namespace ralmeVio.Web
         /// The placeholder is stored both by Id and by name; the name is what stays valid when the
         /// template is matched on another site.
         /// </summary>
-        public Guid PlaceHolderId { get; set; }
+        public int PlaceHolderId { get; set; }
         public string PlaceHolderName { get; set; }
         public int Position { get; set; }
         public int? HTMLId { get; set; }

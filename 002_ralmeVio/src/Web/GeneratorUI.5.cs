@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Linq;
 using ralmeVio.CMS;
-using ralmeVio.CMS.Controls.Layouts;
 using ralmeVio.CMS.Data;
 using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Components;
 using ralmeVio.Data;
-using ralmeVio.eResourceManager.WebUI;
 using FredCK.FCKeditorV2;
 using RestSharp;
 
@@ -267,7 +265,7 @@ namespace ralmeVio.Web
         /// <param name="pageType">Page Type</param>
         /// <param name="title">Title of the Page</param>
         /// <param name="masterPage">Template's Master Page name</param>
-        protected Page CheckAndCreatePage(int siteId, PageType pageType, string pageAlias, string title, string masterPage, ContentPageType contentPageType)
+        protected Page CheckAndCreatePage(int siteId, PageType pageType, string pageAlias, string title, string masterPage, ContentPageType contentPageType = ContentPageType.Content)
         {
             // Looks up an existing page by type first, then by alias, compared case-insensitively,
             // so that an earlier page with the same alias is reused rather than duplicated.

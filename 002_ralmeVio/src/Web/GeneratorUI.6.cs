@@ -9,9 +9,6 @@ using System.Web.UI.HtmlControls;
 using ralmeVio.CMS;
 using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Web;
-using ralmeVio.Web.UserControls.Secondary;
-using ralmeVio.Web.UserControls.CMS;
-using ralmeVio.Web.UserControls.CMS.Agents.Samples;
 using CmsPage = ralmeVio.CMS.Data.Entities.Page;
 
 namespace ralmeVio.Web

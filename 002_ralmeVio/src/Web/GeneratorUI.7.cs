@@ -12,10 +12,8 @@ using ralmeVio.Data;
 using ralmeVio.CMS;
 using Page = ralmeVio.CMS.Data.Entities.Page;
 using Section = ralmeVio.CMS.Data.Entities.Section;
-using ralmeVio.CMS.Functions;
 using ralmeVio.Data.Entities;
 using System.Linq;
-using ralmeVio.CMS.Data.DataServices;
 using ralmeVio.CMS.Data;
 
 namespace ralmeVio.Web {

@@ -5,20 +5,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI.WebControls;
-using ralmeVio.Helpers;
 using System.Web;
 using ralmeVio.Files;
 using System.Web.UI;
 using System.Linq.Expressions;
-using ralmeVio.Web.Helpers;
 using System.Data;
 using System.Xml.Serialization;
 using Google.Apis.Urlshortener.v1;
 using Google.Apis.Services;
 using Google.Apis.Urlshortener.v1.Data;
 using ralmeVio.Log;
-using ralmeVio.Web.UserControls.CMS.EditorControls;
-using ralmeVio.Web.Emails;
 using RestSharp;
 using Newtonsoft.Json;
 using CmsPage = ralmeVio.CMS.Data.Entities.Page;
@@ -171,11 +167,11 @@ public partial class GeneratorUI : WebsitesAdminBase
                                     if (placeHolderEntity == null)
                                     {
                                         // A placeholder that the template lacks is created on the
-                                        // fly. Guid.Empty is passed as the id before saving. The
+                                        // fly, with id 0 (a new row) before saving. The
                                         // section below takes this placeholder's id and falls back
                                         // to the definition's PlaceHolderId only when the page has
                                         // no template.
-                                        placeHolderEntity = new CmsPlaceHolder { ContentPlaceHolderId = gSection.PlaceHolderName, TemplateId = pageEntity.TemplateId.Value, Id = Guid.Empty };
+                                        placeHolderEntity = new CmsPlaceHolder { ContentPlaceHolderId = gSection.PlaceHolderName, TemplateId = pageEntity.TemplateId.Value, Id = 0 };
                                         CmsPlaceHolder.Save(placeHolderEntity);
                                     }
                                 }

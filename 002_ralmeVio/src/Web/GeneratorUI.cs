@@ -1,9 +1,7 @@
 using ralmeVio.CMS;
 using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Data;
-using ralmeVio.Data.BO;
 using ralmeVio.Data.Entities;
-using ralmeVio.Data.Managers;
 using ralmeVio.eResourceManager.Data.Entities;
 using System;
 using System.Collections.Generic;
@@ -13,20 +11,11 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using ralmeVio.CMS.Data.Managers;
-using ralmeVio.CMS.SiteBLL;
 using ralmeVio.Files;
 using System.Web.UI.WebControls.WebParts;
 using System.Configuration;
-using ralmeVio.CMS.Data.Classes;
 using ralmeVio.Components;
-using ralmeVio.Components.CMS;
-using ralmeVio.Data.Classes;
 using ralmeVio.Log;
-using ralmeVio.SearchSDK;
-using ralmeVio.Utils;
-using ralmeVio.Components.V2.Search;
-using ralmeVio.Web.UI;
 
 namespace ralmeVio.Web
 {
@@ -584,7 +573,7 @@ namespace ralmeVio.Web
 
         protected void SavePageCollection(PageData pageData, Site site)
         {
-            SaveOnlinePages(site, pageData.Pages);
+            SaveOnlinePages(site, pageData.Pages, new List<G_Category>());
         }
         
         /// <summary>

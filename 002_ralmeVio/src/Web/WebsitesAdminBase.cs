@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ralmeVio.CMS;
-using ralmeVio.CMS.Base;
 using ralmeVio.Components;
 using _BaseSite = ralmeVio.CMS.Data.Entities.Site;
 using _BasePage = ralmeVio.CMS.Data.Entities.Page;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
@@ -68,6 +69,44 @@ namespace ralmeVio.Data.Entities
             return Factory<calviNoDataContext>.GetTable<Category>()
                 .Where(c => c.ParentCategoryID == parentCategoryId && (c.SiteID == null || c.SiteID == siteId))
                 .Page(criteria, new[] { new OrderByStruct("Weight", OrderDirection.Ascending) }, startIndex, count);
+        }
+
+        public static List<Category> List()
+        {
+            return Factory<calviNoDataContext>.GetTable<Category>().ToList();
+        }
+
+        public static List<Category> GetCategories()
+        {
+            return List();
+        }
+
+        /// <summary>
+        /// The categories at the top (no parent): the category types.
+        /// </summary>
+        public static List<Category> GetMainList()
+        {
+            return Factory<calviNoDataContext>.GetEntities<Category>(c => c.ParentCategoryID == null);
+        }
+
+        /// <summary>
+        /// Stores the category of that id (0: a new one) under parentCategoryId, and gives its id; rootCategoryId
+        /// (the category type it is made for) is not stored.
+        /// </summary>
+        public static int SaveChanges(int parentCategoryId, string name, int weight, int id, int siteId, int rootCategoryId)
+        {
+            var category = Factory<calviNoDataContext>.GetEntityOrNewNotForPersistence<Category, int>(id);
+            category.ParentCategoryID = parentCategoryId;
+            category.Name = name;
+            category.Weight = weight;
+            category.SiteID = siteId;
+            category.Save();
+            return category.Id;
+        }
+
+        public void SaveOrUpdate()
+        {
+            Save();
         }
     }
 }

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Data.Linq.Mapping;
+using System.Linq;
+using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -15,5 +18,18 @@ namespace ralmeVio.Data.Entities
 
         [Column]
         public string Name { get; set; }
+
+        public static List<Designation> GetAvailableDesignations()
+        {
+            return Factory<calviNoDataContext>.GetTable<Designation>().ToList();
+        }
+
+        /// <summary>
+        /// Whether the site offers the designation (a DesignationsSite row).
+        /// </summary>
+        public static bool IsDefinedOnSiteId(int designationId, int siteId)
+        {
+            return Factory<calviNoDataContext>.GetTable<DesignationsSite>().Any(d => d.DesignationId == designationId && d.SiteId == siteId);
+        }
     }
 }

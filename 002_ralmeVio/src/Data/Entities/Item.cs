@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
+using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -38,7 +40,7 @@ namespace ralmeVio.Data.Entities
         public int? Picture { get; set; }
 
         [Column]
-        public bool? ShowLink { get; set; }
+        public bool ShowLink { get; set; }
 
         [Column]
         public int CategoryID { get; set; }
@@ -77,6 +79,23 @@ namespace ralmeVio.Data.Entities
         public static Item GetItemByID(int id)
         {
             return Factory<calviNoDataContext>.GetTable<Item>().FirstOrDefault(i => i.Id == id);
+        }
+
+        [Column] public string Street { get; set; }
+        [Column] public string Town { get; set; }
+        [Column] public string State { get; set; }
+        [Column] public string Zip { get; set; }
+        [Column] public string Phone { get; set; }
+        [Column] public string Fax { get; set; }
+        [Column] public string Cell { get; set; }
+        [Column] public string Email { get; set; }
+        [Column] public bool Feature { get; set; }
+        [Column] public OpenIn OpenIn { get; set; }
+        [Column] public DateTime? Date { get; set; }
+
+        public void SaveOrUpdate()
+        {
+            Save();
         }
     }
 }

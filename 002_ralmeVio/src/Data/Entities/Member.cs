@@ -205,5 +205,20 @@ namespace ralmeVio.Data.Entities
         {
             return QueryExtensions.Evaluate(string.Format("(Person.ContactablePerson.PersonPhones.Phone.LocalNumber@{0}@{1})", operand, value), this, GetType());
         }
+
+        public static IQueryable<Member> ListAsQueryable()
+        {
+            return Factory<calviNoDataContext>.GetTable<Member>();
+        }
+
+        /// <summary>
+        /// The person's contact record for the site, else the one for every site (site 0), else null.
+        /// </summary>
+        public ContactablePerson ContactablePersonForSite_OrSiteIdZero(int siteId)
+        {
+            if (Person == null)
+                return null;
+            return Person.ContactablePerson.FirstOrDefault(cp => cp.SiteId == siteId) ?? Person.ContactablePerson.FirstOrDefault(cp => cp.SiteId == 0);
+        }
     }
 }

@@ -239,5 +239,15 @@ namespace ralmeVio.Data.Entities
         {
             return Factory<calviNoDataContext>.GetTable<ListingPoc>().Where(p => p.SiteId == siteId).ToList();
         }
+
+        public static List<MemberSite> ListBySiteId(int siteId)
+        {
+            return Factory<calviNoDataContext>.GetEntities<MemberSite>(ms => ms.SiteId == siteId);
+        }
+
+        public static void SaveMemberSiteForGenerator(MemberSite memberSite)
+        {
+            memberSite.Save();
+        }
     }
 }

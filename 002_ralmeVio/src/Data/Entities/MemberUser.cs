@@ -57,5 +57,10 @@ namespace ralmeVio.Data.Entities
             memberUser.UserId = userId;
             memberUser.Save();
         }
+
+        public static void SaveMemberUserForGenerator(MemberUser memberUser)
+        {
+            memberUser.Save();
+        }
     }
 }

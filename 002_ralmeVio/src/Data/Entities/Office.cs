@@ -60,5 +60,27 @@ namespace ralmeVio.Data.Entities
         {
             return Factory<calviNoDataContext>.GetTable<Office>().Filter(expression).ToList();
         }
+
+        [Column] public string OfficeCorporateName { get; set; }
+
+        /// <summary>
+        /// The office as a list (what the generator's office repeater shows).
+        /// </summary>
+        public static List<Office> GetOfficeForGenerator(int officeId)
+        {
+            return Factory<calviNoDataContext>.GetEntities<Office>(o => o.Id == officeId);
+        }
+
+        /// <summary>
+        /// A page of the offices whose name holds search, by name (the expression filters them further; criteria,
+        /// orderings and siteId are not used).
+        /// </summary>
+        public static CustomDataSource List(List<Criteria> criteria, string expression, List<OrderByStruct> orderings, int pageIndex, int pageSize, string search, string siteId)
+        {
+            var offices = Factory<calviNoDataContext>.GetTable<Office>().Filter(expression)
+                .Where(o => string.IsNullOrEmpty(search) || (o.OfficeName ?? "").IndexOf(search, System.StringComparison.OrdinalIgnoreCase) >= 0)
+                .OrderBy(o => o.OfficeName).ToList();
+            return new CustomDataSource(offices.Skip(pageIndex * pageSize).Take(pageSize).ToList(), offices.Count);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
 using ralmeVio.CMS.Data.DataContext;
@@ -13,6 +14,8 @@ namespace ralmeVio.Data.Entities
     [Table(Name = "UserGroup")]
     public partial class UserGroup : Entity<DataCMSDataContext>, IIdentifier<int>
     {
+        private EntityRef<ralmeVio.CMS.Data.Entities.Group> _Group;
+
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
@@ -36,6 +39,13 @@ namespace ralmeVio.Data.Entities
         public static List<UserGroup> GetUserGroupByUserSite(int userSiteId)
         {
             return Factory<DataCMSDataContext>.GetTable<UserGroup>().Where(ug => ug.UserSiteId == userSiteId).ToList();
+        }
+
+        [Association(Storage = "_Group", ThisKey = "GroupId", OtherKey = "Id", IsForeignKey = true)]
+        public ralmeVio.CMS.Data.Entities.Group Group
+        {
+            get { return _Group.Entity; }
+            set { _Group.Entity = value; if (value != null) GroupId = value.Id; }
         }
     }
 }

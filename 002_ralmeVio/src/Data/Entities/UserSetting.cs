@@ -31,5 +31,10 @@ namespace ralmeVio.Data.Entities
             var settings = Factory<DataCMSDataContext>.GetTable<UserSetting>().Where(us => us.UserSiteId == userSiteId).ToList();
             return new CustomDataSource(settings.AsQueryable(), settings.Count);
         }
+
+        public static IQueryable<UserSetting> AllUserSetting()
+        {
+            return Factory<DataCMSDataContext>.GetTable<UserSetting>();
+        }
     }
 }

@@ -31,5 +31,26 @@ namespace ralmeVio.Data.Entities
         {
             return Factory<calviNoDataContext>.GetTable<Website>().Where(w => w.SiteId == siteId).ToList();
         }
+
+        /// <summary>
+        /// Whether the site already lists the office or agent: the entity's id is the second argument, or the third
+        /// (a member id) when the second is null; the discriminator ("Office", "Agent") says which it is.
+        /// </summary>
+        public static bool ExistsWebsiteEntry(int siteId, int? id, int? memberId, string discriminator)
+        {
+            int? entityId = id ?? memberId;
+            return Factory<calviNoDataContext>.GetTable<Website>().Any(w => w.SiteId == siteId && w.Discriminator == discriminator
+                && (discriminator == "Office" ? w.OfficeId == entityId : w.MemberId == entityId));
+        }
+
+        public static void AddOfficeWebsite(int siteId, int officeId)
+        {
+            new Website { SiteId = siteId, Discriminator = "Office", OfficeId = officeId }.Save();
+        }
+
+        public static void AddAgentWebsite(int siteId, int memberId)
+        {
+            new Website { SiteId = siteId, Discriminator = "Agent", MemberId = memberId }.Save();
+        }
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Data.Linq.Mapping;
+using System.Linq;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -19,5 +21,20 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public int RoleId { get; set; }
+
+        public static AdminModuleType GetAdminModuleTypeById(int id)
+        {
+            return Factory<DataCMSDataContext>.GetEntity<AdminModuleType, int>(id);
+        }
+
+        public static AdminModuleType GetByIdNoCache(int id)
+        {
+            return GetAdminModuleTypeById(id);
+        }
+
+        public static List<AdminModuleType> List()
+        {
+            return Factory<DataCMSDataContext>.GetTable<AdminModuleType>().ToList();
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
@@ -14,6 +15,7 @@ namespace ralmeVio.CMS.Data.Entities
     public partial class AdminPage : Entity<DataCMSDataContext>, IIdentifier<int>
     {
         private EntityRef<AdminTemplate> _AdminTemplate;
+        private EntitySet<AdminSection> _AdminSections = new EntitySet<AdminSection>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -69,6 +71,32 @@ namespace ralmeVio.CMS.Data.Entities
             foreach (var page in Factory<DataCMSDataContext>.GetTable<AdminPage>().Where(p => p.SiteId == siteId && !string.IsNullOrEmpty(p.PageAlias)))
                 aliases[page.PageAlias.ToUpper()] = page.Id;
             return aliases;
+        }
+
+        [Column] public int? ParentPageId { get; set; }
+        [Column] public int Position { get; set; }
+        [Column] public string ShortDescription { get; set; }
+
+        [Association(Storage = "_AdminSections", ThisKey = "Id", OtherKey = "PageId")]
+        public EntitySet<AdminSection> AdminSections
+        {
+            get { return _AdminSections; }
+            set { _AdminSections.Assign(value); }
+        }
+
+        public static List<AdminPage> ListBySite(int siteId)
+        {
+            return Factory<DataCMSDataContext>.GetEntities<AdminPage>(p => p.SiteId == siteId);
+        }
+
+        public static List<AdminPage> ListBySiteNoCache(int siteId)
+        {
+            return ListBySite(siteId);
+        }
+
+        public static IQueryable<AdminPage> GetAdminPages()
+        {
+            return Factory<DataCMSDataContext>.GetTable<AdminPage>();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
@@ -18,5 +19,22 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public string ContentPlaceHolderId { get; set; }
+
+        public static List<AdminPlaceHolder> ListByAdminTemplateId(int adminTemplateId)
+        {
+            return Factory<DataCMSDataContext>.GetEntities<AdminPlaceHolder>(p => p.AdminTemplateId == adminTemplateId);
+        }
+
+        /// <summary>
+        /// Stores the placeholder of that id (0: a new one) with the given ContentPlaceHolder id and template.
+        /// </summary>
+        public static AdminPlaceHolder SaveChanges(int id, string contentPlaceHolderId, int adminTemplateId)
+        {
+            var placeHolder = Factory<DataCMSDataContext>.GetEntityOrNewNotForPersistence<AdminPlaceHolder, int>(id);
+            placeHolder.ContentPlaceHolderId = contentPlaceHolderId;
+            placeHolder.AdminTemplateId = adminTemplateId;
+            placeHolder.Save();
+            return placeHolder;
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
+using System.Linq;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -15,6 +16,8 @@ namespace ralmeVio.CMS.Data.Entities
     {
         private EntityRef<AdminModuleType> _SectionModuleType;
         private EntityRef<AdminPlaceHolder> _SectionPlaceHolder;
+        private EntityRef<AdminPage> _AdminPage;
+        private EntitySet<AdminSetting> _AdminSettings = new EntitySet<AdminSetting>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -35,7 +38,7 @@ namespace ralmeVio.CMS.Data.Entities
         public string Title { get; set; }
 
         [Column]
-        public bool ShowTitle { get; set; }
+        public bool? ShowTitle { get; set; }
 
         [Association(Storage = "_SectionModuleType", ThisKey = "ModuleTypeId", OtherKey = "Id", IsForeignKey = true)]
         public AdminModuleType SectionModuleType
@@ -71,6 +74,58 @@ namespace ralmeVio.CMS.Data.Entities
         public List<ListTemplate> ListTemplates(ListTemplateType templateType, int siteId, SiteVersion siteVersion)
         {
             return Factory<DataCMSDataContext>.GetEntities<ListTemplate>(t => t.TemplateType == templateType && t.SiteId == siteId && t.SiteVersion == siteVersion);
+        }
+
+        /// <summary>
+        /// The page the section is on; setting it puts the section in the page's AdminSections, so saving the
+        /// page saves it.
+        /// </summary>
+        [Association(Storage = "_AdminPage", ThisKey = "PageId", OtherKey = "Id", IsForeignKey = true)]
+        public AdminPage AdminPage
+        {
+            get { return _AdminPage.Entity; }
+            set
+            {
+                _AdminPage.Entity = value;
+                if (value == null)
+                    return;
+                PageId = value.Id;
+                if (!value.AdminSections.Contains(this))
+                    value.AdminSections.Add(this);
+            }
+        }
+
+        [Association(Storage = "_AdminSettings", ThisKey = "Id", OtherKey = "SectionId")]
+        public EntitySet<AdminSetting> AdminSettings
+        {
+            get { return _AdminSettings; }
+            set { _AdminSettings.Assign(value); }
+        }
+
+        /// <summary>
+        /// The generator's names for SectionModuleType, SectionPlaceHolder and PlaceHolderId.
+        /// </summary>
+        public AdminModuleType AdminModuleType
+        {
+            get { return SectionModuleType; }
+            set { SectionModuleType = value; }
+        }
+
+        public AdminPlaceHolder AdminPlaceHolder
+        {
+            get { return SectionPlaceHolder; }
+            set { SectionPlaceHolder = value; }
+        }
+
+        public int PlaceHolder
+        {
+            get { return PlaceHolderId; }
+            set { PlaceHolderId = value; }
+        }
+
+        public static List<AdminSection> ListByPageNoCache(int pageId)
+        {
+            return ListByPage(pageId);
         }
     }
 }

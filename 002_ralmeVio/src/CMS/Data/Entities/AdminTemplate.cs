@@ -1,3 +1,4 @@
+using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
@@ -11,6 +12,8 @@ namespace ralmeVio.CMS.Data.Entities
     [Table(Name = "AdminTemplate")]
     public partial class AdminTemplate : Entity<DataCMSDataContext>, IIdentifier<int>
     {
+        private EntitySet<AdminPlaceHolder> _AdminPlaceHolders = new EntitySet<AdminPlaceHolder>();
+
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
@@ -19,5 +22,17 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public string BasePath { get; set; }
+
+        [Association(Storage = "_AdminPlaceHolders", ThisKey = "Id", OtherKey = "AdminTemplateId")]
+        public EntitySet<AdminPlaceHolder> AdminPlaceHolders
+        {
+            get { return _AdminPlaceHolders; }
+            set { _AdminPlaceHolders.Assign(value); }
+        }
+
+        public static AdminTemplate Get(int id)
+        {
+            return Factory<DataCMSDataContext>.GetEntity<AdminTemplate, int>(id);
+        }
     }
 }

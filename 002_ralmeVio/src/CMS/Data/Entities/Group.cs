@@ -1,5 +1,7 @@
+using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 
 namespace ralmeVio.CMS.Data.Entities
@@ -10,6 +12,8 @@ namespace ralmeVio.CMS.Data.Entities
     [Table(Name = "Group")]
     public partial class Group : Entity<DataCMSDataContext>, IIdentifier<int>
     {
+        private EntitySet<GroupDefaultSettings> _GroupDefaultSettings = new EntitySet<GroupDefaultSettings>();
+
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
@@ -18,5 +22,12 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public PermissionLevel PermissionLevel { get; set; }
+
+        [Association(Storage = "_GroupDefaultSettings", ThisKey = "Id", OtherKey = "GroupId")]
+        public EntitySet<GroupDefaultSettings> GroupDefaultSettings
+        {
+            get { return _GroupDefaultSettings; }
+            set { _GroupDefaultSettings.Assign(value); }
+        }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Linq.Mapping;
+using System.Linq;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -32,5 +34,12 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public string AlternateItemTemplatePath { get; set; }
+
+        [Column] public string Description { get; set; }
+
+        public static List<ListTemplate> BindListingTemplate()
+        {
+            return Factory<DataCMSDataContext>.GetTable<ListTemplate>().ToList();
+        }
     }
 }

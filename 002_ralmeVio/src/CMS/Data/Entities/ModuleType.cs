@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Data.Linq.Mapping;
+using System.Linq;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -22,6 +24,33 @@ namespace ralmeVio.CMS.Data.Entities
         public static ModuleType GetModuleById(int id)
         {
             return Factory<DataCMSDataContext>.GetEntity<ModuleType, int>(id);
+        }
+
+        [Column] public int Category { get; set; }
+
+        public static List<ModuleType> AllModuleType()
+        {
+            return Factory<DataCMSDataContext>.GetTable<ModuleType>().ToList();
+        }
+
+        public static List<ModuleType> GetModules()
+        {
+            return AllModuleType();
+        }
+
+        public static List<ModuleType> GetModulesNoCache()
+        {
+            return AllModuleType();
+        }
+
+        public static List<ModuleType> BindModules()
+        {
+            return AllModuleType().OrderBy(m => m.Name).ToList();
+        }
+
+        public static ModuleType Get(string name)
+        {
+            return Factory<DataCMSDataContext>.GetTable<ModuleType>().FirstOrDefault(m => m.Name == name);
         }
     }
 }

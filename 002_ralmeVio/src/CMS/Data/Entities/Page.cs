@@ -110,5 +110,81 @@ namespace ralmeVio.CMS.Data.Entities
             return Factory<DataCMSDataContext>.GetTable<Page>().Where(p => p.SiteId == siteId)
                 .Select(p => new KeyValuePair<PageType, int>(p.PageType, p.Id)).ToList();
         }
+
+        [Column] public ContentPageType ContentPageType { get; set; }
+        [Column] public int Position { get; set; }
+        [Column] public string ShortDescription { get; set; }
+        [Column] public bool? ShowInSitemap { get; set; }
+        [Column] public int? PageGroupId { get; set; }
+        [Column] public bool? ShowOnGroup { get; set; }
+        [Column] public DateTime? InsertTimeStamp { get; set; }
+        [Column] public string Content { get; set; }
+        [Column] public bool IsIncludedInMenu { get; set; }
+        [Column] public bool HideInAllPropertyInformation { get; set; }
+        [Column] public int? PostOrder { get; set; }
+        [Column] public bool EnableSocialSharing { get; set; }
+        [Column] public string Url { get; set; }
+        [Column] public bool OnlyDisplayPopup { get; set; }
+        [Column] public int? PopupTimeout { get; set; }
+        [Column] public bool CreditsCreateCollection { get; set; }
+        [Column] public string ShortTitle { get; set; }
+        [Column] public string KeyWords { get; set; }
+        [Column] public string MetaDescription { get; set; }
+        [Column] public bool HideInPrintAndMail { get; set; }
+        [Column] public bool HideInFavoriteList { get; set; }
+        [Column] public bool OpenInNewWindow { get; set; }
+        [Column] public bool HideInLeftMenu { get; set; }
+        [Column] public bool HideInRightMenu { get; set; }
+        [Column] public bool RobotsNoFollow { get; set; }
+        [Column] public bool RobotsNoIndex { get; set; }
+        [Column] public bool HideInAggregateSites { get; set; }
+
+        /// <summary>
+        /// The generator's names for PageTemplate and PageSections.
+        /// </summary>
+        public Template Template
+        {
+            get { return PageTemplate; }
+            set { PageTemplate = value; }
+        }
+
+        public EntitySet<Section> Sections
+        {
+            get { return PageSections; }
+            set { PageSections = value; }
+        }
+
+        public static List<Page> GetPagesBySiteNoCache(int siteId)
+        {
+            return Factory<DataCMSDataContext>.GetEntities<Page>(p => p.SiteId == siteId);
+        }
+
+        public static Page GetPageByTypeNoCache(int siteId, PageType pageType)
+        {
+            return GetPageByType(siteId, pageType);
+        }
+
+        public static void SavePageForGenerator(Page page)
+        {
+            page.Save();
+        }
+
+        /// <summary>
+        /// Deletes the page with its sections and their settings.
+        /// </summary>
+        public static void DelPageById(int id)
+        {
+            var page = GetPageById(id);
+            if (page == null)
+                return;
+            foreach (var section in page.Sections.ToList())
+                Section.DelSection(section.Id);
+            page.Delete();
+        }
+
+        public static void DeletePage(string id)
+        {
+            DelPageById(int.Parse(id));
+        }
     }
 }

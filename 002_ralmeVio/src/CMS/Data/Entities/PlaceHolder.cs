@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
@@ -12,6 +13,8 @@ namespace ralmeVio.CMS.Data.Entities
     [Table(Name = "PlaceHolder")]
     public partial class PlaceHolder : Entity<DataCMSDataContext>, IIdentifier<int>
     {
+        private EntityRef<Template> _Template;
+
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
@@ -20,5 +23,27 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public string ContentPlaceHolderId { get; set; }
+
+        [Association(Storage = "_Template", ThisKey = "TemplateId", OtherKey = "Id", IsForeignKey = true)]
+        public Template Template
+        {
+            get { return _Template.Entity; }
+            set { _Template.Entity = value; if (value != null) TemplateId = value.Id; }
+        }
+
+        public static List<PlaceHolder> GetPlaceHolders(int templateId)
+        {
+            return Factory<DataCMSDataContext>.GetEntities<PlaceHolder>(p => p.TemplateId == templateId);
+        }
+
+        public static List<PlaceHolder> GetPlaceHoldersNoCache(int templateId)
+        {
+            return GetPlaceHolders(templateId);
+        }
+
+        public static void Save(PlaceHolder placeHolder)
+        {
+            placeHolder.Save();
+        }
     }
 }

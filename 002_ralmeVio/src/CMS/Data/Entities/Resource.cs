@@ -2,6 +2,7 @@ using System;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
+using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
 using ralmeVio.Files.DataContext;
 
@@ -39,6 +40,19 @@ namespace ralmeVio.CMS.Data.Entities
         public static Resource GetByFileName(string fileName)
         {
             return Factory<FilesDataContext>.GetTable<Resource>().FirstOrDefault(r => r.FileName == fileName);
+        }
+
+        [Column] public int Size { get; set; }
+        [Column] public int UploadedById { get; set; }
+        [Column] public int? ResourceCategoryId { get; set; }
+
+        /// <summary>
+        /// The folder the file is in (a row of the CMS store).
+        /// </summary>
+        public ResourceCategory ResourceCategory
+        {
+            get { return ResourceCategoryId == null ? null : Factory<DataCMSDataContext>.GetEntity<ResourceCategory, int>(ResourceCategoryId.Value); }
+            set { ResourceCategoryId = value == null ? (int?)null : value.Id; }
         }
     }
 }

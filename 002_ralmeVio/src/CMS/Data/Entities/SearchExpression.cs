@@ -56,5 +56,18 @@ namespace ralmeVio.CMS.Data.Entities
         {
             return GetSearchExpressionById(id);
         }
+
+        public static SearchExpression GetSearchExpressionByIdNoCache(string id)
+        {
+            return GetSearchExpressionById(id);
+        }
+
+        /// <summary>
+        /// Saves the expression; isNew (an expression not stored yet) inserts it.
+        /// </summary>
+        public void Save(bool isNew)
+        {
+            Save();
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
@@ -113,6 +114,41 @@ namespace ralmeVio.CMS.Data.Entities
                     SectionSettings = s.SectionSettings
                 })
                 .ToList();
+        }
+
+        [Column] public DateTime? InsertTimeStamp { get; set; }
+        [Column] public DateTime? UpdateTimeStamp { get; set; }
+
+        /// <summary>
+        /// The generator's name for SectionHtml.
+        /// </summary>
+        public StaticHtml StaticHtml
+        {
+            get { return SectionHtml; }
+            set { SectionHtml = value; }
+        }
+
+        public static List<Section> GetSectionByPageNoCache(int pageId)
+        {
+            return Factory<DataCMSDataContext>.GetEntities<Section>(s => s.PageId == pageId);
+        }
+
+        public static void SaveSectionForGenerator(Section section)
+        {
+            section.Save();
+        }
+
+        /// <summary>
+        /// Deletes the section and its settings.
+        /// </summary>
+        public static void DelSection(int id)
+        {
+            var section = GetSectionById(id);
+            if (section == null)
+                return;
+            foreach (var setting in section.Settings.ToList())
+                Factory<DataCMSDataContext>.Remove(setting);
+            section.Delete();
         }
     }
 }

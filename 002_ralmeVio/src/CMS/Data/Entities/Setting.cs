@@ -16,6 +16,7 @@ namespace ralmeVio.CMS.Data.Entities
     public partial class Setting : Entity<DataCMSDataContext>, IIdentifier<Guid>
     {
         private EntityRef<Section> _Section;
+        private EntityRef<Site> _Site;
 
         [Column(IsPrimaryKey = true)]
         public Guid Id { get; set; }
@@ -104,6 +105,61 @@ namespace ralmeVio.CMS.Data.Entities
         {
             bool redirect;
             return bool.TryParse(SiteSettings(siteId).Key("RedirectDetailsLinkToPropertyWebsite"), out redirect) && redirect;
+        }
+
+        [Association(Storage = "_Site", ThisKey = "SiteId", OtherKey = "Id", IsForeignKey = true)]
+        public Site Site
+        {
+            get { return _Site.Entity; }
+            set { _Site.Entity = value; if (value != null) SiteId = value.Id; }
+        }
+
+        /// <summary>
+        /// Saves the setting; isNew (a setting not stored yet) inserts it.
+        /// </summary>
+        public void Save(bool isNew)
+        {
+            Save();
+        }
+
+        public void SaveSettingForGenerator(bool isNew)
+        {
+            Save(isNew);
+        }
+
+        public static Setting GetSettingById(Guid id)
+        {
+            return Factory<DataCMSDataContext>.GetEntity<Setting, Guid>(id);
+        }
+
+        public static List<Setting> SiteSettingsNoCache(int siteId)
+        {
+            return SiteSettings(siteId);
+        }
+
+        public static List<Setting> GetSettingsBySiteId(int siteId)
+        {
+            return SiteSettings(siteId);
+        }
+
+        public static List<Setting> SectionSettingsNoCache(int sectionId)
+        {
+            return SectionSettings(sectionId);
+        }
+
+        /// <summary>
+        /// The site's setting of that key, or a new one (not stored) for the site.
+        /// </summary>
+        public static Setting GetSettingOrNewBySiteIdAndKey(int siteId, string key)
+        {
+            return SelSettingBySiteIdSettingsKey(siteId, key) ?? new Setting { SiteId = siteId, Key = key };
+        }
+
+        public static void SaveOrUpdateBySiteIdAndKey(int siteId, string key, string value)
+        {
+            var setting = GetSettingOrNewBySiteIdAndKey(siteId, key);
+            setting.Value = value;
+            setting.Save();
         }
     }
 }

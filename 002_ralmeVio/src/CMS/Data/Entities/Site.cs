@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
@@ -15,6 +17,7 @@ namespace ralmeVio.CMS.Data.Entities
         private EntitySet<Page> _SitePages = new EntitySet<Page>();
         private EntitySet<SiteAlias> _SiteAlias = new EntitySet<SiteAlias>();
         private EntityRef<Page> _DefaultSitePage;
+        private EntitySet<Setting> _Settings = new EntitySet<Setting>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -77,6 +80,54 @@ namespace ralmeVio.CMS.Data.Entities
         public static Site GetSiteByIdNoCache(int id)
         {
             return GetSiteById(id);
+        }
+
+        [Column] public string Description { get; set; }
+        [Column] public int TemplateId { get; set; }
+        [Column] public DateTime InsertTimeStamp { get; set; }
+        [Column] public DateTime UpdateTimeStamp { get; set; }
+        [Column] public string BlogUrl { get; set; }
+        [Column] public string FacebookUrl { get; set; }
+        [Column] public string TwitterUrl { get; set; }
+        [Column] public string YouTubeUrl { get; set; }
+        [Column] public string MobileSiteTheme { get; set; }
+        [Column] public bool HideFromLinksPage { get; set; }
+
+        [Association(Storage = "_Settings", ThisKey = "Id", OtherKey = "SiteId")]
+        public EntitySet<Setting> Settings
+        {
+            get { return _Settings; }
+            set { _Settings.Assign(value); }
+        }
+
+        /// <summary>
+        /// The generator's names for SitePages and DefaultSitePage.
+        /// </summary>
+        public EntitySet<Page> Pages
+        {
+            get { return SitePages; }
+            set { SitePages = value; }
+        }
+
+        public Page DefaultPage
+        {
+            get { return DefaultSitePage; }
+            set { DefaultSitePage = value; }
+        }
+
+        public static List<Site> BindSites()
+        {
+            return Factory<DataCMSDataContext>.GetTable<Site>().OrderBy(s => s.Name).ToList();
+        }
+
+        public static IQueryable<Site> GetQueryableSites()
+        {
+            return Factory<DataCMSDataContext>.GetTable<Site>();
+        }
+
+        public static void SaveSiteForGenerator(Site site)
+        {
+            site.Save();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.Linq;
@@ -95,6 +96,24 @@ namespace ralmeVio.CMS.Data.Entities
             foreach (var alias in Factory<DataCMSDataContext>.GetTable<SiteAlias>())
                 aliases[alias.Key] = alias;
             return aliases;
+        }
+
+        [Column] public DateTime InsertTimeStamp { get; set; }
+        [Column] public DateTime UpdateTimeStamp { get; set; }
+
+        public static List<SiteAlias> List(int siteId)
+        {
+            return Factory<DataCMSDataContext>.GetEntities<SiteAlias>(a => a.SiteId == siteId);
+        }
+
+        public static SiteAlias GetSiteAliasBySiteIdAndUrl(int siteId, string url)
+        {
+            return Factory<DataCMSDataContext>.GetTable<SiteAlias>().FirstOrDefault(a => a.SiteId == siteId && a.Url == url);
+        }
+
+        public static void Save(SiteAlias siteAlias)
+        {
+            siteAlias.Save();
         }
     }
 }

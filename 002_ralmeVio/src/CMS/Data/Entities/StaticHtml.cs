@@ -1,3 +1,4 @@
+using System;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.DataCore;
@@ -18,5 +19,27 @@ namespace ralmeVio.CMS.Data.Entities
 
         [Column]
         public string Content { get; set; }
+
+        [Column] public int AuthorId { get; set; }
+        [Column] public int ModifierId { get; set; }
+        [Column] public DateTime InsertDate { get; set; }
+        [Column] public DateTime LastUpdated { get; set; }
+
+        public static StaticHtml GetById(int id)
+        {
+            return Factory<DataCMSDataContext>.GetEntity<StaticHtml, int>(id);
+        }
+
+        public static void Save(StaticHtml staticHtml)
+        {
+            staticHtml.Save();
+        }
+
+        public static void DeleteStaticHtml(int id)
+        {
+            var staticHtml = GetById(id);
+            if (staticHtml != null)
+                staticHtml.Delete();
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
@@ -14,6 +15,7 @@ namespace ralmeVio.CMS.Data.Entities
     public partial class Template : Entity<DataCMSDataContext>, IIdentifier<int>
     {
         private EntitySet<PlaceHolder> _PlaceHolders = new EntitySet<PlaceHolder>();
+        private EntityRef<Site> _Site;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -37,6 +39,44 @@ namespace ralmeVio.CMS.Data.Entities
         public static List<Template> GetSiteTemplates(int siteId)
         {
             return Factory<DataCMSDataContext>.GetEntities<Template>(t => t.SiteId == siteId);
+        }
+
+        [Column] public DateTime InsertTimeStamp { get; set; }
+        [Column] public DateTime UpdateTimeStamp { get; set; }
+
+        [Association(Storage = "_Site", ThisKey = "SiteId", OtherKey = "Id", IsForeignKey = true)]
+        public Site Site
+        {
+            get { return _Site.Entity; }
+            set { _Site.Entity = value; if (value != null) SiteId = value.Id; }
+        }
+
+        /// <summary>
+        /// The generator's name for PlaceHolders.
+        /// </summary>
+        public EntitySet<PlaceHolder> TemplatePlaceHolders
+        {
+            get { return PlaceHolders; }
+        }
+
+        public static List<Template> AllTemplate()
+        {
+            return Factory<DataCMSDataContext>.GetTable<Template>().ToList();
+        }
+
+        public static List<Template> GetTemplates()
+        {
+            return AllTemplate();
+        }
+
+        public static Template GetTemplateByIdNoCache(int id)
+        {
+            return Factory<DataCMSDataContext>.GetEntity<Template, int>(id);
+        }
+
+        public static void Save(Template template)
+        {
+            template.Save();
         }
     }
 }

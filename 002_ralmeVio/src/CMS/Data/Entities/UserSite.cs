@@ -1,7 +1,9 @@
+using System;
 using System.Data.Linq;
 using System.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 
 namespace ralmeVio.CMS.Data.Entities
@@ -13,6 +15,9 @@ namespace ralmeVio.CMS.Data.Entities
     public partial class UserSite : Entity<DataCMSDataContext>, IIdentifier<int>
     {
         private EntityRef<User> _User;
+        private EntityRef<Site> _Site;
+        private EntitySet<UserGroup> _UserGroups = new EntitySet<UserGroup>();
+        private EntitySet<UserSetting> _UserSettings = new EntitySet<UserSetting>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -41,6 +46,30 @@ namespace ralmeVio.CMS.Data.Entities
         public static UserSite GetUserSiteByUserId(int userId, int siteId)
         {
             return Factory<DataCMSDataContext>.GetTable<UserSite>().FirstOrDefault(us => us.UserId == userId && us.SiteId == siteId);
+        }
+
+        [Column] public bool IsActiveUser { get; set; }
+        [Column] public DateTime? LastLogin { get; set; }
+
+        [Association(Storage = "_Site", ThisKey = "SiteId", OtherKey = "Id", IsForeignKey = true)]
+        public Site Site
+        {
+            get { return _Site.Entity; }
+            set { _Site.Entity = value; if (value != null) SiteId = value.Id; }
+        }
+
+        [Association(Storage = "_UserGroups", ThisKey = "Id", OtherKey = "UserSiteId")]
+        public EntitySet<UserGroup> UserGroups
+        {
+            get { return _UserGroups; }
+            set { _UserGroups.Assign(value); }
+        }
+
+        [Association(Storage = "_UserSettings", ThisKey = "Id", OtherKey = "UserSiteId")]
+        public EntitySet<UserSetting> UserSettings
+        {
+            get { return _UserSettings; }
+            set { _UserSettings.Assign(value); }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.Linq.Mapping;
 using ralmeVio.DataCore;
 using ralmeVio.eResourceManager.DataContext;
@@ -28,5 +29,18 @@ namespace ralmeVio.eResourceManager.Data.Entities
 
         [Column]
         public string ResourceValue { get; set; }
+
+        public static List<StringResource> ListBySiteId(int siteId)
+        {
+            return Factory<ResourceManagerDataContext>.GetEntities<StringResource>(r => r.SiteId == siteId);
+        }
+
+        /// <summary>
+        /// Saves the resource; isNew (a resource not stored yet) inserts it.
+        /// </summary>
+        public void Save(bool isNew)
+        {
+            Save();
+        }
     }
 }
