@@ -21,6 +21,7 @@ namespace ralmeVio.DataCore
     public abstract class DataContextBase : IDisposable
     {
         static readonly object fileLock = new object();
+        static long lastVersion = DateTime.UtcNow.Ticks;
         static readonly Dictionary<string, KeyValuePair<DateTime, XDocument>> fileCache = new Dictionary<string, KeyValuePair<DateTime, XDocument>>();
 
         readonly Dictionary<Type, ITrackedTable> tables = new Dictionary<Type, ITrackedTable>();
@@ -128,7 +129,8 @@ namespace ralmeVio.DataCore
         /// Writes what this session inserted, changed and removed. New rows reached through an association of a
         /// tracked row are inserted too (not those the session removed); generated keys are assigned first, then the foreign keys of associated rows.
         /// Rows that other sessions wrote meanwhile are kept: the session's changes are applied row by row to the
-        /// file as it is now.
+        /// file as it is now. A row written gets a new row version in its version columns ([Column(IsVersion = true)]), as
+        /// SQL Server's rowversion.
         /// </summary>
         public void SubmitChanges()
         {
@@ -171,6 +173,8 @@ namespace ralmeVio.DataCore
                     }
                     foreach (var entity in table.Changed)
                     {
+                        foreach (var version in mapping.Versions)
+                            version.SetValue(entity, new Binary(BitConverter.GetBytes(++lastVersion).Reverse().ToArray()), null);
                         string key = Convert.ToString(mapping.KeyOf(entity), System.Globalization.CultureInfo.InvariantCulture);
                         if (!rows.ContainsKey(key))
                             order.Add(key);

@@ -23,6 +23,7 @@ namespace ralmeVio.DataCore
         public PropertyInfo Key;
         public bool KeyIsGenerated;
         public List<AssociationMapping> Associations = new List<AssociationMapping>();
+        public List<PropertyInfo> Versions = new List<PropertyInfo>();
 
         public static EntityMapping For(Type type)
         {
@@ -49,6 +50,8 @@ namespace ralmeVio.DataCore
                 if (column != null)
                 {
                     Columns.Add(property);
+                    if (column.IsVersion)
+                        Versions.Add(property);
                     if (column.IsPrimaryKey && Key == null)
                     {
                         Key = property;

@@ -140,11 +140,12 @@ namespace ralmeVio.CMS.Data.Entities
         [Column] public bool HideInAggregateSites { get; set; }
 
         /// <summary>
-        /// The generator's names for PageTemplate and PageSections.
+        /// The generator's names for PageTemplate and PageSections. A page the session has just inserted has no
+        /// PageTemplate loaded: its template is then found by TemplateId.
         /// </summary>
         public Template Template
         {
-            get { return PageTemplate; }
+            get { return PageTemplate ?? (TemplateId == null ? null : Template.GetTemplateByIdNoCache(TemplateId.Value)); }
             set { PageTemplate = value; }
         }
 

@@ -24,11 +24,22 @@ namespace ralmeVio.CMS.Data.Entities
         [Column]
         public string ContentPlaceHolderId { get; set; }
 
+        /// <summary>
+        /// The template the placeholder is in; setting it puts the placeholder in the template's PlaceHolders.
+        /// </summary>
         [Association(Storage = "_Template", ThisKey = "TemplateId", OtherKey = "Id", IsForeignKey = true)]
         public Template Template
         {
             get { return _Template.Entity; }
-            set { _Template.Entity = value; if (value != null) TemplateId = value.Id; }
+            set
+            {
+                _Template.Entity = value;
+                if (value == null)
+                    return;
+                TemplateId = value.Id;
+                if (!value.PlaceHolders.Contains(this))
+                    value.PlaceHolders.Add(this);
+            }
         }
 
         public static List<PlaceHolder> GetPlaceHolders(int templateId)

@@ -36,7 +36,7 @@ namespace ralmeVio.CMS.Data.Entities
         /// <summary>
         /// The row's version stamp; PageBase puts it in the address of the stylesheet a setting names.
         /// </summary>
-        [Column]
+        [Column(IsVersion = true)]
         public Binary LastUpdated { get; set; }
 
         [Association(Storage = "_Section", ThisKey = "SectionId", OtherKey = "Id", IsForeignKey = true)]

@@ -50,7 +50,7 @@ namespace ralmeVio.CMS.Data.Entities
         [Column]
         public string PopupCssFiles { get; set; }
 
-        [Column]
+        [Column(IsVersion = true)]
         public Binary LastUpdated { get; set; }
 
         [Column]

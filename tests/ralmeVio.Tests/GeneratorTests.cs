@@ -1,0 +1,150 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using ralmeVio.CMS;
+using ralmeVio.CMS.Data.Entities;
+using ralmeVio.Data.Entities;
+using ralmeVio.Web;
+using Xunit;
+
+namespace ralmeVio.Tests
+{
+    [Collection("Site")]
+    public class GeneratorTests
+    {
+        readonly SiteHost site;
+
+        public GeneratorTests(SiteFixture fixture)
+        {
+            TestStore.Reset();
+            site = fixture.Host;
+            site.ResetStore();
+        }
+
+        string Screen(Func<string, string> call, string argument, int currentSiteId = 0)
+        {
+            return site.InRequest("localhost", "/administration/WebsitesAdmin/Generator.aspx" + (currentSiteId == 0 ? "" : "?CurrentSiteId=" + currentSiteId), call, argument);
+        }
+
+        [Fact]
+        public void ASiteCreatedForAnOfficeAndTwoAgentsAnswersAtItsHomeAddress()
+        {
+            Assert.Equal("Site Harbor Homes (2) created at http://harbor.example", Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example"));
+            var home = site.Get("harbor.example", "/");
+            Assert.Equal("200", home[0]);
+            Assert.Contains("Homes by the harbor\n</title>", home[2].Replace("\r", ""));
+            Assert.Contains("<div class=\"static-html\">", home[2]);
+            Assert.Equal("AG2001 AG2002|(Id@In@2001)|Harbor Homes", site.InRequest("localhost", "/", GeneratorRequests.Created, "Harbor Homes"));
+        }
+    }
+
+    /// <summary>
+    /// The generator screen as its markup builds it, run inside a request of the site's application.
+    /// </summary>
+    static class GeneratorRequests
+    {
+        class Screen : GeneratorScreen
+        {
+            public Screen()
+            {
+                foreach (var field in typeof(GeneratorScreen).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => typeof(Control).IsAssignableFrom(f.FieldType)))
+                    field.SetValue(this, Activator.CreateInstance(field.FieldType));
+                upOffices.UpdateMode = UpdatePanelUpdateMode.Conditional;
+                Rows(rptSettings, item => new Control[] { new CheckBox { ID = "chkUseSetting", Checked = true }, new CheckBox { ID = "chkValueInSearchExpression" },
+                    Bound(new TextBox { ID = "txtSettingsKey" }, (t, d) => t.Text = ((Generator_SiteSettings)d).SettingsKey),
+                    Bound(new TextBox { ID = "txtSettingsValue" }, (t, d) => t.Text = ((Generator_SiteSettings)d).SettingsValue) });
+                Rows(rptHtmlWithoutForms, item => new Control[] { new CheckBox { ID = "chkUseHtmlPage", Checked = true }, Bound(new HiddenField { ID = "hidGeneratorPageID" }, (h, d) => h.Value = ((Generator_Page)d).Id.ToString()) });
+                Rows(rptHtmlWithForms, item => new Control[] { new CheckBox { ID = "chkUseHtmlWithFormPage", Checked = true }, Bound(new HiddenField { ID = "hidGeneratorPageID" }, (h, d) => h.Value = ((Generator_Page)d).Id.ToString()) });
+                Rows(rptOffices, item => new Control[] { Bound(new CheckBox { ID = "chkOfficeId", Checked = true }, (c, d) => c.Text = ((Office)d).Id.ToString()) });
+                Rows(rptAgents, item => new Control[] { new CheckBox { ID = "chkCreateUser", Checked = true },
+                    Bound(new HiddenField { ID = "hidMemberId" }, (h, d) => h.Value = ((Member)d).Id.ToString()),
+                    Bound(new DropDownList { ID = "ddlUserRights" }, (l, d) => l.Items.Add("9001")) });
+                Rows(rptExistentAgents, item => new Control[0]);
+                Rows(rptGeneratorPages, item => new Control[] { new CheckBox { ID = "chkTitle", Checked = true }, Bound(new HiddenField { ID = "hidPageType" }, (h, d) => h.Value = ((int)((ralmeVio.CMS.Data.Entities.Page)d).PageType).ToString()) });
+                foreach (var page in new[] { "AboutPage", "ContactUs" })
+                    ddlRecreatePage.Items.Add(page);
+            }
+
+            static T Bound<T>(T control, Action<T, object> bind) where T : Control
+            {
+                control.DataBinding += (s, e) => bind(control, ((RepeaterItem)control.NamingContainer).DataItem);
+                return control;
+            }
+
+            static void Rows(Repeater repeater, Func<RepeaterItem, Control[]> controls)
+            {
+                repeater.ItemTemplate = new Row(controls);
+            }
+
+            class Row : ITemplate
+            {
+                readonly Func<RepeaterItem, Control[]> controls;
+
+                public Row(Func<RepeaterItem, Control[]> controls)
+                {
+                    this.controls = controls;
+                }
+
+                public void InstantiateIn(Control container)
+                {
+                    foreach (var control in controls((RepeaterItem)container))
+                        container.Controls.Add(control);
+                }
+            }
+
+            /// <summary>
+            /// The screen on a page of the request, shown to the Websites user of the seed site.
+            /// </summary>
+            public static Screen Open()
+            {
+                HttpContext.Current.User = new CMSPrincipal(new CMSUser(UserSite.GetUserSiteById(9001)));
+                var page = new System.Web.UI.Page();
+                foreach (var field in new[] { "_context", "_request", "_response" })
+                    typeof(System.Web.UI.Page).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page,
+                        field == "_context" ? (object)HttpContext.Current : field == "_request" ? (object)HttpContext.Current.Request : HttpContext.Current.Response);
+                var screen = new Screen();
+                page.Controls.Add(screen);
+                screen.OnLoad(EventArgs.Empty);
+                return screen;
+            }
+
+            public void Do(Action<object, EventArgs> handler)
+            {
+                handler(null, EventArgs.Empty);
+            }
+
+            public static string Create(string nameAndHome)
+            {
+                var screen = Open();
+                screen.txtWebsiteName.Text = nameAndHome.Split('|')[0];
+                screen.txtHomeUrl.Text = nameAndHome.Split('|')[1];
+                screen.txtThemeName.Text = "Harbor";
+                screen.txtWebmasterEmail.Text = "office@harbor.example";
+                screen.txtDescription.Text = "Homes by the harbor";
+                screen.ddlMlsIdVar.SelectedValue = "1001";
+                screen.ddlOffices.SelectedValue = "2001";
+                screen.ddlOffices_SelectedIndexChanged(null, EventArgs.Empty);
+                screen.btnCreate_Click(null, EventArgs.Empty);
+                return screen.litMessage.Text;
+            }
+        }
+
+        public static string Create(string nameAndHome)
+        {
+            return Screen.Create(nameAndHome);
+        }
+
+        /// <summary>
+        /// The user names of the site's agents, its offices setting and its name.
+        /// </summary>
+        public static string Created(string name)
+        {
+            var site = ralmeVio.CMS.Data.Entities.Site.GetQueryableSites().Single(s => s.Name == name);
+            var users = MemberSite.ListBySiteId(site.Id).Select(ms => ralmeVio.CMS.Data.Entities.User.GetUserByUserName(ms.Member.MLSKey, "").UserName);
+            return string.Join(" ", users) + "|" + Setting.SiteSettings(site.Id, "DefaultOffices") + "|" + site.Name;
+        }
+    }
+}
