@@ -39,6 +39,49 @@ namespace ralmeVio.Tests
             Assert.Contains("<div class=\"static-html\">", home[2]);
             Assert.Equal("AG2001 AG2002|(Id@In@2001)|Harbor Homes", site.InRequest("localhost", "/", GeneratorRequests.Created, "Harbor Homes"));
         }
+
+        [Fact]
+        public void ASitesDefinitionExportedAsAScaffoldIsImportedAsAnotherSite()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            Assert.Equal("Site Cove Homes (3) imported at http://beta.sitehost.example/CoveHomes, http://golive.sitehost.example/CoveHomes, http://localhost/CoveHomes, http://cove.example",
+                Screen(GeneratorRequests.ExportAndImport, "Cove Homes|http://cove.example", 2));
+            Assert.Equal("|(Id@In@2001)|Cove Homes", site.InRequest("localhost", "/", GeneratorRequests.Created, "Cove Homes"));
+            var home = site.Get("cove.example", "/");
+            Assert.Equal("200", home[0]);
+            Assert.Contains("Homes by the harbor\n</title>", home[2].Replace("\r", ""));
+            Assert.Contains("Buying a home with us", site.Get("cove.example", "/buyers")[2]);
+        }
+
+        [Fact]
+        public void RecreatingTheAboutPageGivesItBackItsOneTextSection()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            Assert.Equal("About Us recreated|StaticHtml@Right", Screen(GeneratorRequests.Recreate, "AboutPage", 2));
+            Assert.Equal("200", site.Get("harbor.example", "/about-us")[0]);
+        }
+
+        [Fact]
+        public void AddingACountyGivesTheSiteItsOwnCountyTownsAndZips()
+        {
+            Assert.Equal("Essex added|Essex|Beverly Marblehead Salem|01915 01945 01970", Screen(GeneratorRequests.AddCounty, "1002", 1));
+            Assert.Equal("Essex added|Essex|Beverly Marblehead Salem|01915 01945 01970", Screen(GeneratorRequests.AddCounty, "1002", 1));
+        }
+
+        [Fact]
+        public void ImportFillsThePlaceholdersWithTheSiteNameThemeOfficeAndItsEmail()
+        {
+            Assert.Equal("Cove Homes|CoveHomes|Harbor|2001|salem.office@example.com|1001|#|[AgentId]",
+                Screen(GeneratorRequests.FillPlaceholders, "[SiteName]|[SiteAliasPart]|[ThemeName]|[OfficeId]|[SendEmailTo]|[MlsId]|[CompanyURL]|[AgentId]"));
+        }
+
+        [Fact]
+        public void APageIsAddedOnlyUnderAnAliasNoPageOfTheSiteHas()
+        {
+            Assert.Equal("This Page Alias already exists for the current website: About-Us !!! Please check again.", Screen(GeneratorRequests.AddPage, "About-Us", 1));
+            Assert.Equal("our-offices added", Screen(GeneratorRequests.AddPage, "our-offices", 1));
+            Assert.Equal("200", site.Get("127.0.0.1", "/our-offices")[0]);
+        }
     }
 
     /// <summary>
@@ -64,8 +107,7 @@ namespace ralmeVio.Tests
                     Bound(new DropDownList { ID = "ddlUserRights" }, (l, d) => l.Items.Add("9001")) });
                 Rows(rptExistentAgents, item => new Control[0]);
                 Rows(rptGeneratorPages, item => new Control[] { new CheckBox { ID = "chkTitle", Checked = true }, Bound(new HiddenField { ID = "hidPageType" }, (h, d) => h.Value = ((int)((ralmeVio.CMS.Data.Entities.Page)d).PageType).ToString()) });
-                foreach (var page in new[] { "AboutPage", "ContactUs" })
-                    ddlRecreatePage.Items.Add(page);
+                ddlRecreatePage.Items.Add(new ListItem("About Us", "AboutPage"));
             }
 
             static T Bound<T>(T control, Action<T, object> bind) where T : Control
@@ -130,11 +172,96 @@ namespace ralmeVio.Tests
                 screen.btnCreate_Click(null, EventArgs.Empty);
                 return screen.litMessage.Text;
             }
+
+            public static string ExportAndImport(string nameAndHome)
+            {
+                var screen = Open();
+                var xml = new System.IO.StringWriter();
+                new System.Xml.Serialization.XmlSerializer(typeof(GeneratorData)).Serialize(xml, screen.ExportDefinition());
+                screen.txtWebsiteName.Text = nameAndHome.Split('|')[0];
+                screen.txtHomeUrl.Text = nameAndHome.Split('|')[1];
+                screen.txtThemeName.Text = "Harbor";
+                screen.ddlMlsIdVar.SelectedValue = "1001";
+                screen.ddlOffices.SelectedValue = "2001";
+                screen.ImportDefinition(xml.ToString());
+                return screen.litMessage.Text;
+            }
+
+            /// <summary>
+            /// The message, and the sections of the page recreated (module@placeholder).
+            /// </summary>
+            public static string Recreate(string page)
+            {
+                var screen = Open();
+                var about = ralmeVio.CMS.Data.Entities.Page.GetPageByType(screen.CurrentSiteId, PageType.AboutPage);
+                about.Sections.Add(new Section { ModuleType = ModuleType.GetModuleById(252), PlaceHolderId = about.Sections.First().PlaceHolderId, Title = "Old" });
+                about.Save();
+                screen.ddlRecreatePage.SelectedValue = page;
+                screen.btnRecreate_Click(null, EventArgs.Empty);
+                TestStore.CloseSessions();
+                var sections = Section.GetSectionByPageNoCache(about.Id).Select(s => s.ModuleType.Name + "@" + s.PlaceHolder.ContentPlaceHolderId);
+                return screen.litMessage.Text + "|" + string.Join(" ", sections);
+            }
+
+            /// <summary>
+            /// The message, and the site's own counties, towns and zips.
+            /// </summary>
+            public static string AddCounty(string countyId)
+            {
+                var screen = Open();
+                screen.ddlCounty.SelectedValue = countyId;
+                screen.btnAddCounty_Click(null, EventArgs.Empty);
+                int siteId = screen.CurrentSiteId;
+                return screen.litMessage.Text + "|" + string.Join(" ", Aux.ListBySite<County>(siteId).Select(a => a.Name)) + "|" + string.Join(" ", Aux.ListBySite<City>(siteId).Select(a => a.Name))
+                    + "|" + string.Join(" ", Aux.ListBySite<Zip>(siteId).Select(a => a.Name));
+            }
+
+            public static string FillPlaceholders(string text)
+            {
+                var screen = Open();
+                return screen.UpdateXML_ToProperValues(text, screen.rptOffices, 0, 2001, 0, "Cove Homes", "Harbor", "1001", "", "");
+            }
+
+            public static string AddPage(string alias)
+            {
+                var screen = Open();
+                screen.txtPageAlias.Text = alias;
+                screen.txtPageTitle.Text = "Our offices";
+                screen.ddlAdditionalPageType.SelectedValue = "Sellers";
+                screen.ddlAdditionalPageTemplate.SelectedValue = "2";
+                screen.btnAddPage_Click(null, EventArgs.Empty);
+                return screen.litMessage.Text;
+            }
         }
 
         public static string Create(string nameAndHome)
         {
             return Screen.Create(nameAndHome);
+        }
+
+        public static string ExportAndImport(string nameAndHome)
+        {
+            return Screen.ExportAndImport(nameAndHome);
+        }
+
+        public static string Recreate(string page)
+        {
+            return Screen.Recreate(page);
+        }
+
+        public static string AddCounty(string countyId)
+        {
+            return Screen.AddCounty(countyId);
+        }
+
+        public static string FillPlaceholders(string text)
+        {
+            return Screen.FillPlaceholders(text);
+        }
+
+        public static string AddPage(string alias)
+        {
+            return Screen.AddPage(alias);
         }
 
         /// <summary>

@@ -96,7 +96,8 @@ namespace ralmeVio.CMS
         ForRent = 88,
         GenericList3 = 89,
         HighlightSheets = 90,
-        Home = 91,
+        // The generator makes the page of type 0, its home page, the site's default page.
+        Home = 0,
         HomePage = 92,
         HOMEPAGE = 93,
         InternationalRealEstate = 94,

@@ -124,28 +124,44 @@ namespace ralmeVio.Web
         /// </summary>
         protected void btnExport_Click(object sender, EventArgs e)
         {
-            var collection = Prepare_Collection_For_Scaffold(CreateCollection(rptGeneratorPages, false, CurrentSite));
-            TranslateCollectionToXML(collection, true, CurrentSite.Name.Replace(" ", ""));
+            TranslateCollectionToXML(ExportDefinition(), true, CurrentSite.Name.Replace(" ", ""));
         }
 
         /// <summary>
-        /// Imports the uploaded definition as the site named in txtWebsiteName: its placeholders are filled with the
-        /// office, name, theme and MLS given.
+        /// The current site's definition with its names, theme, e-mail, offices and aliases turned into placeholders.
+        /// </summary>
+        protected GeneratorData ExportDefinition()
+        {
+            return Prepare_Collection_For_Scaffold(CreateCollection(rptGeneratorPages, false, CurrentSite));
+        }
+
+        /// <summary>
+        /// Imports the uploaded definition as the site named in txtWebsiteName.
         /// </summary>
         protected void btnImport_Click(object sender, EventArgs e)
         {
             string xml = LoadXMLasString();
             if (string.IsNullOrEmpty(xml))
-            {
                 litMessage.Text = "Choose a definition file (XML) to import.";
-                return;
-            }
+            else
+                ImportDefinition(xml);
+        }
+
+        /// <summary>
+        /// Saves a definition as the site named in txtWebsiteName: its placeholders are filled with that name, the
+        /// theme, the office and MLS chosen; the site also gets the generator's aliases for the home address given.
+        /// </summary>
+        protected void ImportDefinition(string xml)
+        {
             int officeId;
             int.TryParse(ddlOffices.SelectedValue, out officeId);
             xml = UpdateXML_ToProperValues(xml, rptOffices, 0, officeId, CurrentSiteId, txtWebsiteName.Text.Trim(), txtThemeName.Text.Trim(), ddlMlsIdVar.SelectedValue, "", "");
             var data = (GeneratorData)new System.Xml.Serialization.XmlSerializer(typeof(GeneratorData)).Deserialize(new System.IO.StringReader(xml));
             SaveCollection(data);
             var site = CMS.Data.Entities.Site.GetQueryableSites().First(s => s.Name == data.Site.Name);
+            GeneratorSiteName = site.Name;
+            GeneratorApplicationName = site.Name.Replace(" ", "");
+            AddSiteAliases(site, new Uri(txtHomeUrl.Text.Trim()).Authority);
             litMessage.Text = string.Format("Site {0} ({1}) imported at {2}", site.Name, site.Id, string.Join(", ", SiteAlias.List(site.Id).Select(a => a.Url)));
         }
 

@@ -177,8 +177,34 @@ namespace ralmeVio.Web
                 HideInFooterMenu = p.HideInLeftMenu,
                 RobotsNoFollow = p.RobotsNoFollow,
                 RobotsNoIndex = p.RobotsNoIndex,
-                HideInAggregateSites = p.HideInAggregateSites
-
+                HideInAggregateSites = p.HideInAggregateSites,
+                Alias = p.PageAlias,
+                Type = p.PageType,
+                Position = p.Position,
+                ContentType = p.ContentPageType,
+                TemplatePath = p.Template != null ? p.Template.BasePath : null,
+                ShowInSitemap = p.ShowInSitemap,
+                Sections = p.Sections.Select(s => new G_Section
+                {
+                    ModuleName = s.ModuleType.Name,
+                    Title = s.Title,
+                    ShowTitle = s.ShowTitle,
+                    PlaceHolderId = s.PlaceHolderId,
+                    PlaceHolderName = s.PlaceHolder.ContentPlaceHolderId,
+                    Position = s.Position,
+                    HTMLId = s.StaticHtmlId,
+                    HTMLTitle = s.StaticHtml != null ? s.StaticHtml.Name : null,
+                    HTMLContent = s.StaticHtml != null ? s.StaticHtml.Content : null,
+                    UseSection = true,
+                    Settings = s.Settings.Select(st => new G_Setting
+                    {
+                        Key = st.Key,
+                        Value = st.Value,
+                        IsExpression = expressionSettings.Contains(st.Key),
+                        Expression = expressionSettings.Contains(st.Key) ? SearchExpression.GetSearchExpressionById(st.Value).Expression : null,
+                        UseSetting = true
+                    }).ToList()
+                }).ToList()
             }).ToList();
             return grPages;
         }

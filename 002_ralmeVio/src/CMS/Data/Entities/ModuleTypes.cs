@@ -1,9 +1,9 @@
 namespace ralmeVio.CMS.Data.Entities
 {
     /// <summary>
-    /// Module types the generator's page builders add by number (the ModuleType row's id): the listing results,
-    /// details and agent directory are the seed's modules; the others have no module in this program and are
-    /// numbered in the generator's id range.
+    /// Module types the generator's page builders add by number (the ModuleType row's id): the listing results and
+    /// details, the agent directory and profile are the seed's modules; the others have no module in this program and
+    /// are numbered in the generator's id range.
     /// </summary>
     public enum ModuleTypes
     {
@@ -16,6 +16,6 @@ namespace ralmeVio.CMS.Data.Entities
         CustomPagesMeta = 9005,
         CustomSavedSearch = 9006,
         CustomAgentDirectory = 2001,
-        CustomAgentDetails = 9007
+        CustomAgentDetails = 2002
     }
 }
