@@ -78,6 +78,7 @@ http {
             if (-d \$request_filename) { rewrite ^(.*[^/])\$ \$1/ break; }
             fastcgi_pass 127.0.0.1:$FCGI_PORT;
             include /etc/nginx/fastcgi_params;
+            fastcgi_param SERVER_NAME      \$host;   # the host asked for: sites are told apart by their aliases
             fastcgi_param PATH_INFO        "";
             fastcgi_param SCRIPT_FILENAME  \$document_root\$fastcgi_script_name;
         }

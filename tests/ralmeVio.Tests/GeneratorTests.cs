@@ -62,7 +62,7 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void AddingACountyGivesTheSiteItsOwnCountyTownsAndZips()
+        public void AddingACountyGivesTheSiteItsOwnCopyOfTheCountyItsTownsAndZipsOnce()
         {
             Assert.Equal("Essex added|Essex|Beverly Marblehead Salem|01915 01945 01970", Screen(GeneratorRequests.AddCounty, "1002", 1));
             Assert.Equal("Essex added|Essex|Beverly Marblehead Salem|01915 01945 01970", Screen(GeneratorRequests.AddCounty, "1002", 1));
@@ -96,17 +96,17 @@ namespace ralmeVio.Tests
                 foreach (var field in typeof(GeneratorScreen).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => typeof(Control).IsAssignableFrom(f.FieldType)))
                     field.SetValue(this, Activator.CreateInstance(field.FieldType));
                 upOffices.UpdateMode = UpdatePanelUpdateMode.Conditional;
-                Rows(rptSettings, item => new Control[] { new CheckBox { ID = "chkUseSetting", Checked = true }, new CheckBox { ID = "chkValueInSearchExpression" },
+                Rows(rptSettings, () => new Control[] { new CheckBox { ID = "chkUseSetting", Checked = true }, new CheckBox { ID = "chkValueInSearchExpression" },
                     Bound(new TextBox { ID = "txtSettingsKey" }, (t, d) => t.Text = ((Generator_SiteSettings)d).SettingsKey),
                     Bound(new TextBox { ID = "txtSettingsValue" }, (t, d) => t.Text = ((Generator_SiteSettings)d).SettingsValue) });
-                Rows(rptHtmlWithoutForms, item => new Control[] { new CheckBox { ID = "chkUseHtmlPage", Checked = true }, Bound(new HiddenField { ID = "hidGeneratorPageID" }, (h, d) => h.Value = ((Generator_Page)d).Id.ToString()) });
-                Rows(rptHtmlWithForms, item => new Control[] { new CheckBox { ID = "chkUseHtmlWithFormPage", Checked = true }, Bound(new HiddenField { ID = "hidGeneratorPageID" }, (h, d) => h.Value = ((Generator_Page)d).Id.ToString()) });
-                Rows(rptOffices, item => new Control[] { Bound(new CheckBox { ID = "chkOfficeId", Checked = true }, (c, d) => c.Text = ((Office)d).Id.ToString()) });
-                Rows(rptAgents, item => new Control[] { new CheckBox { ID = "chkCreateUser", Checked = true },
+                Rows(rptHtmlWithoutForms, () => new Control[] { new CheckBox { ID = "chkUseHtmlPage", Checked = true }, Bound(new HiddenField { ID = "hidGeneratorPageID" }, (h, d) => h.Value = ((Generator_Page)d).Id.ToString()) });
+                Rows(rptHtmlWithForms, () => new Control[] { new CheckBox { ID = "chkUseHtmlWithFormPage", Checked = true }, Bound(new HiddenField { ID = "hidGeneratorPageID" }, (h, d) => h.Value = ((Generator_Page)d).Id.ToString()) });
+                Rows(rptOffices, () => new Control[] { Bound(new CheckBox { ID = "chkOfficeId", Checked = true }, (c, d) => c.Text = ((Office)d).Id.ToString()) });
+                Rows(rptAgents, () => new Control[] { new CheckBox { ID = "chkCreateUser", Checked = true },
                     Bound(new HiddenField { ID = "hidMemberId" }, (h, d) => h.Value = ((Member)d).Id.ToString()),
                     Bound(new DropDownList { ID = "ddlUserRights" }, (l, d) => l.Items.Add("9001")) });
-                Rows(rptExistentAgents, item => new Control[0]);
-                Rows(rptGeneratorPages, item => new Control[] { new CheckBox { ID = "chkTitle", Checked = true }, Bound(new HiddenField { ID = "hidPageType" }, (h, d) => h.Value = ((int)((ralmeVio.CMS.Data.Entities.Page)d).PageType).ToString()) });
+                Rows(rptExistentAgents, () => new Control[0]);
+                Rows(rptGeneratorPages, () => new Control[] { new CheckBox { ID = "chkTitle", Checked = true }, Bound(new HiddenField { ID = "hidPageType" }, (h, d) => h.Value = ((int)((ralmeVio.CMS.Data.Entities.Page)d).PageType).ToString()) });
                 ddlRecreatePage.Items.Add(new ListItem("About Us", "AboutPage"));
             }
 
@@ -116,23 +116,26 @@ namespace ralmeVio.Tests
                 return control;
             }
 
-            static void Rows(Repeater repeater, Func<RepeaterItem, Control[]> controls)
+            static void Rows(Repeater repeater, Func<Control[]> controls)
             {
                 repeater.ItemTemplate = new Row(controls);
             }
 
+            /// <summary>
+            /// A repeater row of the markup: the controls (with their ids) that the code looks up.
+            /// </summary>
             class Row : ITemplate
             {
-                readonly Func<RepeaterItem, Control[]> controls;
+                readonly Func<Control[]> controls;
 
-                public Row(Func<RepeaterItem, Control[]> controls)
+                public Row(Func<Control[]> controls)
                 {
                     this.controls = controls;
                 }
 
                 public void InstantiateIn(Control container)
                 {
-                    foreach (var control in controls((RepeaterItem)container))
+                    foreach (var control in controls())
                         container.Controls.Add(control);
                 }
             }
@@ -151,11 +154,6 @@ namespace ralmeVio.Tests
                 page.Controls.Add(screen);
                 screen.OnLoad(EventArgs.Empty);
                 return screen;
-            }
-
-            public void Do(Action<object, EventArgs> handler)
-            {
-                handler(null, EventArgs.Empty);
             }
 
             public static string Create(string nameAndHome)

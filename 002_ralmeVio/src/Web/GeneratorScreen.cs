@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Data.Entities;
+using ralmeVio.DataCore;
 
 namespace ralmeVio.Web
 {
@@ -26,9 +28,9 @@ namespace ralmeVio.Web
         /// <summary>
         /// The rights groups an agent's new account can get (the ddlUserRights of each agent row).
         /// </summary>
-        protected List<ralmeVio.CMS.Data.Entities.Group> UserRights
+        protected List<Group> UserRights
         {
-            get { return DataCore.Factory<CMS.Data.DataContext.DataCMSDataContext>.GetTable<ralmeVio.CMS.Data.Entities.Group>().ToList(); }
+            get { return Factory<DataCMSDataContext>.GetTable<Group>().ToList(); }
         }
 
         protected override void OnLoad(EventArgs e)
