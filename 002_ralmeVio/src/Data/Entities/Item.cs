@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
-using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Data.DataContext;
 using ralmeVio.DataCore;
 
@@ -51,6 +50,9 @@ namespace ralmeVio.Data.Entities
         [Column]
         public int Weight { get; set; }
 
+        [Column]
+        public OpenIn OpenIn { get; set; }
+
         [Association(Storage = "_Category", ThisKey = "CategoryID", OtherKey = "Id", IsForeignKey = true)]
         public Category Category
         {
@@ -90,7 +92,6 @@ namespace ralmeVio.Data.Entities
         [Column] public string Cell { get; set; }
         [Column] public string Email { get; set; }
         [Column] public bool Feature { get; set; }
-        [Column] public OpenIn OpenIn { get; set; }
         [Column] public DateTime? Date { get; set; }
 
         public void SaveOrUpdate()

@@ -4,6 +4,7 @@ using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
 using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.CMS.Data.Entities;
 using ralmeVio.DataCore;
 
 namespace ralmeVio.Data.Entities
@@ -14,7 +15,7 @@ namespace ralmeVio.Data.Entities
     [Table(Name = "UserGroup")]
     public partial class UserGroup : Entity<DataCMSDataContext>, IIdentifier<int>
     {
-        private EntityRef<ralmeVio.CMS.Data.Entities.Group> _Group;
+        private EntityRef<Group> _Group;
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -31,6 +32,13 @@ namespace ralmeVio.Data.Entities
         [Column]
         public DateTime LastUpdated { get; set; }
 
+        [Association(Storage = "_Group", ThisKey = "GroupId", OtherKey = "Id", IsForeignKey = true)]
+        public Group Group
+        {
+            get { return _Group.Entity; }
+            set { _Group.Entity = value; if (value != null) GroupId = value.Id; }
+        }
+
         public static UserGroup GetByUserIdGroupId(int userSiteId, int groupId)
         {
             return Factory<DataCMSDataContext>.GetTable<UserGroup>().FirstOrDefault(ug => ug.UserSiteId == userSiteId && ug.GroupId == groupId);
@@ -39,13 +47,6 @@ namespace ralmeVio.Data.Entities
         public static List<UserGroup> GetUserGroupByUserSite(int userSiteId)
         {
             return Factory<DataCMSDataContext>.GetTable<UserGroup>().Where(ug => ug.UserSiteId == userSiteId).ToList();
-        }
-
-        [Association(Storage = "_Group", ThisKey = "GroupId", OtherKey = "Id", IsForeignKey = true)]
-        public ralmeVio.CMS.Data.Entities.Group Group
-        {
-            get { return _Group.Entity; }
-            set { _Group.Entity = value; if (value != null) GroupId = value.Id; }
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
-using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 
 namespace ralmeVio.CMS.Data.Entities
@@ -12,7 +11,7 @@ namespace ralmeVio.CMS.Data.Entities
     [Table(Name = "Group")]
     public partial class Group : Entity<DataCMSDataContext>, IIdentifier<int>
     {
-        private EntitySet<GroupDefaultSettings> _GroupDefaultSettings = new EntitySet<GroupDefaultSettings>();
+        private EntitySet<ralmeVio.Data.Entities.GroupDefaultSettings> _GroupDefaultSettings = new EntitySet<ralmeVio.Data.Entities.GroupDefaultSettings>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -24,7 +23,7 @@ namespace ralmeVio.CMS.Data.Entities
         public PermissionLevel PermissionLevel { get; set; }
 
         [Association(Storage = "_GroupDefaultSettings", ThisKey = "Id", OtherKey = "GroupId")]
-        public EntitySet<GroupDefaultSettings> GroupDefaultSettings
+        public EntitySet<ralmeVio.Data.Entities.GroupDefaultSettings> GroupDefaultSettings
         {
             get { return _GroupDefaultSettings; }
             set { _GroupDefaultSettings.Assign(value); }

@@ -3,7 +3,6 @@ using System.Data.Linq;
 using System.Linq;
 using System.Data.Linq.Mapping;
 using ralmeVio.CMS.Data.DataContext;
-using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 
 namespace ralmeVio.CMS.Data.Entities
@@ -15,9 +14,9 @@ namespace ralmeVio.CMS.Data.Entities
     public partial class UserSite : Entity<DataCMSDataContext>, IIdentifier<int>
     {
         private EntityRef<User> _User;
+        private EntitySet<ralmeVio.Data.Entities.UserSetting> _UserSettings = new EntitySet<ralmeVio.Data.Entities.UserSetting>();
         private EntityRef<Site> _Site;
-        private EntitySet<UserGroup> _UserGroups = new EntitySet<UserGroup>();
-        private EntitySet<UserSetting> _UserSettings = new EntitySet<UserSetting>();
+        private EntitySet<ralmeVio.Data.Entities.UserGroup> _UserGroups = new EntitySet<ralmeVio.Data.Entities.UserGroup>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -33,6 +32,13 @@ namespace ralmeVio.CMS.Data.Entities
         {
             get { return _User.Entity; }
             set { _User.Entity = value; if (value != null) UserId = value.Id; }
+        }
+
+        [Association(Storage = "_UserSettings", ThisKey = "Id", OtherKey = "UserSiteId")]
+        public EntitySet<ralmeVio.Data.Entities.UserSetting> UserSettings
+        {
+            get { return _UserSettings; }
+            set { _UserSettings.Assign(value); }
         }
 
         public static UserSite GetUserSiteById(int id)
@@ -59,17 +65,10 @@ namespace ralmeVio.CMS.Data.Entities
         }
 
         [Association(Storage = "_UserGroups", ThisKey = "Id", OtherKey = "UserSiteId")]
-        public EntitySet<UserGroup> UserGroups
+        public EntitySet<ralmeVio.Data.Entities.UserGroup> UserGroups
         {
             get { return _UserGroups; }
             set { _UserGroups.Assign(value); }
-        }
-
-        [Association(Storage = "_UserSettings", ThisKey = "Id", OtherKey = "UserSiteId")]
-        public EntitySet<UserSetting> UserSettings
-        {
-            get { return _UserSettings; }
-            set { _UserSettings.Assign(value); }
         }
     }
 }
