@@ -36,6 +36,9 @@ namespace ralmeVio.Web
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            // The import posts a file, also when the screen is a section of the administration's page.
+            if (Page.Form != null)
+                Page.Form.Enctype = "multipart/form-data";
             if (IsPostBack)
                 return;
             BindAllData(txtHomeUrl, ddlMlsIdVar, rptSettings, rptHtmlWithoutForms, rptHtmlWithForms);
@@ -54,7 +57,8 @@ namespace ralmeVio.Web
 
         protected void ddlSite_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Response.Redirect(Request.Path + "?CurrentSiteId=" + ddlSite.SelectedValue);
+            // The address asked for (the administration's page is served by the Main.aspx it is rewritten to).
+            Response.Redirect(Request.RawUrl.Split('?')[0] + "?CurrentSiteId=" + ddlSite.SelectedValue);
         }
 
         protected void ddlOffices_SelectedIndexChanged(object sender, EventArgs e)
@@ -118,6 +122,7 @@ namespace ralmeVio.Web
             AdminPageSite.Create_AdminSitePages_ForSiteId(site.Id);
             // Templates are entities, which ViewState cannot keep.
             TemplateList = null;
+            BindSites(ddlSite, CurrentSiteId);
             litMessage.Text = string.Format("Site {0} ({1}) created at {2}", site.Name, site.Id, string.Join(", ", SiteAlias.List(site.Id).Select(a => a.Url)));
         }
 
@@ -164,6 +169,7 @@ namespace ralmeVio.Web
             GeneratorSiteName = site.Name;
             GeneratorApplicationName = site.Name.Replace(" ", "");
             AddSiteAliases(site, new Uri(txtHomeUrl.Text.Trim()).Authority);
+            BindSites(ddlSite, CurrentSiteId);
             litMessage.Text = string.Format("Site {0} ({1}) imported at {2}", site.Name, site.Id, string.Join(", ", SiteAlias.List(site.Id).Select(a => a.Url)));
         }
 
