@@ -26,5 +26,18 @@ namespace ralmeVio.Data.Entities
             var offered = Factory<calviNoDataContext>.GetTable<DesignationsSite>().Where(ds => ds.SiteId == siteId).Select(ds => ds.DesignationId).ToList();
             return Factory<calviNoDataContext>.GetTable<Designation>().Where(d => offered.Contains(d.Id)).OrderBy(d => d.Name).ToList();
         }
+
+        public static List<Designation> GetAvailableDesignations()
+        {
+            return Factory<calviNoDataContext>.GetTable<Designation>().ToList();
+        }
+
+        /// <summary>
+        /// Whether the site offers the designation (a DesignationsSite row).
+        /// </summary>
+        public static bool IsDefinedOnSiteId(int designationId, int siteId)
+        {
+            return Factory<calviNoDataContext>.GetTable<DesignationsSite>().Any(d => d.DesignationId == designationId && d.SiteId == siteId);
+        }
     }
 }

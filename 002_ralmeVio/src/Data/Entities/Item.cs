@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
@@ -38,7 +39,7 @@ namespace ralmeVio.Data.Entities
         public int? Picture { get; set; }
 
         [Column]
-        public bool? ShowLink { get; set; }
+        public bool ShowLink { get; set; }
 
         [Column]
         public int CategoryID { get; set; }
@@ -80,6 +81,22 @@ namespace ralmeVio.Data.Entities
         public static Item GetItemByID(int id)
         {
             return Factory<calviNoDataContext>.GetTable<Item>().FirstOrDefault(i => i.Id == id);
+        }
+
+        [Column] public string Street { get; set; }
+        [Column] public string Town { get; set; }
+        [Column] public string State { get; set; }
+        [Column] public string Zip { get; set; }
+        [Column] public string Phone { get; set; }
+        [Column] public string Fax { get; set; }
+        [Column] public string Cell { get; set; }
+        [Column] public string Email { get; set; }
+        [Column] public bool Feature { get; set; }
+        [Column] public DateTime? Date { get; set; }
+
+        public void SaveOrUpdate()
+        {
+            Save();
         }
     }
 }

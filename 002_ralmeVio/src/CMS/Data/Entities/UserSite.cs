@@ -1,3 +1,4 @@
+using System;
 using System.Data.Linq;
 using System.Linq;
 using System.Data.Linq.Mapping;
@@ -14,6 +15,8 @@ namespace ralmeVio.CMS.Data.Entities
     {
         private EntityRef<User> _User;
         private EntitySet<ralmeVio.Data.Entities.UserSetting> _UserSettings = new EntitySet<ralmeVio.Data.Entities.UserSetting>();
+        private EntityRef<Site> _Site;
+        private EntitySet<ralmeVio.Data.Entities.UserGroup> _UserGroups = new EntitySet<ralmeVio.Data.Entities.UserGroup>();
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
@@ -70,6 +73,23 @@ namespace ralmeVio.CMS.Data.Entities
         public static UserSite GetUserSiteByUserId(int userId, int siteId)
         {
             return Factory<DataCMSDataContext>.GetTable<UserSite>().FirstOrDefault(us => us.UserId == userId && us.SiteId == siteId);
+        }
+
+        [Column] public bool IsActiveUser { get; set; }
+        [Column] public DateTime? LastLogin { get; set; }
+
+        [Association(Storage = "_Site", ThisKey = "SiteId", OtherKey = "Id", IsForeignKey = true)]
+        public Site Site
+        {
+            get { return _Site.Entity; }
+            set { _Site.Entity = value; if (value != null) SiteId = value.Id; }
+        }
+
+        [Association(Storage = "_UserGroups", ThisKey = "Id", OtherKey = "UserSiteId")]
+        public EntitySet<ralmeVio.Data.Entities.UserGroup> UserGroups
+        {
+            get { return _UserGroups; }
+            set { _UserGroups.Assign(value); }
         }
     }
 }
