@@ -3,11 +3,16 @@ using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using AjaxControlToolkit;
+using ralmeVio.Administration;
+using ralmeVio.CMS;
+using ralmeVio.CMS.Data.DataContext;
+using ralmeVio.DataCore;
 using ralmeVio.CMS.Data.Entities;
 using ralmeVio.Data;
 using ralmeVio.Data.Entities;
@@ -390,6 +395,94 @@ namespace ralmeVio.Tests
                 if (!process.HasExited)
                     process.Kill();
                 Directory.Delete(run, true);
+            }
+        }
+
+        [Fact]
+        public void APictureUploadedForAListingBecomesItsLastPicture()
+        {
+            TestStore.Reset();
+            byte[] picture = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 };
+            var pictures = new EditListingPictures();
+            UploadPage(picture).Controls.Add(pictures);
+            pictures.Controls.Add(new Repeater { ID = "rptPictures" });
+            pictures.Controls.Add(new darrenjohnstone.net.FileUpload.DJFileUpload { ID = "fuNewPicture" });
+            pictures.Controls.Add(new TextBox { ID = "txtDescription", Text = "Porch" });
+            foreach (var button in "butChangeExistent butChangeDescription butMoveForward butMoveBackward butDelete butSetAsDefault butShowOnline".Split(' '))
+                pictures.Controls.Add(new Button { ID = button });
+            typeof(EditListingPictures).GetMethod("butAddNew_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pictures, new object[] { null, System.EventArgs.Empty });
+            HttpContext.Current = null;
+
+            TestStore.CloseSessions();
+            var added = Listing.GetByListingId(1001).ListingMedias.OrderBy(lm => lm.ListingMediaOrder).Last();
+            var resource = ralmeVio.CMS.Data.Entities.Resource.GetById(added.Media.ResourceId.Value);
+            Assert.Equal("porch.jpg", resource.FileName);
+            Assert.Equal(picture, resource.FileContent.ToArray());
+            Assert.Equal("Porch", added.Media.MediaDescription);
+        }
+
+        /// <summary>
+        /// The listing editor's page with the picture posted in its file field by an administrator of the seed site.
+        /// </summary>
+        static System.Web.UI.Page UploadPage(byte[] picture)
+        {
+            var group = new ralmeVio.CMS.Data.Entities.Group { Name = "Uploaders", PermissionLevel = PermissionLevel.Administrator | PermissionLevel.NoAccess };
+            var userSite = new ralmeVio.CMS.Data.Entities.UserSite { User = new ralmeVio.CMS.Data.Entities.User { UserName = "uploader", FirstName = "Up", LastName = "Loader", Email = "up@example.com" }, SiteId = 1 };
+            Factory<DataCMSDataContext>.Insert(group);
+            Factory<DataCMSDataContext>.Insert(userSite);
+            Factory<DataCMSDataContext>.SubmitChanges();
+            Factory<DataCMSDataContext>.Insert(new UserGroup { UserSiteId = userSite.Id, GroupId = group.Id, InsertDate = System.DateTime.Now, LastUpdated = System.DateTime.Now });
+            Factory<DataCMSDataContext>.SubmitChanges();
+            CriteriaDictionary.GetCriteriaStruct("ddlTowns");
+
+            var page = new System.Web.UI.Page();
+            HttpContext.Current = new HttpContext(new UploadRequest(picture));
+            HttpContext.Current.User = new CMSPrincipal(new CMSUser(userSite));
+            // Mono's Page takes its request and response when it processes one.
+            foreach (var field in new[] { "_context", "_request", "_response" })
+                typeof(System.Web.UI.Page).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page,
+                    field == "_context" ? (object)HttpContext.Current : field == "_request" ? (object)HttpContext.Current.Request : HttpContext.Current.Response);
+            return page;
+        }
+
+        /// <summary>
+        /// A multipart POST to the listing editor of listing 1001 with a picture in the field fuNewPicture.
+        /// </summary>
+        class UploadRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            const string Boundary = "picture-boundary";
+            readonly byte[] body;
+
+            public UploadRequest(byte[] picture)
+                : base("/", System.AppDomain.CurrentDomain.BaseDirectory, "administration/EditListing.aspx", "SiteId=1&ListingId=1001", new StringWriter())
+            {
+                var head = System.Text.Encoding.ASCII.GetBytes("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"fuNewPicture\"; filename=\"porch.jpg\"\r\nContent-Type: image/jpeg\r\n\r\n");
+                var tail = System.Text.Encoding.ASCII.GetBytes("\r\n--" + Boundary + "--\r\n");
+                body = head.Concat(picture).Concat(tail).ToArray();
+            }
+
+            public override string GetHttpVerbName()
+            {
+                return "POST";
+            }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (index == HeaderContentType)
+                    return "multipart/form-data; boundary=" + Boundary;
+                if (index == HeaderContentLength)
+                    return body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+
+            public override byte[] GetPreloadedEntityBody()
+            {
+                return body;
+            }
+
+            public override bool IsEntireEntityBodyIsPreloaded()
+            {
+                return true;
             }
         }
 
