@@ -3,8 +3,8 @@
 reach: the FollowUpBoss CRM and the CRM relay (crm.py), Facebook, Google and Instagram sign-in (oauth.py), Instagram
 media, YouTube playlists and Zillow reviews (media.py), Google reCAPTCHA (recaptcha.py), Google's URL shortener
 (shortener.py), Google geocoding and Street View metadata (maps.py), ShareThis and the page snippets' scripts (web.py),
-the remote photo hosts (images.py),
-and, where SMTP_PORT is set, the mail server (smtp.py: each message becomes a .eml file in MAIL_DIR).
+the remote photo hosts (images.py) and, where SMTP_PORT is set, the mail server (smtp.py: each message becomes a .eml
+file in MAIL_DIR).
 This file is the HTTP server: it hands each request to the route that matches its method and path, and keeps the
 state in run/store.json; run/services.pid holds its pid while it runs.
 

@@ -193,7 +193,7 @@ namespace ralmeVio.Tests
     /// The handlers that read the site's pages, sections and files, through the in-process page host.
     /// </summary>
     [Collection("Site")]
-    public class HandlersSiteTests
+    public class HandlersSiteTests : IDisposable
     {
         readonly SiteHost site;
 
@@ -202,6 +202,19 @@ namespace ralmeVio.Tests
             TestStore.Reset();
             site = fixture.Host;
             site.ResetStore();
+        }
+
+        /// <summary>
+        /// The host runs each request on the test's thread, where RewriteUrlHelper.CurrentSite keeps the site it read
+        /// (in the thread's call context) for the requests of later tests: it is dropped.
+        /// </summary>
+        public void Dispose()
+        {
+            site.InRequest("127.0.0.1", "/", siteId =>
+            {
+                System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("THREAD_CONTEXT_" + siteId);
+                return null;
+            }, "1");
         }
 
         XDocument Xml(string pathAndQuery)
