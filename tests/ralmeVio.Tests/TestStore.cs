@@ -35,6 +35,10 @@ namespace ralmeVio.Tests
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void KeepTheTestsConfiguration()
         {
+            // Mono's web configuration keeps a cache of sections by path; when its evictions reach the limit, Mono
+            // unloads the application's domain, which can crash the test host: the tests ask for many paths.
+            Environment.SetEnvironmentVariable("MONO_ASPNET_WEBCONFIG_CACHESIZE", "100000");
+            Environment.SetEnvironmentVariable("MONO_MANAGED_WATCHER", "disabled");
             var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
             var configuration = field?.GetValue(null);
             var path = System.Web.HttpRuntime.AppDomainAppVirtualPath;
