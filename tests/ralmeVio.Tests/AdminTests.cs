@@ -17,7 +17,6 @@ namespace ralmeVio.Tests
     [Collection("Site")]
     public class AdminTests
     {
-        const string HostPageWaits = "Administration/Main.aspx waits for AdministrationPageBase (it waits for ResponseRedirectUtils)";
 
         readonly SiteHost site;
 
@@ -77,7 +76,7 @@ namespace ralmeVio.Tests
             Assert.Contains("id=\"chkSaveLogin\"", site.Get("localhost", "/Administration/Login.aspx")[2]);
         }
 
-        [Fact(Skip = HostPageWaits)]
+        [Fact]
         public void TheDashboardCountsTheListingsTheSiteShowsTheAdministration()
         {
             var dashboard = AdminGet("/administration", 6001);
@@ -89,7 +88,7 @@ namespace ralmeVio.Tests
             Assert.Contains("Contacts: <span class=\"contacts\">2</span>", dashboard[2]);
         }
 
-        [Fact(Skip = HostPageWaits)]
+        [Fact]
         public void ASectionIsShownOnlyToAnAccountHoldingItsModulesRole()
         {
             site.InRequest("localhost", "/", AdminRequests.GiveTheAdministratorsOnly, "Read");
@@ -99,7 +98,7 @@ namespace ralmeVio.Tests
             Assert.DoesNotContain("<h2>Contacts</h2>", dashboard);
         }
 
-        [Fact(Skip = HostPageWaits)]
+        [Fact]
         public void TheEventsAndTheLinksCategoriesOfTheSite()
         {
             var events = AdminGet("/administration/events.aspx", 6001)[2];

@@ -72,7 +72,9 @@ namespace ralmeVio.Tests
         {
             var output = new StringWriter();
             var request = new Request(host, pathAndQuery, output);
-            HttpRuntime.ProcessRequest(request);
+            // On a thread of its own: Mono aborts the thread that ran a request (Response.End, its timeout) at times
+            // after the request, which on a thread of the test runner ends the whole run.
+            new System.Threading.Thread(() => HttpRuntime.ProcessRequest(request)).Start();
             request.Done.WaitOne(TimeSpan.FromSeconds(60));
             return new[] { request.Status.ToString(), request.Location, output.ToString() };
         }

@@ -30,14 +30,14 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void ASiteCreatedForAnOfficeAndTwoAgentsAnswersAtItsHomeAddress()
+        public void ASiteCreatedForAnOfficeAndItsAgentsAnswersAtItsHomeAddress()
         {
             Assert.Equal("Site Harbor Homes (2) created at http://harbor.example", Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example"));
             var home = site.Get("harbor.example", "/");
             Assert.Equal("200", home[0]);
             Assert.Contains("Homes by the harbor\n</title>", home[2].Replace("\r", ""));
             Assert.Contains("<div class=\"static-html\">", home[2]);
-            Assert.Equal("AG2001 AG2002|(Id@In@2001)|Harbor Homes", site.InRequest("localhost", "/", GeneratorRequests.Created, "Harbor Homes"));
+            Assert.Equal("AG2001 AG2002 AG2003|(Id@In@2001)|Harbor Homes", site.InRequest("localhost", "/", GeneratorRequests.Created, "Harbor Homes"));
         }
 
         [Fact]

@@ -29,21 +29,29 @@ namespace ralmeVio.Tests
     public static class TestStore
     {
         /// <summary>
-        /// Under Mono, System.Web's first use swaps the configuration system for its own, which in the tests'
-        /// application domain no longer reads the tests' App.config; this keeps the original one in place.
+        /// The tests run in the test host's own application domain (xunit.runner.json): a domain of their own, unloaded
+        /// at the end, crashes Mono's garbage collector once the page host's domain has run beside it. This gives that
+        /// domain the tests' folder as its base and their App.config as its configuration, and keeps that configuration
+        /// when System.Web's first use swaps Mono's configuration system for its own (which would not read it). The page
+        /// host's application domain (CmsTests) keeps its own.
         /// </summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void KeepTheTestsConfiguration()
+        internal static void UseTheTestsFolderAndConfiguration()
         {
-            // Mono's web configuration keeps a cache of sections by path; when its evictions reach the limit, Mono
-            // unloads the application's domain, which can crash the test host: the tests ask for many paths.
-            Environment.SetEnvironmentVariable("MONO_ASPNET_WEBCONFIG_CACHESIZE", "100000");
-            Environment.SetEnvironmentVariable("MONO_MANAGED_WATCHER", "disabled");
+            if (AppDomain.CurrentDomain.GetData(".appPath") != null)
+                return;
+            string assembly = typeof(TestStore).Assembly.Location;
+            var setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain, null);
+            setup.ApplicationBase = Path.GetDirectoryName(assembly) + Path.DirectorySeparatorChar;
+            setup.ConfigurationFile = assembly + ".config";
             var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            var configuration = field?.GetValue(null);
+            var configuration = Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true);
+            field.SetValue(null, configuration);
+            // Mono's web configuration keeps a cache of sections by path; when its evictions reach the limit, Mono
+            // unloads the application's domain: the tests ask for many paths.
+            Environment.SetEnvironmentVariable("MONO_ASPNET_WEBCONFIG_CACHESIZE", "100000");
             var path = System.Web.HttpRuntime.AppDomainAppVirtualPath;
-            if (configuration != null)
-                field.SetValue(null, configuration);
+            field.SetValue(null, configuration);
         }
 
         public static string RepoRoot
