@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
 using System.Threading;
 using System.Web;
 using System.Web.Hosting;
@@ -8,6 +12,8 @@ using System.Web.SessionState;
 using ralmeVio.CMS;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.CMS.Data.Entities;
+using ralmeVio.Data;
+using ralmeVio.Data.DataContext;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 using Xunit;
@@ -112,6 +118,92 @@ namespace ralmeVio.Tests
             Assert.Contains("Town Services (2 links)", categories);
             Assert.Contains("Moving and Mortgages (1 links)", categories);
         }
+
+        /// <summary>
+        /// The administration page at path as the administrator (UserSite 6001) posts it back, from the form of the
+        /// page given (else of a GET of it), with the given fields and (name, file name, text) a file; the session
+        /// cookie the answers set is kept in cookie. Returns the answer's body.
+        /// </summary>
+        string AdminPostBack(string path, ref string cookie, string[] fields, string[] file = null, string from = null)
+        {
+            string[] page = from != null ? new[] { "", "", "", from } : site.InRequest("localhost", path, AdminRequests.Send, cookie + "\n" + path + "\n\n").Split(new[] { '\n' }, 4);
+            cookie = page[2] == "" ? cookie : cookie + "; " + page[2];
+            var form = new Dictionary<string, string>();
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page[3], "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            for (int i = 0; i < fields.Length; i += 2)
+                form[fields[i]] = fields[i + 1];
+            var body = new StringBuilder();
+            foreach (var field in form)
+                body.Append("--b\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+            if (file != null)
+                body.Append("--b\r\nContent-Disposition: form-data; name=\"" + file[0] + "\"; filename=\"" + file[1] + "\"\r\nContent-Type: text/csv\r\n\r\n" + file[2] + "\r\n");
+            body.Append("--b--\r\n");
+            string[] answer = site.InRequest("localhost", path, AdminRequests.Send, cookie + "\n" + path + "\nmultipart/form-data; boundary=b\n" + body).Split(new[] { '\n' }, 4);
+            cookie = answer[2] == "" ? cookie : cookie + "; " + answer[2];
+            return answer[3];
+        }
+
+        /// <summary>
+        /// The texts of the page's elements (or the first cells of its rows) of that class.
+        /// </summary>
+        static string[] Names(string html, string cssClass)
+        {
+            return System.Text.RegularExpressions.Regex.Matches(html, "class=\"" + cssClass + "\">(?:<td>)?([^<]*)").Cast<System.Text.RegularExpressions.Match>()
+                .Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        [Fact]
+        public void TheContactsListFindsTheContactsWhoseNameHoldsTheSearchedText()
+        {
+            var list = AdminGet("/administration/Contacts.aspx?SearchFor=Bob&SearchIn=Name", 6001);
+            Assert.Equal("200", list[0]);
+            Assert.Equal(new[] { "Bob Buyer" }, Names(list[2], "name"));
+        }
+
+        [Fact]
+        public void TheContactSearchFiltersTheSiteContactsByType()
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            var found = AdminPostBack("/administration/ContactsSearch.aspx", ref cookie, new[] { "ctl00$Content$control_6102$ddlContactType", "Contact",
+                "__EVENTTARGET", "ctl00$Content$control_6102$lnkSearch" });
+            Assert.Equal(new[] { "Lisa Lead" }, Names(found, "name"));
+        }
+
+        [Fact]
+        public void AnActivityIsAddedToTheContactFromItsActivitiesPage()
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            var page = AdminPostBack("/administration/ContactActivities.aspx?SiteId=1&ContactId=2", ref cookie, new[] {
+                "ctl00$Content$control_6103$txtAddActivityNotes", "Called back about the house", "__EVENTTARGET", "ctl00$Content$control_6103$lnkAddNewActivityOk" });
+            Assert.Equal(new[] { "", "General Inquiry" }, Names(page, "activity"));
+            Assert.Equal("Unspecified NoActionRequired Called back about the house", site.InRequest("localhost", "/", AdminRequests.LastActivity, "2"));
+        }
+
+        [Fact]
+        public void ACsvFileOfTwoContactsIsImportedAsTwoContactsOfTheSite()
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            const string csv = "First Name,Last Name,Email,Work,Cell,Fax,Notes,Title,Address,City,State,Zip,Group,Agent\r\n"
+                + "Anna,Harbor,anna@example.com,555-0101,,,Wants a condo,,1 Bay Rd,Salem,MA,01970,Buyers,\r\nTom,Pier,tom@example.com,,,,,,,,,,,\r\n";
+            var uploaded = AdminPostBack("/administration/ImportContacts.aspx", ref cookie, new[] { "ctl00$Content$control_6104$btnUpload", "Upload" },
+                new[] { "ctl00$Content$control_6104$fuContacts", "two-contacts.csv", csv });
+            Assert.Contains("<td>anna@example.com</td>", uploaded);
+            AdminPostBack("/administration/ImportContacts.aspx", ref cookie, new[] { "ctl00$Content$control_6104$btnImport", "Import",
+                "ctl00$Content$control_6104$rptImport$ctl01$chkImport", "on", "ctl00$Content$control_6104$rptImport$ctl02$chkImport", "on" }, null, uploaded);
+
+            var list = AdminGet("/administration/Contacts.aspx", 6001)[2];
+            Assert.Equal(new[] { "Anna Harbor", "Bob Buyer", "Lisa Lead", "Tom Pier" }, Names(list, "name").OrderBy(n => n).ToArray());
+            Assert.Equal("anna@example.com, tom@example.com", site.InRequest("localhost", "/", AdminRequests.ImportedEmails, "1"));
+        }
+
+        [Fact]
+        public void TheUnassignedGridListsTheSiteContactsThatNoAgentManages()
+        {
+            site.InRequest("localhost", "/", AdminRequests.AssignContact, "2");
+            var list = AdminGet("/administration/Contacts.aspx", 6001)[2];
+            Assert.Equal(new[] { "Bob Buyer" }, Names(list, "unassigned-contact"));
+        }
     }
 
     /// <summary>
@@ -159,6 +251,54 @@ namespace ralmeVio.Tests
         }
 
         /// <summary>
+        /// A request with a Cookie header, answered in the web program's application domain: a GET, or a POST when
+        /// a content type is given (argument: cookie, path, content type, body on lines of their own). Returns the
+        /// status, the Location header, the cookies the answer sets and the body, on lines of their own.
+        /// </summary>
+        public static string Send(string cookiePathTypeBody)
+        {
+            var parts = cookiePathTypeBody.Split(new[] { '\n' }, 4);
+            var output = new StringWriter();
+            var request = new CookieRequest(parts[1], parts[0], output);
+            if (parts[2] != "")
+            {
+                request.ContentType = parts[2];
+                request.Body = Encoding.UTF8.GetBytes(parts[3]);
+            }
+            HttpRuntime.ProcessRequest(request);
+            request.Done.WaitOne(TimeSpan.FromSeconds(60));
+            return request.Status + "\n" + request.Location + "\n" + string.Join("; ", request.SetCookies) + "\n" + output;
+        }
+
+        /// <summary>
+        /// The type, status and description of the contact's latest activity.
+        /// </summary>
+        public static string LastActivity(string contactId)
+        {
+            var activity = Factory<calviNoDataContext>.GetTable<ContactActivity>().Where(a => a.ContactID == int.Parse(contactId)).OrderByDescending(a => a.Id).First();
+            return activity.ActivityType + " " + activity.Status + " " + activity.ActivityDescription;
+        }
+
+        /// <summary>
+        /// The e-mail addresses of the site's contacts that came from a file.
+        /// </summary>
+        public static string ImportedEmails(string siteId)
+        {
+            return string.Join(", ", Factory<calviNoDataContext>.GetTable<Contact>().Where(c => c.SiteId == int.Parse(siteId) && c.UploadSource == (int)ContactUploadSource.ExcelFile)
+                .ToList().Select(c => c.ContactEmail.Email.EmailAddres).OrderBy(e => e).ToArray());
+        }
+
+        /// <summary>
+        /// Gives the contact the seed's first agent (MemberSite 2001) as its managing agent.
+        /// </summary>
+        public static string AssignContact(string contactId)
+        {
+            Factory<calviNoDataContext>.GetEntity<Contact, int>(int.Parse(contactId)).MemberSiteId = 2001;
+            Factory<calviNoDataContext>.SubmitChanges();
+            return contactId;
+        }
+
+        /// <summary>
         /// A GET with a Cookie header, answered in the web program's application domain.
         /// </summary>
         class CookieRequest : SimpleWorkerRequest
@@ -167,6 +307,9 @@ namespace ralmeVio.Tests
             public readonly ManualResetEvent Done = new ManualResetEvent(false);
             public int Status = 200;
             public string Location;
+            public string ContentType;
+            public byte[] Body;
+            public readonly List<string> SetCookies = new List<string>();
 
             public CookieRequest(string pathAndQuery, string cookie, TextWriter output)
                 : base(pathAndQuery.Split('?')[0].TrimStart('/'), pathAndQuery.Contains("?") ? pathAndQuery.Substring(pathAndQuery.IndexOf('?') + 1) : "", output)
@@ -181,7 +324,42 @@ namespace ralmeVio.Tests
 
             public override string GetKnownRequestHeader(int index)
             {
+                if (Body != null && index == HeaderContentType)
+                    return ContentType;
+                if (Body != null && index == HeaderContentLength)
+                    return Body.Length.ToString();
                 return index == HeaderCookie && !string.IsNullOrEmpty(cookie) ? cookie : base.GetKnownRequestHeader(index);
+            }
+
+            public override string GetHttpVerbName()
+            {
+                return Body != null ? "POST" : "GET";
+            }
+
+            public override byte[] GetPreloadedEntityBody()
+            {
+                return Body;
+            }
+
+            public override int GetPreloadedEntityBodyLength()
+            {
+                return Body != null ? Body.Length : 0;
+            }
+
+            public override int GetTotalEntityBodyLength()
+            {
+                return GetPreloadedEntityBodyLength();
+            }
+
+            public override bool IsEntireEntityBodyIsPreloaded()
+            {
+                return true;
+            }
+
+            public override void SendUnknownResponseHeader(string name, string value)
+            {
+                if (name == "Set-Cookie")
+                    SetCookies.Add(value.Split(';')[0]);
             }
 
             public override void SendStatus(int statusCode, string statusDescription)
@@ -193,6 +371,8 @@ namespace ralmeVio.Tests
             {
                 if (index == HeaderLocation)
                     Location = value;
+                if (index == HeaderSetCookie)
+                    SetCookies.Add(value.Split(';')[0]);
             }
 
             public override void EndOfRequest()

@@ -334,7 +334,7 @@ namespace ralmeVio.Web
             // when it is not empty.
             if (officeId != 0)
             {
-                Office office = Office.GetByOfficeId(officeId);
+                ralmeVio.Data.Entities.Office office = ralmeVio.Data.Entities.Office.GetByOfficeId(officeId);
                 if (office != null)
                 {
                     if (string.IsNullOrEmpty(siteName))

@@ -484,12 +484,12 @@ namespace ralmeVio.Web
         /// This property is not cached, so each read runs a new lookup. Without an office id it
         /// returns an empty Office instead of null.
         /// </summary>
-        protected Office CurrentOffice
+        protected ralmeVio.Data.Entities.Office CurrentOffice
         {
             get
             {
-                if (CurrentOfficeId != 0) return Office.GetByOfficeId(CurrentOfficeId);
-                else return new Office();
+                if (CurrentOfficeId != 0) return ralmeVio.Data.Entities.Office.GetByOfficeId(CurrentOfficeId);
+                else return new ralmeVio.Data.Entities.Office();
             }
         }
 
