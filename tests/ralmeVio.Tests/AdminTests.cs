@@ -77,6 +77,13 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheAgentsListAndTheAgentEditorArePagesOfTheAdministration()
+        {
+            Assert.Contains("Maria Garcia", AdminGet("/administration/Agents.aspx", 6001)[2]);
+            Assert.Contains("value=\"Jane\"", AdminGet("/administration/AgentsEdit.aspx?SiteId=1&AgentId=2001", 6001)[2]);
+        }
+
+        [Fact]
         public void TheDashboardCountsTheListingsTheSiteShowsTheAdministration()
         {
             var dashboard = AdminGet("/administration", 6001);
