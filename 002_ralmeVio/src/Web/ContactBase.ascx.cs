@@ -331,7 +331,7 @@ namespace ralmeVio.Web
                 emailMessage = emailBody;
                 emailSubject = subject;
 
-                if (loggedInId != null)
+                if (loggedInId != null && loggedInId != 0)
                 {
                     var memberEmail = Member.GetByMemberId((int)loggedInId).ContactablePersonForSite(siteId).PersonEmails.FirstOrDefault(p => p.Email.EmailType == EmailType.Personal);
 
