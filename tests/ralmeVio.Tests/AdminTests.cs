@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading;
 using System.Web;
-using System.Web.Hosting;
 using System.Web.Security;
 using System.Web.SessionState;
 using ralmeVio.CMS;
@@ -70,7 +67,7 @@ namespace ralmeVio.Tests
         string[] AdminGet(string pathAndQuery, int userSiteId)
         {
             string cookie = userSiteId == 0 ? "" : site.InRequest("localhost", "/administration", AdminRequests.Ticket, userSiteId.ToString());
-            return site.InRequest("localhost", pathAndQuery, AdminRequests.Get, cookie + "\n" + pathAndQuery).Split(new[] { '\n' }, 3);
+            return site.Get("localhost", pathAndQuery, cookie);
         }
 
         [Fact]
@@ -133,7 +130,7 @@ namespace ralmeVio.Tests
         /// </summary>
         string AdminPostBack(string path, ref string cookie, string[] fields, string[] file = null, string from = null)
         {
-            string[] page = from != null ? new[] { "", "", "", from } : site.InRequest("localhost", path, AdminRequests.Send, cookie + "\n" + path + "\n\n").Split(new[] { '\n' }, 4);
+            string[] page = from != null ? new[] { "", "", "", from } : site.Send("localhost", path, cookie, null, null, null);
             cookie = page[2] == "" ? cookie : cookie + "; " + page[2];
             var form = new Dictionary<string, string>();
             foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page[3], "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
@@ -146,7 +143,7 @@ namespace ralmeVio.Tests
             if (file != null)
                 body.Append("--b\r\nContent-Disposition: form-data; name=\"" + file[0] + "\"; filename=\"" + file[1] + "\"\r\nContent-Type: text/csv\r\n\r\n" + file[2] + "\r\n");
             body.Append("--b--\r\n");
-            string[] answer = site.InRequest("localhost", path, AdminRequests.Send, cookie + "\n" + path + "\nmultipart/form-data; boundary=b\n" + body).Split(new[] { '\n' }, 4);
+            string[] answer = site.Send("localhost", path, cookie, null, "multipart/form-data; boundary=b", body.ToString());
             cookie = answer[2] == "" ? cookie : cookie + "; " + answer[2];
             return answer[3];
         }
@@ -240,41 +237,11 @@ namespace ralmeVio.Tests
             return FormsAuthentication.FormsCookieName + "=" + FormsAuthentication.Encrypt(new FormsAuthenticationTicket(1, name, DateTime.Now, DateTime.Now.AddHours(1), true, name, FormsAuthentication.FormsCookiePath));
         }
 
-        public static string Get(string cookieAndPath)
-        {
-            var parts = cookieAndPath.Split('\n');
-            var output = new StringWriter();
-            var request = new CookieRequest(parts[1], parts[0], output);
-            HttpRuntime.ProcessRequest(request);
-            request.Done.WaitOne(TimeSpan.FromSeconds(60));
-            return request.Status + "\n" + request.Location + "\n" + output;
-        }
-
         public static string GiveTheAdministratorsOnly(string levels)
         {
             Factory<DataCMSDataContext>.GetEntity<Group, int>(6001).PermissionLevel = (PermissionLevel)Enum.Parse(typeof(PermissionLevel), levels);
             Factory<DataCMSDataContext>.SubmitChanges();
             return levels;
-        }
-
-        /// <summary>
-        /// A request with a Cookie header, answered in the web program's application domain: a GET, or a POST when
-        /// a content type is given (argument: cookie, path, content type, body on lines of their own). Returns the
-        /// status, the Location header, the cookies the answer sets and the body, on lines of their own.
-        /// </summary>
-        public static string Send(string cookiePathTypeBody)
-        {
-            var parts = cookiePathTypeBody.Split(new[] { '\n' }, 4);
-            var output = new StringWriter();
-            var request = new CookieRequest(parts[1], parts[0], output);
-            if (parts[2] != "")
-            {
-                request.ContentType = parts[2];
-                request.Body = Encoding.UTF8.GetBytes(parts[3]);
-            }
-            HttpRuntime.ProcessRequest(request);
-            request.Done.WaitOne(TimeSpan.FromSeconds(60));
-            return request.Status + "\n" + request.Location + "\n" + string.Join("; ", request.SetCookies) + "\n" + output;
         }
 
         /// <summary>
@@ -303,90 +270,6 @@ namespace ralmeVio.Tests
             Factory<calviNoDataContext>.GetEntity<Contact, int>(int.Parse(contactId)).MemberSiteId = 2001;
             Factory<calviNoDataContext>.SubmitChanges();
             return contactId;
-        }
-
-        /// <summary>
-        /// A GET with a Cookie header, answered in the web program's application domain.
-        /// </summary>
-        class CookieRequest : SimpleWorkerRequest
-        {
-            readonly string cookie;
-            public readonly ManualResetEvent Done = new ManualResetEvent(false);
-            public int Status = 200;
-            public string Location;
-            public string ContentType;
-            public byte[] Body;
-            public readonly List<string> SetCookies = new List<string>();
-
-            public CookieRequest(string pathAndQuery, string cookie, TextWriter output)
-                : base(pathAndQuery.Split('?')[0].TrimStart('/'), pathAndQuery.Contains("?") ? pathAndQuery.Substring(pathAndQuery.IndexOf('?') + 1) : "", output)
-            {
-                this.cookie = cookie;
-            }
-
-            public override string GetServerName()
-            {
-                return "localhost";
-            }
-
-            public override string GetKnownRequestHeader(int index)
-            {
-                if (Body != null && index == HeaderContentType)
-                    return ContentType;
-                if (Body != null && index == HeaderContentLength)
-                    return Body.Length.ToString();
-                return index == HeaderCookie && !string.IsNullOrEmpty(cookie) ? cookie : base.GetKnownRequestHeader(index);
-            }
-
-            public override string GetHttpVerbName()
-            {
-                return Body != null ? "POST" : "GET";
-            }
-
-            public override byte[] GetPreloadedEntityBody()
-            {
-                return Body;
-            }
-
-            public override int GetPreloadedEntityBodyLength()
-            {
-                return Body != null ? Body.Length : 0;
-            }
-
-            public override int GetTotalEntityBodyLength()
-            {
-                return GetPreloadedEntityBodyLength();
-            }
-
-            public override bool IsEntireEntityBodyIsPreloaded()
-            {
-                return true;
-            }
-
-            public override void SendUnknownResponseHeader(string name, string value)
-            {
-                if (name == "Set-Cookie")
-                    SetCookies.Add(value.Split(';')[0]);
-            }
-
-            public override void SendStatus(int statusCode, string statusDescription)
-            {
-                Status = statusCode;
-            }
-
-            public override void SendKnownResponseHeader(int index, string value)
-            {
-                if (index == HeaderLocation)
-                    Location = value;
-                if (index == HeaderSetCookie)
-                    SetCookies.Add(value.Split(';')[0]);
-            }
-
-            public override void EndOfRequest()
-            {
-                base.EndOfRequest();
-                Done.Set();
-            }
         }
     }
 }

@@ -66,17 +66,33 @@ namespace ralmeVio.Tests
         }
 
         /// <summary>
-        /// The answer to a GET of pathAndQuery on the host: status, Location header, body.
+        /// The answer to a GET of pathAndQuery on the host (with a Cookie and a User-Agent header when given): status,
+        /// Location header, body.
         /// </summary>
-        public string[] Get(string host, string pathAndQuery)
+        public string[] Get(string host, string pathAndQuery, string cookie = null, string userAgent = null)
+        {
+            var answer = Send(host, pathAndQuery, cookie, userAgent, null, null);
+            return new[] { answer[0], answer[1], answer[3] };
+        }
+
+        /// <summary>
+        /// The answer to a request for pathAndQuery on the host: a GET, or a POST of the body when a content type is
+        /// given. Returns the status, the Location header, the cookies the answer sets ("name=value; ...") and the body.
+        /// </summary>
+        public string[] Send(string host, string pathAndQuery, string cookie, string userAgent, string contentType, string body)
         {
             var output = new StringWriter();
-            var request = new Request(host, pathAndQuery, output);
+            var request = new Request(host, pathAndQuery, output) { Cookie = cookie, UserAgent = userAgent };
+            if (contentType != null)
+            {
+                request.ContentType = contentType;
+                request.Body = System.Text.Encoding.UTF8.GetBytes(body);
+            }
             // On a thread of its own: Mono aborts the thread that ran a request (Response.End, its timeout) at times
             // after the request, which on a thread of the test runner ends the whole run.
             new System.Threading.Thread(() => HttpRuntime.ProcessRequest(request)).Start();
             request.Done.WaitOne(TimeSpan.FromSeconds(60));
-            return new[] { request.Status.ToString(), request.Location, output.ToString() };
+            return new[] { request.Status.ToString(), request.Location, string.Join("; ", request.SetCookies), output.ToString() };
         }
 
         /// <summary>
@@ -111,10 +127,14 @@ namespace ralmeVio.Tests
         class Request : SimpleWorkerRequest
         {
             readonly string host;
-            readonly Dictionary<string, string> headers = new Dictionary<string, string>();
             public readonly System.Threading.ManualResetEvent Done = new System.Threading.ManualResetEvent(false);
             public int Status = 200;
             public string Location;
+            public string Cookie;
+            public string UserAgent;
+            public string ContentType;
+            public byte[] Body;
+            public readonly List<string> SetCookies = new List<string>();
 
             public Request(string host, string pathAndQuery, TextWriter output)
                 : base(pathAndQuery.Split('?')[0].TrimStart('/'), pathAndQuery.Contains("?") ? pathAndQuery.Substring(pathAndQuery.IndexOf('?') + 1) : "", output)
@@ -127,6 +147,44 @@ namespace ralmeVio.Tests
                 return host;
             }
 
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (Body != null && index == HeaderContentType)
+                    return ContentType;
+                if (Body != null && index == HeaderContentLength)
+                    return Body.Length.ToString();
+                if (index == HeaderCookie && !string.IsNullOrEmpty(Cookie))
+                    return Cookie;
+                if (index == HeaderUserAgent && UserAgent != null)
+                    return UserAgent;
+                return base.GetKnownRequestHeader(index);
+            }
+
+            public override string GetHttpVerbName()
+            {
+                return Body != null ? "POST" : "GET";
+            }
+
+            public override byte[] GetPreloadedEntityBody()
+            {
+                return Body;
+            }
+
+            public override int GetPreloadedEntityBodyLength()
+            {
+                return Body != null ? Body.Length : 0;
+            }
+
+            public override int GetTotalEntityBodyLength()
+            {
+                return GetPreloadedEntityBodyLength();
+            }
+
+            public override bool IsEntireEntityBodyIsPreloaded()
+            {
+                return true;
+            }
+
             public override void SendStatus(int statusCode, string statusDescription)
             {
                 Status = statusCode;
@@ -136,12 +194,16 @@ namespace ralmeVio.Tests
             {
                 if (index == HeaderLocation)
                     Location = value;
+                if (index == HeaderSetCookie)
+                    SetCookies.Add(value.Split(';')[0]);
             }
 
             public override void SendUnknownResponseHeader(string name, string value)
             {
                 if (name == "Location")
                     Location = value;
+                if (name == "Set-Cookie")
+                    SetCookies.Add(value.Split(';')[0]);
             }
 
             public override void EndOfRequest()

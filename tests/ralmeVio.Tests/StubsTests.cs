@@ -74,8 +74,8 @@ namespace ralmeVio.Tests
             }, "http://m.seaside.test/");
             try
             {
-                Assert.Equal("302 http://m.seaside.test/", site.InRequest("127.0.0.1", "/", BrowserRequest.Browse, "Mozilla/5.0 (iPhone; CPU iPhone OS 16_0 like Mac OS X) Mobile/15E148"));
-                Assert.Equal("200 ", site.InRequest("127.0.0.1", "/", BrowserRequest.Browse, "Mozilla/5.0 (iPad; CPU OS 16_0 like Mac OS X) Mobile/15E148"));
+                Assert.Equal("302 http://m.seaside.test/", Browse("Mozilla/5.0 (iPhone; CPU iPhone OS 16_0 like Mac OS X) Mobile/15E148"));
+                Assert.Equal("200 ", Browse("Mozilla/5.0 (iPad; CPU OS 16_0 like Mac OS X) Mobile/15E148"));
             }
             finally
             {
@@ -84,64 +84,12 @@ namespace ralmeVio.Tests
         }
 
         /// <summary>
-        /// A request for the home page from a browser of a user agent.
+        /// Status and Location of the answer to a request for the home page from a browser of that user agent.
         /// </summary>
-        class BrowserRequest : System.Web.Hosting.SimpleWorkerRequest
+        string Browse(string userAgent)
         {
-            /// <summary>
-            /// Status and Location of the answer (run in the web application's domain).
-            /// </summary>
-            public static string Browse(string userAgent)
-            {
-                var request = new BrowserRequest(userAgent);
-                HttpRuntime.ProcessRequest(request);
-                request.Done.WaitOne(System.TimeSpan.FromSeconds(60));
-                return request.Status + " " + request.Location;
-            }
-
-            readonly string userAgent;
-            public readonly System.Threading.ManualResetEvent Done = new System.Threading.ManualResetEvent(false);
-            public int Status = 200;
-            public string Location;
-
-            public BrowserRequest(string userAgent)
-                : base("", "", new StringWriter())
-            {
-                this.userAgent = userAgent;
-            }
-
-            public override string GetServerName()
-            {
-                return "127.0.0.1";
-            }
-
-            public override string GetKnownRequestHeader(int index)
-            {
-                return index == HeaderUserAgent ? userAgent : base.GetKnownRequestHeader(index);
-            }
-
-            public override void SendStatus(int statusCode, string statusDescription)
-            {
-                Status = statusCode;
-            }
-
-            public override void SendKnownResponseHeader(int index, string value)
-            {
-                if (index == HeaderLocation)
-                    Location = value;
-            }
-
-            public override void SendUnknownResponseHeader(string name, string value)
-            {
-                if (name == "Location")
-                    Location = value;
-            }
-
-            public override void EndOfRequest()
-            {
-                base.EndOfRequest();
-                Done.Set();
-            }
+            var answer = site.Get("127.0.0.1", "/", null, userAgent);
+            return answer[0] + " " + answer[1];
         }
 
         [Fact]
