@@ -246,7 +246,7 @@ namespace ralmeVio.Notifications
                 {
                     try
                     {
-                        CheckCurrentNotification(cn.ContactSavedSearch.Contact, cn, false);
+                        CheckCurrentNotification(cn.ContactSavedSearch.Contact, cn, ignorePeriod);
                     }
                     catch (Exception ex)
                     {

@@ -64,5 +64,11 @@ namespace ralmeVio.Tests
             Assert.Contains("<option value=\"Marblehead\">Marblehead</option>", site.Get("127.0.0.1", "/search")[2]);
             Assert.Contains("<a href=\"https://www.salem.example/\">Salem City Hall</a>", site.Get("127.0.0.1", "/useful-links")[2]);
         }
+
+        [Fact]
+        public void TheNotificationMailsDetailsLinkShowsItsListing()
+        {
+            Assert.Contains("MLS# L1008", site.Get("127.0.0.1", "/property/L1008/")[2]);
+        }
     }
 }

@@ -10,6 +10,7 @@ using System.Text;
 using System.Threading;
 using ralmeVio.CMS.Data.DataContext;
 using ralmeVio.CMS.Data.Entities;
+using ralmeVio.Data;
 using ralmeVio.Data.Entities;
 using ralmeVio.DataCore;
 using Xunit;
@@ -83,6 +84,7 @@ namespace ralmeVio.Tests
         }
     }
 
+    [Collection("Services")]
     public class NotificationsTests : IClassFixture<MailStandIn>, IDisposable
     {
         readonly MailStandIn mail;
@@ -127,15 +129,35 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void AManualRunForContactsIgnoringTheFrequencySendsAgain()
+        public void TheManualFormsOfTheStartIgnoringTheFrequencySendAgain()
         {
             var notification = ContactNotification.GetNotificationById(10001);
             notification.LastSent = DateTime.Today;
             notification.Save();
             TestStore.CloseSessions();
-            Notifications.Notifications.SendToContacts(new List<Contact> { Contact.GetContactById(1) }, true);
-            Assert.Equal(2, mail.Mails().Count);
+            Assert.Equal(0, Notifications.Program.Main(new[] { "all" }));
+            Assert.Single(mail.Mails());
+            Assert.Equal(0, Notifications.Program.Main(new[] { "all", "--ignore-period" }));
+            Assert.Equal(3, mail.Mails().Count);
+            Assert.Equal(0, Notifications.Program.Main(new[] { "contacts", "1", "2", "--ignore-period" }));
+            Assert.Equal(5, mail.Mails().Count);
             Assert.All(mail.Mails(), m => Assert.Contains("Open Houses", m));
+        }
+
+        [Fact]
+        public void ABuyerWithATextAddressGetsALinkToTheSavedSearchesByText()
+        {
+            Setting.SiteSettings(1).First(s => s.Key == "EnableTextNotification").Value = "true";
+            Factory<DataCMSDataContext>.SubmitChanges();
+            var notification = ContactNotification.GetNotificationById(10001);
+            notification.SendText = true;
+            Contact.GetContactById(1).ContactEmails.Add(new PersonEmail { Email = new Email { EmailAddres = "978-555-0100@sms.example.com", EmailType = EmailType.SMS } });
+            notification.Save();
+            TestStore.CloseSessions();
+            Notifications.Notifications.SendAll();
+            var text = mail.Mails().Single(m => m.Contains("Mailto: 9785550100@sms.example.com;"));
+            Assert.Contains("Hello Bob Buyer, view new listings that match your criteria:<br/>", text);
+            Assert.Contains("http://127.0.0.1:8096/s/", text);
         }
 
         [Fact]

@@ -75,7 +75,16 @@ namespace ralmeVio.Tests
         }
     }
 
-    public class ServicesTests : IClassFixture<ServicesStandIn>, IDisposable
+    /// <summary>
+    /// The test classes that use the outside-services stand-in on the port of App.config share one.
+    /// </summary>
+    [CollectionDefinition("Services")]
+    public class ServicesCollection : ICollectionFixture<ServicesStandIn>
+    {
+    }
+
+    [Collection("Services")]
+    public class ServicesTests : IDisposable
     {
         static readonly string StandIn = "http://127.0.0.1:" + new Uri(ConfigurationManager.AppSettings["ShareThisUrl"]).Port + "/";
 
