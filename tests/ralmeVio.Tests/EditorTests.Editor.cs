@@ -84,7 +84,7 @@ namespace ralmeVio.Tests
         public void EditingAListingSavesItsPriceAndRooms()
         {
             var editor = Editor(1001, PermissionLevel.Author | PermissionLevel.Write,
-                "ddlStatus=Active", "txtListingPrice=599,000", "txtBedrooms=4", "txtBathsFull=2", "txtTotalRooms=8", "txtDescription=Sunny cape");
+                "ddlStatus=Active", "txtListingPrice=599,000", "txtBedrooms=4", "txtBathsFull=2", "txtBathHalf=1", "txtKitchens=1", "txtTotalRooms=8", "txtDescription=Sunny cape");
             Call(editor, "SaveListingClick", "General");
 
             var listing = Stored(1001);

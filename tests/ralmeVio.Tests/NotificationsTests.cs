@@ -153,6 +153,14 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void EverySeedListingMakesItsItemOfANotificationMail()
+        {
+            var site = Factory<DataCMSDataContext>.GetEntity<Site, int>(1);
+            foreach (var listing in Factory<ralmeVio.Data.DataContext.calviNoDataContext>.GetTable<Listing>().ToList())
+                Assert.Contains("ML# : " + listing.ListingName + "<", Notifications.Notifications.CreateRepeaterItem(site, listing, null, null, "/property", false, false));
+        }
+
+        [Fact]
         public void EachCampaignContactGetsTheMailInTheSitesFrame()
         {
             Notifications.Notifications.SendCampaignEmails();

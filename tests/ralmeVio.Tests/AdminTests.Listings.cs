@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ralmeVio.Tests
+{
+    /// <summary>
+    /// The administration's listing screens (the editor, its pictures, advertising, print flyers) as the
+    /// administrator uses them.
+    /// </summary>
+    public partial class AdminTests
+    {
+        /// <summary>
+        /// The fields a browser posts back from the page: its text inputs, checked boxes, selected options and text
+        /// areas (hidden inputs are taken by AdminPostBack), name and value by turns, then the fields given.
+        /// </summary>
+        static string[] Form(string html, params string[] fields)
+        {
+            var form = new List<string>();
+            foreach (Match m in Regex.Matches(html, "<input ([^>]*)>"))
+            {
+                string attributes = m.Groups[1].Value, type = Attribute(attributes, "type") ?? "text";
+                if (Attribute(attributes, "name") == null || type == "hidden" || type == "submit" || type == "button" || type == "file"
+                    || ((type == "checkbox" || type == "radio") && !attributes.Contains("checked")))
+                    continue;
+                form.Add(Attribute(attributes, "name"));
+                form.Add(Attribute(attributes, "value") ?? (type == "checkbox" ? "on" : ""));
+            }
+            foreach (Match m in Regex.Matches(html, "<select ([^>]*)>(.*?)</select>", RegexOptions.Singleline))
+            {
+                var options = Regex.Matches(m.Groups[2].Value, "<option ([^>]*)>").Cast<Match>().Select(o => o.Groups[1].Value).ToList();
+                var chosen = options.FirstOrDefault(o => o.Contains("selected")) ?? options.FirstOrDefault();
+                if (chosen != null)
+                {
+                    form.Add(Attribute(m.Groups[1].Value, "name"));
+                    form.Add(Attribute(chosen, "value"));
+                }
+            }
+            foreach (Match m in Regex.Matches(html, "<textarea ([^>]*)>(.*?)</textarea>", RegexOptions.Singleline))
+            {
+                form.Add(Attribute(m.Groups[1].Value, "name"));
+                form.Add(WebUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n')));
+            }
+            form.AddRange(fields);
+            return form.ToArray();
+        }
+
+        static string Attribute(string attributes, string name)
+        {
+            var m = Regex.Match(attributes, "\\b" + name + "=\"([^\"]*)\"");
+            return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+
+        /// <summary>
+        /// The value of the editor's text box of that id.
+        /// </summary>
+        static string Box(string html, string id)
+        {
+            return Regex.Match(html, "<input type=\"text\" (?:value=\"([^\"]*)\" )?name=\"[^\"]*\\$" + id + "\"").Groups[1].Value;
+        }
+
+        [Fact]
+        public void SavingASeedListingInTheEditorKeepsItsRooms()
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            const string editor = "/administration/EditListing.aspx?ListingId=1007";
+            string page = site.Send("localhost", editor, cookie, null, null, null)[3];
+            Assert.Equal(new[] { "2", "2", "1" }, new[] { Box(page, "txtBedrooms"), Box(page, "txtBathsFull"), Box(page, "txtKitchens") });
+            AdminPostBack(editor, ref cookie, Form(page, "__EVENTTARGET", "ctl00$Content$control_7003$lnkAddListing"), null, page);
+
+            page = site.Send("localhost", editor, cookie, null, null, null)[3];
+            Assert.Equal(new[] { "2", "2", "1" }, new[] { Box(page, "txtBedrooms"), Box(page, "txtBathsFull"), Box(page, "txtKitchens") });
+        }
+    }
+}
