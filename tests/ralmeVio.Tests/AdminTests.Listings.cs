@@ -73,5 +73,36 @@ namespace ralmeVio.Tests
             page = site.Send("localhost", editor, cookie, null, null, null)[3];
             Assert.Equal(new[] { "2", "2", "1" }, new[] { Box(page, "txtBedrooms"), Box(page, "txtBathsFull"), Box(page, "txtKitchens") });
         }
+
+        [Fact]
+        public void AnUploadedPictureIsStoredOnceAndShownFromTheFilesHandler()
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            // A 1x1 GIF without a colour table: its bytes are all ASCII, as the posted body is text.
+            const string gif = "GIF89a\u0001\0\u0001\0\0\0\0,\0\0\0\0\u0001\0\u0001\0\0\u0002\u0002D\u0001\0;";
+            var page = AdminPostBack("/administration/EditListing.aspx?ListingId=1002", ref cookie, new[] { "ctl00$Content$control_7003$lp$butAddNew", "AddNew" },
+                new[] { "ctl00$Content$control_7003$lp$fuNewPicture", "dot.gif", gif, "image/gif" });
+
+            Assert.Contains("<img src='http://127.0.0.1:8091/GetResizedImage.ashx?Width=320&url=http://127.0.0.1:8091/GetJpeg.ashx?FileId=8004'", page);
+            Assert.Contains("<img src='http://127.0.0.1:8091/GetResizedImage.ashx?Width=320&url=http://127.0.0.1:8091/GetGif.ashx?FileId=8013'", page);
+            var served = site.Get("localhost", "/GetGif.ashx?FileId=8013");
+            Assert.Equal("200", served[0]);
+            Assert.StartsWith("GIF89a", served[2]);
+            Assert.Equal("0", site.InRequest("localhost", "/", ListingAdminRequests.CmsResources, ""));
+        }
+    }
+
+    /// <summary>
+    /// What the listing screens' tests run in the web program's application domain.
+    /// </summary>
+    static class ListingAdminRequests
+    {
+        /// <summary>
+        /// The number of Resource rows of the CMS store (stored files belong to the files store).
+        /// </summary>
+        public static string CmsResources(string none)
+        {
+            return ralmeVio.DataCore.Factory<ralmeVio.CMS.Data.DataContext.DataCMSDataContext>.GetTable<ralmeVio.CMS.Data.Entities.Resource>().Count().ToString();
+        }
     }
 }

@@ -125,7 +125,7 @@ namespace ralmeVio.Tests
 
         /// <summary>
         /// The administration page at path as the administrator (UserSite 6001) posts it back, from the form of the
-        /// page given (else of a GET of it), with the given fields and (name, file name, text) a file; the session
+        /// page given (else of a GET of it), with the given fields and (name, file name, text[, content type]) a file; the session
         /// cookie the answers set is kept in cookie. Returns the answer's body.
         /// </summary>
         string AdminPostBack(string path, ref string cookie, string[] fields, string[] file = null, string from = null)
@@ -141,7 +141,7 @@ namespace ralmeVio.Tests
             foreach (var field in form)
                 body.Append("--b\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
             if (file != null)
-                body.Append("--b\r\nContent-Disposition: form-data; name=\"" + file[0] + "\"; filename=\"" + file[1] + "\"\r\nContent-Type: text/csv\r\n\r\n" + file[2] + "\r\n");
+                body.Append("--b\r\nContent-Disposition: form-data; name=\"" + file[0] + "\"; filename=\"" + file[1] + "\"\r\nContent-Type: " + (file.Length > 3 ? file[3] : "text/csv") + "\r\n\r\n" + file[2] + "\r\n");
             body.Append("--b--\r\n");
             string[] answer = site.Send("localhost", path, cookie, null, "multipart/form-data; boundary=b", body.ToString());
             cookie = answer[2] == "" ? cookie : cookie + "; " + answer[2];

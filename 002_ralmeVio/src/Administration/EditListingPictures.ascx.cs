@@ -314,7 +314,7 @@ namespace ralmeVio.Administration
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         protected void butAddNew_Click(object sender, EventArgs e)
         {
-            Resource r = Factory<CMS.Data.DataContext.DataCMSDataContext>.GetNewEntity<Resource, int>();
+            Resource r = Factory<Files.DataContext.FilesDataContext>.GetNewEntity<Resource, int>();
 
             #region Upload resource
             // The per-site Listings root category is created on first upload, locked, and holds

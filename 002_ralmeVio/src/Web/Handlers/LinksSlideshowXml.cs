@@ -35,7 +35,7 @@ namespace ralmeVio.Web.Handlers
 
                 for (int i = 0; i < ds.TotalItems; i++)
                 {
-                    string imgUrl = string.Format("{0}/GetImageJpeg.ashx?FileId={1}", ConfigurationManager.AppSettings["FilesUrlBase"], Utils.GetValue(ds[i], "Picture"));
+                    string imgUrl = string.Format("{0}GetImageJpeg.ashx?FileId={1}", ConfigurationManager.AppSettings["FilesUrlBase"], Utils.GetValue(ds[i], "Picture"));
                     string sURL = Utils.GetValue(ds[i], "Link").ToString();
                     string caption = Utils.GetValue(ds[i], "Description").ToString();
                     string description = Utils.GetValue(ds[i], "Description").ToString();
