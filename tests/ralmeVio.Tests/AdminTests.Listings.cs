@@ -90,6 +90,29 @@ namespace ralmeVio.Tests
             Assert.StartsWith("GIF89a", served[2]);
             Assert.Equal("0", site.InRequest("localhost", "/", ListingAdminRequests.CmsResources, ""));
         }
+
+        [Fact]
+        public void UntickingAPortalKeepsTheListingOffIt()
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            const string advertising = "/administration/EditListingAdvertising.aspx?ListingId=1002";
+            Assert.Equal(new[] { "Zillow", "Trulia" }, Portals(site.Send("localhost", advertising, cookie, null, null, null)[3], true));
+            AdminPostBack(advertising, ref cookie, new[] { "__EVENTTARGET", "ctl00$Content$control_7004$rptPortals$ctl00$chkPortal",
+                "ctl00$Content$control_7004$rptPortals$ctl01$chkPortal", "on" });
+
+            string page = site.Send("localhost", advertising, cookie, null, null, null)[3];
+            Assert.Equal(new[] { "Trulia" }, Portals(page, true));
+            Assert.Equal(new[] { "Zillow" }, Portals(page, false));
+        }
+
+        /// <summary>
+        /// The names of the advertising page's portals that are ticked (or not).
+        /// </summary>
+        static string[] Portals(string html, bool ticked)
+        {
+            return Regex.Matches(html, "<input id=\"[^\"]*chkPortal_\\d\" type=\"checkbox\" [^>]*?(checked=\"checked\" )?onclick=[^>]*><label [^>]*>([^<]*)<")
+                .Cast<Match>().Where(m => m.Groups[1].Success == ticked).Select(m => m.Groups[2].Value).ToArray();
+        }
     }
 
     /// <summary>

@@ -39,8 +39,13 @@ namespace ralmeVio.Administration
 
             #region Page Load
 
-            LoadPortals();
-            LoadValues();
+            // Bound once: on a postback the rows come back from view state, so a ticked or
+            // unticked portal raises its CheckedChanged.
+            if (!IsPostBack)
+            {
+                LoadPortals();
+                LoadValues();
+            }
 
             #endregion
         }
