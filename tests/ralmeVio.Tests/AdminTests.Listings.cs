@@ -113,6 +113,14 @@ namespace ralmeVio.Tests
             return Regex.Matches(html, "<input id=\"[^\"]*chkPortal_\\d\" type=\"checkbox\" [^>]*?(checked=\"checked\" )?onclick=[^>]*><label [^>]*>([^<]*)<")
                 .Cast<Match>().Where(m => m.Groups[1].Success == ticked).Select(m => m.Groups[2].Value).ToArray();
         }
+
+        [Fact]
+        public void ThePrintFlyersPageListsTheSitesListings()
+        {
+            var flyers = AdminGet("/administration/PrintFlyers.aspx", 6001)[2];
+            Assert.Equal(8, Regex.Matches(flyers, "<div class=\"listing-town\">[^<]* - MLS# ").Count);
+            Assert.Contains("Beverly - MLS# L1008", flyers);
+        }
     }
 
     /// <summary>

@@ -24,6 +24,7 @@ namespace ralmeVio.Web.Administration {
 		protected void Page_Load(object sender, EventArgs e) {
 			if (!IsPostBack) {
 				InitializePagerText();
+				BindData(rptData);
 			}
 		}
 

@@ -1,7 +1,7 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="ralmeVio.Web.Administration.AdministrationPrintFlyer" %>
 <%@ Register Assembly="ralmeVio" Namespace="ralmeVio.DataCore" TagPrefix="rv" %>
 <div class="print-flyers">
-  <rv:MultiTemplateRepeater ID="rptData" runat="server" AllowPaging="true">
+  <rv:MultiTemplateRepeater ID="rptData" runat="server" AllowPaging="true" OnPageIndexChanged="rptData_OnPageIndexChanged">
     <ItemTemplate>
       <div class="flyer">
         <h2><%# Eval("Listing.Property.Address.GetStreet") %>, <%# Eval("Listing.Property.Address.City") %></h2>
