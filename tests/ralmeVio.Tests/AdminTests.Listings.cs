@@ -121,6 +121,18 @@ namespace ralmeVio.Tests
             Assert.Equal(8, Regex.Matches(flyers, "<div class=\"listing-town\">[^<]* - MLS# ").Count);
             Assert.Contains("Beverly - MLS# L1008", flyers);
         }
+
+        [Fact]
+        public void TheTownsPageOffersTheTownsOfTheRegionThatTheSiteLacks()
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            var popup = AdminPostBack("/administration/AddNewTowns.aspx", ref cookie, new[] { "__EVENTTARGET", "ctl00$Content$control_19501$lnkAddNewTowns",
+                "ctl00$Content$control_19501$ddlRegion", "Essex" });
+            Assert.Equal(new[] { "Danvers", "Gloucester" }, Regex.Matches(popup, "chkNewTown_\\d\"[^>]*><label [^>]*>([^<]*)<").Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
+            Assert.Contains("'ctl00_Content_control_19501_pnlPopupNewTowns', '', '', true)", popup);
+            // The editor's request for a town answers through the update panel of its towns popup.
+            Assert.Contains("<div id=\"ctl00_Content_control_7003_upPopupNewTowns\">", AdminGet("/administration/EditListing.aspx?ListingId=1002", 6001)[2]);
+        }
     }
 
     /// <summary>

@@ -358,15 +358,17 @@
 <asp:PlaceHolder ID="trForecloseShortSale" runat="server" />
 <asp:LinkButton ID="lnkAddNewTowns" runat="server" Text="AddNewTowns" OnClick="lnkAddNewTowns_Click" />
 <asp:Panel ID="pnlPopupNewTowns" runat="server" style="display:none">
-  
+  <asp:UpdatePanel ID="upPopupNewTowns" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <asp:Literal ID="ltPopupNewTownsTitle" runat="server" />
     <asp:Panel ID="pnlNewTowns_TownsList" runat="server"><asp:Repeater ID="rptPopupNewTowns" runat="server"><ItemTemplate><div><asp:CheckBox ID="chkNewTown" runat="server" Text='<%# Container.DataItem %>' /></div></ItemTemplate></asp:Repeater></asp:Panel>
     <asp:Panel ID="pnlNewTowns_NoTownsFound" runat="server" Visible="false">NoTownsFound</asp:Panel>
     <asp:LinkButton ID="lnkAddSelectedTowns" runat="server" Text="AddSelectedTowns" OnClick="lnkAddSelectedTowns_Click" />
     <asp:LinkButton ID="lnkPopupNewTownsClose" runat="server" Text="Close" OnClick="lnkPopupNewTownsClose_Click" />
-  
+  </ContentTemplate></asp:UpdatePanel>
 </asp:Panel>
-<act:ModalPopupExtender ID="mpeNewTowns" runat="server" TargetControlID="lnkAddNewTowns" PopupControlID="pnlPopupNewTowns" />
+<%-- The popup opens from the server (lnkAddNewTowns posts back for the region's towns), so its target is never clicked. --%>
+<asp:HiddenField ID="hidNewTownsTarget" runat="server" />
+<act:ModalPopupExtender ID="mpeNewTowns" runat="server" TargetControlID="hidNewTownsTarget" PopupControlID="pnlPopupNewTowns" />
 <asp:Panel ID="pnlRequestNewTown" runat="server" style="display:none">
   <asp:TextBox ID="txtRequestNewTown_TownName" runat="server" />
   <asp:LinkButton ID="lnkRequestNewTown_SendRequest" runat="server" Text="SendRequest" OnClick="lnkRequestNewTown_SendRequest_Click" />
