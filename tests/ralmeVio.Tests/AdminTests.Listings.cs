@@ -133,6 +133,15 @@ namespace ralmeVio.Tests
             // The editor's request for a town answers through the update panel of its towns popup.
             Assert.Contains("<div id=\"ctl00_Content_control_7003_upPopupNewTowns\">", AdminGet("/administration/EditListing.aspx?ListingId=1002", 6001)[2]);
         }
+
+        [Fact]
+        public void TheCategoriesPageListsTheCategoriesOfTheTypeAsked()
+        {
+            var page = AdminGet("/administration/CustomCategories.aspx?CategoryTypeId=1001", 6001)[2];
+            Assert.Contains("<h3 class=\"category-type\">Useful Links</h3>", page);
+            Assert.Equal(new[] { "Town Services (2 items)", "Moving and Mortgages (1 items)" },
+                Regex.Matches(page, "<div class=\"category\">\\s*([^<]*?)\\s*</div>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
+        }
     }
 
     /// <summary>
