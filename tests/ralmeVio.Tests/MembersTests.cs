@@ -99,6 +99,20 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheAgentsSlideshowLinksToTheSitesAgentPageWithTheAgentsListings()
+        {
+            var xml = System.Xml.Linq.XDocument.Parse(site.Get("127.0.0.1", "/AgentsSlideShowXml.ashx?SiteId=1&SectionId=2003")[2]);
+            var link = (string)xml.Root.Elements("thumb").First().Element("linkURL");
+            Assert.Equal("/agent?AgentId=2001&", link);
+            Assert.Contains("<a href=\"/agent?AgentId=2001&\">view my listings</a>", (string)xml.Root.Elements("thumb").First().Element("caption"));
+
+            var page = site.Get("127.0.0.1", link);
+            Assert.Equal("200", page[0]);
+            Assert.Contains("MLS# 710004", page[2]);
+            Assert.DoesNotContain("MLS# 710002", page[2]);
+        }
+
+        [Fact]
         public void AnAgentSubsiteShowsTheAgentItsAddressNames()
         {
             const string profile = "~/ModulesAgentWebsites/AgentWebsite-Profile.ascx";
