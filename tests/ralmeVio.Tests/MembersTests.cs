@@ -145,6 +145,17 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheAgentEditorShowsTheAgentsDesignationsCheckedAndASaveKeepsThem()
+        {
+            var editor = site.InRequest("localhost", "/Default.aspx?SiteId=1&AgentId=2001", Module.EditAgent, null);
+            Assert.Matches("<input [^>]*chkUseDesignation[^>]*checked=\"checked\" />\\s*<label[^>]*>CRS</label>", editor);
+            Assert.DoesNotMatch("<input [^>]*chkUseDesignation[^>]*checked=\"checked\" />\\s*<label[^>]*>GRI</label>", editor);
+
+            site.InRequest("localhost", "/Default.aspx?SiteId=1&AgentId=2001", Module.EditAgent, "978-555-0111|Jane has sold homes.");
+            Assert.Equal(new[] { 2001 }, site.InRequest("localhost", "/Default.aspx?SiteId=1", Module.Designations, "2001").Split(',').Select(int.Parse));
+        }
+
+        [Fact]
         public void TheAdminAgentsListSearchesNamesEmailsAndPhonesAndDeletesAnAgent()
         {
             Func<string, string[]> agents = action => AgentNames(site.InRequest("localhost", "/Default.aspx?SiteId=1", Module.Agents, action));
@@ -205,6 +216,14 @@ namespace ralmeVio.Tests
             var html = new System.IO.StringWriter();
             HttpContext.Current.Server.Execute(page, html, true);
             return html.ToString();
+        }
+
+        /// <summary>
+        /// The ids of the designations the member site holds, comma-separated.
+        /// </summary>
+        public static string Designations(string memberSiteId)
+        {
+            return string.Join(",", DesignationMemberSite.GetByMemberSiteId(int.Parse(memberSiteId)).Select(d => d.DesignationId));
         }
 
         /// <summary>

@@ -37,7 +37,7 @@
     <tr id="trDesignations" runat="server">
       <td colspan="2">
         <asp:Repeater ID="rptDesignations" runat="server">
-          <ItemTemplate><asp:CheckBox ID="chkUseDesignation" runat="server" Text='<%# Eval("Name") %>' /><asp:HiddenField ID="hidDesignationId" runat="server" Value='<%# Eval("Id") %>' /></ItemTemplate>
+          <ItemTemplate><asp:CheckBox ID="chkUseDesignation" runat="server" Text='<%# Eval("Name") %>' Checked='<%# ralmeVio.Data.Entities.MemberSite.GetByMemberIdSiteId(AgentId, SiteId) != null && ralmeVio.Data.Entities.DesignationMemberSite.GetByMemberSiteIdDesignationId(ralmeVio.Data.Entities.MemberSite.GetByMemberIdSiteId(AgentId, SiteId).Id, (int)Eval("Id")) != null %>' /><asp:HiddenField ID="hidDesignationId" runat="server" Value='<%# Eval("Id") %>' /></ItemTemplate>
         </asp:Repeater>
       </td>
     </tr>
