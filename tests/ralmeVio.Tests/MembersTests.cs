@@ -74,6 +74,19 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheDirectoryKeepsItsAgentsOnAPostbackThatDoesNotSearch()
+        {
+            var page = site.Get("127.0.0.1", "/our-team")[2];
+            Assert.Equal(new[] { "Jane Doe", "John Smith" }, AgentNames(page));
+            // Search with an empty box: the code ignores it, the list comes back from the view state.
+            var form = Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<Match>()
+                .Select(m => m.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value)))
+                .Concat(new[] { "__EVENTTARGET=" + HttpUtility.UrlEncode(Regex.Match(page, "__doPostBack\\(&#39;([^&]*lnkSearch)&#39;").Groups[1].Value) });
+            var answer = site.Send("127.0.0.1", "/our-team", null, null, "application/x-www-form-urlencoded", string.Join("&", form));
+            Assert.Equal(new[] { "Jane Doe", "John Smith" }, AgentNames(answer[3]));
+        }
+
+        [Fact]
         public void AListingsPropertyWebsiteAnswersAtItsOwnAddressWithTheListingAndItsContacts()
         {
             var page = site.Get("ocean-avenue.example", "/property-website");
