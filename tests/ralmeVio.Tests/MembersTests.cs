@@ -73,17 +73,36 @@ namespace ralmeVio.Tests
             Assert.Equal(new[] { "Jane Doe" }, AgentNames(site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&Office=2001&AgentName=jane-doe", Module.Render, Directory)));
         }
 
+        /// <summary>
+        /// The answer's body to a postback of the page at path (as a GET gave it) by its link button ending in button, with
+        /// the fields whose names end in the given names ("txtEmail", "value", ...).
+        /// </summary>
+        string PostBack(string path, string button, params string[] fields)
+        {
+            var page = site.Get("127.0.0.1", path)[2];
+            var form = Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<Match>().Where(m => m.Groups[1].Value != "__EVENTTARGET")
+                .Select(m => m.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value)))
+                .Concat(new[] { "__EVENTTARGET=" + HttpUtility.UrlEncode(Regex.Match(page, "__doPostBack\\(&#39;([^&]*" + button + ")&#39;").Groups[1].Value) });
+            for (int i = 0; i < fields.Length; i += 2)
+                form = form.Concat(new[] { HttpUtility.UrlEncode(Regex.Match(page, "name=\"([^\"]*\\$" + fields[i] + ")\"").Groups[1].Value) + "=" + HttpUtility.UrlEncode(fields[i + 1]) });
+            return site.Send("127.0.0.1", path, null, null, "application/x-www-form-urlencoded", string.Join("&", form))[3];
+        }
+
         [Fact]
         public void TheDirectoryKeepsItsAgentsOnAPostbackThatDoesNotSearch()
         {
-            var page = site.Get("127.0.0.1", "/our-team")[2];
-            Assert.Equal(new[] { "Jane Doe", "John Smith" }, AgentNames(page));
+            Assert.Equal(new[] { "Jane Doe", "John Smith" }, AgentNames(site.Get("127.0.0.1", "/our-team")[2]));
             // Search with an empty box: the code ignores it, the list comes back from the view state.
-            var form = Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<Match>()
-                .Select(m => m.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value)))
-                .Concat(new[] { "__EVENTTARGET=" + HttpUtility.UrlEncode(Regex.Match(page, "__doPostBack\\(&#39;([^&]*lnkSearch)&#39;").Groups[1].Value) });
-            var answer = site.Send("127.0.0.1", "/our-team", null, null, "application/x-www-form-urlencoded", string.Join("&", form));
-            Assert.Equal(new[] { "Jane Doe", "John Smith" }, AgentNames(answer[3]));
+            Assert.Equal(new[] { "Jane Doe", "John Smith" }, AgentNames(PostBack("/our-team", "lnkSearch")));
+        }
+
+        [Fact]
+        public void TheAgentSubsitesContactFormRefusesAPostWithoutAnEmail()
+        {
+            var answer = PostBack("/agent-site?CustomAgentPOC=2001", "lnkSend", "txtFirstName", "Pat", "txtLastName", "Post", "txtPhone", "978-555-0999", "txtMessage", "Hello Jane");
+            Assert.Matches("name=\"[^\"]*txtEmail\"[^>]*/><span class=\"callout\">", answer);
+            Assert.Contains("value=\"Pat\"", answer);
+            Assert.Equal(2, site.InRequest("127.0.0.1", "/", Module.ContactCount, null).Length);
         }
 
         [Fact]
@@ -229,6 +248,14 @@ namespace ralmeVio.Tests
             var html = new System.IO.StringWriter();
             HttpContext.Current.Server.Execute(page, html, true);
             return html.ToString();
+        }
+
+        /// <summary>
+        /// As many characters as the store holds contacts.
+        /// </summary>
+        public static string ContactCount(string unused)
+        {
+            return new string('c', Factory<calviNoDataContext>.GetTable<Contact>().Count());
         }
 
         /// <summary>
