@@ -120,6 +120,21 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void APropertyWebsitesOwnAddressShowsItWithItsPicturesAndPreviewsATemplate()
+        {
+            var page = site.Get("ocean-avenue.example", "/");
+            Assert.Equal("200", page[0]);
+            Assert.Contains("<h1 class=\"listing\">710004</h1>", page[2]);
+            Assert.Contains("<p class=\"pictures\">2 pictures</p>", page[2]);
+            Assert.Contains("App_Themes/Agency/Agency.css", page[2]);
+
+            var preview = site.Get("ocean-avenue.example", "/property-website?PreviewTemplateId=17001")[2];
+            Assert.Contains("App_Themes/Harbor/Harbor.css", preview);
+            Assert.Contains("<div class=\"right\">", preview);
+            Assert.Contains("<h1 class=\"listing\">710004</h1>", preview);
+        }
+
+        [Fact]
         public void TheAgentsSlideshowShowsTheSectionsAgentsWithTheirPhotos()
         {
             var xml = System.Xml.Linq.XDocument.Parse(site.Get("127.0.0.1", "/AgentsSlideShowXml.ashx?SiteId=1&SectionId=2003")[2]);

@@ -183,7 +183,7 @@ namespace ralmeVio.Web
             get
             {
                 string key = string.Format(CACHE_KEY_FORMAT, SiteAliasId, "ListingPictures");
-                List<Media> listingPictures = _cacheManager.Get(key, () => ListingMedias.Where(m => m.MediaType == MediaType.Image).ToList());
+                List<Media> listingPictures = _cacheManager.Get(key, () => ListingMedias.Where(m => m.MediaType == MediaType.Picture || m.MediaType == MediaType.Image).ToList());
                 return listingPictures;
             }
         }
