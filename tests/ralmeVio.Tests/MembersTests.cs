@@ -175,6 +175,21 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void AnAgentSubsiteShowsTheAgentsListingsSlideshowFromItsSectionsSettings()
+        {
+            var page = site.Get("127.0.0.1", "/agent-site?CustomAgentPOC=2001")[2];
+            Assert.Contains("<div class=\"agent-website-listings-slideshow\" style=\"width:600px;height:150px;overflow:hidden;\">", page);
+            Assert.Contains("simplyScroll({ horizontal: true, speed: 1, autoMode: 'loop' })", page);
+            var address = Regex.Match(page, "request.open\\('GET', '([^']*)'\\)").Groups[1].Value;
+            Assert.Equal("/AgentSubsiteListingsSlideShowXml.ashx?SiteId=1&SectionId=8006&CustomAgentPOC=2001", address);
+
+            var xml = System.Xml.Linq.XDocument.Parse(site.Get("127.0.0.1", address)[2]);
+            var listings = xml.Root.Elements("thumb").Select(t => (string)t.Element("linkURL")).ToList();
+            Assert.Contains(listings, l => l.EndsWith("ListingName=710001&"));
+            Assert.DoesNotContain(listings, l => l.EndsWith("ListingName=710002&"));
+        }
+
+        [Fact]
         public void TheAgentEditorShowsAnAgentAndSavesItsPhoneAndBiographyForTheDirectory()
         {
             var editor = site.InRequest("localhost", "/Default.aspx?SiteId=1&AgentId=2001", Module.EditAgent, null);
