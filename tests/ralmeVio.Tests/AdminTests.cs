@@ -87,6 +87,29 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheV3AgentEditorIsAPageOfTheMenuAndSavesTheV3FieldsAndThePhonesGivenAsJson()
+        {
+            Assert.Contains("href=\"../administration/AgentsEditV3.aspx\">", AdminGet("/administration", 6001)[2]);
+            const string path = "/administration/AgentsEditV3.aspx?SiteId=1&AgentId=2001", v3 = "ctl00$Content$control_17001$";
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            var editor = site.Get("localhost", path, cookie)[2];
+            Assert.Contains("value=\"Jane-Doe\" name=\"" + v3 + "txtAgentAlias\"", editor);
+            Assert.Contains("&quot;LocalNumber&quot;:&quot;978-555-0112&quot;", editor);
+
+            AdminPostBack(path, ref cookie, new[] { "__EVENTTARGET", v3 + "lnkSave", v3 + "chkShowOnline", "on",
+                v3 + "hidAgentPhonesJson", "[{\"Id\":\"2011\",\"LocalNumber\":\"978-555-0177\",\"PersonPhoneType\":\"Office\",\"ShowOnline\":true}]",
+                v3 + "txtInstagram", "instagram.example/janedoe", v3 + "txtYouTubePlaylistId", "https://www.youtube.com/watch?v=a1&list=PL123",
+                v3 + "txtZillowScreenName", "jane-doe-zillow", v3 + "txtAgentAlias", "Jane-D" }, null, editor);
+            var saved = site.Get("localhost", path, cookie)[2];
+            Assert.Contains("value=\"http://instagram.example/janedoe\" name=\"" + v3 + "txtInstagram\"", saved);
+            Assert.Contains("value=\"PL123\" name=\"" + v3 + "txtYouTubePlaylistId\"", saved);
+            Assert.Contains("value=\"jane-doe-zillow\" name=\"" + v3 + "txtZillowScreenName\"", saved);
+            Assert.Contains("value=\"Jane-D\" name=\"" + v3 + "txtAgentAlias\"", saved);
+            Assert.Contains("&quot;LocalNumber&quot;:&quot;978-555-0177&quot;", saved);
+            Assert.DoesNotContain("978-555-0112", saved);
+        }
+
+        [Fact]
         public void TheDashboardCountsTheListingsTheSiteShowsTheAdministration()
         {
             var dashboard = AdminGet("/administration", 6001);
