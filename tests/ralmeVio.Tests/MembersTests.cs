@@ -73,6 +73,38 @@ namespace ralmeVio.Tests
             Assert.Equal(new[] { "Jane Doe" }, AgentNames(site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&Office=2001&AgentName=jane-doe", Module.Render, Directory)));
         }
 
+        /// <summary>
+        /// The answer's body to a postback of the page at path (as a GET gave it) by its link button ending in button, with
+        /// the fields whose names end in the given names ("txtEmail", "value", ...).
+        /// </summary>
+        string PostBack(string path, string button, params string[] fields)
+        {
+            var page = site.Get("127.0.0.1", path)[2];
+            var form = Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<Match>().Where(m => m.Groups[1].Value != "__EVENTTARGET")
+                .Select(m => m.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value)))
+                .Concat(new[] { "__EVENTTARGET=" + HttpUtility.UrlEncode(Regex.Match(page, "__doPostBack\\(&#39;([^&]*" + button + ")&#39;").Groups[1].Value) });
+            for (int i = 0; i < fields.Length; i += 2)
+                form = form.Concat(new[] { HttpUtility.UrlEncode(Regex.Match(page, "name=\"([^\"]*\\$" + fields[i] + ")\"").Groups[1].Value) + "=" + HttpUtility.UrlEncode(fields[i + 1]) });
+            return site.Send("127.0.0.1", path, null, null, "application/x-www-form-urlencoded", string.Join("&", form))[3];
+        }
+
+        [Fact]
+        public void TheDirectoryKeepsItsAgentsOnAPostbackThatDoesNotSearch()
+        {
+            Assert.Equal(new[] { "Jane Doe", "John Smith" }, AgentNames(site.Get("127.0.0.1", "/our-team")[2]));
+            // Search with an empty box: the code ignores it, the list comes back from the view state.
+            Assert.Equal(new[] { "Jane Doe", "John Smith" }, AgentNames(PostBack("/our-team", "lnkSearch")));
+        }
+
+        [Fact]
+        public void TheAgentSubsitesContactFormRefusesAPostWithoutAnEmail()
+        {
+            var answer = PostBack("/agent-site?CustomAgentPOC=2001", "lnkSend", "txtFirstName", "Pat", "txtLastName", "Post", "txtPhone", "978-555-0999", "txtMessage", "Hello Jane");
+            Assert.Matches("name=\"[^\"]*txtEmail\"[^>]*/><span class=\"callout\">", answer);
+            Assert.Contains("value=\"Pat\"", answer);
+            Assert.Equal(2, site.InRequest("127.0.0.1", "/", Module.ContactCount, null).Length);
+        }
+
         [Fact]
         public void AListingsPropertyWebsiteAnswersAtItsOwnAddressWithTheListingAndItsContacts()
         {
@@ -88,6 +120,21 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void APropertyWebsitesOwnAddressShowsItWithItsPicturesAndPreviewsATemplate()
+        {
+            var page = site.Get("ocean-avenue.example", "/");
+            Assert.Equal("200", page[0]);
+            Assert.Contains("<h1 class=\"listing\">710004</h1>", page[2]);
+            Assert.Contains("<p class=\"pictures\">2 pictures</p>", page[2]);
+            Assert.Contains("App_Themes/Agency/Agency.css", page[2]);
+
+            var preview = site.Get("ocean-avenue.example", "/property-website?PreviewTemplateId=17001")[2];
+            Assert.Contains("App_Themes/Harbor/Harbor.css", preview);
+            Assert.Contains("<div class=\"right\">", preview);
+            Assert.Contains("<h1 class=\"listing\">710004</h1>", preview);
+        }
+
+        [Fact]
         public void TheAgentsSlideshowShowsTheSectionsAgentsWithTheirPhotos()
         {
             var xml = System.Xml.Linq.XDocument.Parse(site.Get("127.0.0.1", "/AgentsSlideShowXml.ashx?SiteId=1&SectionId=2003")[2]);
@@ -96,6 +143,20 @@ namespace ralmeVio.Tests
             Assert.EndsWith("/Images/Agents/jane-doe.jpg", (string)thumbs[0].Element("thumbURL"));
             Assert.Contains("mailto:john.smith@example.com", (string)thumbs[1].Element("caption"));
             Assert.Contains("Office:</span> 978-555-0231", (string)thumbs[2].Element("caption"));
+        }
+
+        [Fact]
+        public void TheAgentsSlideshowLinksToTheSitesAgentPageWithTheAgentsListings()
+        {
+            var xml = System.Xml.Linq.XDocument.Parse(site.Get("127.0.0.1", "/AgentsSlideShowXml.ashx?SiteId=1&SectionId=2003")[2]);
+            var link = (string)xml.Root.Elements("thumb").First().Element("linkURL");
+            Assert.Equal("/agent?AgentId=2001&", link);
+            Assert.Contains("<a href=\"/agent?AgentId=2001&\">view my listings</a>", (string)xml.Root.Elements("thumb").First().Element("caption"));
+
+            var page = site.Get("127.0.0.1", link);
+            Assert.Equal("200", page[0]);
+            Assert.Contains("MLS# 710004", page[2]);
+            Assert.DoesNotContain("MLS# 710002", page[2]);
         }
 
         [Fact]
@@ -114,6 +175,21 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void AnAgentSubsiteShowsTheAgentsListingsSlideshowFromItsSectionsSettings()
+        {
+            var page = site.Get("127.0.0.1", "/agent-site?CustomAgentPOC=2001")[2];
+            Assert.Contains("<div class=\"agent-website-listings-slideshow\" style=\"width:600px;height:150px;overflow:hidden;\">", page);
+            Assert.Contains("simplyScroll({ horizontal: true, speed: 1, autoMode: 'loop' })", page);
+            var address = Regex.Match(page, "request.open\\('GET', '([^']*)'\\)").Groups[1].Value;
+            Assert.Equal("/AgentSubsiteListingsSlideShowXml.ashx?SiteId=1&SectionId=8006&CustomAgentPOC=2001", address);
+
+            var xml = System.Xml.Linq.XDocument.Parse(site.Get("127.0.0.1", address)[2]);
+            var listings = xml.Root.Elements("thumb").Select(t => (string)t.Element("linkURL")).ToList();
+            Assert.Contains(listings, l => l.EndsWith("ListingName=710001&"));
+            Assert.DoesNotContain(listings, l => l.EndsWith("ListingName=710002&"));
+        }
+
+        [Fact]
         public void TheAgentEditorShowsAnAgentAndSavesItsPhoneAndBiographyForTheDirectory()
         {
             var editor = site.InRequest("localhost", "/Default.aspx?SiteId=1&AgentId=2001", Module.EditAgent, null);
@@ -128,6 +204,17 @@ namespace ralmeVio.Tests
             Assert.Contains("978-555-0199", directory);
             Assert.DoesNotContain("978-555-0111", directory);
             Assert.Contains("Jane now sells on Cape Ann too.", site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1&CustomAgentPOC=2001", Module.Render, "~/ModulesAgentWebsites/AgentWebsite-Profile.ascx"));
+        }
+
+        [Fact]
+        public void TheAgentEditorShowsTheAgentsDesignationsCheckedAndASaveKeepsThem()
+        {
+            var editor = site.InRequest("localhost", "/Default.aspx?SiteId=1&AgentId=2001", Module.EditAgent, null);
+            Assert.Matches("<input [^>]*chkUseDesignation[^>]*checked=\"checked\" />\\s*<label[^>]*>CRS</label>", editor);
+            Assert.DoesNotMatch("<input [^>]*chkUseDesignation[^>]*checked=\"checked\" />\\s*<label[^>]*>GRI</label>", editor);
+
+            site.InRequest("localhost", "/Default.aspx?SiteId=1&AgentId=2001", Module.EditAgent, "978-555-0111|Jane has sold homes.");
+            Assert.Equal(new[] { 2001 }, site.InRequest("localhost", "/Default.aspx?SiteId=1", Module.Designations, "2001").Split(',').Select(int.Parse));
         }
 
         [Fact]
@@ -191,6 +278,22 @@ namespace ralmeVio.Tests
             var html = new System.IO.StringWriter();
             HttpContext.Current.Server.Execute(page, html, true);
             return html.ToString();
+        }
+
+        /// <summary>
+        /// As many characters as the store holds contacts.
+        /// </summary>
+        public static string ContactCount(string unused)
+        {
+            return new string('c', Factory<calviNoDataContext>.GetTable<Contact>().Count());
+        }
+
+        /// <summary>
+        /// The ids of the designations the member site holds, comma-separated.
+        /// </summary>
+        public static string Designations(string memberSiteId)
+        {
+            return string.Join(",", DesignationMemberSite.GetByMemberSiteId(int.Parse(memberSiteId)).Select(d => d.DesignationId));
         }
 
         /// <summary>
