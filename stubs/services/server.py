@@ -81,8 +81,9 @@ def main():
     os.makedirs(run, exist_ok=True)
     common.STORE = common.Store(os.path.join(run, "store.json"))
     server = ThreadingHTTPServer(("127.0.0.1", port), Handler)
+    mail = None
     if os.environ.get("SMTP_PORT"):
-        smtp.start(int(os.environ["SMTP_PORT"]), os.environ.get("MAIL_DIR") or os.path.join(run, "mail"))
+        mail = smtp.start(int(os.environ["SMTP_PORT"]), os.environ.get("MAIL_DIR") or os.path.join(run, "mail"))
     # The pid file names this process (a launcher such as a version shim may have another pid).
     pid_file = os.path.join(run, "services.pid")
     with open(pid_file, "w") as f:
@@ -93,6 +94,11 @@ def main():
     try:
         server.serve_forever()
     finally:
+        # Both ports are free again before the pid file goes, so a start right after a stop finds them free.
+        server.server_close()
+        if mail:
+            mail.shutdown()
+            mail.server_close()
         os.remove(pid_file)
 
 
