@@ -299,6 +299,32 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void WithLoggingOnTheLogTellsEachEntrysPageAndIp()
+        {
+            // A file id that is no number is logged as an error by the image handler (which keeps no session).
+            string query = "FileId=x" + Guid.NewGuid().ToString("N");
+            // Mono keeps the settings of each request path apart: the setting is changed for the handler's path.
+            Func<string, string> setting = value => System.Configuration.ConfigurationManager.AppSettings["EnableLogging"] = value;
+            site.InRequest("127.0.0.1", "/GetImageJpeg.ashx", setting, "On");
+            try
+            {
+                site.Get("127.0.0.1", "/GetImageJpeg.ashx?" + query);
+            }
+            finally
+            {
+                site.InRequest("127.0.0.1", "/GetImageJpeg.ashx", setting, "Off");
+            }
+            Func<string, string> entry = text =>
+            {
+                var file = (log4net.Appender.FileAppender)log4net.LogManager.GetRepository().GetAppenders().First();
+                using (var reader = new StreamReader(new FileStream(file.File, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    return reader.ReadToEnd().Split('\n').Last(l => l.Contains(text));
+            };
+            Assert.Contains(" ERROR ralmeVio.DataCore.ObjectDumper [http://127.0.0.1/GetImageJpeg.ashx?" + query + " 127.0.0.1 (null)] - Input string was not in a correct format.",
+                site.InRequest("127.0.0.1", "/", entry, query));
+        }
+
+        [Fact]
         public void DemoReferrersAreKnownByTheirAddressOrElseByTheQuery()
         {
             Func<string, string> isDemo = args =>
