@@ -95,6 +95,19 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheAgentsTheEditorGivesAListingAreItsAgentsToContactAndInTheStateFeed()
+        {
+            var editor = Editor(1001, PermissionLevel.Write, "ddlStatus=Active", "txtListingPrice=649,000", "ddlListingAgent=2003", "ddlCoListingAgent=2002");
+            Call(editor, "SaveListingClick", "General");
+
+            var listing = Stored(1001);
+            Assert.Equal(new int?[] { 2003, 2002 }, listing.ListingParticipants.OrderBy(p => p.ParticipantRole).Select(p => p.MemberId).ToArray());
+            Assert.Equal("2003,2002", listing.ContactablePersons);
+            var feed = ((System.Collections.IEnumerable)ralmeVio.Web.ListingFeeds.NYStateFeed_AgentsContent(1)).Cast<object>();
+            Assert.Contains(2003, feed.Select(a => (int)a.GetType().GetProperty("AgentId").GetValue(a, null)));
+        }
+
+        [Fact]
         public void ANewListingIsSavedAsADraftAndActivatedOnSave()
         {
             var editor = Editor(0, PermissionLevel.Employee, "txtStreetNumber=5", "txtStreetName=Elm St", "txtListingPrice=450,000");

@@ -858,11 +858,15 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
-        /// Stores the listing's changes, stamping the time it was last modified.
+        /// Stores the listing's changes, stamping the time it was last modified. The agents to contact follow the
+        /// agents the editor made its participants (listing agent first); a listing with none keeps its own.
         /// </summary>
         public void Save(int siteId)
         {
             ListingLastModifiedDate = DateTime.Now;
+            var agents = ListingParticipants.Where(p => p.MemberId.HasValue).OrderBy(p => p.ParticipantRole).Select(p => p.MemberId.Value.ToString()).Distinct().ToList();
+            if (agents.Count > 0)
+                ContactablePersons = string.Join(",", agents);
             Save();
         }
 
