@@ -256,6 +256,32 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void CachedSlideshowsShowASavedListingAndASavedLinkOnTheNextRequest()
+        {
+            Func<string, string> captions = url => string.Join(" ", Xml(url).Descendants().Where(e => e.Name == "caption" || e.Name == "albumName").Select(e => e.Value));
+            string listings = "/ListingsSlideShowXml.ashx?SiteId=1&SectionId=8005", coverFlow = "/SlideShowCoverFlowXml.ashx?SiteId=1&SectionId=8007", links = "/LinksSlideshowXml.ashx?SiteId=1&SectionId=8008";
+            Assert.Contains("$649,000", captions(listings));
+            Assert.Contains("$649,000", captions(coverFlow));
+            Assert.DoesNotContain("Town hall", captions(links));
+
+            // A listing saved as the listing editor saves it, and a link item saved.
+            site.InRequest("127.0.0.1", "/", id =>
+            {
+                var listing = ralmeVio.Data.Entities.Listing.GetByListingId(int.Parse(id));
+                listing.ListingPricingListPrice = 611000;
+                listing.Save(1);
+                var item = ralmeVio.Data.Entities.Item.GetItemByID(1001);
+                item.Description = "Town hall";
+                item.SaveOrUpdate();
+                return null;
+            }, "1001");
+
+            Assert.Contains("$611,000", captions(listings));
+            Assert.Contains("$611,000", captions(coverFlow));
+            Assert.Contains("Town hall", captions(links));
+        }
+
+        [Fact]
         public void FeedsTakeTheFeedPagesListingsAndTheStateFeedIsPipeSeparated()
         {
             // The RSS page's section names the criteria: active and under-contract listings.

@@ -6,11 +6,16 @@ namespace ralmeVio.DataCore
 {
     /// <summary>
     /// Keeps computed values in the application cache, per site (SiteId, shared by all requests, is set before
-    /// use). Made with a file, an entry is dropped when that file changes.
+    /// use). An entry is dropped when the store writes, and, made with a file, when that file changes.
     /// </summary>
     public class CacheUtil
     {
         readonly string dependencyFile;
+
+        /// <summary>
+        /// The cache key that every entry depends on; the store removes it when it writes.
+        /// </summary>
+        internal const string StoreWritten = "ralmeVio.DataCore.StoreWritten";
 
         public CacheUtil()
         {
@@ -34,7 +39,10 @@ namespace ralmeVio.DataCore
                 return (T)cached;
             T value = getValue();
             if (value != null)
-                HttpRuntime.Cache.Insert(siteKey, value, string.IsNullOrEmpty(dependencyFile) ? null : new CacheDependency(dependencyFile));
+            {
+                HttpRuntime.Cache.Add(StoreWritten, DateTime.Now, null, Cache.NoAbsoluteExpiration, Cache.NoSlidingExpiration, CacheItemPriority.NotRemovable, null);
+                HttpRuntime.Cache.Insert(siteKey, value, new CacheDependency(string.IsNullOrEmpty(dependencyFile) ? null : new[] { dependencyFile }, new[] { StoreWritten }));
+            }
             return value;
         }
 

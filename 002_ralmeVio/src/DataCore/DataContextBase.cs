@@ -145,7 +145,8 @@ namespace ralmeVio.DataCore
         /// tracked row are inserted too (not those the session removed); generated keys are assigned first, then the foreign keys of associated rows.
         /// Rows that other sessions wrote meanwhile are kept: the session's changes are applied row by row to the
         /// file as it is now. While a Transaction is set, this waits for its Commit. A row written gets a new row version in
-        /// its version columns ([Column(IsVersion = true)]), as SQL Server's rowversion.
+        /// its version columns ([Column(IsVersion = true)]), as SQL Server's rowversion. A write drops what CacheUtil
+        /// keeps.
         /// </summary>
         public void SubmitChanges()
         {
@@ -202,6 +203,7 @@ namespace ralmeVio.DataCore
                     document.Save(file);
                     fileCache.Remove(file);
                     table.Accept();
+                    System.Web.HttpRuntime.Cache.Remove(CacheUtil.StoreWritten);
                 }
             }
         }
