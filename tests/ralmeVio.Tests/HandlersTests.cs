@@ -256,6 +256,32 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void CachedSlideshowsShowASavedListingAndASavedLinkOnTheNextRequest()
+        {
+            Func<string, string> captions = url => string.Join(" ", Xml(url).Descendants().Where(e => e.Name == "caption" || e.Name == "albumName").Select(e => e.Value));
+            string listings = "/ListingsSlideShowXml.ashx?SiteId=1&SectionId=8005", coverFlow = "/SlideShowCoverFlowXml.ashx?SiteId=1&SectionId=8007", links = "/LinksSlideshowXml.ashx?SiteId=1&SectionId=8008";
+            Assert.Contains("$649,000", captions(listings));
+            Assert.Contains("$649,000", captions(coverFlow));
+            Assert.DoesNotContain("Town hall", captions(links));
+
+            // A listing saved as the listing editor saves it, and a link item saved.
+            site.InRequest("127.0.0.1", "/", id =>
+            {
+                var listing = ralmeVio.Data.Entities.Listing.GetByListingId(int.Parse(id));
+                listing.ListingPricingListPrice = 611000;
+                listing.Save(1);
+                var item = ralmeVio.Data.Entities.Item.GetItemByID(1001);
+                item.Description = "Town hall";
+                item.SaveOrUpdate();
+                return null;
+            }, "1001");
+
+            Assert.Contains("$611,000", captions(listings));
+            Assert.Contains("$611,000", captions(coverFlow));
+            Assert.Contains("Town hall", captions(links));
+        }
+
+        [Fact]
         public void FeedsTakeTheFeedPagesListingsAndTheStateFeedIsPipeSeparated()
         {
             // The RSS page's section names the criteria: active and under-contract listings.
@@ -296,6 +322,32 @@ namespace ralmeVio.Tests
             Assert.StartsWith("text/css body {", site.InRequest("127.0.0.1", "/", css, "cssFile=/App_Themes/Agency/Agency.css"));
             Assert.Equal("text/html ", site.InRequest("127.0.0.1", "/", css, "cssFile=/web.config"));
             Assert.Equal("text/html ", site.InRequest("127.0.0.1", "/", css, "cssFile=/App_Themes/Agency/none.css"));
+        }
+
+        [Fact]
+        public void WithLoggingOnTheLogTellsEachEntrysPageAndIp()
+        {
+            // A file id that is no number is logged as an error by the image handler (which keeps no session).
+            string query = "FileId=x" + Guid.NewGuid().ToString("N");
+            // Mono keeps the settings of each request path apart: the setting is changed for the handler's path.
+            Func<string, string> setting = value => System.Configuration.ConfigurationManager.AppSettings["EnableLogging"] = value;
+            site.InRequest("127.0.0.1", "/GetImageJpeg.ashx", setting, "On");
+            try
+            {
+                site.Get("127.0.0.1", "/GetImageJpeg.ashx?" + query);
+            }
+            finally
+            {
+                site.InRequest("127.0.0.1", "/GetImageJpeg.ashx", setting, "Off");
+            }
+            Func<string, string> entry = text =>
+            {
+                var file = (log4net.Appender.FileAppender)log4net.LogManager.GetRepository().GetAppenders().First();
+                using (var reader = new StreamReader(new FileStream(file.File, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    return reader.ReadToEnd().Split('\n').Last(l => l.Contains(text));
+            };
+            Assert.Contains(" ERROR ralmeVio.DataCore.ObjectDumper [http://127.0.0.1/GetImageJpeg.ashx?" + query + " 127.0.0.1 (null)] - Input string was not in a correct format.",
+                site.InRequest("127.0.0.1", "/", entry, query));
         }
 
         [Fact]
