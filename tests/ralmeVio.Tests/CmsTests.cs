@@ -396,7 +396,7 @@ namespace ralmeVio.Tests
             Assert.Equal("Price", provider.GetObject("Price", new CultureInfo("fr-FR")));
             ResourceProvider.SiteId = 2;
             Assert.Equal("Price", provider.GetObject("Price", new CultureInfo("en-US")));
-            Assert.Throws<KeyNotFoundException>(() => provider.GetObject("Bedrooms", new CultureInfo("en-US")));
+            Assert.Throws<KeyNotFoundException>(() => provider.GetObject("No such text", new CultureInfo("en-US")));
         }
     }
 }

@@ -245,7 +245,7 @@ namespace ralmeVio.Tests
 
             var coverFlow = Xml("/SlideShowCoverFlowXml.ashx?SiteId=1&SectionId=8007");
             Assert.Equal(7, coverFlow.Descendants("albuminfo").Count());
-            Assert.Contains("Single Family ForSale, 3 Beds, 2.5 Baths, Salem, MA", Values(coverFlow, "artist"));
+            Assert.Contains("Single Family For Sale, 3 Beds, 2.5 Baths, Salem, MA", Values(coverFlow, "artist"));
 
             // Three links are repeated until they fill the 600px strip of 200px thumbs and one more.
             var links = Values(Xml("/LinksSlideshowXml.ashx?SiteId=1&SectionId=8008"), "linkURL");
