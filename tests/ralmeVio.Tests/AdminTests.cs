@@ -99,6 +99,24 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheMenuLinksTheAdministrationsPagesAndEachAnswers()
+        {
+            var dashboard = AdminGet("/administration", 6001)[2];
+            var menu = dashboard.Substring(dashboard.IndexOf("<div class=\"admin-menu\">"));
+            menu = menu.Substring(0, menu.IndexOf("</div>"));
+            var pages = System.Text.RegularExpressions.Regex.Matches(menu, "href=\"../administration/([^\"]+)\">([^<]+)<").Cast<System.Text.RegularExpressions.Match>()
+                .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
+            Assert.Equal(new[] { "default.aspx", "WebsiteListings.aspx", "PrintFlyers.aspx", "Agents.aspx", "Contacts.aspx", "ContactsSearch.aspx",
+                "ImportContacts.aspx", "events.aspx", "LinksCategories.aspx", "websites.aspx" }, pages.Keys.ToArray());
+            foreach (var page in pages.Keys)
+            {
+                var answer = AdminGet("/administration/" + page, 6001);
+                // a page the site lacks would show the dashboard
+                Assert.Equal(page + " 200 " + (page == "default.aspx"), page + " " + answer[0] + " " + answer[2].Replace("\r", "").Contains("<title>\n\tDashboard\n</title>"));
+            }
+        }
+
+        [Fact]
         public void ASectionIsShownOnlyToAnAccountHoldingItsModulesRole()
         {
             site.InRequest("localhost", "/", AdminRequests.GiveTheAdministratorsOnly, "Read");
