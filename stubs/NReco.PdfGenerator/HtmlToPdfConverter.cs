@@ -101,7 +101,8 @@ namespace NReco.PdfGenerator
                     process.BeginOutputReadLine();
                     process.WaitForExit();
 
-                    if (process.ExitCode != 0 || !File.Exists(pdfFile))
+                    // wkhtmltopdf exits with 1 also when only a resource of the page failed to load: a written PDF is its answer.
+                    if (!File.Exists(pdfFile) || new FileInfo(pdfFile).Length == 0)
                         throw new Exception(string.Format("{0} exited with code {1}: {2}", ToolName, process.ExitCode, errors));
                 }
                 return File.ReadAllBytes(pdfFile);

@@ -18,7 +18,7 @@ using Xunit;
 namespace ralmeVio.Tests
 {
     [Collection("Site")]
-    public class AdminTests
+    public partial class AdminTests
     {
 
         readonly SiteHost site;

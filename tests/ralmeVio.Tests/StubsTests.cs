@@ -39,6 +39,8 @@ namespace ralmeVio.Tests
         public void HtmlTurnsIntoALetterPdfThroughWkhtmltopdf()
         {
             byte[] pdf = "<html><body><h1>Listing 4711</h1><p>3 bedrooms in Smithtown</p></body></html>".AsPdf();
+            // a picture that fails to load: wkhtmltopdf exits with 1, the PDF it wrote is the answer
+            byte[] withMissingPicture = "<html><body><h1>Listing 4712</h1><img src=\"missing.png\" /></body></html>".AsPdf();
 
             string file = Path.GetTempFileName();
             try
@@ -46,6 +48,8 @@ namespace ralmeVio.Tests
                 File.WriteAllBytes(file, pdf);
                 Assert.Contains("Listing 4711", Run("pdftotext", "\"" + file + "\" -"));
                 Assert.Contains("612 x 792", Run("pdfinfo", "\"" + file + "\""));
+                File.WriteAllBytes(file, withMissingPicture);
+                Assert.Contains("Listing 4712", Run("pdftotext", "\"" + file + "\" -"));
             }
             finally
             {

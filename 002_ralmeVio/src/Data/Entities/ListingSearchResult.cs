@@ -48,6 +48,7 @@ namespace ralmeVio.Data.Entities
 
         public string ListingPropertyAddress { get { return Listing.StreetAddress; } }
         public string ListingFullAddress { get { return Listing.FullAddress; } }
+        public string ListingPropertyAddressFullAddress { get { return Listing.FullAddress; } }
         public string ListingPropertyAddressCity { get { return Listing.AddressPart("City"); } }
         public string ListingPropertyAddressStateOrProvince { get { return Listing.AddressPart("StateOrProvince"); } }
         public ListingStatus ListingStatus { get { return Listing.Status; } }

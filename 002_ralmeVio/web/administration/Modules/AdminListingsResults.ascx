@@ -1,5 +1,20 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="ralmeVio.Administration.AdminSearchResultsPage" %>
 <%@ Register Assembly="ralmeVio" Namespace="ralmeVio.DataCore" TagPrefix="rv" %>
+<script runat="server">
+    // Print to PDF, of a row and of the selected rows: the actions the base's handlers know, offered here.
+    protected override void FillActions(DropDownList ddlActions, object dataItem)
+    {
+        base.FillActions(ddlActions, dataItem);
+        if (string.IsNullOrEmpty(ActionsToShow) || ActionsToShow.IndexOf("PrintToPdf") != -1)
+            ddlActions.Items.Add(new ListItem("Print to PDF", "PrintToPdf"));
+    }
+
+    protected override void FillBulkActions(DropDownList ddlBulkAction)
+    {
+        base.FillBulkActions(ddlBulkAction);
+        ddlBulkAction.Items.Insert(3, new ListItem("Print selected listings to PDF", "BulkPDF"));
+    }
+</script>
 <div class="admin-listings-results">
   <div>
     <asp:LinkButton ID="lnkExportListings" runat="server" Text="ExportToExcel" OnClick="lnkExportListings_Click" />
