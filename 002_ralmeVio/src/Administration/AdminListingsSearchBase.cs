@@ -490,11 +490,12 @@ namespace ralmeVio.Administration
                         {
                             case "txtZip":
                                 // The zip filter is written only when the text parses as an
-                                // integer. Zero clears it. Text that does not parse leaves the key
-                                // unchanged, which can keep a value carried over in SearchUrl.
+                                // integer, as typed (a leading zero kept). Zero clears it. Text that
+                                // does not parse leaves the key unchanged, which can keep a value
+                                // carried over in SearchUrl.
                                 int zip = 0;
                                 if (int.TryParse(((TextBox) control).Text, out zip))
-                                    SearchUrl = RewriteUrlHelper.UpdateQueryString(SearchUrl, csStruct.QSValue, (zip == 0 ? "" : zip.ToString()));
+                                    SearchUrl = RewriteUrlHelper.UpdateQueryString(SearchUrl, csStruct.QSValue, (zip == 0 ? "" : ((TextBox) control).Text.Trim()));
                                 break;
                             case "txtOther":
                             case "txtOwnerPhone":

@@ -81,6 +81,18 @@ namespace ralmeVio.Data.Entities
         }
 
         /// <summary>
+        /// The lists are built again from the values just loaded: lists made before (a look through the page's
+        /// controls makes them, under Mono before the view state is loaded) hold only the open ends, and the items'
+        /// saved state would not fit them.
+        /// </summary>
+        protected override void LoadViewState(object savedState)
+        {
+            base.LoadViewState(savedState);
+            if (ChildControlsCreated)
+                RecreateChildControls();
+        }
+
+        /// <summary>
         /// Builds the lists again from the values set since, keeping what was selected where it is still offered.
         /// </summary>
         public void RecreateControls()

@@ -1,10 +1,11 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="ralmeVio.Administration.AdminListingsSearchBase" %>
+<%@ Register TagPrefix="rv" Namespace="ralmeVio.Data.Entities" Assembly="ralmeVio" %>
 <div class="admin-listings-search">
   <div>
-    <asp:LinkButton ID="lnkTabMyListings" runat="server" Text="MyListings" CommandArgument="MyListings" OnCommand="ChangeTab" />
-    <asp:LinkButton ID="lnkTabOfficeListings" runat="server" Text="OfficeListings" CommandArgument="OfficeListings" OnCommand="ChangeTab" />
-    <asp:LinkButton ID="lnkTabMLSSearch" runat="server" Text="MLSSearch" CommandArgument="MLSSearch" OnCommand="ChangeTab" />
-    <asp:LinkButton ID="lnkTabSearchById" runat="server" Text="SearchById" CommandArgument="SearchById" OnCommand="ChangeTab" />
+    <span id="spanMyListings" runat="server"><asp:LinkButton ID="lnkTabMyListings" runat="server" Text="MyListings" CommandArgument="MyListings" OnCommand="ChangeTab" /></span>
+    <span id="spanOfficeListings" runat="server"><asp:LinkButton ID="lnkTabOfficeListings" runat="server" Text="OfficeListings" CommandArgument="OfficeListings" OnCommand="ChangeTab" /></span>
+    <span id="spanMLSSearch" runat="server"><asp:LinkButton ID="lnkTabMLSSearch" runat="server" Text="MLSSearch" CommandArgument="MLSSearch" OnCommand="ChangeTab" /></span>
+    <span id="spanSearchById" runat="server"><asp:LinkButton ID="lnkTabSearchById" runat="server" Text="SearchById" CommandArgument="SearchById" OnCommand="ChangeTab" /></span>
   </div>
   <div id="divSearchComplete" runat="server">
     <div>Counties <asp:DropDownList ID="ddlCounties" runat="server" AutoPostBack="true" OnSelectedIndexChanged="dlCounties_SelectedIndexChanged" /></div>
@@ -12,7 +13,7 @@
     <div>Zip <asp:TextBox ID="txtZip" runat="server" /></div>
     <div>PropertyTypes <asp:DropDownList ID="ddlPropertyTypes" runat="server" /></div>
     <div>Agents <asp:DropDownList ID="ddlAgents" runat="server" /></div>
-    <div>Prices <asp:DropDownList ID="ddlPrices" runat="server" /></div>
+    <div>Prices <rv:DualDropDown ID="ddlPrices" runat="server" /></div>
     <div>SortBy <asp:DropDownList ID="ddlSortBy" runat="server" /> <asp:DropDownList ID="ddlSortDirection" runat="server" /></div>
     <asp:Button ID="SearchButton" runat="server" Text="Search" OnClick="SearchButton_Click" />
   </div>
