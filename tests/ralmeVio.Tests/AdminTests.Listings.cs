@@ -10,7 +10,7 @@ namespace ralmeVio.Tests
     {
         static string[] ListingNames(string html)
         {
-            return System.Text.RegularExpressions.Regex.Matches(html, "<td>(\\d{6}|L\\d+)</td>").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value).ToArray();
+            return System.Text.RegularExpressions.Regex.Matches(html, "<td>(L?\\d{4,})</td>").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value).ToArray();
         }
 
         [Fact]
@@ -43,6 +43,29 @@ namespace ralmeVio.Tests
             Assert.Contains("<option value=\"BulkPDF\">", list);
             // the page PDFService prints: printproperty/<ML#>
             Assert.Contains("MLS# 710001", site.Get("localhost", "/printproperty/710001")[2]);
+        }
+
+        [Fact]
+        public void ANewListingStartsFromItsTypeTakesItsIdAsMlsNumberAndTheSitesOwnListingCanBeDeleted()
+        {
+            var untyped = AdminGet("/administration/EditListing.aspx?SiteId=1&ListingId=0", 6001);
+            Assert.Equal("302", untyped[0]);
+            Assert.Contains("/NewListing.aspx?SiteId=1", untyped[1]);
+            Assert.Contains("href=\"EditListing.aspx?SiteId=1&amp;ListingId=0&amp;rblListingType=1002\">ForRent<", AdminGet("/administration/NewListing.aspx", 6001)[2]);
+
+            const string editor = "ctl00$Content$control_7003$";
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            var saved = AdminPostBack("/administration/EditListing.aspx?SiteId=1&ListingId=0&rblListingType=1002", ref cookie, new[] { "__EVENTTARGET", editor + "lnkAddListing",
+                editor + "txtStreetNumber", "7", editor + "txtStreetName", "Oak Street", editor + "txtListingPrice", "2,000", editor + "ddlStatus", "Active" });
+            Assert.Contains("EditListings.aspx?SiteId=1", saved);
+            var list = AdminGet("/administration/EditListings.aspx?SiteId=1", 6001);
+            Assert.Equal("200", list[0]);
+            Assert.Contains("1009", ListingNames(list[2]));
+
+            var row = System.Text.RegularExpressions.Regex.Match(list[2], "ListingName=\"L1008\".*?<select name=\"([^\"]+)\"", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+            var deleted = AdminPostBack("/administration/EditListings.aspx?SiteId=1", ref cookie, new[] { row, "Delete", row.Replace("ddlActions", "btnAction"), "Go" });
+            Assert.DoesNotContain("L1008", ListingNames(deleted));
+            Assert.Contains("1009", ListingNames(deleted));
         }
     }
 }

@@ -106,7 +106,7 @@ namespace ralmeVio.Tests
             menu = menu.Substring(0, menu.IndexOf("</div>"));
             var pages = System.Text.RegularExpressions.Regex.Matches(menu, "href=\"../administration/([^\"]+)\">([^<]+)<").Cast<System.Text.RegularExpressions.Match>()
                 .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
-            Assert.Equal(new[] { "default.aspx", "WebsiteListings.aspx", "PrintFlyers.aspx", "Agents.aspx", "Contacts.aspx", "ContactsSearch.aspx",
+            Assert.Equal(new[] { "default.aspx", "WebsiteListings.aspx", "NewListing.aspx", "PrintFlyers.aspx", "Agents.aspx", "Contacts.aspx", "ContactsSearch.aspx",
                 "ImportContacts.aspx", "events.aspx", "LinksCategories.aspx", "websites.aspx" }, pages.Keys.ToArray());
             foreach (var page in pages.Keys)
             {

@@ -18,6 +18,15 @@ namespace ralmeVio.Administration
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            // A new listing is of a type chosen first (rblListingType): without a type the property knows, the
+            // type is asked for.
+            int listingType;
+            if (CurrentListing.Id == 0 && (!int.TryParse(Request.QueryString["rblListingType"], out listingType) || Data.Entities.PropertyType.GetByPropertyTypeId(listingType) == null))
+            {
+                ralmeVio.Web.ResponseRedirectUtils.ResponseRedirect(string.Format("NewListing.aspx?SiteId={0}", RewriteUrlHelper.SiteID), false);
+                return;
+            }
+
             if (!Page.IsPostBack)
             {
                 // Before each submit, copy every FCK editor's text from its frame back into the

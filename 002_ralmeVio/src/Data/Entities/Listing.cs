@@ -855,6 +855,13 @@ namespace ralmeVio.Data.Entities
             if (!listing.SiteId.HasValue)
                 listing.SiteId = siteId;
             listing.Save(siteId);
+            // A listing with no MLS number (the editor writes the "0" it showed before the listing had an id) is
+            // numbered by its id.
+            if (string.IsNullOrEmpty(listing.ListingName) || listing.ListingName == "0")
+            {
+                listing.ListingName = listing.Id.ToString();
+                listing.Save(siteId);
+            }
         }
 
         /// <summary>
