@@ -67,5 +67,27 @@ namespace ralmeVio.Tests
             Assert.DoesNotContain("L1008", ListingNames(deleted));
             Assert.Contains("1009", ListingNames(deleted));
         }
+
+        [Fact]
+        public void TheEmailActionOpensTheEmailToolsWithTheListingsTheirPicturesAndTheWayBack()
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            var list = AdminGet("/administration/WebsiteListings.aspx", 6001)[2];
+            var row = System.Text.RegularExpressions.Regex.Match(list, "ListingName=\"710001\".*?<select name=\"([^\"]+)\"", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+            var moved = AdminPostBack("/administration/WebsiteListings.aspx", ref cookie, new[] { row, "Email", row.Replace("ddlActions", "btnAction"), "Go" });
+            string tools = System.Text.RegularExpressions.Regex.Match(moved, "Object moved to <a href=\"([^\"]+)\"").Groups[1].Value;
+            Assert.Contains("/EmailTools.aspx?SiteId=1&ListingId=1001&UrlSearch=Main.aspx?", tools);
+
+            var page = AdminGet(tools, 6001)[2];
+            Assert.Contains("<span class=\"listing-name\">710001</span>", page);
+            Assert.Contains("/Media/Image/1001?", page);
+            Assert.Matches("lnkBack\" href=\"[^\"]*Main.aspx\\?SiteId=1&amp;[^\"]*PageId=7001&amp;", page);
+
+            // the bulk action's comma list, to the address given
+            page = AdminGet("/administration/EmailTools.aspx?SiteId=1&ListingId=1002,1007&SendTo=buyer@example.com", 6001)[2];
+            Assert.Contains("<span class=\"listing-name\">710002</span>", page);
+            Assert.Contains("<span class=\"listing-name\">710007</span>", page);
+            Assert.Contains("value=\"buyer@example.com\"", page);
+        }
     }
 }
