@@ -299,6 +299,8 @@ namespace ralmeVio.Tests
             const string site1 = "//Default.aspx?SiteId=1&CurrentSiteAliasId=3";
             Assert.Equal(site1, FromSeoUrl("/"));
             Assert.Equal(site1 + "&PageId=2", FromSeoUrl("/about-us.aspx"));
+            Assert.Equal(site1 + "&PageId=2", FromSeoUrl("/about-us.html"));
+            Assert.Equal(site1 + "&PageId=2", FromSeoUrl("/about-us.htm"));
             // Longest alias, then "key_value", a rule segment (its stored value) and the site's state as AuxState.
             Assert.Equal(site1 + "&PageId=2&Page=3&PropertyType=1&AuxState=NY", FromSeoUrl("/about-us/Page_3/residential/NY"));
             Assert.Equal(site1 + "&PageId=2&OpenHouse=True", FromSeoUrl("/about-us/OpenHouse"));

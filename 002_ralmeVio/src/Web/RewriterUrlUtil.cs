@@ -142,12 +142,11 @@ namespace ralmeVio.Web
                 {
                     result = System.Web.HttpContext.Current.Request.ApplicationPath + "/" + RewriteUrlHelper.RunningPage + "?";
                     // Extensions are stripped from the readable path so page aliases and rule
-                    // segments match without them. Because ".htm" is removed before ".html", a
-                    // ".html" suffix leaves a trailing "l".
+                    // segments match without them.
                     rawUrl = rawUrl.Replace("/.", ".");
                     rawUrl = rawUrl.Replace(".aspx", "");
-                    rawUrl = rawUrl.Replace(".htm", "");
                     rawUrl = rawUrl.Replace(".html", "");
+                    rawUrl = rawUrl.Replace(".htm", "");
                 }
             }
 
