@@ -80,6 +80,30 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void ASuspendedSiteAndAnAdministrationUnderMaintenanceAnswerTheirPages()
+        {
+            site.InRequest("localhost", "/", _ =>
+            {
+                Site.GetSiteById(1).IsSuspended = true;
+                Factory<DataCMSDataContext>.SubmitChanges();
+                return null;
+            }, null);
+            var suspended = site.Get("127.0.0.1", "/about-us");
+            Assert.Equal("200", suspended[0]);
+            Assert.Contains("This website is suspended", suspended[2]);
+
+            site.InRequest("localhost", "/Administration/Main.aspx", _ => System.Configuration.ConfigurationManager.AppSettings["UnderMaintenance"] = "On", null);
+            try
+            {
+                Assert.Contains("The administration is under maintenance", AdminGet("/administration", 6001)[2]);
+            }
+            finally
+            {
+                site.InRequest("localhost", "/Administration/Main.aspx", _ => System.Configuration.ConfigurationManager.AppSettings["UnderMaintenance"] = "Off", null);
+            }
+        }
+
+        [Fact]
         public void TheAgentsListAndTheAgentEditorArePagesOfTheAdministration()
         {
             Assert.Contains("Maria Garcia", AdminGet("/administration/Agents.aspx", 6001)[2]);

@@ -206,6 +206,13 @@ namespace ralmeVio.Tests
                     SetCookies.Add(value.Split(';')[0]);
             }
 
+            // A static file's answer (StaticFileHandler), which SimpleWorkerRequest drops.
+            public override void SendResponseFromFile(string filename, long offset, long length)
+            {
+                var bytes = File.ReadAllBytes(filename);
+                SendResponseFromMemory(bytes.Skip((int)offset).Take(length < 0 ? bytes.Length : (int)length).ToArray(), length < 0 ? bytes.Length - (int)offset : (int)length);
+            }
+
             public override void EndOfRequest()
             {
                 base.EndOfRequest();
