@@ -45,6 +45,19 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void PagesShowPricesInTheSitesCurrencyAndTheFeedsKeepDollars()
+        {
+            site.InRequest("127.0.0.1", "/", _ =>
+            {
+                ralmeVio.CMS.Data.Entities.Setting.SaveOrUpdateBySiteIdAndKey(1, "CurrencySymbol", "\u00a3");
+                return null;
+            }, null);
+            Assert.Contains("\u00a3649,000", Prices(site.Get("127.0.0.1", "/")[2]));
+            Assert.Contains("\u00a3649,000", site.Get("127.0.0.1", "/property?ListingName=710001")[2]);
+            Assert.Contains("<title>$649,000", site.Get("127.0.0.1", "/Rss.xml?SiteId=1")[2]);
+        }
+
+        [Fact]
         public void SearchResultsFollowTheQueryInOrderAndPages()
         {
             var results = site.Get("127.0.0.1", "/results?AuxCity=Beverly,Salem&ListingPricingListPrice=400000-900000&orderby=ListingPricingListPrice_ASC")[2];

@@ -15,6 +15,19 @@ namespace ralmeVio.Data
         static readonly CultureInfo PriceCulture = CultureInfo.GetCultureInfo("en-US");
 
         /// <summary>
+        /// The culture prices are written in: on the site's pages the one PageBase set for the page (with the site's
+        /// CurrencySymbol), elsewhere (feeds, mails of the notification sender, the administration) en-US.
+        /// </summary>
+        static CultureInfo PriceFormat
+        {
+            get
+            {
+                var context = HttpContext.Current;
+                return context != null && context.Handler is ralmeVio.Web.PageBase ? CultureInfo.CurrentCulture : PriceCulture;
+            }
+        }
+
+        /// <summary>
         /// The value at a property path of a row ("Listing.Property.TotalBeds"); empty text when a step is
         /// missing or null, so callers can always call ToString on it.
         /// </summary>
@@ -91,7 +104,7 @@ namespace ralmeVio.Data
         }
 
         /// <summary>
-        /// A price as whole dollars ("$1,250,000"); empty text for no price.
+        /// A price as whole units of the currency ("$1,250,000"); empty text for no price.
         /// </summary>
         public static string FormatListingPrice(object price)
         {
@@ -100,7 +113,7 @@ namespace ralmeVio.Data
             decimal amount;
             if (!decimal.TryParse(Convert.ToString(price, CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out amount))
                 return price.ToString();
-            return amount.ToString("C0", PriceCulture);
+            return amount.ToString("C0", PriceFormat);
         }
 
         /// <summary>
@@ -109,7 +122,7 @@ namespace ralmeVio.Data
         public static string FormatListingPrice(object item, string path, string format)
         {
             object value = ralmeVio.DataCore.QueryExtensions.Value(item, path);
-            return value == null ? string.Empty : string.Format(PriceCulture, format, value);
+            return value == null ? string.Empty : string.Format(PriceFormat, format, value);
         }
 
         /// <summary>
