@@ -68,6 +68,14 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void UnderContractAndSoldListingsHaveDetailsPagesOfTheirOwn()
+        {
+            Assert.Contains("/under-contract-property?ListingName=710004&/8-Ocean-Avenue\"", site.Get("127.0.0.1", "/results?AuxCity=Marblehead")[2]);
+            Assert.Contains("8 Ocean Avenue, Marblehead, MA 01945", site.Get("127.0.0.1", "/under-contract-property?ListingName=710004&/8-Ocean-Avenue")[2]);
+            Assert.Contains("15 Cabot Street, Beverly", site.Get("127.0.0.1", "/sold-property?ListingName=710005")[2]);
+        }
+
+        [Fact]
         public void AListingsDetailsSearchAndLinksPagesAnswer()
         {
             var details = site.Get("127.0.0.1", "/property?ListingName=710001")[2];
