@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -75,6 +78,60 @@ namespace ralmeVio.Tests
             Assert.Contains("15 Cabot Street, Beverly", site.Get("127.0.0.1", "/sold-property?ListingName=710005")[2]);
         }
 
+        /// <summary>
+        /// A postback of the public page at path (its form from a GET), with the given fields; the cookies the
+        /// answers set are kept in cookies. Returns status, Location header, cookies set, body.
+        /// </summary>
+        string[] PostBack(string path, Dictionary<string, string> cookies, params string[] fields)
+        {
+            var page = site.Send("127.0.0.1", path, Cookie(cookies), null, null, null);
+            Keep(cookies, page[2]);
+            var form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(page[3], "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            for (int i = 0; i < fields.Length; i += 2)
+                form[fields[i]] = fields[i + 1];
+            string body = string.Join("&", form.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)).ToArray());
+            var answer = site.Send("127.0.0.1", path, Cookie(cookies), null, "application/x-www-form-urlencoded", body);
+            Keep(cookies, answer[2]);
+            return answer;
+        }
+
+        static string Cookie(Dictionary<string, string> cookies)
+        {
+            return string.Join("; ", cookies.Select(c => c.Key + "=" + c.Value).ToArray());
+        }
+
+        static void Keep(Dictionary<string, string> cookies, string set)
+        {
+            foreach (var pair in set.Split(new[] { "; " }, StringSplitOptions.RemoveEmptyEntries))
+                cookies[pair.Split('=')[0]] = pair.Substring(pair.IndexOf('=') + 1);
+        }
+
+        [Fact]
+        public void TheSearchFormSearchesByAgentMlsNumberAndCountyAndABuyerChangesASavedSearch()
+        {
+            var cookies = new Dictionary<string, string>();
+            const string form = "ctl00$Content$ctl00$";
+            var byAgent = PostBack("/search", cookies, "__EVENTTARGET", form + "lnkSearch", form + "txtAgentsName", "John");
+            Assert.Contains("AgentName=John", byAgent[1]);
+            Assert.Equal(new[] { "$1,250,000", "$529,000", "$415,000" }, Prices(site.Get("127.0.0.1", byAgent[1])[2]));
+            var byMls = PostBack("/search", cookies, "__EVENTTARGET", form + "lnkSearchMLS", form + "txtMLS1", "710002");
+            Assert.Equal(new[] { "$415,000" }, Prices(site.Get("127.0.0.1", byMls[1])[2]));
+            // The county's towns, as the county list's callback answers them.
+            Assert.Equal("0|Beverly|Beverly||Marblehead|Marblehead||Salem|Salem||",
+                PostBack("/search", cookies, "__CALLBACKID", "ctl00$Content$ctl00", "__CALLBACKPARAM", "essex")[3]);
+
+            PostBack("/login", cookies, "__EVENTTARGET", form + "lnkLogin", form + "txtLoginEmail", "buyer@example.com", form + "txtPassword", "20261201");
+            var edit = Regex.Matches(site.Get("127.0.0.1", "/myaccounthome", Cookie(cookies))[2], "class=\"edit-search\" href=\"([^\"]*)\"")
+                .Cast<Match>().Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).Single(u => u.Contains("ContactSavedSearchId=10001"));
+            Assert.StartsWith("/myaccount-edit-search?PropertyTypeName=ForSale&AuxCity=Salem,Beverly&", edit);
+            var saved = PostBack(edit, cookies, "__EVENTTARGET", form + "lnkSaveBuyersSearch", form + "ddlTowns", "marblehead", form + "hidTowns", "marblehead");
+            Assert.Contains("alert('Your search is saved.');window.location.href = '/myaccounthome';", saved[3]);
+            Assert.StartsWith("&PropertyTypeName=forsale&AuxCounty=essex&AuxCity=marblehead&", site.InRequest("127.0.0.1", "/", _ =>
+                ralmeVio.Data.Entities.ContactSavedSearch.GetSavedSearchById(10001).SearchCriteria, null));
+        }
+
         [Fact]
         public void AListingsDetailsSearchAndLinksPagesAnswer()
         {
@@ -82,7 +139,7 @@ namespace ralmeVio.Tests
             Assert.Contains("12 Essex Street, Salem, MA 01970", details);
             Assert.Contains("Sunny colonial near Salem Common", details);
             Assert.Equal(3, Regex.Matches(details, "/Media/Image/100[123]\\?Width=480").Count);
-            Assert.Contains("<option value=\"Marblehead\">Marblehead</option>", site.Get("127.0.0.1", "/search")[2]);
+            Assert.Contains("<option value=\"marblehead\">Marblehead</option>", site.Get("127.0.0.1", "/search")[2]);
             Assert.Contains("<a href=\"https://www.salem.example/\">Salem City Hall</a>", site.Get("127.0.0.1", "/useful-links")[2]);
         }
     }

@@ -22,6 +22,15 @@
         rptListings.DataBind();
     }
 
+    // The page where the buyer changes a saved search: its criteria fill the search form, which saves them back
+    // to the search (ContactSavedSearchId) and returns here (ReturnUrl).
+    protected string EditSearchUrl(object search)
+    {
+        var saved = (ContactSavedSearch)search;
+        return RewriterUrlUtil.ToSeoUrl(RewriteUrlHelper.GetPage(PageType.MY_ACCOUNT_EDIT_PREFERENCES) + "&" + saved.SearchCriteria
+            + "&ContactSavedSearchId=" + saved.Id + "&ReturnUrl=" + HttpUtility.UrlEncode(RewriteUrlHelper.GetPage(PageType.BuyersMyAccountHome)));
+    }
+
     protected void lnkSignOut_Click(object sender, EventArgs e)
     {
         SignOut();
@@ -32,7 +41,8 @@
     <h4>Saved searches <asp:Literal ID="litSearches" runat="server" /></h4>
     <ul>
         <asp:Repeater ID="rptSearches" runat="server"><ItemTemplate>
-            <li><a href="/results?<%# HttpUtility.HtmlAttributeEncode((string)Eval("SearchCriteria")) %>"><%# HttpUtility.HtmlEncode((string)Eval("SearchName")) %></a></li>
+            <li><a href="/results?<%# HttpUtility.HtmlAttributeEncode((string)Eval("SearchCriteria")) %>"><%# HttpUtility.HtmlEncode((string)Eval("SearchName")) %></a>
+                <a class="edit-search" href="<%# HttpUtility.HtmlAttributeEncode(EditSearchUrl(Container.DataItem)) %>">Change</a></li>
         </ItemTemplate></asp:Repeater>
     </ul>
     <p>Notifications <asp:Literal ID="litNotifications" runat="server" /></p>

@@ -377,6 +377,16 @@ namespace ralmeVio.Data.Entities
             return "NotEqual".Equals(operand, StringComparison.OrdinalIgnoreCase) ? !any : any;
         }
 
+        /// <summary>
+        /// The listing is one of an agent whose full name matches the text (Like: holds it).
+        /// </summary>
+        public bool AgentName(string operand, string value)
+        {
+            return (ContactablePersons ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(a => { int id; return int.TryParse(a.Trim(), out id) ? Member.GetByMemberId(id) : null; })
+                .Any(m => m != null && m.Person != null && MatchesText(m.Person.FullName, operand, value));
+        }
+
         static bool MatchesText(string actual, string operand, string value)
         {
             actual = actual ?? "";
