@@ -1,6 +1,7 @@
 """Stands in for the Google Maps Geocoding API (maps.googleapis.com/maps/api/geocode/json|xml?address=&key=) and the
 Street View Static API's metadata (maps/api/streetview/metadata?location=&key=), for the addresses of
-data/places.json. An address matches a place when it holds the place's street (abbreviations spelled out) and its
+data/places.json, and the pictures of the Street View and Static Maps APIs (maps/api/streetview?, maps/api/staticmap?:
+one house picture, data/images/house-640x480.jpg, for any place). An address matches a place when it holds the place's street (abbreviations spelled out) and its
 city or zip; a location
 "lat,lng" matches a place within about 50 metres.
 """
@@ -75,7 +76,14 @@ def streetview_metadata(req):
                   "location": {"lat": place["lat"], "lng": place["lng"]}, "pano_id": "stand-in-" + place["zip"]})
 
 
+def picture(req):
+    if not req.query.get("key"):
+        return reply("The provided API key is invalid.", 403, "text/plain; charset=utf-8")
+    return reply(common.data("images/house-640x480.jpg"), content_type="image/jpeg")
+
+
 ROUTES = [
     ("GET", r"/maps/api/geocode/(json|xml)", geocode),
     ("GET", r"/maps/api/streetview/metadata", streetview_metadata),
+    ("GET", r"/maps/api/(?:streetview|staticmap)", picture),
 ]

@@ -142,13 +142,13 @@ namespace ralmeVio.Data
 
         /// <summary>
         /// The picture address for the value at the path: a media id becomes its GetMedia.ashx address, an
-        /// address stays; null when there is none.
+        /// address stays; when there is none, the site's no-photo picture (DefaultImageUrl, as GetMedia.ashx shows).
         /// </summary>
         public static string GetMediaImage(object item, string path)
         {
             string value = Convert.ToString(ralmeVio.DataCore.QueryExtensions.Value(item, path), CultureInfo.InvariantCulture);
             if (string.IsNullOrEmpty(value))
-                return null;
+                return System.Configuration.ConfigurationManager.AppSettings["DefaultImageUrl"];
             int mediaId;
             return int.TryParse(value, out mediaId) ? MediaImageUrl(mediaId) : value;
         }

@@ -16,6 +16,14 @@
         BindData(rptData);
         var found = rptData.DataSource as CustomDataSource;
         phNoResults.Visible = ShowNoResults && (found == null || found.TotalItems == 0);
+        // The page's title, description and keywords tell of the listing.
+        var page = Page as IDefaultWebPage;
+        if (page != null && found != null && found.TotalItems > 0)
+        {
+            page.SetTitle(MetaTags.MetaTagTitleDetailsPage(found));
+            page.MetaDescription = MetaTags.MetaTagDescriptionDetailsPage(found);
+            page.MetaKeywords = MetaTags.MetaTagKeywordsDetailsPage(found);
+        }
     }
 </script>
 <dc:MultiTemplateRepeater ID="rptData" runat="server" AllowPaging="false">

@@ -104,6 +104,26 @@ namespace ralmeVio.Data.Entities
             }
         }
 
+        public string Latitude { get { return Listing.AddressPart("Latitude") ?? ""; } }
+        public string Longitude { get { return Listing.AddressPart("Longitude") ?? ""; } }
+
+        /// <summary>
+        /// The Street View, satellite and road map pictures of the listing's place (Google's Static Maps API at the
+        /// appSetting GoogleMapsApiUri, key GoogleMapKey), which WebUtils.ListingMediasWithDefaultMap adds to the
+        /// gallery as the site's settings ask; empty without a place.
+        /// </summary>
+        public string StreetViewUrl { get { return MapPicture("streetview?size=480x360&location={0},{1}&key={2}"); } }
+        public string SatelliteUrl { get { return MapPicture("staticmap?size=480x360&zoom=18&maptype=satellite&center={0},{1}&key={2}"); } }
+        public string RoadMapUrl { get { return MapPicture("staticmap?size=480x360&zoom=15&maptype=roadmap&markers={0},{1}&center={0},{1}&key={2}"); } }
+
+        string MapPicture(string format)
+        {
+            if (string.IsNullOrEmpty(Latitude) || string.IsNullOrEmpty(Longitude))
+                return "";
+            return System.Configuration.ConfigurationManager.AppSettings["GoogleMapsApiUri"] + string.Format(format, Latitude, Longitude,
+                Uri.EscapeDataString(System.Configuration.ConfigurationManager.AppSettings["GoogleMapKey"] ?? ""));
+        }
+
         /// <summary>
         /// Set by the public search: whether the templates show the listing's address.
         /// </summary>

@@ -1,0 +1,69 @@
+using System.Configuration;
+using Xunit;
+
+namespace ralmeVio.Tests
+{
+    /// <summary>
+    /// The public site's listing details, requested through the site's own page host, with the outside services
+    /// (Google's Street View) stood in for by stubs/services on the port of the tests' App.config.
+    /// </summary>
+    [Collection("Site")]
+    public class PublicSiteTests : IClassFixture<ServicesStandIn>
+    {
+        static readonly string Maps = "http://127.0.0.1:" + new System.Uri(ConfigurationManager.AppSettings["ShareThisUrl"]).Port + "/maps/api/";
+        readonly SiteHost site;
+
+        public PublicSiteTests(SiteFixture fixture)
+        {
+            TestStore.Reset();
+            site = fixture.Host;
+            site.ResetStore();
+        }
+
+        [Fact]
+        public void TheDetailsShowTheListingsAgentsMetaTagsGalleryWithStreetViewAndANoPhotoPicture()
+        {
+            string before = site.InRequest("127.0.0.1", "/Default.aspx", PublicSiteRequests.SetMapsApi, Maps);
+            try
+            {
+                var details = site.Get("127.0.0.1", "/property?ListingName=710001")[2].Replace("\r", "");
+                Assert.Contains("<title>\n\t12 Essex Street - MLS# 710001 - Seaside Realty\n</title>", details);
+                Assert.Contains("<meta name=\"description\" content=\"Sunny colonial near Salem Common", details);
+                Assert.Contains("<meta name=\"keywords\" content=\"12 Essex Street - MLS# 710001 - ", details);
+                Assert.Contains("<meta property=\"og:image\" content=\"http://127.0.0.1/Media/Image/1001\"", details);
+                Assert.Contains("<div class=\"listing-agent\">Jane Doe</div>", details);
+                Assert.Contains("agent2001@northshore-realty.example, info@northshore-realty.example", details);
+
+                // One photo: Street View of the place (the stand-in's metadata has imagery there) joins the gallery.
+                var onePhoto = site.Get("127.0.0.1", "/property?ListingName=710002")[2];
+                Assert.Contains("/Media/Image/1004?Width=480&amp;height=360\" /><img alt=\"\" src=\"" + Maps + "streetview?size=480x360&amp;location=42.5459,-70.8787&amp;key=stand-in-maps-key\"", onePhoto);
+
+                // No photo (and no Street View there): the site's no-photo picture, also in the results row.
+                var noPhoto = site.Get("127.0.0.1", "/property?ListingName=710006")[2];
+                Assert.Contains("<meta property=\"og:image\" content=\"http://127.0.0.1:8095/images/photos_listings/photo-not-available.jpg\"", noPhoto);
+                Assert.Contains("<img alt=\"\" src=\"http://127.0.0.1:8095/images/photos_listings/photo-not-available.jpg\" />", noPhoto);
+                Assert.Contains("src=\"http://127.0.0.1:8095/images/photos_listings/photo-not-available.jpg?Width=240", site.Get("127.0.0.1", "/results?ListingName=710006")[2]);
+            }
+            finally
+            {
+                site.InRequest("127.0.0.1", "/Default.aspx", PublicSiteRequests.SetMapsApi, before);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Calls run in the site's application domain.
+    /// </summary>
+    static class PublicSiteRequests
+    {
+        /// <summary>
+        /// The base address of the Google Maps pictures (GoogleMapsApiUri) set; returns the one before.
+        /// </summary>
+        public static string SetMapsApi(string uri)
+        {
+            string before = ConfigurationManager.AppSettings["GoogleMapsApiUri"];
+            ConfigurationManager.AppSettings["GoogleMapsApiUri"] = uri;
+            return before;
+        }
+    }
+}
