@@ -247,10 +247,10 @@ namespace ralmeVio.Tests
             Assert.Equal(7, coverFlow.Descendants("albuminfo").Count());
             Assert.Contains("Single Family ForSale, 3 Beds, 2.5 Baths, Salem, MA", Values(coverFlow, "artist"));
 
-            // Three links are repeated until they fill the 600px strip of 200px thumbs and one more.
+            // The four links fill the 600px strip of 200px thumbs and one more: none is repeated.
             var links = Values(Xml("/LinksSlideshowXml.ashx?SiteId=1&SectionId=8008"), "linkURL");
-            Assert.Equal(6, links.Length);
-            Assert.Equal(links.Take(3), links.Skip(3));
+            Assert.Equal(4, links.Length);
+            Assert.Equal(4, links.Distinct().Count());
 
             Assert.Equal("500", site.Get("127.0.0.1", "/ListingsSlideShowXml.ashx?SiteId=1&SectionId=9999")[0]);
         }

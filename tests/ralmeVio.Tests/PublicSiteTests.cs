@@ -49,6 +49,19 @@ namespace ralmeVio.Tests
                 site.InRequest("127.0.0.1", "/Default.aspx", PublicSiteRequests.SetMapsApi, before);
             }
         }
+
+        [Fact]
+        public void BothUsefulLinksModulesShowTheSubCategoriesWithTheirLinks()
+        {
+            // syriVoGuideUsefulLinksBase (/useful-links) and UsefulLinksBase (/links), each under its category.
+            foreach (var path in new[] { "/useful-links", "/links" })
+            {
+                var links = System.Text.RegularExpressions.Regex.Replace(site.Get("127.0.0.1", path)[2], "\\s+", " ");
+                Assert.Contains("<h3>Town Services</h3> <div class=\"link-item\"><a href=\"https://library.beverly.example/\">Beverly Public Library</a></div>"
+                    + "<div class=\"link-item\"><a href=\"https://www.salem.example/\">Salem City Hall</a></div> <h4>Schools</h4> "
+                    + "<div class=\"link-item\"><a href=\"https://schools.salem.example/\">Salem Public Schools</a></div> <h3>Moving and Mortgages</h3>", links);
+            }
+        }
     }
 
     /// <summary>
