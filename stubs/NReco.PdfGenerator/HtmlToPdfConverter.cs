@@ -101,7 +101,8 @@ namespace NReco.PdfGenerator
                     process.BeginOutputReadLine();
                     process.WaitForExit();
 
-                    if (process.ExitCode != 0 || !File.Exists(pdfFile))
+                    // Exit code 1: a part of the page (a picture) did not load; the PDF it wrote is still the page.
+                    if ((process.ExitCode != 0 && process.ExitCode != 1) || !File.Exists(pdfFile))
                         throw new Exception(string.Format("{0} exited with code {1}: {2}", ToolName, process.ExitCode, errors));
                 }
                 return File.ReadAllBytes(pdfFile);

@@ -79,10 +79,10 @@ namespace ralmeVio.Tests
         }
 
         /// <summary>
-        /// A postback of the public page at path (its form from a GET), with the given fields; the cookies the
+        /// A postback of the site's public page at path (its form from a GET), with the given fields; the cookies the
         /// answers set are kept in cookies. Returns status, Location header, cookies set, body.
         /// </summary>
-        string[] PostBack(string path, Dictionary<string, string> cookies, params string[] fields)
+        internal static string[] PostBack(SiteHost site, string path, Dictionary<string, string> cookies, params string[] fields)
         {
             var page = site.Send("127.0.0.1", path, Cookie(cookies), null, null, null);
             Keep(cookies, page[2]);
@@ -113,20 +113,20 @@ namespace ralmeVio.Tests
         {
             var cookies = new Dictionary<string, string>();
             const string form = "ctl00$Content$ctl00$";
-            var byAgent = PostBack("/search", cookies, "__EVENTTARGET", form + "lnkSearch", form + "txtAgentsName", "John");
+            var byAgent = PostBack(site, "/search", cookies, "__EVENTTARGET", form + "lnkSearch", form + "txtAgentsName", "John");
             Assert.Contains("AgentName=John", byAgent[1]);
             Assert.Equal(new[] { "$1,250,000", "$529,000", "$415,000" }, Prices(site.Get("127.0.0.1", byAgent[1])[2]));
-            var byMls = PostBack("/search", cookies, "__EVENTTARGET", form + "lnkSearchMLS", form + "txtMLS1", "710002");
+            var byMls = PostBack(site, "/search", cookies, "__EVENTTARGET", form + "lnkSearchMLS", form + "txtMLS1", "710002");
             Assert.Equal(new[] { "$415,000" }, Prices(site.Get("127.0.0.1", byMls[1])[2]));
             // The county's towns, as the county list's callback answers them.
             Assert.Equal("0|Beverly|Beverly||Marblehead|Marblehead||Salem|Salem||",
-                PostBack("/search", cookies, "__CALLBACKID", "ctl00$Content$ctl00", "__CALLBACKPARAM", "essex")[3]);
+                PostBack(site, "/search", cookies, "__CALLBACKID", "ctl00$Content$ctl00", "__CALLBACKPARAM", "essex")[3]);
 
-            PostBack("/login", cookies, "__EVENTTARGET", form + "lnkLogin", form + "txtLoginEmail", "buyer@example.com", form + "txtPassword", "20261201");
+            PostBack(site, "/login", cookies, "__EVENTTARGET", form + "lnkLogin", form + "txtLoginEmail", "buyer@example.com", form + "txtPassword", "20261201");
             var edit = Regex.Matches(site.Get("127.0.0.1", "/myaccounthome", Cookie(cookies))[2], "class=\"edit-search\" href=\"([^\"]*)\"")
                 .Cast<Match>().Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).Single(u => u.Contains("ContactSavedSearchId=10001"));
             Assert.StartsWith("/myaccount-edit-search?PropertyTypeName=ForSale&AuxCity=Salem,Beverly&", edit);
-            var saved = PostBack(edit, cookies, "__EVENTTARGET", form + "lnkSaveBuyersSearch", form + "ddlTowns", "marblehead", form + "hidTowns", "marblehead");
+            var saved = PostBack(site, edit, cookies, "__EVENTTARGET", form + "lnkSaveBuyersSearch", form + "ddlTowns", "marblehead", form + "hidTowns", "marblehead");
             Assert.Contains("alert('Your search is saved.');window.location.href = '/myaccounthome';", saved[3]);
             Assert.StartsWith("&PropertyTypeName=forsale&AuxCounty=essex&AuxCity=marblehead&", site.InRequest("127.0.0.1", "/", _ =>
                 ralmeVio.Data.Entities.ContactSavedSearch.GetSavedSearchById(10001).SearchCriteria, null));

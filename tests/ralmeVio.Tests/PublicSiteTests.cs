@@ -62,6 +62,20 @@ namespace ralmeVio.Tests
                     + "<div class=\"link-item\"><a href=\"https://schools.salem.example/\">Salem Public Schools</a></div> <h3>Moving and Mortgages</h3>", links);
             }
         }
+
+        [Fact]
+        public void HighlightSheetsShowTheNamedListingsAndPrintOneAsAPdf()
+        {
+            var sheets = site.Get("127.0.0.1", "/HighlightSheets?ListingName=710001,710002")[2];
+            Assert.Contains("<h2>12 Essex Street, Salem, MA 01970</h2>", sheets);
+            Assert.Contains("<h2>40 Rantoul Street, Beverly, MA 01915</h2>", sheets);
+            Assert.Contains("Print all as PDF", sheets);
+
+            // The print of a sheet (the site's EnablePrintToPdf is true) answers that listing's sheet as a PDF.
+            var target = System.Text.RegularExpressions.Regex.Match(sheets, "__doPostBack\\(&#39;([^&]*lnkPrint)&#39;[^>]*>Print as PDF").Groups[1].Value;
+            var pdf = ListingsSiteTests.PostBack(site, "/HighlightSheets?ListingName=710001,710002", new System.Collections.Generic.Dictionary<string, string>(), "__EVENTTARGET", target);
+            Assert.StartsWith("%PDF", pdf[3]);
+        }
     }
 
     /// <summary>
