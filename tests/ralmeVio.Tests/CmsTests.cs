@@ -206,6 +206,13 @@ namespace ralmeVio.Tests
                     SetCookies.Add(value.Split(';')[0]);
             }
 
+            // A static file's answer (StaticFileHandler), which SimpleWorkerRequest drops.
+            public override void SendResponseFromFile(string filename, long offset, long length)
+            {
+                var bytes = File.ReadAllBytes(filename);
+                SendResponseFromMemory(bytes.Skip((int)offset).Take(length < 0 ? bytes.Length : (int)length).ToArray(), length < 0 ? bytes.Length - (int)offset : (int)length);
+            }
+
             public override void EndOfRequest()
             {
                 base.EndOfRequest();
@@ -299,6 +306,8 @@ namespace ralmeVio.Tests
             const string site1 = "//Default.aspx?SiteId=1&CurrentSiteAliasId=3";
             Assert.Equal(site1, FromSeoUrl("/"));
             Assert.Equal(site1 + "&PageId=2", FromSeoUrl("/about-us.aspx"));
+            Assert.Equal(site1 + "&PageId=2", FromSeoUrl("/about-us.html"));
+            Assert.Equal(site1 + "&PageId=2", FromSeoUrl("/about-us.htm"));
             // Longest alias, then "key_value", a rule segment (its stored value) and the site's state as AuxState.
             Assert.Equal(site1 + "&PageId=2&Page=3&PropertyType=1&AuxState=NY", FromSeoUrl("/about-us/Page_3/residential/NY"));
             Assert.Equal(site1 + "&PageId=2&OpenHouse=True", FromSeoUrl("/about-us/OpenHouse"));
