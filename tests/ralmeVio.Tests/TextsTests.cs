@@ -36,7 +36,7 @@ namespace ralmeVio.Tests
         public void AListingsPageAndTheBuyersListingAlertShowWordsNotResourceKeys()
         {
             var details = site.Get("127.0.0.1", "/property?ListingName=710001")[2];
-            Assert.Contains("$649,000 - Single Family For Sale 3 Beds, 2 Full Baths, 1 Half Baths, 12 Essex Street", details);
+            Assert.Contains("$649,000 - Single Family For Sale 3 Beds, 2 Full Baths, 1 Half Baths, 1850 sq ft, 12 Essex Street", details);
             Assert.DoesNotContain("FullBath", details);
 
             ralmeVio.Notifications.Notifications.SendToContacts(new List<Contact> { Contact.GetContactById(1) }, true);
