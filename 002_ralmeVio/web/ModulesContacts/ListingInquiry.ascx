@@ -2,7 +2,7 @@
 <%@ Import Namespace="ralmeVio.Data" %>
 <%@ Register TagPrefix="ralmeVio" Namespace="ralmeVio.Data.Entities" Assembly="ralmeVio" %>
 <script runat="server">
-    // The inquiry form of a listing's details page: the listing (its ListingName) goes with the message.
+    // The inquiry form of a listing's details page: the listing (its ListingName, when it is found) goes with the message.
     protected override string Subject { get { return txtSubject.Text; } }
     protected override string From { get { return txtEmail.Text.Trim(); } }
     protected override string To { get { return SendEmailTo; } }
@@ -11,7 +11,7 @@
     protected override string ExtraContent { get { return "ML# " + Request.QueryString["ListingName"]; } }
     protected override void AddOtherDetails(SerializableDictionary<string, string> otherDetails)
     {
-        if (!string.IsNullOrEmpty(Request.QueryString["ListingName"]))
+        if (!string.IsNullOrEmpty(Request.QueryString["ListingName"]) && ralmeVio.Data.Entities.Listing.GetByListingName(Request.QueryString["ListingName"], ralmeVio.Web.RewriteUrlHelper.DefaultMLSID) != null)
             otherDetails.Add("ListingName", Request.QueryString["ListingName"]);
     }
     protected override ContactType ContactType { get { return ContactType.Contact; } }

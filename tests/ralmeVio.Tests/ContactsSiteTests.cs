@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using ralmeVio.Data.DataContext;
+using ralmeVio.Data.Entities;
+using ralmeVio.DataCore;
+using Xunit;
+
+namespace ralmeVio.Tests
+{
+    /// <summary>
+    /// The contact forms, the buyer's pages and the contact screens of the seed site, requested through the site's own
+    /// page host.
+    /// </summary>
+    [Collection("Site")]
+    public class ContactsSiteTests
+    {
+        readonly SiteHost site;
+
+        public ContactsSiteTests(SiteFixture fixture)
+        {
+            TestStore.Reset();
+            site = fixture.Host;
+            site.ResetStore();
+        }
+
+        /// <summary>
+        /// The page at path posted back from its form (a GET of it, with the cookie), with the given fields (names
+        /// below the form's naming container prefix); the cookies the answers set are kept in cookie. Returns the
+        /// answer: status, Location header, cookies set, body.
+        /// </summary>
+        string[] PostBack(string path, ref string cookie, string prefix, params string[] fields)
+        {
+            string[] page = site.Send("127.0.0.1", path, cookie, null, null, null);
+            cookie = page[2] == "" ? cookie : (cookie == null ? page[2] : cookie + "; " + page[2]);
+            var form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(page[3], "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            for (int i = 0; i < fields.Length; i += 2)
+                form[fields[i] == "__EVENTTARGET" ? fields[i] : prefix + fields[i]] = fields[i] == "__EVENTTARGET" ? prefix + fields[i + 1] : fields[i + 1];
+            string body = string.Join("&", form.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
+            string[] answer = site.Send("127.0.0.1", path, cookie, null, "application/x-www-form-urlencoded", body);
+            cookie = answer[2] == "" ? cookie : (cookie == null ? answer[2] : cookie + "; " + answer[2]);
+            return answer;
+        }
+
+        [Fact]
+        public void AnInquiryAboutAListingThatIsNotThereIsStoredWithoutTheListing()
+        {
+            string cookie = null;
+            PostBack("/property?ListingName=999999", ref cookie, "ctl00$Content$ctl01$", "txtFirstName", "Ann", "txtLastName", "Lee",
+                "txtEmail", "ann@example.com", "txtPhone", "555-0100", "txtSubject", "The house", "__EVENTTARGET", "lnkSend");
+            Assert.Equal("ListingContactForm", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Activities, "ann@example.com"));
+        }
+    }
+
+    /// <summary>
+    /// What ContactsSiteTests runs in the web program's application domain.
+    /// </summary>
+    static class ContactsSiteRequests
+    {
+        /// <summary>
+        /// The types of the activities of the contact with that e-mail, in order ("" when there is no such contact).
+        /// </summary>
+        public static string Activities(string email)
+        {
+            var contact = Factory<calviNoDataContext>.GetTable<Contact>().ToList().FirstOrDefault(c => c.ContactEmail != null && c.ContactEmail.Email.EmailAddres == email);
+            return contact == null ? "" : string.Join(" ", contact.ContactActivities.OrderBy(a => a.Id).Select(a => a.ActivityType.ToString()).ToArray());
+        }
+    }
+}
