@@ -335,6 +335,9 @@ namespace ralmeVio.Tests
             Assert.Equal("/", site.InRequest("127.0.0.1", "/", RedirectUtils.CheckRequestedURL, "/index.html"));
             Assert.Equal("/about-us?x=1", site.InRequest("127.0.0.1", "/", RedirectUtils.CheckRequestedURL, "/about.aspx?x=1"));
             Assert.Equal("/about-us", site.InRequest("127.0.0.1", "/", RedirectUtils.CheckRequestedURL, "/about-us"));
+            // The auto-login links' and the CRM's addresses join the base address and a path with "/" between.
+            Assert.Equal("/myaccounthome?x=1", site.InRequest("127.0.0.1", "/", RedirectUtils.CheckRequestedURL, "//myaccounthome?x=1"));
+            Assert.Equal("/imageProxy.ashx?url=http://images.example/a.jpg", site.InRequest("127.0.0.1", "/", RedirectUtils.CheckRequestedURL, "/imageProxy.ashx?url=http://images.example/a.jpg"));
             Assert.Equal("True", site.InRequest("127.0.0.1", "/", u => RewriterUrlUtil.IsStaticFile(u).ToString(), "/App_Themes/Agency/Agency.css"));
             Assert.Equal("False", site.InRequest("127.0.0.1", "/", u => RewriterUrlUtil.IsStaticFile(u).ToString(), "/about-us"));
         }
