@@ -53,6 +53,19 @@ namespace ralmeVio.Tests
                 "txtEmail", "ann@example.com", "txtPhone", "555-0100", "txtSubject", "The house", "__EVENTTARGET", "lnkSend");
             Assert.Equal("ListingContactForm", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Activities, "ann@example.com"));
         }
+
+        [Fact]
+        public void TheCrmsLinkSignsTheContactsAgentInToTheContactsActivities()
+        {
+            site.InRequest("127.0.0.1", "/", AdminRequests.AssignContact, "2");
+            string link = site.InRequest("127.0.0.1", "/Default.aspx?SiteId=1", ContactsSiteRequests.CrmLink, "2");
+            var answer = site.Send("127.0.0.1", link.Substring(link.IndexOf("/Fub.ashx")), null, null, null, null);
+            Assert.Equal("302", answer[0]);
+            Assert.EndsWith("/Administration/ContactActivities.aspx?ContactId=2", answer[1]);
+            var page = site.Get("127.0.0.1", "/administration/ContactActivities.aspx?ContactId=2", answer[2]);
+            Assert.Equal("200", page[0]);
+            Assert.Contains("General Inquiry", page[2]);
+        }
     }
 
     /// <summary>
@@ -67,6 +80,15 @@ namespace ralmeVio.Tests
         {
             var contact = Factory<calviNoDataContext>.GetTable<Contact>().ToList().FirstOrDefault(c => c.ContactEmail != null && c.ContactEmail.Email.EmailAddres == email);
             return contact == null ? "" : string.Join(" ", contact.ContactActivities.OrderBy(a => a.Id).Select(a => a.ActivityType.ToString()).ToArray());
+        }
+
+        /// <summary>
+        /// The CRM's link into the administration that opens the activities of the contact with that id.
+        /// </summary>
+        public static string CrmLink(string contactId)
+        {
+            return ralmeVio.Web.Contacts.elreRelServices.LocalEvent.CreateUrl(Contact.GetContactById(int.Parse(contactId)), "http://127.0.0.1",
+                "/Administration/ContactActivities.aspx?ContactId=" + contactId);
         }
     }
 }
