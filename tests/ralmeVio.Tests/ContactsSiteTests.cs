@@ -66,6 +66,23 @@ namespace ralmeVio.Tests
             Assert.Equal("200", page[0]);
             Assert.Contains("General Inquiry", page[2]);
         }
+
+        [Fact]
+        public void TheActivitiesPageShowsAFormsContactAndPostsBackWithItsAccountMail()
+        {
+            string cookie = null;
+            PostBack("/contact-us", ref cookie, "ctl00$Content$ctl00$", "txtFirstName", "Ann", "txtLastName", "Lee", "txtEmail", "ann@example.com",
+                "txtPhone", "555-0100", "txtSubject", "A house", "txtMessage", "Call me", "__EVENTTARGET", "lnkSend");
+            string frame = site.Get("127.0.0.1", "/email-template")[2];
+            string contactId = site.InRequest("127.0.0.1", "/", ContactsSiteRequests.AddAccountMail, "ann@example.com " + frame);
+
+            string admin = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            var page = PostBack("/administration/ContactActivities.aspx?ContactId=" + contactId, ref admin, "ctl00$Content$control_6103$",
+                "txtAddActivityNotes", "Called back", "__EVENTTARGET", "lnkAddNewActivityOk");
+            Assert.Equal("200", page[0]);
+            Assert.Equal(1, Regex.Matches(page[3], "name=\"__VIEWSTATE\"").Count);
+            Assert.Equal("GeneralInquiry SendAccountDetails Unspecified", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Activities, "ann@example.com"));
+        }
     }
 
     /// <summary>
@@ -80,6 +97,23 @@ namespace ralmeVio.Tests
         {
             var contact = Factory<calviNoDataContext>.GetTable<Contact>().ToList().FirstOrDefault(c => c.ContactEmail != null && c.ContactEmail.Email.EmailAddres == email);
             return contact == null ? "" : string.Join(" ", contact.ContactActivities.OrderBy(a => a.Id).Select(a => a.ActivityType.ToString()).ToArray());
+        }
+
+        /// <summary>
+        /// Stores an account-details mail (its body: the text after the first space) among the activities of the
+        /// contact with that e-mail (the text before it), as the account-details mail does; returns the contact's id.
+        /// </summary>
+        public static string AddAccountMail(string emailAndBody)
+        {
+            string email = emailAndBody.Substring(0, emailAndBody.IndexOf(' '));
+            var contact = Factory<calviNoDataContext>.GetTable<Contact>().ToList().First(c => c.ContactEmail != null && c.ContactEmail.Email.EmailAddres == email);
+            new ContactActivity
+            {
+                ActivityDate = System.DateTime.Now, Contact = contact, Status = ralmeVio.Data.ActivityStatus.Created, ActivityType = ralmeVio.Data.ContactActivityType.SendAccountDetails,
+                ShortName = "Send Account Details", OtherDetails = new SerializableDictionary<string, string> { { "Subject", "Your account" },
+                    { "Message", emailAndBody.Substring(email.Length + 1) } }.XmlToString()
+            }.SaveOrUpdate();
+            return contact.Id.ToString();
         }
 
         /// <summary>

@@ -41,8 +41,11 @@ namespace ralmeVio.Data.Entities
         [Column]
         public string OtherDetails { get; set; }
 
+        /// <summary>
+        /// Created unless the activity is given another status (the activities page reads every activity's status).
+        /// </summary>
         [Column]
-        public ActivityStatus? Status { get; set; }
+        public ActivityStatus? Status { get; set; } = ActivityStatus.Created;
 
         [Column]
         public string EmailSentTo { get; set; }
