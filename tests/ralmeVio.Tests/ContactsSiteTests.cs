@@ -83,6 +83,24 @@ namespace ralmeVio.Tests
             Assert.Equal(1, Regex.Matches(page[3], "name=\"__VIEWSTATE\"").Count);
             Assert.Equal("GeneralInquiry SendAccountDetails Unspecified", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Activities, "ann@example.com"));
         }
+
+        [Fact]
+        public void TheSignedInBuyerUpdatesTheOwnAccountAndAVisitorCannotOverwriteIt()
+        {
+            string visitor = null;
+            var refused = PostBack("/myaccountregister", ref visitor, "ctl00$Content$ctl00$", "txtFirstName", "Eve", "txtLastName", "Visitor",
+                "txtEmail", "buyer@example.com", "txtNewPassword", "taken", "__EVENTTARGET", "lnkRegister");
+            Assert.Contains("ErrorRegistering();", refused[3]);
+            Assert.Equal("Bob Buyer 20261201", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Account, "buyer@example.com"));
+
+            string buyer = site.InRequest("127.0.0.1", "/", AdminRequests.Ticket, "myaccount1");
+            Assert.Contains("href=\"/myaccountregister\"", site.Get("127.0.0.1", "/myaccounthome", buyer)[2]);
+            Assert.Contains("value=\"Bob\"", site.Get("127.0.0.1", "/myaccountregister", buyer)[2]);
+            // (the account mail that follows the save finds no web server for its frame here)
+            PostBack("/myaccountregister", ref buyer, "ctl00$Content$ctl00$", "txtFirstName", "Robert", "txtLastName", "Buyer",
+                "txtNewPassword", "new-password", "__EVENTTARGET", "lnkRegister");
+            Assert.Equal("Robert Buyer new-password", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Account, "buyer@example.com"));
+        }
     }
 
     /// <summary>
@@ -97,6 +115,15 @@ namespace ralmeVio.Tests
         {
             var contact = Factory<calviNoDataContext>.GetTable<Contact>().ToList().FirstOrDefault(c => c.ContactEmail != null && c.ContactEmail.Email.EmailAddres == email);
             return contact == null ? "" : string.Join(" ", contact.ContactActivities.OrderBy(a => a.Id).Select(a => a.ActivityType.ToString()).ToArray());
+        }
+
+        /// <summary>
+        /// The name and password of the account with that e-mail.
+        /// </summary>
+        public static string Account(string email)
+        {
+            var contact = Factory<calviNoDataContext>.GetTable<Contact>().ToList().First(c => c.ContactEmail != null && c.ContactEmail.Email.EmailAddres == email);
+            return contact.Person.FirstName + " " + contact.Person.LastName + " " + contact.ContactPassword;
         }
 
         /// <summary>

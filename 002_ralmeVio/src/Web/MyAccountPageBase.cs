@@ -349,7 +349,8 @@ namespace ralmeVio.Web
             var existingContact = Contact.GetContactByEmail(siteId, email);
             existingContact.SiteId = siteId;
 
-            if (!isSocialLogin && !string.IsNullOrEmpty(existingContact.ContactPassword) && Request.QueryString["ActionMyAccount"] == "Register")
+            // An e-mail that has an account is refused, but for the signed-in buyer updating the own account.
+            if (!isSocialLogin && !string.IsNullOrEmpty(existingContact.ContactPassword) && (Request.QueryString["ActionMyAccount"] == "Register" || !Authenticated || CurrentContact.Id != existingContact.Id))
             {
                 ScriptManager.RegisterStartupScript(this, typeof(Page), "RegisterBAD", "ErrorRegistering();", true);
                 preventLogin = true;

@@ -4,7 +4,7 @@
 <%@ Import Namespace="ralmeVio.Web" %>
 <script runat="server">
     // The signed-in buyer's account: the saved searches (with their notifications) and saved listings, and
-    // signing out. Without a buyer signed in, the sign-in page opens.
+    // updating the account's details, signing out. Without a buyer signed in, the sign-in page opens.
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!Authenticated)
@@ -42,5 +42,6 @@
             <li><a href="/property/?ListingName=<%# Eval("Listing.ListingName") %>">ML# <%# Eval("Listing.ListingName") %></a></li>
         </ItemTemplate></asp:Repeater>
     </ul>
+    <p><a href="/myaccountregister">Update my account</a></p>
     <asp:LinkButton ID="lnkSignOut" runat="server" Text="Sign out" OnClick="lnkSignOut_Click" />
 </div>

@@ -3,14 +3,24 @@
 <%@ Import Namespace="ralmeVio.Web" %>
 <%@ Register TagPrefix="ralmeVio" Namespace="ralmeVio.Data.Entities" Assembly="ralmeVio" %>
 <script runat="server">
-    // A visitor makes a buyer account (its section's TemplateArguments say "Register"), gets the account
-    // details by mail, and is signed in.
+    // A visitor makes a buyer account (?ActionMyAccount=Register, or its section's TemplateArguments say "Register"),
+    // gets the account details by mail, and is signed in. Without it, the signed-in buyer updates the own account:
+    // the form shows its details and saves them (and the password typed) to it.
+    bool Updating { get { return Request.QueryString["ActionMyAccount"] != "Register" && Authenticated; } }
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        txtEmail.ReadOnly = Updating;
+        if (!IsPostBack && Updating)
+            FillData();
+    }
+
     protected void lnkRegister_Click(object sender, EventArgs e)
     {
         if (!Page.IsValid)
             return;
         bool preventLogin;
-        string email = txtEmail.Text.Trim(), message;
+        string email = Updating ? CurrentContact.ContactEmail.Email.EmailAddres : txtEmail.Text.Trim(), message;
         SavePerson(SiteId, email, txtFirstName.Text, txtLastName.Text, txtPhone.Text, string.Empty, string.Empty, string.Empty,
             string.Empty, string.Empty, txtNewPassword.Text, false, false, true, true, null, out preventLogin);
         if (!preventLogin && UserLogin(email, txtNewPassword.Text, false, out message, SiteId))
@@ -19,7 +29,7 @@
 </script>
 <script type="text/javascript">function ErrorRegistering() { alert('There is already an account with this e-mail address.'); }</script>
 <div class="myaccount-register">
-    <h3>Make an account</h3>
+    <h3><%= Updating ? "My account details" : "Make an account" %></h3>
     <ul>
         <li>First name *<br /><ralmeVio:RequiredTextBoxCallout ID="txtFirstName" runat="server" /></li>
         <li>Last name *<br /><ralmeVio:RequiredTextBoxCallout ID="txtLastName" runat="server" /></li>
