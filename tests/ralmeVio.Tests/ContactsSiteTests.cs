@@ -11,11 +11,13 @@ namespace ralmeVio.Tests
 {
     /// <summary>
     /// The contact forms, the buyer's pages and the contact screens of the seed site, requested through the site's own
-    /// page host.
+    /// page host, with the outside services stood in for by stubs/services.
     /// </summary>
     [Collection("Site")]
-    public class ContactsSiteTests
+    public class ContactsSiteTests : IClassFixture<ServicesStandIn>
     {
+        static readonly string StandIn = "http://127.0.0.1:" + new System.Uri(System.Configuration.ConfigurationManager.AppSettings["ShareThisUrl"]).Port + "/";
+
         readonly SiteHost site;
 
         public ContactsSiteTests(SiteFixture fixture)
@@ -23,6 +25,19 @@ namespace ralmeVio.Tests
             TestStore.Reset();
             site = fixture.Host;
             site.ResetStore();
+            // The seed's addresses of the outside services name the stand-in's default port; here it runs on the tests'.
+            site.InRequest("127.0.0.1", "/", ContactsSiteRequests.PointSettingsAt, StandIn);
+        }
+
+        /// <summary>
+        /// The Location the stand-in answers to a GET (its sign-in dialogs redirect with a code).
+        /// </summary>
+        static string RedirectOf(string url)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.AllowAutoRedirect = false;
+            using (var response = request.GetResponse())
+                return response.Headers["Location"];
         }
 
         /// <summary>
@@ -101,6 +116,22 @@ namespace ralmeVio.Tests
                 "txtNewPassword", "new-password", "__EVENTTARGET", "lnkRegister");
             Assert.Equal("Robert Buyer new-password", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Account, "buyer@example.com"));
         }
+
+        [Fact]
+        public void TheSignInPageLinksToFacebookAndGoogleAndGooglesReturnSignsTheBuyerIn()
+        {
+            string cookie = null;
+            var login = site.Get("127.0.0.1", "/login")[2];
+            Assert.Contains("href=\"" + StandIn + "facebook/dialog/oauth?client_id=stand-in-facebook-app&amp;redirect_uri=http://127.0.0.1:8091/FacebookLoginHandler.ashx?fb-data=", login);
+
+            var google = PostBack("/login", ref cookie, "ctl00$Content$ctl00$", "__EVENTTARGET", "lnkGoogle");
+            Assert.Equal("302", google[0]);
+            Assert.StartsWith(StandIn + "google/o/oauth2/auth?redirect_uri=http://127.0.0.1:8091/login&", google[1]);
+            string back = RedirectOf(google[1]);
+            var signedIn = site.Send("127.0.0.1", back.Substring(back.IndexOf("/login")), cookie, null, null, null);
+            Assert.Equal("/myaccounthome", signedIn[1]);
+            Assert.Contains("Welcome, Pat", site.Get("127.0.0.1", "/myaccounthome", cookie + "; " + signedIn[2])[2]);
+        }
     }
 
     /// <summary>
@@ -108,6 +139,17 @@ namespace ralmeVio.Tests
     /// </summary>
     static class ContactsSiteRequests
     {
+        /// <summary>
+        /// The site settings that name the stand-in's default address name the given one instead.
+        /// </summary>
+        public static string PointSettingsAt(string standIn)
+        {
+            foreach (var setting in ralmeVio.CMS.Data.Entities.Setting.SiteSettings(1).Where(s => s.Value != null && s.Value.StartsWith("http://127.0.0.1:8095/")))
+                setting.Value = setting.Value.Replace("http://127.0.0.1:8095/", standIn);
+            Factory<ralmeVio.CMS.Data.DataContext.DataCMSDataContext>.SubmitChanges();
+            return standIn;
+        }
+
         /// <summary>
         /// The types of the activities of the contact with that e-mail, in order ("" when there is no such contact).
         /// </summary>

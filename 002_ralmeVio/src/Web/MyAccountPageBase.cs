@@ -96,9 +96,8 @@ namespace ralmeVio.Web
                         var googleUrlParts = Request.Url.Query;
                         if (!string.IsNullOrEmpty(googleUrlParts))
                         {
-                            var queryParams = googleUrlParts.ToString();
-                            var uploadData = queryParams.Split('=');
-                            var code = uploadData[1];
+                            // The code by its name: the rewritten address's query begins with the page's own pairs.
+                            var code = Request.QueryString["code"];
 
                             if (!string.IsNullOrEmpty(code))
                             {
