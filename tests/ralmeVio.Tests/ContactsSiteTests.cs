@@ -42,7 +42,7 @@ namespace ralmeVio.Tests
 
         /// <summary>
         /// The page at path posted back from its form (a GET of it, with the cookie), with the given fields (names
-        /// below the form's naming container prefix); the cookies the answers set are kept in cookie. Returns the
+        /// below the form's naming container prefix, but for "__..." and "g-..."); the cookies the answers set are kept in cookie. Returns the
         /// answer: status, Location header, cookies set, body.
         /// </summary>
         string[] PostBack(string path, ref string cookie, string prefix, params string[] fields)
@@ -53,7 +53,7 @@ namespace ralmeVio.Tests
             foreach (Match m in Regex.Matches(page[3], "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
                 form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
             for (int i = 0; i < fields.Length; i += 2)
-                form[fields[i] == "__EVENTTARGET" ? fields[i] : prefix + fields[i]] = fields[i] == "__EVENTTARGET" ? prefix + fields[i + 1] : fields[i + 1];
+                form[fields[i].StartsWith("__") || fields[i].StartsWith("g-") ? fields[i] : prefix + fields[i]] = fields[i] == "__EVENTTARGET" ? prefix + fields[i + 1] : fields[i + 1];
             string body = string.Join("&", form.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
             string[] answer = site.Send("127.0.0.1", path, cookie, null, "application/x-www-form-urlencoded", body);
             cookie = answer[2] == "" ? cookie : (cookie == null ? answer[2] : cookie + "; " + answer[2]);
@@ -132,6 +132,36 @@ namespace ralmeVio.Tests
             Assert.Equal("/myaccounthome", signedIn[1]);
             Assert.Contains("Welcome, Pat", site.Get("127.0.0.1", "/myaccounthome", cookie + "; " + signedIn[2])[2]);
         }
+
+        [Fact]
+        public void WithReCaptchaOnTheFormsShowItAndRefuseAPostWithoutAValidAnswer()
+        {
+            site.InRequest("127.0.0.1", "/Default.aspx", ContactsSiteRequests.EnableReCaptcha, StandIn + "recaptcha/");
+            try
+            {
+                foreach (var path in new[] { "/contact-us", "/property?ListingName=710001", "/myaccountregister?ActionMyAccount=Register", "/login" })
+                    Assert.Contains("data-re-captcha-widget", site.Get("127.0.0.1", path)[2]);
+
+                string cookie = null;
+                string[] contact = { "txtFirstName", "Ann", "txtLastName", "Lee", "txtEmail", "ann@example.com", "txtPhone", "555-0100", "txtSubject", "A house" };
+                Assert.Contains("not a robot", PostBack("/contact-us", ref cookie, "ctl00$Content$ctl00$", contact.Concat(new[] { "__EVENTTARGET", "lnkSend" }).ToArray())[3]);
+                PostBack("/contact-us", ref cookie, "ctl00$Content$ctl00$", contact.Concat(new[] { "g-recaptcha-response", "made-up", "__EVENTTARGET", "lnkSend" }).ToArray());
+                PostBack("/property?ListingName=710001", ref cookie, "ctl00$Content$ctl01$", contact.Concat(new[] { "__EVENTTARGET", "lnkSend" }).ToArray());
+                PostBack("/myaccountregister?ActionMyAccount=Register", ref cookie, "ctl00$Content$ctl00$", contact.Concat(new[] { "txtNewPassword", "pw", "__EVENTTARGET", "lnkRegister" }).ToArray());
+                Assert.Equal("", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Activities, "ann@example.com"));
+                var login = PostBack("/login", ref cookie, "ctl00$Content$ctl00$", "txtLoginEmail", "buyer@example.com", "txtPassword", "20261201", "__EVENTTARGET", "lnkLogin");
+                Assert.Contains("not a robot", login[3]);
+                Assert.Equal("200", login[0]);
+
+                string answer = new WebClient().DownloadString(StandIn + "recaptcha/api/token?k=stand-in-site-key").Split('"')[3];
+                PostBack("/contact-us", ref cookie, "ctl00$Content$ctl00$", contact.Concat(new[] { "g-recaptcha-response", answer, "__EVENTTARGET", "lnkSend" }).ToArray());
+                Assert.Equal("GeneralInquiry", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Activities, "ann@example.com"));
+            }
+            finally
+            {
+                site.InRequest("127.0.0.1", "/Default.aspx", ContactsSiteRequests.EnableReCaptcha, null);
+            }
+        }
     }
 
     /// <summary>
@@ -148,6 +178,26 @@ namespace ralmeVio.Tests
                 setting.Value = setting.Value.Replace("http://127.0.0.1:8095/", standIn);
             Factory<ralmeVio.CMS.Data.DataContext.DataCMSDataContext>.SubmitChanges();
             return standIn;
+        }
+
+        static string reCaptchaUrl;
+
+        /// <summary>
+        /// With a service address: the site's EnableReCaptcha On and the control's ReCaptchaUrl that address (in the
+        /// appSettings of the pages' path, run in a request for /Default.aspx; made writable for it); with null, both
+        /// as they were.
+        /// </summary>
+        public static string EnableReCaptcha(string url)
+        {
+            var appSettings = System.Configuration.ConfigurationManager.AppSettings;
+            typeof(System.Collections.Specialized.NameObjectCollectionBase).GetProperty("IsReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(appSettings, false, null);
+            if (url != null)
+                reCaptchaUrl = appSettings["ReCaptchaUrl"];
+            appSettings["ReCaptchaUrl"] = url ?? reCaptchaUrl;
+            ralmeVio.CMS.Data.Entities.Setting.SiteSettings(1).First(s => s.Key == "EnableReCaptcha").Value = url != null ? "On" : "Off";
+            Factory<ralmeVio.CMS.Data.DataContext.DataCMSDataContext>.SubmitChanges();
+            return url;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 <%@ Control Language="C#" Inherits="ralmeVio.Web.ContactBase" %>
 <%@ Import Namespace="ralmeVio.Data" %>
 <%@ Register TagPrefix="ralmeVio" Namespace="ralmeVio.Data.Entities" Assembly="ralmeVio" %>
+<%@ Register TagPrefix="rvc" Namespace="ralmeVio.Web.Components" Assembly="ralmeVio" %>
 <script runat="server">
     // The contact-us form of a site: a general inquiry mailed to the site's contact address.
     protected override string Subject { get { return txtSubject.Text; } }
@@ -25,9 +26,11 @@
             FillData();
     }
 
+    // With the site's EnableReCaptcha On, a post whose reCAPTCHA answer is not valid is refused.
     protected void lnkSend_Click(object sender, EventArgs e)
     {
-        if (Page.IsValid)
+        lblReCaptcha.Visible = reCaptcha.CaptchaEnabled && Page.IsValid && !reCaptcha.Validate();
+        if (Page.IsValid && !lblReCaptcha.Visible)
             SendEmailAndRegisterContact();
     }
 </script>
@@ -41,5 +44,7 @@
         <li id="liSubject" runat="server">Subject <span id="spSubject" runat="server">*</span><br /><ralmeVio:RequiredTextBoxCallout ID="txtSubject" runat="server" /></li>
         <li id="liMessage" runat="server">Message<br /><asp:TextBox ID="txtMessage" runat="server" TextMode="MultiLine" Rows="5" /></li>
     </ul>
+    <rvc:GoogleReCaptcha ID="reCaptcha" runat="server" ErrorMessage="Please tick the box." />
+    <asp:Label ID="lblReCaptcha" runat="server" CssClass="callout" Visible="false" Text="Please tick the box to show that you are not a robot." />
     <asp:LinkButton ID="lnkSend" runat="server" Text="Send" OnClick="lnkSend_Click" />
 </div>

@@ -2,6 +2,7 @@
 <%@ Import Namespace="ralmeVio.CMS" %>
 <%@ Import Namespace="ralmeVio.Web" %>
 <%@ Register TagPrefix="ralmeVio" Namespace="ralmeVio.Data.Entities" Assembly="ralmeVio" %>
+<%@ Register TagPrefix="rvc" Namespace="ralmeVio.Web.Components" Assembly="ralmeVio" %>
 <script runat="server">
     // A buyer signs in with the e-mail and password of the account, or with Facebook or Google; the account home opens.
     string AccountHome { get { return RewriterUrlUtil.ToSeoUrl(RewriteUrlHelper.GetPage(PageType.BuyersMyAccountHome)); } }
@@ -30,7 +31,9 @@
 
     protected void lnkLogin_Click(object sender, EventArgs e)
     {
-        if (!Page.IsValid)
+        // With the site's EnableReCaptcha On, a post whose reCAPTCHA answer is not valid is refused.
+        lblReCaptcha.Visible = reCaptcha.CaptchaEnabled && Page.IsValid && !reCaptcha.Validate();
+        if (!Page.IsValid || lblReCaptcha.Visible)
             return;
         string email = txtLoginEmail.Text.Trim(), message;
         var contact = ralmeVio.Data.Entities.Contact.GetContactByEmail(SiteId, email);
@@ -53,6 +56,8 @@
         <li>Password *<br /><ralmeVio:RequiredTextBoxCallout ID="txtPassword" runat="server" TextMode="Password" /></li>
         <li><asp:CheckBox ID="chkRemember" runat="server" Text="Keep me signed in" /></li>
     </ul>
+    <rvc:GoogleReCaptcha ID="reCaptcha" runat="server" ErrorMessage="Please tick the box." />
+    <asp:Label ID="lblReCaptcha" runat="server" CssClass="callout" Visible="false" Text="Please tick the box to show that you are not a robot." />
     <asp:LinkButton ID="lnkLogin" runat="server" Text="Sign in" OnClick="lnkLogin_Click" />
     <p class="social-login"><a href="<%= HttpUtility.HtmlAttributeEncode(FacebookLoginUrl) %>">Sign in with Facebook</a>
         <asp:LinkButton ID="lnkGoogle" runat="server" Text="Sign in with Google" OnClick="lnkGoogle_Click" CausesValidation="false" /></p>

@@ -2,6 +2,7 @@
 <%@ Import Namespace="ralmeVio.CMS" %>
 <%@ Import Namespace="ralmeVio.Web" %>
 <%@ Register TagPrefix="ralmeVio" Namespace="ralmeVio.Data.Entities" Assembly="ralmeVio" %>
+<%@ Register TagPrefix="rvc" Namespace="ralmeVio.Web.Components" Assembly="ralmeVio" %>
 <script runat="server">
     // A visitor makes a buyer account (?ActionMyAccount=Register, or its section's TemplateArguments say "Register"),
     // gets the account details by mail, and is signed in. Without it, the signed-in buyer updates the own account:
@@ -17,7 +18,9 @@
 
     protected void lnkRegister_Click(object sender, EventArgs e)
     {
-        if (!Page.IsValid)
+        // With the site's EnableReCaptcha On, a post whose reCAPTCHA answer is not valid is refused.
+        lblReCaptcha.Visible = reCaptcha.CaptchaEnabled && Page.IsValid && !reCaptcha.Validate();
+        if (!Page.IsValid || lblReCaptcha.Visible)
             return;
         bool preventLogin;
         string email = Updating ? CurrentContact.ContactEmail.Email.EmailAddres : txtEmail.Text.Trim(), message;
@@ -37,5 +40,7 @@
         <li>Phone<br /><asp:TextBox ID="txtPhone" runat="server" /></li>
         <li>Password *<br /><ralmeVio:RequiredTextBoxCallout ID="txtNewPassword" runat="server" TextMode="Password" /></li>
     </ul>
+    <rvc:GoogleReCaptcha ID="reCaptcha" runat="server" ErrorMessage="Please tick the box." />
+    <asp:Label ID="lblReCaptcha" runat="server" CssClass="callout" Visible="false" Text="Please tick the box to show that you are not a robot." />
     <asp:LinkButton ID="lnkRegister" runat="server" Text="Make my account" OnClick="lnkRegister_Click" />
 </div>

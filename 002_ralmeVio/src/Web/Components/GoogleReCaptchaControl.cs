@@ -37,7 +37,7 @@ namespace ralmeVio.Web.Components
         /// Read from site settings on every access. Only the exact, case-sensitive value "On"
         /// enables the captcha, and a missing setting disables it.
         /// </summary>
-        private bool CaptchaEnabled
+        public bool CaptchaEnabled
         {
             get
             {
