@@ -70,6 +70,8 @@ http {
         root $SITE;
         # Mono itself serves App_Data/* and bin/* (200); IIS hides them (404). Block them here, any case.
         location ~* ^/(app_data|bin)(/|\$) { return 404; }
+        # The named script "jQuery" (the reCAPTCHA widget's script needs it) is Debian's libjs-jquery.
+        location = /Scripts/jQuery.js { alias /usr/share/javascript/jquery/jquery.min.js; }
         location / {
             # NO fastcgi_index: it would append Default.aspx to SCRIPT_NAME for every URI ending in "/"
             # (Request.Path becomes /PROPERTIES/Default.aspx -> 404, RewritePath never matches).

@@ -140,7 +140,11 @@ namespace ralmeVio.Tests
             try
             {
                 foreach (var path in new[] { "/contact-us", "/property?ListingName=710001", "/myaccountregister?ActionMyAccount=Register", "/login" })
-                    Assert.Contains("data-re-captcha-widget", site.Get("127.0.0.1", path)[2]);
+                {
+                    var form = site.Get("127.0.0.1", path)[2];
+                    Assert.Contains("data-re-captcha-widget", form);
+                    Assert.Contains("<script src=\"/Scripts/jQuery.js\"", form);
+                }
 
                 string cookie = null;
                 string[] contact = { "txtFirstName", "Ann", "txtLastName", "Lee", "txtEmail", "ann@example.com", "txtPhone", "555-0100", "txtSubject", "A house" };

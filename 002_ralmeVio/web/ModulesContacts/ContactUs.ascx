@@ -22,6 +22,8 @@
     protected void Page_Load(object sender, EventArgs e)
     {
         InitializeRequiredFields();
+        if (reCaptcha.CaptchaEnabled)
+            ((ralmeVio.Web.PageBase)Page).AddCompositeScript("jQuery");
         if (!IsPostBack)
             FillData();
     }

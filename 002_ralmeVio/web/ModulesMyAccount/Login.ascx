@@ -16,6 +16,8 @@
     protected void Page_Load(object sender, EventArgs e)
     {
         string message;
+        if (reCaptcha.CaptchaEnabled)
+            ((PageBase)Page).AddCompositeScript("jQuery");
         if (IsPostBack || string.IsNullOrEmpty(Request.QueryString["code"]))
             return;
         FetchUserSocialDetail("google");
