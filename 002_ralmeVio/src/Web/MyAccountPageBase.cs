@@ -96,9 +96,8 @@ namespace ralmeVio.Web
                         var googleUrlParts = Request.Url.Query;
                         if (!string.IsNullOrEmpty(googleUrlParts))
                         {
-                            var queryParams = googleUrlParts.ToString();
-                            var uploadData = queryParams.Split('=');
-                            var code = uploadData[1];
+                            // The code by its name: the rewritten address's query begins with the page's own pairs.
+                            var code = Request.QueryString["code"];
 
                             if (!string.IsNullOrEmpty(code))
                             {
@@ -349,7 +348,8 @@ namespace ralmeVio.Web
             var existingContact = Contact.GetContactByEmail(siteId, email);
             existingContact.SiteId = siteId;
 
-            if (!isSocialLogin && !string.IsNullOrEmpty(existingContact.ContactPassword) && Request.QueryString["ActionMyAccount"] == "Register")
+            // An e-mail that has an account is refused, but for the signed-in buyer updating the own account.
+            if (!isSocialLogin && !string.IsNullOrEmpty(existingContact.ContactPassword) && (Request.QueryString["ActionMyAccount"] == "Register" || !Authenticated || CurrentContact.Id != existingContact.Id))
             {
                 ScriptManager.RegisterStartupScript(this, typeof(Page), "RegisterBAD", "ErrorRegistering();", true);
                 preventLogin = true;
