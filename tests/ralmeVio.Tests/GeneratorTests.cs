@@ -29,6 +29,40 @@ namespace ralmeVio.Tests
             return site.InRequest("localhost", "/administration/WebsitesAdmin/Generator.aspx" + (currentSiteId == 0 ? "" : "?CurrentSiteId=" + currentSiteId), call, argument);
         }
 
+        /// <summary>
+        /// The generator's page posted back by the Websites account (UserSite 9001), from a GET of it, with the given
+        /// fields and (file name, text) a definition file: status, Location header, cookies, body.
+        /// </summary>
+        string[] PagePost(string pathAndQuery, string[] fields, string[] file = null)
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "9001");
+            string[] page = site.Send("localhost", pathAndQuery, cookie, null, null, null);
+            cookie = page[2] == "" ? cookie : cookie + "; " + page[2];
+            var form = new System.Collections.Generic.Dictionary<string, string>();
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page[3], "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                form[m.Groups[1].Value] = System.Net.WebUtility.HtmlDecode(m.Groups[2].Value);
+            for (int i = 0; i < fields.Length; i += 2)
+                form[fields[i]] = fields[i + 1];
+            var body = new System.Text.StringBuilder();
+            foreach (var field in form)
+                body.Append("--b\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+            if (file != null)
+                body.Append("--b\r\nContent-Disposition: form-data; name=\"generator$fuDefinition\"; filename=\"" + file[0] + "\"\r\nContent-Type: text/xml\r\n\r\n" + file[1] + "\r\n");
+            body.Append("--b--\r\n");
+            return site.Send("localhost", pathAndQuery, cookie, null, "multipart/form-data; boundary=b", body.ToString());
+        }
+
+        [Fact]
+        public void AnImportedDefinitionIsKeptWholeInTheGeneratorsFolder()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            string xml = Screen(GeneratorRequests.Export, "", 2);
+            var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cove Homes", "generator$txtHomeUrl", "http://cove.example",
+                "generator$ddlMlsIdVar", "1001", "generator$ddlOffices", "2001", "generator$btnImport", "Import" }, new[] { "HarborHomes_Scaffold.xml", xml });
+            Assert.Contains("Site Cove Homes (3) imported at", answer[3]);
+            Assert.Equal(xml, site.InRequest("localhost", "/", f => System.IO.File.ReadAllText(HttpContext.Current.Server.MapPath("~/administration/WebsitesAdmin/GeneratorXML/" + f)), "HarborHomes_Scaffold.xml"));
+        }
+
         [Fact]
         public void ASiteCreatedForAnOfficeAndItsAgentsAnswersAtItsHomeAddress()
         {
@@ -214,6 +248,16 @@ namespace ralmeVio.Tests
                     + "|" + string.Join(" ", Aux.ListBySite<Zip>(siteId).Select(a => a.Name));
             }
 
+            /// <summary>
+            /// The current site's definition as the export's XML.
+            /// </summary>
+            public static string Export(string none)
+            {
+                var xml = new System.IO.StringWriter();
+                new System.Xml.Serialization.XmlSerializer(typeof(GeneratorData)).Serialize(xml, Open().ExportDefinition());
+                return xml.ToString();
+            }
+
             public static string FillPlaceholders(string text)
             {
                 var screen = Open();
@@ -255,6 +299,11 @@ namespace ralmeVio.Tests
         public static string FillPlaceholders(string text)
         {
             return Screen.FillPlaceholders(text);
+        }
+
+        public static string Export(string none)
+        {
+            return Screen.Export(none);
         }
 
         public static string AddPage(string alias)

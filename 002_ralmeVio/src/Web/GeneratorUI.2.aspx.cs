@@ -496,7 +496,7 @@ namespace ralmeVio.Web
                                 // affected by either encoding.
                                 using (BinaryWriter writer = new BinaryWriter(fs, new UTF8Encoding(true)))
                                 {
-                                    writer.Write(uploadedFile.FileContents.ToArray(), 0, uploadedFile.FileContents.Length - 1);
+                                    writer.Write(uploadedFile.FileContents.ToArray(), 0, uploadedFile.FileContents.Length);
 
                                     writer.Flush();
                                     writer.Close();
@@ -555,7 +555,7 @@ namespace ralmeVio.Web
 
                                 using (BinaryWriter writer = new BinaryWriter(fs, new UTF8Encoding(false)))
                                 {
-                                    writer.Write(uploadedFile.FileContents.ToArray(), 0, uploadedFile.FileContents.Length - 1);
+                                    writer.Write(uploadedFile.FileContents.ToArray(), 0, uploadedFile.FileContents.Length);
 
                                     writer.Flush();
                                     writer.Close();
