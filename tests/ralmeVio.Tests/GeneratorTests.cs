@@ -75,6 +75,15 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void ASiteWithoutAHomeAddressIsNotCreated()
+        {
+            var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cape Ann Homes", "generator$txtHomeUrl", "", "generator$btnCreate", "Create" });
+            Assert.Equal("200", answer[0]);
+            Assert.Contains("Enter the site's home address (e.g. http://www.example.com).", answer[3]);
+            Assert.Equal("0", site.InRequest("localhost", "/", n => ralmeVio.CMS.Data.Entities.Site.GetQueryableSites().Count(s => s.Name == n).ToString(), "Cape Ann Homes"));
+        }
+
+        [Fact]
         public void ASitesDefinitionExportedAsAScaffoldIsImportedAsAnotherSite()
         {
             Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");

@@ -80,6 +80,12 @@ namespace ralmeVio.Web
         /// </summary>
         protected void btnCreate_Click(object sender, EventArgs e)
         {
+            Uri home;
+            if (!Uri.TryCreate(txtHomeUrl.Text.Trim(), UriKind.Absolute, out home))
+            {
+                litMessage.Text = "Enter the site's home address (e.g. http://www.example.com).";
+                return;
+            }
             string theme = txtThemeName.Text.Trim();
             GeneratorSiteName = txtWebsiteName.Text.Trim();
             GeneratorApplicationName = GeneratorSiteName.Replace(" ", "");
@@ -87,7 +93,7 @@ namespace ralmeVio.Web
             GeneratorSendEmailTo = txtWebmasterEmail.Text.Trim();
             GeneratorMlsId = ddlMlsIdVar.SelectedValue;
             GeneratorOfficeId = string.Join(",", CheckedOffices());
-            GeneratorDomainName = new Uri(txtHomeUrl.Text.Trim()).Authority;
+            GeneratorDomainName = home.Authority;
 
             CreateTemplates(theme);
             TemplateList = CurrentThemeTemplates = ThemeTemplates(theme);
