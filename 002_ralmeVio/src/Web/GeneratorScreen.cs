@@ -14,7 +14,7 @@ namespace ralmeVio.Web
     /// The site generator's screen (web/administration/WebsitesAdmin/Generator.ascx), for a Websites user: creates a
     /// site from a theme with its home address, settings, pages, office and agents; and, for the site of the query
     /// string's CurrentSiteId, exports its definition to XML (as a scaffold: its names turned into placeholders),
-    /// imports such a file as another site, recreates a standard page, adds a county's towns and adds a page under
+    /// imports such a file as another site, recreates a standard page, adds or removes a county's towns and adds a page under
     /// an alias no page of the site has.
     /// </summary>
     public class GeneratorScreen : GeneratorUI
@@ -211,6 +211,15 @@ namespace ralmeVio.Web
         {
             AddCountyToSite(int.Parse(ddlCounty.SelectedValue), CurrentSiteId);
             litMessage.Text = ddlCounty.SelectedItem.Text + " added";
+        }
+
+        /// <summary>
+        /// Takes the current site's own copy of the county chosen in ddlCounty away, with its towns and their zips.
+        /// </summary>
+        protected void btnRemoveCounty_Click(object sender, EventArgs e)
+        {
+            RemoveCountyFromSite(int.Parse(ddlCounty.SelectedValue), CurrentSiteId);
+            litMessage.Text = ddlCounty.SelectedItem.Text + " removed";
         }
 
         /// <summary>

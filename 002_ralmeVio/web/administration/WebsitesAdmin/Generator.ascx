@@ -55,6 +55,7 @@
   <asp:Button ID="btnRecreate" runat="server" Text="Recreate" OnClick="btnRecreate_Click" />
   <h3>Counties</h3>
   <asp:DropDownList ID="ddlCounty" runat="server" /> <asp:Button ID="btnAddCounty" runat="server" Text="Add the county and its towns" OnClick="btnAddCounty_Click" />
+    <asp:Button ID="btnRemoveCounty" runat="server" Text="Remove the county and its towns" OnClick="btnRemoveCounty_Click" />
   <h3>New page</h3>
   <div>Type <asp:DropDownList ID="ddlAdditionalPageType" runat="server" /> Template <asp:DropDownList ID="ddlAdditionalPageTemplate" runat="server" /></div>
   <div>Alias <asp:TextBox ID="txtPageAlias" runat="server" /> Title <asp:TextBox ID="txtPageTitle" runat="server" />
