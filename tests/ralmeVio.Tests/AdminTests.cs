@@ -47,7 +47,7 @@ namespace ralmeVio.Tests
             Factory<DataCMSDataContext>.SubmitChanges();
             Factory<DataCMSDataContext>.Insert(new UserGroup { UserSiteId = 6001, GroupId = reader.Id });
             Factory<DataCMSDataContext>.Insert(new UserSetting { UserSiteId = 6001, SettingsKey = "AssignedEvents", SettingsValue = "(SiteId@Equal@1)" });
-            Factory<DataCMSDataContext>.GetEntity<Group, int>(6001).PermissionLevel = PermissionLevel.Write;
+            Factory<DataCMSDataContext>.GetEntity<Group, int>(14).PermissionLevel = PermissionLevel.Write;
             Factory<DataCMSDataContext>.SubmitChanges();
 
             var user = new CMSUser(UserSite.GetUserSiteById(6001));
@@ -239,7 +239,7 @@ namespace ralmeVio.Tests
 
         public static string GiveTheAdministratorsOnly(string levels)
         {
-            Factory<DataCMSDataContext>.GetEntity<Group, int>(6001).PermissionLevel = (PermissionLevel)Enum.Parse(typeof(PermissionLevel), levels);
+            Factory<DataCMSDataContext>.GetEntity<Group, int>(14).PermissionLevel = (PermissionLevel)Enum.Parse(typeof(PermissionLevel), levels);
             Factory<DataCMSDataContext>.SubmitChanges();
             return levels;
         }

@@ -30,14 +30,15 @@ namespace ralmeVio.Tests
         }
 
         /// <summary>
-        /// The generator's page posted back by the Websites account (UserSite 9001), from a GET of it, with the given
-        /// fields and (file name, text) a definition file: status, Location header, cookies, body.
+        /// The page posted back (by default the generator's, by the Websites account: UserSite 9001), from a GET of it,
+        /// with the given fields and (file name, text) a definition file: status, Location header, the cookies sent and
+        /// set, body.
         /// </summary>
-        string[] PagePost(string pathAndQuery, string[] fields, string[] file = null)
+        string[] PagePost(string pathAndQuery, string[] fields, string[] file = null, string host = "localhost", string cookie = null)
         {
-            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "9001");
-            string[] page = site.Send("localhost", pathAndQuery, cookie, null, null, null);
-            cookie = page[2] == "" ? cookie : cookie + "; " + page[2];
+            cookie = cookie ?? site.InRequest("localhost", "/administration", AdminRequests.Ticket, "9001");
+            string[] page = site.Send(host, pathAndQuery, cookie, null, null, null);
+            cookie = string.Join("; ", new[] { cookie, page[2] }.Where(c => c != ""));
             var form = new System.Collections.Generic.Dictionary<string, string>();
             foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page[3], "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
                 form[m.Groups[1].Value] = System.Net.WebUtility.HtmlDecode(m.Groups[2].Value);
@@ -49,7 +50,24 @@ namespace ralmeVio.Tests
             if (file != null)
                 body.Append("--b\r\nContent-Disposition: form-data; name=\"generator$fuDefinition\"; filename=\"" + file[0] + "\"\r\nContent-Type: text/xml\r\n\r\n" + file[1] + "\r\n");
             body.Append("--b--\r\n");
-            return site.Send("localhost", pathAndQuery, cookie, null, "multipart/form-data; boundary=b", body.ToString());
+            string[] answer = site.Send(host, pathAndQuery, cookie, null, "multipart/form-data; boundary=b", body.ToString());
+            answer[2] = string.Join("; ", new[] { cookie, answer[2] }.Where(c => c != ""));
+            return answer;
+        }
+
+        [Fact]
+        public void ANewSitesAccountsSignInToItsAdministration()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            string agentPassword = site.InRequest("localhost", "/", n => ralmeVio.CMS.Data.Entities.User.GetUserByUserName(n, "").Password, "AG2001");
+            foreach (var account in new[] { "AG2001 " + agentPassword, "admin seaside-admin", "websites seaside-websites", "staff seaside-staff" })
+            {
+                var signedIn = PagePost("/Administration/Login.aspx", new[] { "txtUserName", account.Split(' ')[0], "txtPassword", account.Split(' ')[1], "btnLogin", "Login" }, null, "harbor.example", "");
+                Assert.Equal("302", signedIn[0]);
+                var dashboard = site.Get("harbor.example", "/administration", signedIn[2]);
+                Assert.Equal("200", dashboard[0]);
+                Assert.Contains("<title>\n\tDashboard\n</title>", dashboard[2].Replace("\r", ""));
+            }
         }
 
         [Fact]
@@ -150,7 +168,7 @@ namespace ralmeVio.Tests
                 Rows(rptOffices, () => new Control[] { Bound(new CheckBox { ID = "chkOfficeId", Checked = true }, (c, d) => c.Text = ((Office)d).Id.ToString()) });
                 Rows(rptAgents, () => new Control[] { new CheckBox { ID = "chkCreateUser", Checked = true },
                     Bound(new HiddenField { ID = "hidMemberId" }, (h, d) => h.Value = ((Member)d).Id.ToString()),
-                    Bound(new DropDownList { ID = "ddlUserRights" }, (l, d) => l.Items.Add("9001")) });
+                    Bound(new DropDownList { ID = "ddlUserRights" }, (l, d) => l.Items.Add("1")) });
                 Rows(rptExistentAgents, () => new Control[0]);
                 Rows(rptGeneratorPages, () => new Control[] { new CheckBox { ID = "chkTitle", Checked = true }, Bound(new HiddenField { ID = "hidPageType" }, (h, d) => h.Value = ((int)((ralmeVio.CMS.Data.Entities.Page)d).PageType).ToString()) });
                 ddlRecreatePage.Items.Add(new ListItem("About Us", "AboutPage"));
