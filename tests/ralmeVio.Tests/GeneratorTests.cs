@@ -115,6 +115,17 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void EachSiteKeepsTheTemplatesItWasGiven()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            Screen(GeneratorRequests.Create, "Cove Homes|http://cove.example");
+            Assert.StartsWith("Site Bay Homes (4) imported at", Screen(GeneratorRequests.ExportAndImport, "Bay Homes|http://bay.example", 2));
+            Assert.Equal("10 10 10", site.InRequest("localhost", "/", _ => string.Join(" ", new[] { 2, 3, 4 }.Select(id => Template.GetSiteTemplates(id).Count)), ""));
+            Assert.Equal("our-offices added", Screen(GeneratorRequests.AddPage, "our-offices", 2));
+            Assert.Equal("200", site.Get("harbor.example", "/our-offices")[0]);
+        }
+
+        [Fact]
         public void RecreatingTheAboutPageGivesItBackItsOneTextSection()
         {
             Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
@@ -300,7 +311,7 @@ namespace ralmeVio.Tests
                 screen.txtPageAlias.Text = alias;
                 screen.txtPageTitle.Text = "Our offices";
                 screen.ddlAdditionalPageType.SelectedValue = "Sellers";
-                screen.ddlAdditionalPageTemplate.SelectedValue = "2";
+                screen.ddlAdditionalPageTemplate.SelectedValue = screen.ddlAdditionalPageTemplate.Items.Cast<ListItem>().First(i => i.Text.EndsWith(" Secondary")).Value;
                 screen.btnAddPage_Click(null, EventArgs.Empty);
                 return screen.litMessage.Text;
             }

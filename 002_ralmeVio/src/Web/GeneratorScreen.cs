@@ -49,10 +49,12 @@ namespace ralmeVio.Web
             ddlCounty.DataTextField = "Name";
             ddlCounty.DataValueField = "Id";
             ddlCounty.DataBind();
+            if (CurrentSiteId == 0)
+                return;
+            // The new page's type and template are of the current site (each site has templates of its own).
             BindPageTypes(CurrentSiteId, ddlAdditionalPageType, null);
             BindPageTemplate(ddlAdditionalPageTemplate, null);
-            if (CurrentSiteId != 0)
-                BindSitePages(rptGeneratorPages);
+            BindSitePages(rptGeneratorPages);
         }
 
         protected void ddlSite_SelectedIndexChanged(object sender, EventArgs e)
@@ -96,7 +98,7 @@ namespace ralmeVio.Web
             GeneratorDomainName = home.Authority;
 
             CreateTemplates(theme);
-            TemplateList = CurrentThemeTemplates = ThemeTemplates(theme);
+            TemplateList = CurrentThemeTemplates = ThemeTemplates(theme, null);
             var site = new Site
             {
                 Name = GeneratorSiteName,
@@ -185,7 +187,7 @@ namespace ralmeVio.Web
         /// </summary>
         protected void btnRecreate_Click(object sender, EventArgs e)
         {
-            CurrentThemeTemplates = ThemeTemplates(Setting.SiteSettings(CurrentSiteId, "ApplicationTheme"));
+            CurrentThemeTemplates = ThemeTemplates(Setting.SiteSettings(CurrentSiteId, "ApplicationTheme"), CurrentSiteId);
             switch (ddlRecreatePage.SelectedValue)
             {
                 case "AboutPage":
@@ -244,9 +246,12 @@ namespace ralmeVio.Web
                 .Where(c => c != null && c.Checked).Select(c => c.Text).ToList();
         }
 
-        static List<Template> ThemeTemplates(string theme)
+        /// <summary>
+        /// The theme's templates of the site (null: those no site owns yet, which CreateTemplates makes).
+        /// </summary>
+        static List<Template> ThemeTemplates(string theme, int? siteId)
         {
-            return Template.AllTemplate().Where(t => t.BasePath != null && t.BasePath.Contains("/" + theme + "/")).ToList();
+            return Template.AllTemplate().Where(t => t.SiteId == siteId && t.BasePath != null && t.BasePath.Contains("/" + theme + "/")).ToList();
         }
     }
 }

@@ -283,8 +283,9 @@ namespace ralmeVio.Web
             List<Template> templateList = new List<Template>();
             foreach (var gt in templates)
             {
-                // Takes the highest Id among templates with the same base path.
-                var template = Template.AllTemplate().Where(t => t.BasePath == gt.BasePath).OrderByDescending(t => t.Id).FirstOrDefault();
+                // Takes the highest Id among templates with the same base path that no site owns yet (the
+                // imported site gets them; another site keeps its own).
+                var template = Template.AllTemplate().Where(t => t.SiteId == null && t.BasePath == gt.BasePath).OrderByDescending(t => t.Id).FirstOrDefault();
                 if (template == null)
                 {
                     template = new Template()

@@ -363,8 +363,9 @@ namespace ralmeVio.Web
 
                 foreach (Generator_Template gt in templates)
                 {
-                    // SingleOrDefault throws if two templates share the resolved base path.
-                    Template template = Template.AllTemplate().SingleOrDefault(t => t.BasePath.Equals(gt.BasePath.Replace("[Theme Name]", themeName))) ?? null;
+                    // The theme's template that no site owns yet (the next site's); SingleOrDefault throws if two
+                    // such templates share the resolved base path.
+                    Template template = Template.AllTemplate().SingleOrDefault(t => t.SiteId == null && t.BasePath.Equals(gt.BasePath.Replace("[Theme Name]", themeName))) ?? null;
 
                     if (template == null)
                     {
