@@ -93,6 +93,19 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheSeedSiteIsExportedAsAScaffoldAndAsItIsWithNothingAfterTheXml()
+        {
+            foreach (var button in new[] { "generator$btnExport", "generator$btnExportSite", "generator$btnExport", "generator$btnExportSite" })
+            {
+                var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=1", new[] { button, "Export" });
+                Assert.Equal("200", answer[0]);
+                Assert.StartsWith("<?xml", answer[3]);
+                Assert.EndsWith("</GeneratorData>", answer[3].TrimEnd());
+                Assert.Contains(button.EndsWith("Site") ? "<Name>Seaside Realty</Name>" : "<Name>[SiteName]</Name>", answer[3]);
+            }
+        }
+
+        [Fact]
         public void ASiteWithoutAHomeAddressIsNotCreated()
         {
             var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cape Ann Homes", "generator$txtHomeUrl", "", "generator$btnCreate", "Create" });

@@ -135,11 +135,20 @@ namespace ralmeVio.Web
         }
 
         /// <summary>
-        /// Sends the current site's definition as a scaffold XML file (the pages left checked in rptGeneratorPages).
+        /// Sends the current site's definition as a scaffold XML file, {Site}_Scaffold.xml (the pages left checked in
+        /// rptGeneratorPages).
         /// </summary>
         protected void btnExport_Click(object sender, EventArgs e)
         {
             TranslateCollectionToXML(ExportDefinition(), true, CurrentSite.Name.Replace(" ", ""));
+        }
+
+        /// <summary>
+        /// Sends the current site's definition as it is, names and all, as {Site}_2.xml (the pages left checked).
+        /// </summary>
+        protected void btnExportSite_Click(object sender, EventArgs e)
+        {
+            TranslateCollectionToXML(CreateCollection(rptGeneratorPages, false, CurrentSite), false, CurrentSite.Name.Replace(" ", ""));
         }
 
         /// <summary>

@@ -262,8 +262,11 @@ namespace ralmeVio.Web
 
                 ms.CopyTo(response.OutputStream);
 
-                // Ending the response stops page processing, so no page markup is added after the
-                // XML in the download.
+                // The XML is sent and nothing written after it is: under Mono, End() does not always stop
+                // the page (it only completes the request when it cannot abort the thread), which would
+                // then render its markup after the XML.
+                response.Flush();
+                response.SuppressContent = true;
                 response.End();
             }
             catch { }

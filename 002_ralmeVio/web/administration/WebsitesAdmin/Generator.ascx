@@ -45,6 +45,7 @@
     <div><asp:CheckBox ID="chkTitle" runat="server" Checked="true" Text='<%# Eval("Title") %>' /><asp:HiddenField ID="hidPageType" runat="server" Value='<%# (int)Eval("PageType") %>' /></div>
   </ItemTemplate></asp:Repeater>
   <asp:Button ID="btnExport" runat="server" Text="Export the definition" OnClick="btnExport_Click" />
+  <asp:Button ID="btnExportSite" runat="server" Text="Export the site as it is" OnClick="btnExportSite_Click" />
   <h3>Standard pages</h3>
   <asp:DropDownList ID="ddlRecreatePage" runat="server">
     <asp:ListItem Text="About Us" Value="AboutPage" />
