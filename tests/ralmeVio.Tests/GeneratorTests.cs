@@ -147,6 +147,19 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheRecreatedContactPageShowsItsTitleTextAndContactForm()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=2", new[] { "generator$ddlRecreatePage", "ContactUs", "generator$btnRecreate", "Recreate" });
+            Assert.Contains("<p class=\"message\">Contact Us recreated</p>", answer[3]);
+            var contact = site.Get("harbor.example", "/contact-us");
+            Assert.Equal("200", contact[0]);
+            Assert.Contains("<h1 class=\"page-title\">Contact Us</h1>", contact[2]);
+            Assert.Contains("Get to know us better", contact[2]);
+            Assert.Contains("name=\"ctl00$Left$ctl02$txtEmail\"", contact[2]);
+        }
+
+        [Fact]
         public void AddingACountyGivesTheSiteItsOwnCopyOfTheCountyItsTownsAndZipsOnceAndRemovingItTakesThemAway()
         {
             Assert.Equal("Essex added|Essex|Beverly Marblehead Salem|01915 01945 01970", Screen(GeneratorRequests.AddCounty, "1002", 1));
