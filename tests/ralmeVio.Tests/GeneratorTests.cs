@@ -67,6 +67,7 @@ namespace ralmeVio.Tests
                 var dashboard = site.Get("harbor.example", "/administration", signedIn[2]);
                 Assert.Equal("200", dashboard[0]);
                 Assert.Contains("<title>\n\tDashboard\n</title>", dashboard[2].Replace("\r", ""));
+                Assert.Equal("200", site.Get("harbor.example", "/administration/WebsiteListings.aspx", signedIn[2])[0]);
             }
         }
 
