@@ -29,6 +29,59 @@ namespace ralmeVio.Tests
             return site.InRequest("localhost", "/administration/WebsitesAdmin/Generator.aspx" + (currentSiteId == 0 ? "" : "?CurrentSiteId=" + currentSiteId), call, argument);
         }
 
+        /// <summary>
+        /// The page posted back (by default the generator's, by the Websites account: UserSite 9001), from a GET of it,
+        /// with the given fields and (file name, text) a definition file: status, Location header, the cookies sent and
+        /// set, body.
+        /// </summary>
+        string[] PagePost(string pathAndQuery, string[] fields, string[] file = null, string host = "localhost", string cookie = null)
+        {
+            cookie = cookie ?? site.InRequest("localhost", "/administration", AdminRequests.Ticket, "9001");
+            string[] page = site.Send(host, pathAndQuery, cookie, null, null, null);
+            cookie = string.Join("; ", new[] { cookie, page[2] }.Where(c => c != ""));
+            var form = new System.Collections.Generic.Dictionary<string, string>();
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page[3], "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                form[m.Groups[1].Value] = System.Net.WebUtility.HtmlDecode(m.Groups[2].Value);
+            for (int i = 0; i < fields.Length; i += 2)
+                form[fields[i]] = fields[i + 1];
+            var body = new System.Text.StringBuilder();
+            foreach (var field in form)
+                body.Append("--b\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+            if (file != null)
+                body.Append("--b\r\nContent-Disposition: form-data; name=\"generator$fuDefinition\"; filename=\"" + file[0] + "\"\r\nContent-Type: text/xml\r\n\r\n" + file[1] + "\r\n");
+            body.Append("--b--\r\n");
+            string[] answer = site.Send(host, pathAndQuery, cookie, null, "multipart/form-data; boundary=b", body.ToString());
+            answer[2] = string.Join("; ", new[] { cookie, answer[2] }.Where(c => c != ""));
+            return answer;
+        }
+
+        [Fact]
+        public void ANewSitesAccountsSignInToItsAdministration()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            string agentPassword = site.InRequest("localhost", "/", n => ralmeVio.CMS.Data.Entities.User.GetUserByUserName(n, "").Password, "AG2001");
+            foreach (var account in new[] { "AG2001 " + agentPassword, "admin seaside-admin", "websites seaside-websites", "staff seaside-staff" })
+            {
+                var signedIn = PagePost("/Administration/Login.aspx", new[] { "txtUserName", account.Split(' ')[0], "txtPassword", account.Split(' ')[1], "btnLogin", "Login" }, null, "harbor.example", "");
+                Assert.Equal("302", signedIn[0]);
+                var dashboard = site.Get("harbor.example", "/administration", signedIn[2]);
+                Assert.Equal("200", dashboard[0]);
+                Assert.Contains("<title>\n\tDashboard\n</title>", dashboard[2].Replace("\r", ""));
+                Assert.Equal("200", site.Get("harbor.example", "/administration/WebsiteListings.aspx", signedIn[2])[0]);
+            }
+        }
+
+        [Fact]
+        public void AnImportedDefinitionIsKeptWholeInTheGeneratorsFolder()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            string xml = Screen(GeneratorRequests.Export, "", 2);
+            var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cove Homes", "generator$txtHomeUrl", "http://cove.example",
+                "generator$ddlMlsIdVar", "1001", "generator$ddlOffices", "2001", "generator$btnImport", "Import" }, new[] { "HarborHomes_Scaffold.xml", xml });
+            Assert.Contains("Site Cove Homes (3) imported at", answer[3]);
+            Assert.Equal(xml, site.InRequest("localhost", "/", f => System.IO.File.ReadAllText(HttpContext.Current.Server.MapPath("~/administration/WebsitesAdmin/GeneratorXML/" + f)), "HarborHomes_Scaffold.xml"));
+        }
+
         [Fact]
         public void ASiteCreatedForAnOfficeAndItsAgentsAnswersAtItsHomeAddress()
         {
@@ -38,6 +91,28 @@ namespace ralmeVio.Tests
             Assert.Contains("Homes by the harbor\n</title>", home[2].Replace("\r", ""));
             Assert.Contains("<div class=\"static-html\">", home[2]);
             Assert.Equal("AG2001 AG2002 AG2003|(Id@In@2001)|Harbor Homes", site.InRequest("localhost", "/", GeneratorRequests.Created, "Harbor Homes"));
+        }
+
+        [Fact]
+        public void TheSeedSiteIsExportedAsAScaffoldAndAsItIsWithNothingAfterTheXml()
+        {
+            foreach (var button in new[] { "generator$btnExport", "generator$btnExportSite", "generator$btnExport", "generator$btnExportSite" })
+            {
+                var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=1", new[] { button, "Export" });
+                Assert.Equal("200", answer[0]);
+                Assert.StartsWith("<?xml", answer[3]);
+                Assert.EndsWith("</GeneratorData>", answer[3].TrimEnd());
+                Assert.Contains(button.EndsWith("Site") ? "<Name>Seaside Realty</Name>" : "<Name>[SiteName]</Name>", answer[3]);
+            }
+        }
+
+        [Fact]
+        public void ASiteWithoutAHomeAddressIsNotCreated()
+        {
+            var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cape Ann Homes", "generator$txtHomeUrl", "", "generator$btnCreate", "Create" });
+            Assert.Equal("200", answer[0]);
+            Assert.Contains("Enter the site's home address (e.g. http://www.example.com).", answer[3]);
+            Assert.Equal("0", site.InRequest("localhost", "/", n => ralmeVio.CMS.Data.Entities.Site.GetQueryableSites().Count(s => s.Name == n).ToString(), "Cape Ann Homes"));
         }
 
         [Fact]
@@ -54,6 +129,17 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void EachSiteKeepsTheTemplatesItWasGiven()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            Screen(GeneratorRequests.Create, "Cove Homes|http://cove.example");
+            Assert.StartsWith("Site Bay Homes (4) imported at", Screen(GeneratorRequests.ExportAndImport, "Bay Homes|http://bay.example", 2));
+            Assert.Equal("10 10 10", site.InRequest("localhost", "/", _ => string.Join(" ", new[] { 2, 3, 4 }.Select(id => Template.GetSiteTemplates(id).Count)), ""));
+            Assert.Equal("our-offices added", Screen(GeneratorRequests.AddPage, "our-offices", 2));
+            Assert.Equal("200", site.Get("harbor.example", "/our-offices")[0]);
+        }
+
+        [Fact]
         public void RecreatingTheAboutPageGivesItBackItsOneTextSection()
         {
             Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
@@ -62,10 +148,26 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void AddingACountyGivesTheSiteItsOwnCopyOfTheCountyItsTownsAndZipsOnce()
+        public void TheRecreatedContactPageShowsItsTitleTextAndContactForm()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=2", new[] { "generator$ddlRecreatePage", "ContactUs", "generator$btnRecreate", "Recreate" });
+            Assert.Contains("<p class=\"message\">Contact Us recreated</p>", answer[3]);
+            var contact = site.Get("harbor.example", "/contact-us");
+            Assert.Equal("200", contact[0]);
+            Assert.Contains("<h1 class=\"page-title\">Contact Us</h1>", contact[2]);
+            Assert.Contains("Get to know us better", contact[2]);
+            Assert.Contains("name=\"ctl00$Left$ctl02$txtEmail\"", contact[2]);
+        }
+
+        [Fact]
+        public void AddingACountyGivesTheSiteItsOwnCopyOfTheCountyItsTownsAndZipsOnceAndRemovingItTakesThemAway()
         {
             Assert.Equal("Essex added|Essex|Beverly Marblehead Salem|01915 01945 01970", Screen(GeneratorRequests.AddCounty, "1002", 1));
             Assert.Equal("Essex added|Essex|Beverly Marblehead Salem|01915 01945 01970", Screen(GeneratorRequests.AddCounty, "1002", 1));
+            var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=1", new[] { "generator$ddlCounty", "1002", "generator$btnRemoveCounty", "Remove" });
+            Assert.Contains("<p class=\"message\">Essex removed</p>", answer[3]);
+            Assert.Equal("0 3", site.InRequest("localhost", "/", _ => Aux.ListBySite<City>(1).Count() + " " + Aux.List<City>().Count(), ""));
         }
 
         [Fact]
@@ -104,7 +206,7 @@ namespace ralmeVio.Tests
                 Rows(rptOffices, () => new Control[] { Bound(new CheckBox { ID = "chkOfficeId", Checked = true }, (c, d) => c.Text = ((Office)d).Id.ToString()) });
                 Rows(rptAgents, () => new Control[] { new CheckBox { ID = "chkCreateUser", Checked = true },
                     Bound(new HiddenField { ID = "hidMemberId" }, (h, d) => h.Value = ((Member)d).Id.ToString()),
-                    Bound(new DropDownList { ID = "ddlUserRights" }, (l, d) => l.Items.Add("9001")) });
+                    Bound(new DropDownList { ID = "ddlUserRights" }, (l, d) => l.Items.Add("1")) });
                 Rows(rptExistentAgents, () => new Control[0]);
                 Rows(rptGeneratorPages, () => new Control[] { new CheckBox { ID = "chkTitle", Checked = true }, Bound(new HiddenField { ID = "hidPageType" }, (h, d) => h.Value = ((int)((ralmeVio.CMS.Data.Entities.Page)d).PageType).ToString()) });
                 ddlRecreatePage.Items.Add(new ListItem("About Us", "AboutPage"));
@@ -214,6 +316,16 @@ namespace ralmeVio.Tests
                     + "|" + string.Join(" ", Aux.ListBySite<Zip>(siteId).Select(a => a.Name));
             }
 
+            /// <summary>
+            /// The current site's definition as the export's XML.
+            /// </summary>
+            public static string Export(string none)
+            {
+                var xml = new System.IO.StringWriter();
+                new System.Xml.Serialization.XmlSerializer(typeof(GeneratorData)).Serialize(xml, Open().ExportDefinition());
+                return xml.ToString();
+            }
+
             public static string FillPlaceholders(string text)
             {
                 var screen = Open();
@@ -226,7 +338,7 @@ namespace ralmeVio.Tests
                 screen.txtPageAlias.Text = alias;
                 screen.txtPageTitle.Text = "Our offices";
                 screen.ddlAdditionalPageType.SelectedValue = "Sellers";
-                screen.ddlAdditionalPageTemplate.SelectedValue = "2";
+                screen.ddlAdditionalPageTemplate.SelectedValue = screen.ddlAdditionalPageTemplate.Items.Cast<ListItem>().First(i => i.Text.EndsWith(" Secondary")).Value;
                 screen.btnAddPage_Click(null, EventArgs.Empty);
                 return screen.litMessage.Text;
             }
@@ -255,6 +367,11 @@ namespace ralmeVio.Tests
         public static string FillPlaceholders(string text)
         {
             return Screen.FillPlaceholders(text);
+        }
+
+        public static string Export(string none)
+        {
+            return Screen.Export(none);
         }
 
         public static string AddPage(string alias)

@@ -14,7 +14,7 @@ namespace ralmeVio.Web
     /// The site generator's screen (web/administration/WebsitesAdmin/Generator.ascx), for a Websites user: creates a
     /// site from a theme with its home address, settings, pages, office and agents; and, for the site of the query
     /// string's CurrentSiteId, exports its definition to XML (as a scaffold: its names turned into placeholders),
-    /// imports such a file as another site, recreates a standard page, adds a county's towns and adds a page under
+    /// imports such a file as another site, recreates a standard page, adds or removes a county's towns and adds a page under
     /// an alias no page of the site has.
     /// </summary>
     public class GeneratorScreen : GeneratorUI
@@ -49,10 +49,12 @@ namespace ralmeVio.Web
             ddlCounty.DataTextField = "Name";
             ddlCounty.DataValueField = "Id";
             ddlCounty.DataBind();
+            if (CurrentSiteId == 0)
+                return;
+            // The new page's type and template are of the current site (each site has templates of its own).
             BindPageTypes(CurrentSiteId, ddlAdditionalPageType, null);
             BindPageTemplate(ddlAdditionalPageTemplate, null);
-            if (CurrentSiteId != 0)
-                BindSitePages(rptGeneratorPages);
+            BindSitePages(rptGeneratorPages);
         }
 
         protected void ddlSite_SelectedIndexChanged(object sender, EventArgs e)
@@ -80,6 +82,12 @@ namespace ralmeVio.Web
         /// </summary>
         protected void btnCreate_Click(object sender, EventArgs e)
         {
+            Uri home;
+            if (!Uri.TryCreate(txtHomeUrl.Text.Trim(), UriKind.Absolute, out home))
+            {
+                litMessage.Text = "Enter the site's home address (e.g. http://www.example.com).";
+                return;
+            }
             string theme = txtThemeName.Text.Trim();
             GeneratorSiteName = txtWebsiteName.Text.Trim();
             GeneratorApplicationName = GeneratorSiteName.Replace(" ", "");
@@ -87,10 +95,10 @@ namespace ralmeVio.Web
             GeneratorSendEmailTo = txtWebmasterEmail.Text.Trim();
             GeneratorMlsId = ddlMlsIdVar.SelectedValue;
             GeneratorOfficeId = string.Join(",", CheckedOffices());
-            GeneratorDomainName = new Uri(txtHomeUrl.Text.Trim()).Authority;
+            GeneratorDomainName = home.Authority;
 
             CreateTemplates(theme);
-            TemplateList = CurrentThemeTemplates = ThemeTemplates(theme);
+            TemplateList = CurrentThemeTemplates = ThemeTemplates(theme, null);
             var site = new Site
             {
                 Name = GeneratorSiteName,
@@ -127,11 +135,20 @@ namespace ralmeVio.Web
         }
 
         /// <summary>
-        /// Sends the current site's definition as a scaffold XML file (the pages left checked in rptGeneratorPages).
+        /// Sends the current site's definition as a scaffold XML file, {Site}_Scaffold.xml (the pages left checked in
+        /// rptGeneratorPages).
         /// </summary>
         protected void btnExport_Click(object sender, EventArgs e)
         {
             TranslateCollectionToXML(ExportDefinition(), true, CurrentSite.Name.Replace(" ", ""));
+        }
+
+        /// <summary>
+        /// Sends the current site's definition as it is, names and all, as {Site}_2.xml (the pages left checked).
+        /// </summary>
+        protected void btnExportSite_Click(object sender, EventArgs e)
+        {
+            TranslateCollectionToXML(CreateCollection(rptGeneratorPages, false, CurrentSite), false, CurrentSite.Name.Replace(" ", ""));
         }
 
         /// <summary>
@@ -179,7 +196,7 @@ namespace ralmeVio.Web
         /// </summary>
         protected void btnRecreate_Click(object sender, EventArgs e)
         {
-            CurrentThemeTemplates = ThemeTemplates(Setting.SiteSettings(CurrentSiteId, "ApplicationTheme"));
+            CurrentThemeTemplates = ThemeTemplates(Setting.SiteSettings(CurrentSiteId, "ApplicationTheme"), CurrentSiteId);
             switch (ddlRecreatePage.SelectedValue)
             {
                 case "AboutPage":
@@ -208,6 +225,15 @@ namespace ralmeVio.Web
         }
 
         /// <summary>
+        /// Takes the current site's own copy of the county chosen in ddlCounty away, with its towns and their zips.
+        /// </summary>
+        protected void btnRemoveCounty_Click(object sender, EventArgs e)
+        {
+            RemoveCountyFromSite(int.Parse(ddlCounty.SelectedValue), CurrentSiteId);
+            litMessage.Text = ddlCounty.SelectedItem.Text + " removed";
+        }
+
+        /// <summary>
         /// Adds an HTML page of the chosen type and template to the current site, once its alias is free there.
         /// </summary>
         protected void btnAddPage_Click(object sender, EventArgs e)
@@ -229,9 +255,12 @@ namespace ralmeVio.Web
                 .Where(c => c != null && c.Checked).Select(c => c.Text).ToList();
         }
 
-        static List<Template> ThemeTemplates(string theme)
+        /// <summary>
+        /// The theme's templates of the site (null: those no site owns yet, which CreateTemplates makes).
+        /// </summary>
+        static List<Template> ThemeTemplates(string theme, int? siteId)
         {
-            return Template.AllTemplate().Where(t => t.BasePath != null && t.BasePath.Contains("/" + theme + "/")).ToList();
+            return Template.AllTemplate().Where(t => t.SiteId == siteId && t.BasePath != null && t.BasePath.Contains("/" + theme + "/")).ToList();
         }
     }
 }

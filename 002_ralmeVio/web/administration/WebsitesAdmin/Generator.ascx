@@ -45,6 +45,7 @@
     <div><asp:CheckBox ID="chkTitle" runat="server" Checked="true" Text='<%# Eval("Title") %>' /><asp:HiddenField ID="hidPageType" runat="server" Value='<%# (int)Eval("PageType") %>' /></div>
   </ItemTemplate></asp:Repeater>
   <asp:Button ID="btnExport" runat="server" Text="Export the definition" OnClick="btnExport_Click" />
+  <asp:Button ID="btnExportSite" runat="server" Text="Export the site as it is" OnClick="btnExportSite_Click" />
   <h3>Standard pages</h3>
   <asp:DropDownList ID="ddlRecreatePage" runat="server">
     <asp:ListItem Text="About Us" Value="AboutPage" />
@@ -55,6 +56,7 @@
   <asp:Button ID="btnRecreate" runat="server" Text="Recreate" OnClick="btnRecreate_Click" />
   <h3>Counties</h3>
   <asp:DropDownList ID="ddlCounty" runat="server" /> <asp:Button ID="btnAddCounty" runat="server" Text="Add the county and its towns" OnClick="btnAddCounty_Click" />
+    <asp:Button ID="btnRemoveCounty" runat="server" Text="Remove the county and its towns" OnClick="btnRemoveCounty_Click" />
   <h3>New page</h3>
   <div>Type <asp:DropDownList ID="ddlAdditionalPageType" runat="server" /> Template <asp:DropDownList ID="ddlAdditionalPageTemplate" runat="server" /></div>
   <div>Alias <asp:TextBox ID="txtPageAlias" runat="server" /> Title <asp:TextBox ID="txtPageTitle" runat="server" />
