@@ -69,6 +69,13 @@ namespace ralmeVio.Tests
                 Assert.Contains("<title>\n\tDashboard\n</title>", dashboard[2].Replace("\r", ""));
                 Assert.Equal("200", site.Get("harbor.example", "/administration/WebsiteListings.aspx", signedIn[2])[0]);
             }
+            // every page of the menu is a page of the new site too (a page the site lacks would show the dashboard)
+            var admin = PagePost("/Administration/Login.aspx", new[] { "txtUserName", "admin", "txtPassword", "seaside-admin", "btnLogin", "Login" }, null, "harbor.example", "")[2];
+            var menu = System.Text.RegularExpressions.Regex.Matches(site.Get("harbor.example", "/administration", admin)[2], "href=\"../administration/([^\"]+)\">")
+                .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value).Where(page => page != "default.aspx").ToList();
+            Assert.Equal(13, menu.Count);
+            foreach (var page in menu)
+                Assert.DoesNotContain("<title>\n\tDashboard\n</title>", site.Get("harbor.example", "/administration/" + page, admin)[2].Replace("\r", ""));
         }
 
         [Fact]
