@@ -31,6 +31,10 @@ namespace ralmeVio.Web
         {
             try
             {
+                // The session id is known once the handler is about to run: until then an entry tells none, not
+                // the session of the request this thread served before.
+                ThreadContext.Properties.Remove("SessionID");
+
                 // Logging context is set only when the "EnableLogging" app setting is exactly
                 // "On"; any other value or a missing key leaves it unset.
                 if (ConfigurationManager.AppSettings["EnableLogging"] == "On")
