@@ -21,7 +21,7 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void TheDetailsShowTheListingsAgentsMetaTagsGalleryWithStreetViewAndANoPhotoPicture()
+        public void TheDetailsShowTheListingsAgentsMetaTagsGalleryWithStreetViewToursFloorPlansAndANoPhotoPicture()
         {
             string before = site.InRequest("127.0.0.1", "/Default.aspx", PublicSiteRequests.SetMapsApi, Maps);
             try
@@ -37,6 +37,11 @@ namespace ralmeVio.Tests
                 // One photo: Street View of the place (the stand-in's metadata has imagery there) joins the gallery.
                 var onePhoto = site.Get("127.0.0.1", "/property?ListingName=710002")[2];
                 Assert.Contains("/Media/Image/1004?Width=480&amp;height=360\" /><img alt=\"\" src=\"" + Maps + "streetview?size=480x360&amp;location=42.5459,-70.8787&amp;key=stand-in-maps-key\"", onePhoto);
+
+                // A listing with a virtual tour and a floor plan (a picture on the photo host): both below its pictures.
+                var toursAndPlans = site.Get("127.0.0.1", "/property?ListingName=710003")[2];
+                Assert.Contains("<a href=\"https://tours.example/710003\" target=\"_blank\">Virtual tour</a>", toursAndPlans);
+                Assert.Contains("<img alt=\"First floor\" src=\"http://127.0.0.1/Media/Image/65002?Width=480&amp;height=360\" />", toursAndPlans);
 
                 // No photo (and no Street View there): the site's no-photo picture, also in the results row.
                 var noPhoto = site.Get("127.0.0.1", "/property?ListingName=710006")[2];

@@ -105,6 +105,38 @@ namespace ralmeVio.Data.Entities
             }
         }
 
+        /// <summary>
+        /// The virtual tours shown online as WebUtils.DataSource reads them: their addresses joined by "|".
+        /// </summary>
+        public string VirtualTours
+        {
+            get
+            {
+                return string.Join("|", OnlineMedias(MediaType.VirtualTour, MediaType.VirtualTourLink)
+                    .Where(m => !string.IsNullOrEmpty(m.MediaUrl)).Select(m => m.MediaUrl).ToArray());
+            }
+        }
+
+        /// <summary>
+        /// The floor plans shown online as WebUtils.FloorPlansDataSource reads them: "name####picture address" joined
+        /// by "|" (a plan without a description is named by the text Listing.FloorPlan).
+        /// </summary>
+        public string FloorPlans
+        {
+            get
+            {
+                return string.Join("|", OnlineMedias(MediaType.FloorPlan).Select(m => string.Format("{0}####{1}",
+                    string.IsNullOrEmpty(m.MediaDescription) ? ralmeVio.Web.syriVoResourceManager.GetListingString("FloorPlan") : m.MediaDescription,
+                    Utils.MediaImageUrl(m.Id))).ToArray());
+            }
+        }
+
+        System.Collections.Generic.IEnumerable<Media> OnlineMedias(params MediaType[] types)
+        {
+            return Listing.ListingMedias.Where(lm => lm.ShowOnline != false && lm.Media != null && types.Contains(lm.Media.MediaType))
+                .OrderBy(lm => lm.ListingMediaOrder).Select(lm => lm.Media);
+        }
+
         public string Latitude { get { return Listing.AddressPart("Latitude") ?? ""; } }
         public string Longitude { get { return Listing.AddressPart("Longitude") ?? ""; } }
 

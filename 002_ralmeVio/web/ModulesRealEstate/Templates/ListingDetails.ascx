@@ -38,6 +38,16 @@
             <img alt="" src="<%# HttpUtility.HtmlAttributeEncode(Utils.GetMediaImage(Row, "DefaultListingMediaImage")) %>" />
         </asp:PlaceHolder>
     </div>
+    <div class="listing-tours">
+        <asp:Repeater ID="rptVirtualTours" runat="server" DataSource='<%# WebUtils.DataSource((string)Utils.GetValue(Row, "VirtualTours")) %>'>
+            <ItemTemplate><a href="<%# HttpUtility.HtmlAttributeEncode((string)Eval("TourUrl")) %>" target="_blank"><%# syriVoResourceManager.GetListingString("VirtualTour") %></a></ItemTemplate>
+        </asp:Repeater>
+    </div>
+    <div class="listing-floorplans">
+        <asp:Repeater ID="rptFloorPlans" runat="server" DataSource='<%# WebUtils.FloorPlansDataSource((string)Utils.GetValue(Row, "FloorPlans")) %>'>
+            <ItemTemplate><img alt="<%# HttpUtility.HtmlAttributeEncode((string)Eval("FloorName")) %>" src="<%# HttpUtility.HtmlAttributeEncode((string)Eval("FloorPlan")) %>?Width=480&amp;height=360" /></ItemTemplate>
+        </asp:Repeater>
+    </div>
     <p class="listing-description"><%# Utils.GetValue(Row, "Description") %></p>
     <div class="listing-agents">
         <asp:Repeater ID="rptAgents" runat="server" DataSource='<%# GetPocList(Row).Where(p => p.FullName != null) %>'>
