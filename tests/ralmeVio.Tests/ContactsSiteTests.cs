@@ -118,6 +118,29 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void TheOfficesAccountMailsAutoLoginLinkOpensTheBuyersAccount()
+        {
+            using (new MailStandIn())
+            {
+                // The mail's frame is fetched from the request's own address: here the mail stand-in's page.
+                site.InRequest("127.0.0.1", "/", ContactsSiteRequests.MailPort, "2597");
+                string link;
+                try
+                {
+                    link = site.InRequest("127.0.0.1:8098", "/", ContactsSiteRequests.SendAccountDetails, "1");
+                }
+                finally
+                {
+                    site.InRequest("127.0.0.1", "/", ContactsSiteRequests.MailPort, "2525");
+                }
+                var signIn = site.Send("127.0.0.1", link, null, null, null, null);
+                Assert.Equal("302", signIn[0]);
+                Assert.Equal("http://127.0.0.1:8098//myaccount", signIn[1]);
+                Assert.Contains("Welcome, Bob Buyer", site.Get("127.0.0.1", "/myaccount", signIn[2])[2]);
+            }
+        }
+
+        [Fact]
         public void TheSignInPageLinksToFacebookAndGoogleAndGooglesReturnSignsTheBuyerIn()
         {
             string cookie = null;
@@ -237,6 +260,26 @@ namespace ralmeVio.Tests
                     { "Message", emailAndBody.Substring(email.Length + 1) } }.XmlToString()
             }.SaveOrUpdate();
             return contact.Id.ToString();
+        }
+
+        /// <summary>
+        /// The site's mail goes to the mail server on 127.0.0.1 at that port.
+        /// </summary>
+        public static string MailPort(string port)
+        {
+            ((System.Net.Configuration.SmtpSection)System.Configuration.ConfigurationManager.GetSection("system.net/mailSettings/smtp")).Network.Port = int.Parse(port);
+            return port;
+        }
+
+        /// <summary>
+        /// The office sends the contact with that id the account's details (the contact list's bulk action); returns
+        /// the path of the auto-login link of the mail, as its activity keeps it.
+        /// </summary>
+        public static string SendAccountDetails(string contactId)
+        {
+            ralmeVio.Web.ContactBase.SendAccountDetails_AddActivity(int.Parse(contactId), 1, 0);
+            var mail = Contact.GetContactById(int.Parse(contactId)).ContactActivities.Last(a => a.ActivityType == ralmeVio.Data.ContactActivityType.SendAccountDetails);
+            return Regex.Match(mail.OtherDetails, "/siterequest\\.ashx\\?k=[^\"&]+").Value;
         }
 
         /// <summary>
