@@ -96,6 +96,7 @@ namespace ralmeVio.Tests
                 "txtAddActivityNotes", "Called back", "__EVENTTARGET", "lnkAddNewActivityOk");
             Assert.Equal("200", page[0]);
             Assert.Equal(1, Regex.Matches(page[3], "name=\"__VIEWSTATE\"").Count);
+            Assert.Contains("<td class=\"activity\">General inquiry</td>", page[3]);
             Assert.Equal("GeneralInquiry SendAccountDetails Unspecified", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Activities, "ann@example.com"));
         }
 

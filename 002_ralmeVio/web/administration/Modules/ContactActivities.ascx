@@ -65,7 +65,7 @@
             <asp:HiddenField ID="hdfDescription" runat="server" Value='<%# Eval("ActivityDescription") %>' />
           </td>
           <td><%# Eval("ActivityDate") %></td>
-          <td class="activity"><%# Eval("ShortName") %></td>
+          <td class="activity"><%# (string)Eval("ShortName") == Eval("ActivityType").ToString() ? ralmeVio.Web.syriVoResourceManager.GetContactActivityString(Eval("ActivityType").ToString()) : Eval("ShortName") %></td>
           <td><%# Eval("ActivityDescription") %><div id="divOtherDetails" runat="server"><%# Eval("OtherDetails") %></div></td>
           <td><asp:Label ID="lblStatus" runat="server" /><asp:LinkButton ID="lnkChangeStatus" runat="server" /></td>
           <td>
