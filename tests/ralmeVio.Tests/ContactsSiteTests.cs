@@ -111,7 +111,9 @@ namespace ralmeVio.Tests
 
             string buyer = site.InRequest("127.0.0.1", "/", AdminRequests.Ticket, "myaccount1");
             Assert.Contains("href=\"/myaccountregister\"", site.Get("127.0.0.1", "/myaccounthome", buyer)[2]);
-            Assert.Contains("value=\"Bob\"", site.Get("127.0.0.1", "/myaccountregister", buyer)[2]);
+            var details = site.Get("127.0.0.1", "/myaccountregister", buyer)[2];
+            Assert.Contains("value=\"Bob\"", details);
+            Assert.Contains(">Save my details</a>", details);
             // (the account mail that follows the save finds no web server for its frame here)
             PostBack("/myaccountregister", ref buyer, "ctl00$Content$ctl00$", "txtFirstName", "Robert", "txtLastName", "Buyer",
                 "txtNewPassword", "new-password", "__EVENTTARGET", "lnkRegister");

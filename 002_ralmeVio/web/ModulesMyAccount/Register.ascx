@@ -12,6 +12,8 @@
     protected void Page_Load(object sender, EventArgs e)
     {
         txtEmail.ReadOnly = Updating;
+        if (Updating)
+            lnkRegister.Text = "Save my details";
         if (reCaptcha.CaptchaEnabled)
             ((PageBase)Page).AddCompositeScript("jQuery");
         if (!IsPostBack && Updating)
