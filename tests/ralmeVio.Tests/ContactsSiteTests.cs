@@ -96,6 +96,7 @@ namespace ralmeVio.Tests
                 "txtAddActivityNotes", "Called back", "__EVENTTARGET", "lnkAddNewActivityOk");
             Assert.Equal("200", page[0]);
             Assert.Equal(1, Regex.Matches(page[3], "name=\"__VIEWSTATE\"").Count);
+            Assert.Contains("<td class=\"activity\">General inquiry</td>", page[3]);
             Assert.Equal("GeneralInquiry SendAccountDetails Unspecified", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Activities, "ann@example.com"));
         }
 
@@ -110,11 +111,36 @@ namespace ralmeVio.Tests
 
             string buyer = site.InRequest("127.0.0.1", "/", AdminRequests.Ticket, "myaccount1");
             Assert.Contains("href=\"/myaccountregister\"", site.Get("127.0.0.1", "/myaccounthome", buyer)[2]);
-            Assert.Contains("value=\"Bob\"", site.Get("127.0.0.1", "/myaccountregister", buyer)[2]);
+            var details = site.Get("127.0.0.1", "/myaccountregister", buyer)[2];
+            Assert.Contains("value=\"Bob\"", details);
+            Assert.Contains(">Save my details</a>", details);
             // (the account mail that follows the save finds no web server for its frame here)
             PostBack("/myaccountregister", ref buyer, "ctl00$Content$ctl00$", "txtFirstName", "Robert", "txtLastName", "Buyer",
                 "txtNewPassword", "new-password", "__EVENTTARGET", "lnkRegister");
             Assert.Equal("Robert Buyer new-password", site.InRequest("127.0.0.1", "/", ContactsSiteRequests.Account, "buyer@example.com"));
+        }
+
+        [Fact]
+        public void TheOfficesAccountMailsAutoLoginLinkOpensTheBuyersAccount()
+        {
+            using (new MailStandIn())
+            {
+                // The mail's frame is fetched from the request's own address: here the mail stand-in's page.
+                site.InRequest("127.0.0.1", "/", ContactsSiteRequests.MailPort, "2597");
+                string link;
+                try
+                {
+                    link = site.InRequest("127.0.0.1:8098", "/", ContactsSiteRequests.SendAccountDetails, "1");
+                }
+                finally
+                {
+                    site.InRequest("127.0.0.1", "/", ContactsSiteRequests.MailPort, "2525");
+                }
+                var signIn = site.Send("127.0.0.1", link, null, null, null, null);
+                Assert.Equal("302", signIn[0]);
+                Assert.Equal("http://127.0.0.1:8098//myaccount", signIn[1]);
+                Assert.Contains("Welcome, Bob Buyer", site.Get("127.0.0.1", "/myaccount", signIn[2])[2]);
+            }
         }
 
         [Fact]
@@ -237,6 +263,26 @@ namespace ralmeVio.Tests
                     { "Message", emailAndBody.Substring(email.Length + 1) } }.XmlToString()
             }.SaveOrUpdate();
             return contact.Id.ToString();
+        }
+
+        /// <summary>
+        /// The site's mail goes to the mail server on 127.0.0.1 at that port.
+        /// </summary>
+        public static string MailPort(string port)
+        {
+            ((System.Net.Configuration.SmtpSection)System.Configuration.ConfigurationManager.GetSection("system.net/mailSettings/smtp")).Network.Port = int.Parse(port);
+            return port;
+        }
+
+        /// <summary>
+        /// The office sends the contact with that id the account's details (the contact list's bulk action); returns
+        /// the path of the auto-login link of the mail, as its activity keeps it.
+        /// </summary>
+        public static string SendAccountDetails(string contactId)
+        {
+            ralmeVio.Web.ContactBase.SendAccountDetails_AddActivity(int.Parse(contactId), 1, 0);
+            var mail = Contact.GetContactById(int.Parse(contactId)).ContactActivities.Last(a => a.ActivityType == ralmeVio.Data.ContactActivityType.SendAccountDetails);
+            return Regex.Match(mail.OtherDetails, "/siterequest\\.ashx\\?k=[^\"&]+").Value;
         }
 
         /// <summary>
