@@ -114,11 +114,16 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void ASiteWithoutAHomeAddressIsNotCreated()
+        public void ASiteWithoutAHomeAddressIsNeitherCreatedNorImported()
         {
             var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cape Ann Homes", "generator$txtHomeUrl", "", "generator$btnCreate", "Create" });
             Assert.Equal("200", answer[0]);
             Assert.Contains("Enter the site's home address (e.g. http://www.example.com).", answer[3]);
+            // nor imported
+            answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cape Ann Homes", "generator$txtHomeUrl", "", "generator$btnImport", "Import" },
+                new[] { "SeasideRealty_Scaffold.xml", "<GeneratorData><Site><Name>[SiteName]</Name></Site></GeneratorData>" });
+            Assert.Equal("200", answer[0]);
+            Assert.Contains("<p class=\"message\">Enter the site's home address (e.g. http://www.example.com).</p>", answer[3]);
             Assert.Equal("0", site.InRequest("localhost", "/", n => ralmeVio.CMS.Data.Entities.Site.GetQueryableSites().Count(s => s.Name == n).ToString(), "Cape Ann Homes"));
         }
 

@@ -165,8 +165,11 @@ namespace ralmeVio.Web
         protected void btnImport_Click(object sender, EventArgs e)
         {
             string xml = LoadXMLasString();
+            Uri home;
             if (string.IsNullOrEmpty(xml))
                 litMessage.Text = "Choose a definition file (XML) to import.";
+            else if (!Uri.TryCreate(txtHomeUrl.Text.Trim(), UriKind.Absolute, out home))
+                litMessage.Text = "Enter the site's home address (e.g. http://www.example.com).";
             else
                 ImportDefinition(xml);
         }
