@@ -149,6 +149,13 @@ namespace ralmeVio.Tests
             Assert.Equal("10 10 10", site.InRequest("localhost", "/", _ => string.Join(" ", new[] { 2, 3, 4 }.Select(id => Template.GetSiteTemplates(id).Count)), ""));
             Assert.Equal("our-offices added", Screen(GeneratorRequests.AddPage, "our-offices", 2));
             Assert.Equal("200", site.Get("harbor.example", "/our-offices")[0]);
+            // the site's definition as it is, imported again, keeps the site to its templates
+            string xml = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=3", new[] { "generator$btnExportSite", "Export" })[3];
+            var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cove Homes", "generator$txtHomeUrl", "http://cove.example",
+                "generator$ddlMlsIdVar", "1001", "generator$ddlOffices", "2001", "generator$btnImport", "Import" }, new[] { "CoveHomes_2.xml", xml });
+            Assert.Contains("Site Cove Homes (3) imported at", answer[3]);
+            Assert.Equal("10 10 10", site.InRequest("localhost", "/", _ => string.Join(" ", new[] { 2, 3, 4 }.Select(id => Template.GetSiteTemplates(id).Count)), ""));
+            Assert.Equal("200", PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=3", new string[0])[0]);
         }
 
         [Fact]

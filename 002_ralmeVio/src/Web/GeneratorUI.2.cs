@@ -294,7 +294,7 @@ namespace ralmeVio.Web
             var site = ralmeVio.CMS.Data.Entities.Site.GetQueryableSites().Where(s => s.Name == mainData.Site.Name).FirstOrDefault();
             // Templates are saved before the site exists. Those that got a non-zero id are linked
             // to the site afterwards, once SaveSite has resolved it.
-            List<Template> templates = SaveTemplates(mainData.Templates);
+            List<Template> templates = SaveTemplates(mainData.Templates, site);
 
             site = SaveSite(site, mainData.Site);
 

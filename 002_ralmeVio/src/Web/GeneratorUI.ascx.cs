@@ -276,16 +276,17 @@ namespace ralmeVio.Web
 
         /// <summary>
         /// Makes sure each described template and its placeholders exist, matched by base path, and
-        /// returns the templates in description order.
+        /// returns the templates in description order (site: the existing site imported again, or null).
         /// </summary>
-        private List<Template> SaveTemplates(List<G_Template> templates)
+        private List<Template> SaveTemplates(List<G_Template> templates, Site site)
         {
             List<Template> templateList = new List<Template>();
             foreach (var gt in templates)
             {
-                // Takes the highest Id among templates with the same base path that no site owns yet (the
-                // imported site gets them; another site keeps its own).
-                var template = Template.AllTemplate().Where(t => t.SiteId == null && t.BasePath == gt.BasePath).OrderByDescending(t => t.Id).FirstOrDefault();
+                // Takes the site's own template with the same base path, else the highest Id among those that
+                // no site owns yet (the imported site gets them; another site keeps its own).
+                var template = Template.AllTemplate().Where(t => (t.SiteId == null || (site != null && t.SiteId == site.Id)) && t.BasePath == gt.BasePath)
+                    .OrderByDescending(t => t.SiteId != null).ThenByDescending(t => t.Id).FirstOrDefault();
                 if (template == null)
                 {
                     template = new Template()
