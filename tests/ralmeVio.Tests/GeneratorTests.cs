@@ -197,6 +197,22 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void APageAddedWithTheScreensFirstTemplateLeavesTheSiteExportableAndOneWithoutATypeIsNotAdded()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            const string screen = "/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=2";
+            var answer = PagePost(screen, new[] { "generator$txtPageAlias", "harbor-walks", "generator$txtPageTitle", "Harbor walks", "generator$btnAddPage", "Add" });
+            Assert.Contains("<p class=\"message\">Choose the page's type.</p>", answer[3]);
+            // the template list left at its first, Harbor Home, which has no Left, Right or Content for the page's title
+            answer = PagePost(screen, new[] { "generator$ddlAdditionalPageType", "Sellers", "generator$txtPageAlias", "harbor-walks", "generator$txtPageTitle", "Harbor walks", "generator$btnAddPage", "Add" });
+            Assert.Contains("<p class=\"message\">harbor-walks added</p>", answer[3]);
+            answer = PagePost(screen, new[] { "generator$btnExport", "Export" });
+            Assert.Equal("200", answer[0]);
+            Assert.Contains("<Alias>harbor-walks</Alias>", answer[3]);
+            Assert.EndsWith("</GeneratorData>", answer[3].TrimEnd());
+        }
+
+        [Fact]
         public void APageIsAddedOnlyUnderAnAliasNoPageOfTheSiteHas()
         {
             Assert.Equal("This Page Alias already exists for the current website: About-Us !!! Please check again.", Screen(GeneratorRequests.AddPage, "About-Us", 1));

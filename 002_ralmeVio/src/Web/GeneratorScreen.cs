@@ -242,6 +242,11 @@ namespace ralmeVio.Web
         protected void btnAddPage_Click(object sender, EventArgs e)
         {
             string error;
+            if (ddlAdditionalPageType.SelectedValue == "")
+            {
+                litMessage.Text = "Choose the page's type.";
+                return;
+            }
             if (!PageAliasIsOK(CurrentSiteId, txtPageAlias.Text, out error))
             {
                 litMessage.Text = error;

@@ -184,7 +184,9 @@ namespace ralmeVio.Web
                 ContentType = p.ContentPageType,
                 TemplatePath = p.Template != null ? p.Template.BasePath : null,
                 ShowInSitemap = p.ShowInSitemap,
-                Sections = p.Sections.Select(s => new G_Section
+                // A section without a place (a page added on a template with no Left, Right or Content) shows
+                // nowhere and is left out.
+                Sections = p.Sections.Where(s => s.PlaceHolder != null).Select(s => new G_Section
                 {
                     ModuleName = s.ModuleType.Name,
                     Title = s.Title,
