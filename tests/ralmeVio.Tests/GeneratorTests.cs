@@ -101,7 +101,7 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void TheSeedSiteIsExportedAsAScaffoldAndAsItIsWithNothingAfterTheXml()
+        public void TheSeedSiteIsExportedAsAScaffoldAndAsItIsWithNothingAfterTheXmlAndItsScaffoldImportedAsAnotherSite()
         {
             foreach (var button in new[] { "generator$btnExport", "generator$btnExportSite", "generator$btnExport", "generator$btnExportSite" })
             {
@@ -111,6 +111,18 @@ namespace ralmeVio.Tests
                 Assert.EndsWith("</GeneratorData>", answer[3].TrimEnd());
                 Assert.Contains(button.EndsWith("Site") ? "<Name>Seaside Realty</Name>" : "<Name>[SiteName]</Name>", answer[3]);
             }
+            // the scaffold of every page (checked as the screen shows them), with the site's templates (web/MasterPage/Agency/),
+            // imported as another site of that theme
+            var pages = System.Text.RegularExpressions.Regex.Matches(site.Get("localhost", "/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=1", site.InRequest("localhost", "/administration", AdminRequests.Ticket, "9001"))[2], "name=\"(generator\\$rptGeneratorPages\\$ctl\\d+\\$chkTitle)\" checked")
+                .Cast<System.Text.RegularExpressions.Match>().SelectMany(m => new[] { m.Groups[1].Value, "on" });
+            string xml = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=1", pages.Concat(new[] { "generator$btnExport", "Export" }).ToArray())[3];
+            Assert.Contains("<BasePath>~/MasterPage/[ThemeName]/Secondary.master</BasePath>", xml);
+            var imported = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Bay Realty", "generator$txtHomeUrl", "http://bay.example",
+                "generator$txtThemeName", "Agency", "generator$ddlMlsIdVar", "1001", "generator$ddlOffices", "2001", "generator$btnImport", "Import" }, new[] { "SeasideRealty_Scaffold.xml", xml });
+            Assert.Contains("Site Bay Realty (2) imported at", imported[3]);
+            var about = site.Get("bay.example", "/about-us");
+            Assert.Equal("200", about[0]);
+            Assert.Contains("A family agency on the harbour since 1987.", about[2]);
         }
 
         [Fact]
