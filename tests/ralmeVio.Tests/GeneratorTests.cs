@@ -101,7 +101,7 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void TheSeedSiteIsExportedAsAScaffoldAndAsItIsWithNothingAfterTheXml()
+        public void TheSeedSiteIsExportedAsAScaffoldAndAsItIsWithNothingAfterTheXmlAndItsScaffoldImportedAsAnotherSite()
         {
             foreach (var button in new[] { "generator$btnExport", "generator$btnExportSite", "generator$btnExport", "generator$btnExportSite" })
             {
@@ -111,14 +111,31 @@ namespace ralmeVio.Tests
                 Assert.EndsWith("</GeneratorData>", answer[3].TrimEnd());
                 Assert.Contains(button.EndsWith("Site") ? "<Name>Seaside Realty</Name>" : "<Name>[SiteName]</Name>", answer[3]);
             }
+            // the scaffold of every page (checked as the screen shows them), with the site's templates (web/MasterPage/Agency/),
+            // imported as another site of that theme
+            var pages = System.Text.RegularExpressions.Regex.Matches(site.Get("localhost", "/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=1", site.InRequest("localhost", "/administration", AdminRequests.Ticket, "9001"))[2], "name=\"(generator\\$rptGeneratorPages\\$ctl\\d+\\$chkTitle)\" checked")
+                .Cast<System.Text.RegularExpressions.Match>().SelectMany(m => new[] { m.Groups[1].Value, "on" });
+            string xml = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=1", pages.Concat(new[] { "generator$btnExport", "Export" }).ToArray())[3];
+            Assert.Contains("<BasePath>~/MasterPage/[ThemeName]/Secondary.master</BasePath>", xml);
+            var imported = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Bay Realty", "generator$txtHomeUrl", "http://bay.example",
+                "generator$txtThemeName", "Agency", "generator$ddlMlsIdVar", "1001", "generator$ddlOffices", "2001", "generator$btnImport", "Import" }, new[] { "SeasideRealty_Scaffold.xml", xml });
+            Assert.Contains("Site Bay Realty (2) imported at", imported[3]);
+            var about = site.Get("bay.example", "/about-us");
+            Assert.Equal("200", about[0]);
+            Assert.Contains("A family agency on the harbour since 1987.", about[2]);
         }
 
         [Fact]
-        public void ASiteWithoutAHomeAddressIsNotCreated()
+        public void ASiteWithoutAHomeAddressIsNeitherCreatedNorImported()
         {
             var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cape Ann Homes", "generator$txtHomeUrl", "", "generator$btnCreate", "Create" });
             Assert.Equal("200", answer[0]);
             Assert.Contains("Enter the site's home address (e.g. http://www.example.com).", answer[3]);
+            // nor imported
+            answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cape Ann Homes", "generator$txtHomeUrl", "", "generator$btnImport", "Import" },
+                new[] { "SeasideRealty_Scaffold.xml", "<GeneratorData><Site><Name>[SiteName]</Name></Site></GeneratorData>" });
+            Assert.Equal("200", answer[0]);
+            Assert.Contains("<p class=\"message\">Enter the site's home address (e.g. http://www.example.com).</p>", answer[3]);
             Assert.Equal("0", site.InRequest("localhost", "/", n => ralmeVio.CMS.Data.Entities.Site.GetQueryableSites().Count(s => s.Name == n).ToString(), "Cape Ann Homes"));
         }
 
@@ -144,6 +161,13 @@ namespace ralmeVio.Tests
             Assert.Equal("10 10 10", site.InRequest("localhost", "/", _ => string.Join(" ", new[] { 2, 3, 4 }.Select(id => Template.GetSiteTemplates(id).Count)), ""));
             Assert.Equal("our-offices added", Screen(GeneratorRequests.AddPage, "our-offices", 2));
             Assert.Equal("200", site.Get("harbor.example", "/our-offices")[0]);
+            // the site's definition as it is, imported again, keeps the site to its templates
+            string xml = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=3", new[] { "generator$btnExportSite", "Export" })[3];
+            var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx", new[] { "generator$txtWebsiteName", "Cove Homes", "generator$txtHomeUrl", "http://cove.example",
+                "generator$ddlMlsIdVar", "1001", "generator$ddlOffices", "2001", "generator$btnImport", "Import" }, new[] { "CoveHomes_2.xml", xml });
+            Assert.Contains("Site Cove Homes (3) imported at", answer[3]);
+            Assert.Equal("10 10 10", site.InRequest("localhost", "/", _ => string.Join(" ", new[] { 2, 3, 4 }.Select(id => Template.GetSiteTemplates(id).Count)), ""));
+            Assert.Equal("200", PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=3", new string[0])[0]);
         }
 
         [Fact]
@@ -182,6 +206,22 @@ namespace ralmeVio.Tests
         {
             Assert.Equal("Cove Homes|CoveHomes|Harbor|2001|salem.office@example.com|1001|#|[AgentId]",
                 Screen(GeneratorRequests.FillPlaceholders, "[SiteName]|[SiteAliasPart]|[ThemeName]|[OfficeId]|[SendEmailTo]|[MlsId]|[CompanyURL]|[AgentId]"));
+        }
+
+        [Fact]
+        public void APageAddedWithTheScreensFirstTemplateLeavesTheSiteExportableAndOneWithoutATypeIsNotAdded()
+        {
+            Screen(GeneratorRequests.Create, "Harbor Homes|http://harbor.example");
+            const string screen = "/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=2";
+            var answer = PagePost(screen, new[] { "generator$txtPageAlias", "harbor-walks", "generator$txtPageTitle", "Harbor walks", "generator$btnAddPage", "Add" });
+            Assert.Contains("<p class=\"message\">Choose the page's type.</p>", answer[3]);
+            // the template list left at its first, Harbor Home, which has no Left, Right or Content for the page's title
+            answer = PagePost(screen, new[] { "generator$ddlAdditionalPageType", "Sellers", "generator$txtPageAlias", "harbor-walks", "generator$txtPageTitle", "Harbor walks", "generator$btnAddPage", "Add" });
+            Assert.Contains("<p class=\"message\">harbor-walks added</p>", answer[3]);
+            answer = PagePost(screen, new[] { "generator$btnExport", "Export" });
+            Assert.Equal("200", answer[0]);
+            Assert.Contains("<Alias>harbor-walks</Alias>", answer[3]);
+            Assert.EndsWith("</GeneratorData>", answer[3].TrimEnd());
         }
 
         [Fact]

@@ -165,8 +165,11 @@ namespace ralmeVio.Web
         protected void btnImport_Click(object sender, EventArgs e)
         {
             string xml = LoadXMLasString();
+            Uri home;
             if (string.IsNullOrEmpty(xml))
                 litMessage.Text = "Choose a definition file (XML) to import.";
+            else if (!Uri.TryCreate(txtHomeUrl.Text.Trim(), UriKind.Absolute, out home))
+                litMessage.Text = "Enter the site's home address (e.g. http://www.example.com).";
             else
                 ImportDefinition(xml);
         }
@@ -239,6 +242,11 @@ namespace ralmeVio.Web
         protected void btnAddPage_Click(object sender, EventArgs e)
         {
             string error;
+            if (ddlAdditionalPageType.SelectedValue == "")
+            {
+                litMessage.Text = "Choose the page's type.";
+                return;
+            }
             if (!PageAliasIsOK(CurrentSiteId, txtPageAlias.Text, out error))
             {
                 litMessage.Text = error;

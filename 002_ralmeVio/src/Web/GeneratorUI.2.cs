@@ -184,7 +184,9 @@ namespace ralmeVio.Web
                 ContentType = p.ContentPageType,
                 TemplatePath = p.Template != null ? p.Template.BasePath : null,
                 ShowInSitemap = p.ShowInSitemap,
-                Sections = p.Sections.Select(s => new G_Section
+                // A section without a place (a page added on a template with no Left, Right or Content) shows
+                // nowhere and is left out.
+                Sections = p.Sections.Where(s => s.PlaceHolder != null).Select(s => new G_Section
                 {
                     ModuleName = s.ModuleType.Name,
                     Title = s.Title,
@@ -294,7 +296,7 @@ namespace ralmeVio.Web
             var site = ralmeVio.CMS.Data.Entities.Site.GetQueryableSites().Where(s => s.Name == mainData.Site.Name).FirstOrDefault();
             // Templates are saved before the site exists. Those that got a non-zero id are linked
             // to the site afterwards, once SaveSite has resolved it.
-            List<Template> templates = SaveTemplates(mainData.Templates);
+            List<Template> templates = SaveTemplates(mainData.Templates, site);
 
             site = SaveSite(site, mainData.Site);
 
