@@ -17,8 +17,8 @@
 </script>
 <div class="admin-listings-results">
   <div>
-    <asp:LinkButton ID="lnkExportListings" runat="server" Text="ExportToExcel" OnClick="lnkExportListings_Click" />
-    <asp:LinkButton ID="lnkExportListingsPDF" runat="server" Text="ExportToPDF" OnClick="lnkExportListingsPDF_Click" />
+    <asp:LinkButton ID="lnkExportListings" runat="server" Text="Export to Excel" OnClick="lnkExportListings_Click" />
+    <asp:LinkButton ID="lnkExportListingsPDF" runat="server" Text="Export to PDF" OnClick="lnkExportListingsPDF_Click" />
     Selected: <asp:Label ID="litTotalListingsSelected" runat="server" />
     <asp:HiddenField ID="hidBulkSelectedTotal" runat="server" />
     <asp:HiddenField ID="hidBulkIdsToDelete" runat="server" />

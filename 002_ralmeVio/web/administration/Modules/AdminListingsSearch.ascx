@@ -2,19 +2,19 @@
 <%@ Register TagPrefix="rv" Namespace="ralmeVio.Data.Entities" Assembly="ralmeVio" %>
 <div class="admin-listings-search">
   <div>
-    <span id="spanMyListings" runat="server"><asp:LinkButton ID="lnkTabMyListings" runat="server" Text="MyListings" CommandArgument="MyListings" OnCommand="ChangeTab" /></span>
-    <span id="spanOfficeListings" runat="server"><asp:LinkButton ID="lnkTabOfficeListings" runat="server" Text="OfficeListings" CommandArgument="OfficeListings" OnCommand="ChangeTab" /></span>
+    <span id="spanMyListings" runat="server"><asp:LinkButton ID="lnkTabMyListings" runat="server" Text="My listings" CommandArgument="MyListings" OnCommand="ChangeTab" /></span>
+    <span id="spanOfficeListings" runat="server"><asp:LinkButton ID="lnkTabOfficeListings" runat="server" Text="Office listings" CommandArgument="OfficeListings" OnCommand="ChangeTab" /></span>
     <span id="spanMLSSearch" runat="server"><asp:LinkButton ID="lnkTabMLSSearch" runat="server" Text="MLSSearch" CommandArgument="MLSSearch" OnCommand="ChangeTab" /></span>
-    <span id="spanSearchById" runat="server"><asp:LinkButton ID="lnkTabSearchById" runat="server" Text="SearchById" CommandArgument="SearchById" OnCommand="ChangeTab" /></span>
+    <span id="spanSearchById" runat="server"><asp:LinkButton ID="lnkTabSearchById" runat="server" Text="Search by MLS#" CommandArgument="SearchById" OnCommand="ChangeTab" /></span>
   </div>
   <div id="divSearchComplete" runat="server">
     <div>Counties <asp:DropDownList ID="ddlCounties" runat="server" AutoPostBack="true" OnSelectedIndexChanged="dlCounties_SelectedIndexChanged" /></div>
     <div>Towns <asp:ListBox ID="ddlTowns" runat="server" SelectionMode="Multiple" /></div>
     <div>Zip <asp:TextBox ID="txtZip" runat="server" /></div>
-    <div>PropertyTypes <asp:DropDownList ID="ddlPropertyTypes" runat="server" /></div>
+    <div>Property type <asp:DropDownList ID="ddlPropertyTypes" runat="server" /></div>
     <div>Agents <asp:DropDownList ID="ddlAgents" runat="server" /></div>
     <div>Prices <rv:DualDropDown ID="ddlPrices" runat="server" /></div>
-    <div>SortBy <asp:DropDownList ID="ddlSortBy" runat="server" /> <asp:DropDownList ID="ddlSortDirection" runat="server" /></div>
+    <div>Sort by <asp:DropDownList ID="ddlSortBy" runat="server" /> <asp:DropDownList ID="ddlSortDirection" runat="server" /></div>
     <asp:Button ID="SearchButton" runat="server" Text="Search" OnClick="SearchButton_Click" />
   </div>
   <div id="divSearchById" runat="server">
@@ -38,6 +38,6 @@
     <asp:TextBox ID="txtMLS18" runat="server" Columns="10" />
     <asp:TextBox ID="txtMLS19" runat="server" Columns="10" />
     <asp:TextBox ID="txtMLS20" runat="server" Columns="10" />
-    <asp:Button ID="lnkSearchMLS" runat="server" Text="SearchMLS" OnClick="lnkSearchMLS_Click" />
+    <asp:Button ID="lnkSearchMLS" runat="server" Text="Search" OnClick="lnkSearchMLS_Click" />
   </div>
 </div>

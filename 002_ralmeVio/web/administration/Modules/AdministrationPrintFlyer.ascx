@@ -9,5 +9,5 @@
       </div>
     </ItemTemplate>
   </rv:MultiTemplateRepeater>
-  <table id="divNoResults" runat="server" visible="false"><tr><td>NoResults</td></tr></table>
+  <table id="divNoResults" runat="server" visible="false"><tr><td>No listings found</td></tr></table>
 </div>

@@ -10,16 +10,16 @@
     <asp:Image ID="mainImage" runat="server" Width="320" />
     <div>Title <asp:Label ID="lblTitle" runat="server" /> Weight <asp:Label ID="lblWeight" runat="server" /></div>
     <div>Description <asp:TextBox ID="txtDescription" runat="server" /></div>
-    <asp:Button ID="butChangeDescription" runat="server" Text="ChangeDescription" OnClick="butChangeDescription_Click" />
-    <asp:Button ID="butMoveBackward" runat="server" Text="MoveBackward" OnClick="butMoveBackward_Click" />
-    <asp:Button ID="butMoveForward" runat="server" Text="MoveForward" OnClick="butMoveForward_Click" />
-    <asp:Button ID="butSetAsDefault" runat="server" Text="SetAsDefault" OnClick="butSetAsDefault_Click" />
+    <asp:Button ID="butChangeDescription" runat="server" Text="Change description" OnClick="butChangeDescription_Click" />
+    <asp:Button ID="butMoveBackward" runat="server" Text="Move back" OnClick="butMoveBackward_Click" />
+    <asp:Button ID="butMoveForward" runat="server" Text="Move forward" OnClick="butMoveForward_Click" />
+    <asp:Button ID="butSetAsDefault" runat="server" Text="Set as main picture" OnClick="butSetAsDefault_Click" />
     <asp:Button ID="butShowOnline" runat="server" Text="Hide" OnClick="butShowOnline_Click" />
     <asp:Button ID="butDelete" runat="server" Text="Delete" OnClick="butDelete_Click" />
   </div>
   <div>
-    NewPicture <dj:DJFileUpload ID="fuNewPicture" runat="server" FileExtensions=".jpg,.jpeg,.gif,.png" />
-    <asp:Button ID="butAddNew" runat="server" Text="AddNew" OnClick="butAddNew_Click" />
-    <asp:Button ID="butChangeExistent" runat="server" Text="ChangeExistent" OnClick="butChangeExistent_Click" />
+    New picture <dj:DJFileUpload ID="fuNewPicture" runat="server" FileExtensions=".jpg,.jpeg,.gif,.png" />
+    <asp:Button ID="butAddNew" runat="server" Text="Add new" OnClick="butAddNew_Click" />
+    <asp:Button ID="butChangeExistent" runat="server" Text="Replace" OnClick="butChangeExistent_Click" />
   </div>
 </div>
