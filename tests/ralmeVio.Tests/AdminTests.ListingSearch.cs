@@ -51,7 +51,7 @@ namespace ralmeVio.Tests
             var untyped = AdminGet("/administration/EditListing.aspx?SiteId=1&ListingId=0", 6001);
             Assert.Equal("302", untyped[0]);
             Assert.Contains("/NewListing.aspx?SiteId=1", untyped[1]);
-            Assert.Contains("href=\"EditListing.aspx?SiteId=1&amp;ListingId=0&amp;rblListingType=1002\">ForRent<", AdminGet("/administration/NewListing.aspx", 6001)[2]);
+            Assert.Contains("href=\"EditListing.aspx?SiteId=1&amp;ListingId=0&amp;rblListingType=1002\">For Rent<", AdminGet("/administration/NewListing.aspx", 6001)[2]);
 
             const string editor = "ctl00$Content$control_7003$";
             string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");

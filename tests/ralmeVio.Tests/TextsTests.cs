@@ -44,5 +44,19 @@ namespace ralmeVio.Tests
             Assert.Contains("Single Family with 3 Beds, 2.5 Baths, 1 sq ft For Sale", alert);
             Assert.DoesNotContain("ForSale", alert);
         }
+
+        [Fact]
+        public void TheListingAdminScreensAndTheEventsShowWordsNotKeys()
+        {
+            string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
+            var list = site.Get("localhost", "/administration/EditListings.aspx?SiteId=1", cookie)[2];
+            Assert.Contains(">My listings</a>", list);
+            Assert.Contains("<td>Under contract</td>", list);
+            Assert.DoesNotContain("UnderContract<", list);
+            var editor = site.Get("localhost", "/administration/EditListing.aspx?ListingId=1002", cookie)[2];
+            Assert.Contains("<div>Full baths <", editor);
+            Assert.DoesNotContain("<div>BathsFull <", editor);
+            Assert.Contains(">Open house</a>", site.Get("localhost", "/administration/events.aspx", cookie)[2]);
+        }
     }
 }

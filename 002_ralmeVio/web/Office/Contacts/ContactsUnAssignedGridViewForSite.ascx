@@ -16,7 +16,7 @@
   <table>
     <tr><th>Name</th><th>Type</th><th>Registered</th></tr>
     <% foreach (var contact in UnAssignedContacts) { %>
-    <tr class="unassigned-contact"><td><%: contact.Person != null ? contact.Person.FullName : "" %></td><td><%: contact.ContactType %></td><td><%: contact.RegistrationDate %></td></tr>
+    <tr class="unassigned-contact"><td><%: contact.Person != null ? contact.Person.FullName : "" %></td><td><%: ralmeVio.Web.syriVoResourceManager.GetContactString(contact.ContactType.ToString()) %></td><td><%: contact.RegistrationDate %></td></tr>
     <% } %>
   </table>
 </div>

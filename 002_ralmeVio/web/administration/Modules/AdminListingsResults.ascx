@@ -35,7 +35,7 @@
         <td><%# Eval("Listing.Property.Address.City") %></td>
         <td><%# Eval("Listing.Property.Address.GetStreet") %></td>
         <td><%# ralmeVio.Data.Utils.FormatListingPrice(Eval("Listing.ListingPricingListPrice")) %></td>
-        <td><%# Eval("Listing.Status") %></td>
+        <td><%# ralmeVio.Web.syriVoResourceManager.GetListingStatusString(Eval("Listing.Status").ToString()) %></td>
         <td>
           <a href='EditListing.aspx?SiteId=<%# Eval("Listing.SiteId") %>&amp;ListingId=<%# Eval("Listing.Id") %>'>Edit</a>
           <asp:DropDownList ID="ddlActions" runat="server" />

@@ -24,7 +24,7 @@
       <tr>
         <td><asp:CheckBox ID="chkSelectContact" runat="server" AutoPostBack="true" ContactId='<%# Eval("Id") %>' OnCheckedChanged="chkSelectContact_CheckedChanged" /></td>
         <td class="name"><%# Eval("Person.FullName") %></td>
-        <td><%# Eval("ContactType") %></td>
+        <td><%# ralmeVio.Web.syriVoResourceManager.GetContactString(Eval("ContactType").ToString()) %></td>
         <td><%# Eval("LastActivity") %></td>
         <td>
           <asp:DropDownList ID="ddlAction" runat="server">

@@ -64,7 +64,7 @@
           <tr>
             <td><asp:CheckBox ID="cbContacts" runat="server" AutoPostBack="true" ContactId='<%# Eval("Id") %>' OnCheckedChanged="cbContacts_CheckedChanged" /></td>
             <td class="name"><%# Eval("Person.FullName") %></td>
-            <td><%# Eval("ContactType") %></td>
+            <td><%# ralmeVio.Web.syriVoResourceManager.GetContactString(Eval("ContactType").ToString()) %></td>
             <td><%# Eval("LastActivity") %></td>
           </tr>
         </ItemTemplate>

@@ -20,7 +20,7 @@
     <asp:Repeater ID="rptEvents" runat="server">
         <ItemTemplate>
             <div class="event">
-                <a href='?EventId=<%# Eval("Id") %>'><%# Eval("Type") %></a>
+                <a href='?EventId=<%# Eval("Id") %>'><%# ralmeVio.Web.syriVoResourceManager.GetString("EventType", Eval("Type").ToString()) %></a>
                 <%# Eval("StartDate", "{0:d}") %> <%# Eval("Time") %> <%# Eval("Location") %> <%# Eval("Description") %>
             </div>
         </ItemTemplate>
