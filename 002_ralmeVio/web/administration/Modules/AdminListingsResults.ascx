@@ -17,8 +17,8 @@
 </script>
 <div class="admin-listings-results">
   <div>
-    <asp:LinkButton ID="lnkExportListings" runat="server" Text="ExportToExcel" OnClick="lnkExportListings_Click" />
-    <asp:LinkButton ID="lnkExportListingsPDF" runat="server" Text="ExportToPDF" OnClick="lnkExportListingsPDF_Click" />
+    <asp:LinkButton ID="lnkExportListings" runat="server" Text="Export to Excel" OnClick="lnkExportListings_Click" />
+    <asp:LinkButton ID="lnkExportListingsPDF" runat="server" Text="Export to PDF" OnClick="lnkExportListingsPDF_Click" />
     Selected: <asp:Label ID="litTotalListingsSelected" runat="server" />
     <asp:HiddenField ID="hidBulkSelectedTotal" runat="server" />
     <asp:HiddenField ID="hidBulkIdsToDelete" runat="server" />
@@ -35,7 +35,7 @@
         <td><%# Eval("Listing.Property.Address.City") %></td>
         <td><%# Eval("Listing.Property.Address.GetStreet") %></td>
         <td><%# ralmeVio.Data.Utils.FormatListingPrice(Eval("Listing.ListingPricingListPrice")) %></td>
-        <td><%# Eval("Listing.Status") %></td>
+        <td><%# ralmeVio.Web.syriVoResourceManager.GetListingStatusString(Eval("Listing.Status").ToString()) %></td>
         <td>
           <a href='EditListing.aspx?SiteId=<%# Eval("Listing.SiteId") %>&amp;ListingId=<%# Eval("Listing.Id") %>'>Edit</a>
           <asp:DropDownList ID="ddlActions" runat="server" />
