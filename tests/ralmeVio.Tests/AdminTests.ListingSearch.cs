@@ -88,6 +88,14 @@ namespace ralmeVio.Tests
             Assert.Contains("<span class=\"listing-name\">710002</span>", page);
             Assert.Contains("<span class=\"listing-name\">710007</span>", page);
             Assert.Contains("value=\"buyer@example.com\"", page);
+
+            // Get Social: the listing by its ML#, to the site's GetSocialEmailTo address
+            moved = AdminPostBack("/administration/WebsiteListings.aspx", ref cookie, new[] { row, "GetSocial", row.Replace("ddlActions", "btnAction"), "Go" });
+            tools = System.Text.RegularExpressions.Regex.Match(moved, "Object moved to <a href=\"([^\"]+)\"").Groups[1].Value;
+            Assert.Contains("/EmailTools.aspx?SiteId=1&AdvertiseListing=710001&ReturnUrl=Main.aspx?", tools);
+            page = AdminGet(tools, 6001)[2];
+            Assert.Contains("<span class=\"listing-name\">710001</span>", page);
+            Assert.Contains("value=\"social@seaside-realty.example\"", page);
         }
     }
 }
