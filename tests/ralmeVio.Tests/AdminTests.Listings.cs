@@ -96,6 +96,8 @@ namespace ralmeVio.Tests
         {
             string cookie = site.InRequest("localhost", "/administration", AdminRequests.Ticket, "6001");
             const string advertising = "/administration/EditListingAdvertising.aspx?ListingId=1002";
+            // the listing's editor links its advertising
+            Assert.Contains("href=\"EditListingAdvertising.aspx?SiteId=1&amp;ListingId=1002\">Advertising<", AdminGet("/administration/EditListing.aspx?ListingId=1002", 6001)[2]);
             Assert.Equal(new[] { "Zillow", "Trulia" }, Portals(site.Send("localhost", advertising, cookie, null, null, null)[3], true));
             AdminPostBack(advertising, ref cookie, new[] { "__EVENTTARGET", "ctl00$Content$control_7004$rptPortals$ctl00$chkPortal",
                 "ctl00$Content$control_7004$rptPortals$ctl01$chkPortal", "on" });

@@ -386,6 +386,7 @@
   <a id="aGeneralPhotos" runat="server" href="#tabPhotos">Photos</a>
   <a id="aGeneralFiles" runat="server" href="#">Files</a>
   <a id="aGeneralFloorplans" runat="server" href="#">Floorplans</a>
+  <% if (ListingId != 0) { %><a class="listing-advertising" href="EditListingAdvertising.aspx?SiteId=<%= SiteId %>&amp;ListingId=<%= ListingId %>">Advertising</a><% } %>
 </div>
 </div>
 <script type="text/javascript">function ShowListingScreen(tab) { var t = document.getElementById('tab' + tab); if (t) t.scrollIntoView(); }</script>
