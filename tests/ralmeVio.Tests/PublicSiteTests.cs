@@ -70,6 +70,8 @@ namespace ralmeVio.Tests
             Assert.Contains("<h2>12 Essex Street, Salem, MA 01970</h2>", sheets);
             Assert.Contains("<h2>40 Rantoul Street, Beverly, MA 01915</h2>", sheets);
             Assert.Contains("Print all as PDF", sheets);
+            // A browser posts a print back to the form's action: the sheets' own address (Default.aspx?PageId=0 showed the home page).
+            Assert.Contains("action=\"/HighlightSheets?ListingName=710001,710002\"", sheets);
 
             // The print of a sheet (the site's EnablePrintToPdf is true) answers that listing's sheet as a PDF.
             var target = System.Text.RegularExpressions.Regex.Match(sheets, "__doPostBack\\(&#39;([^&]*lnkPrint)&#39;[^>]*>Print as PDF").Groups[1].Value;

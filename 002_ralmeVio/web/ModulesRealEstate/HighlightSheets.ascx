@@ -16,6 +16,8 @@
         sheet.Print += Sheets_Print;
         rptData.ItemTemplate = sheet;
         header.Print += Sheets_Print;
+        // PageBase knows these sheets only by their address (PageId 0): the prints post back to it, not to Default.aspx.
+        Page.Form.Action = Request.RawUrl;
         base.OnInit(e);
     }
 
