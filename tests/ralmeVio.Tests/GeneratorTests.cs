@@ -174,7 +174,7 @@ namespace ralmeVio.Tests
             Assert.Equal("Essex added|Essex|Beverly Marblehead Salem|01915 01945 01970", Screen(GeneratorRequests.AddCounty, "1002", 1));
             var answer = PagePost("/administration/WebsitesAdmin/Generator.aspx?CurrentSiteId=1", new[] { "generator$ddlCounty", "1002", "generator$btnRemoveCounty", "Remove" });
             Assert.Contains("<p class=\"message\">Essex removed</p>", answer[3]);
-            Assert.Equal("0 5", site.InRequest("localhost", "/", _ => Aux.ListBySite<City>(1).Count() + " " + Aux.List<City>().Count(), ""));
+            Assert.Equal("0 6", site.InRequest("localhost", "/", _ => Aux.ListBySite<City>(1).Count() + " " + Aux.List<City>().Count(), ""));
         }
 
         [Fact]

@@ -118,9 +118,11 @@ namespace ralmeVio.Tests
             Assert.Equal(new[] { "$1,250,000", "$529,000", "$415,000" }, Prices(site.Get("127.0.0.1", byAgent[1])[2]));
             var byMls = PostBack(site, "/search", cookies, "__EVENTTARGET", form + "lnkSearchMLS", form + "txtMLS1", "710002");
             Assert.Equal(new[] { "$415,000" }, Prices(site.Get("127.0.0.1", byMls[1])[2]));
-            // The county's towns, as the county list's callback answers them.
+            // The county's towns, as the county list's callback answers them when another county is chosen.
             Assert.Equal("0|Beverly|Beverly||Marblehead|Marblehead||Salem|Salem||",
                 PostBack(site, "/search", cookies, "__CALLBACKID", "ctl00$Content$ctl00", "__CALLBACKPARAM", "essex")[3]);
+            Assert.Equal("0|Cambridge|Cambridge||",
+                PostBack(site, "/search", cookies, "__CALLBACKID", "ctl00$Content$ctl00", "__CALLBACKPARAM", "middlesex")[3]);
 
             PostBack(site, "/login", cookies, "__EVENTTARGET", form + "lnkLogin", form + "txtLoginEmail", "buyer@example.com", form + "txtPassword", "20261201");
             var edit = Regex.Matches(site.Get("127.0.0.1", "/myaccounthome", Cookie(cookies))[2], "class=\"edit-search\" href=\"([^\"]*)\"")
@@ -128,7 +130,7 @@ namespace ralmeVio.Tests
             Assert.StartsWith("/myaccount-edit-search?PropertyTypeName=ForSale&AuxCity=Salem,Beverly&", edit);
             var saved = PostBack(site, edit, cookies, "__EVENTTARGET", form + "lnkSaveBuyersSearch", form + "ddlTowns", "marblehead", form + "hidTowns", "marblehead");
             Assert.Contains("alert('Your search was saved.');window.location.href = '/myaccounthome';", saved[3]);
-            Assert.StartsWith("&PropertyTypeName=forsale&AuxCounty=essex&AuxCity=marblehead&", site.InRequest("127.0.0.1", "/", _ =>
+            Assert.StartsWith("&PropertyTypeName=forsale&AuxCity=marblehead&", site.InRequest("127.0.0.1", "/", _ =>
                 ralmeVio.Data.Entities.ContactSavedSearch.GetSavedSearchById(10001).SearchCriteria, null));
         }
 
