@@ -74,7 +74,10 @@ namespace ralmeVio.Tests
         public void UnderContractAndSoldListingsHaveDetailsPagesOfTheirOwn()
         {
             Assert.Contains("/under-contract-property?ListingName=710004&/8-Ocean-Avenue\"", site.Get("127.0.0.1", "/results?AuxCity=Marblehead")[2]);
-            Assert.Contains("8 Ocean Avenue, Marblehead, MA 01945", site.Get("127.0.0.1", "/under-contract-property?ListingName=710004&/8-Ocean-Avenue")[2]);
+            var underContract = site.Get("127.0.0.1", "/under-contract-property?ListingName=710004&/8-Ocean-Avenue")[2];
+            Assert.Contains("8 Ocean Avenue, Marblehead, MA 01945", underContract);
+            // The status in words (ListingStatus texts), not its name.
+            Assert.Contains("<div class=\"listing-status\">Under contract - MLS# 710004</div>", underContract);
             Assert.Contains("15 Cabot Street, Beverly", site.Get("127.0.0.1", "/sold-property?ListingName=710005")[2]);
         }
 

@@ -15,7 +15,7 @@
 <div class="highlight-sheet">
     <h2><%# Utils.GetValue(Row, "ListingFullAddress") %></h2>
     <div class="listing-price"><%# ListingPrice(Row) %></div>
-    <div class="listing-status"><%# Utils.GetValue(Row, "Status") %> - MLS# <%# Utils.GetValue(Row, "ListingName") %></div>
+    <div class="listing-status"><%# ralmeVio.Web.syriVoResourceManager.GetListingStatusString(Utils.GetValue(Row, "Status").ToString()) %> - MLS# <%# Utils.GetValue(Row, "ListingName") %></div>
     <img alt="" src="<%# HttpUtility.HtmlAttributeEncode(Utils.GetMediaImage(Row, "DefaultListingMediaImage")) %>?Width=480&amp;height=360" />
     <p class="listing-description"><%# Utils.GetValue(Row, "Description") %></p>
     <asp:LinkButton ID="lnkPrint" runat="server" OnCommand="lnkPrint_Click" CommandArgument='<%# Utils.GetValue(Row, "ListingName") %>' Visible='<%# EnablePrintToPdf %>'>Print as PDF</asp:LinkButton>

@@ -28,7 +28,7 @@
     <h1><%# Title(Row) %></h1>
     <div class="listing-price"><%# ListingPrice(Row) %></div>
     <div class="listing-address"><%# Utils.GetValue(Row, "ListingFullAddress") %></div>
-    <div class="listing-status"><%# Utils.GetValue(Row, "Status") %> - MLS# <%# Utils.GetValue(Row, "ListingName") %></div>
+    <div class="listing-status"><%# ralmeVio.Web.syriVoResourceManager.GetListingStatusString(Utils.GetValue(Row, "Status").ToString()) %> - MLS# <%# Utils.GetValue(Row, "ListingName") %></div>
     <lst:ListingDetailsPictures ID="ListingDetailsPictures1" runat="server" />
     <div class="listing-photos">
         <asp:Repeater ID="rptPhotos" runat="server" DataSource='<%# Gallery %>'>
