@@ -95,6 +95,18 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void AVirtualTourShowsInTheEditorAndASaveKeepsIt()
+        {
+            var editor = Editor(1003, PermissionLevel.Author | PermissionLevel.Write, "ddlStatus=Active", "txtVirtualTourURL1", "chkShowVirtualTourOnline1");
+            Call(editor, "LoadValues");
+            Assert.Equal("https://tours.example/710003", ((TextBox)editor.FindControl("txtVirtualTourURL1")).Text);
+            Assert.True(((CheckBox)editor.FindControl("chkShowVirtualTourOnline1")).Checked);
+
+            Call(editor, "SaveListingClick", "General");
+            Assert.Equal("https://tours.example/710003", Stored(1003).ListingMedias.Single(lm => lm.ListingMediaOrder == 1 && lm.Media.MediaType == MediaType.VirtualTourLink).Media.MediaUrl);
+        }
+
+        [Fact]
         public void TheAgentsTheEditorGivesAListingAreItsAgentsToContactAndInTheStateFeed()
         {
             var editor = Editor(1001, PermissionLevel.Write, "ddlStatus=Active", "txtListingPrice=649,000", "ddlListingAgent=2003", "ddlCoListingAgent=2002");

@@ -214,27 +214,27 @@ namespace ralmeVio.Administration
 
 
             }
-            // Virtual tour slots 1 to 4 map to ListingMediaOrder 1 to 4 of media type VirtualTour.
+            // Virtual tour slots 1 to 4 map to ListingMediaOrder 1 to 4 of media type VirtualTourLink, as the save writes them.
             // A media item at an order but of another type leaves that slot empty.
             var virtualTour =
                 l.ListingMedias.Where(lm => lm.ListingMediaOrder == 1)
                     .Select(li => li)
-                    .Where(m => m.Media.MediaType == MediaType.VirtualTour)
+                    .Where(m => m.Media.MediaType == MediaType.VirtualTourLink)
                     .Select(mu => new { mu.Media.MediaUrl, mu.ShowOnline }).FirstOrDefault();
             var virtualTour2 =
                 l.ListingMedias.Where(lm => lm.ListingMediaOrder == 2)
                     .Select(li => li)
-                    .Where(m => m.Media.MediaType == MediaType.VirtualTour)
+                    .Where(m => m.Media.MediaType == MediaType.VirtualTourLink)
                     .Select(mu => new { mu.Media.MediaUrl, mu.ShowOnline }).FirstOrDefault();
             var virtualTour3 =
                 l.ListingMedias.Where(lm => lm.ListingMediaOrder == 3)
                     .Select(li => li)
-                    .Where(m => m.Media.MediaType == MediaType.VirtualTour)
+                    .Where(m => m.Media.MediaType == MediaType.VirtualTourLink)
                     .Select(mu => new { mu.Media.MediaUrl, mu.ShowOnline }).FirstOrDefault();
             var virtualTour4 =
                 l.ListingMedias.Where(lm => lm.ListingMediaOrder == 4)
                     .Select(li => li)
-                    .Where(m => m.Media.MediaType == MediaType.VirtualTour)
+                    .Where(m => m.Media.MediaType == MediaType.VirtualTourLink)
                     .Select(mu => new { mu.Media.MediaUrl, mu.ShowOnline }).FirstOrDefault();
             // The 3D tour and the video each take only the item at order 1 of their own media
             // type, so they can share order 1 with the first virtual tour.
