@@ -82,12 +82,9 @@ namespace ralmeVio.Web
         /// </summary>
         protected void btnCreate_Click(object sender, EventArgs e)
         {
-            Uri home;
-            if (!Uri.TryCreate(txtHomeUrl.Text.Trim(), UriKind.Absolute, out home))
-            {
-                litMessage.Text = "Enter the site's home address (e.g. http://www.example.com).";
+            Uri home = HomeUrl();
+            if (home == null)
                 return;
-            }
             string theme = txtThemeName.Text.Trim();
             GeneratorSiteName = txtWebsiteName.Text.Trim();
             GeneratorApplicationName = GeneratorSiteName.Replace(" ", "");
@@ -165,13 +162,22 @@ namespace ralmeVio.Web
         protected void btnImport_Click(object sender, EventArgs e)
         {
             string xml = LoadXMLasString();
-            Uri home;
             if (string.IsNullOrEmpty(xml))
                 litMessage.Text = "Choose a definition file (XML) to import.";
-            else if (!Uri.TryCreate(txtHomeUrl.Text.Trim(), UriKind.Absolute, out home))
-                litMessage.Text = "Enter the site's home address (e.g. http://www.example.com).";
-            else
+            else if (HomeUrl() != null)
                 ImportDefinition(xml);
+        }
+
+        /// <summary>
+        /// The home address typed, or null once the screen has asked for one.
+        /// </summary>
+        Uri HomeUrl()
+        {
+            Uri home;
+            if (Uri.TryCreate(txtHomeUrl.Text.Trim(), UriKind.Absolute, out home))
+                return home;
+            litMessage.Text = "Enter the site's home address (e.g. http://www.example.com).";
+            return null;
         }
 
         /// <summary>
