@@ -32,9 +32,8 @@ namespace ralmeVio.Notifications
                 return "BASE_URL_ERROR";
             }
 
-            // The bytes are decoded as ASCII, so any non-ASCII character in the template becomes
-            // '?'.
-            string file = Encoding.ASCII.GetString(html);
+            // The bytes are decoded as UTF-8, so non-ASCII characters in the template are kept.
+            string file = Encoding.UTF8.GetString(html);
 
             // A null or empty message still removes the placeholder, so the marker never reaches
             // the sent e-mail.
