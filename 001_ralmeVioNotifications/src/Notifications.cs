@@ -72,47 +72,62 @@ namespace ralmeVio.Notifications
         }
 
         #region Properties
+        private static readonly Dictionary<string, string> settingOverrides = new Dictionary<string, string>();
+
+        private static string GetSetting(string key)
+        {
+            string value;
+            if (settingOverrides.TryGetValue(key, out value) && !string.IsNullOrEmpty(value))
+                return value;
+            return py.AppSettings[key];
+        }
+
+        private static void SetSetting(string key, string value)
+        {
+            settingOverrides[key] = value;
+        }
+
         private static string CMSConnectionString
         {
             get
             {
-                if (string.IsNullOrEmpty(py.AppSettings["syriVo_CMSConnectionString"]))
-                    py.AppSettings["syriVo_CMSConnectionString"] = "Data Source=dev1\\sql2008;Initial Catalog=syriVo_CMS;Persist Security Info=True;User ID=sa; Password=YOUR_PASSWORD";
-                return py.AppSettings["syriVo_CMSConnectionString"];
+                if (string.IsNullOrEmpty(GetSetting("syriVo_CMSConnectionString")))
+                    SetSetting("syriVo_CMSConnectionString", "Data Source=dev1\\sql2008;Initial Catalog=syriVo_CMS;Persist Security Info=True;User ID=sa; Password=YOUR_PASSWORD");
+                return GetSetting("syriVo_CMSConnectionString");
             }
             set
             {
-                py.AppSettings["syriVo_CMSConnectionString"] = value;
+                SetSetting("syriVo_CMSConnectionString", value);
             }
         }
         private static string CriteriaStructDictionaryLocation
         {
             get
             {
-                if (string.IsNullOrEmpty(py.AppSettings["CriteriaStructDictionaryLocation"]))
+                if (string.IsNullOrEmpty(GetSetting("CriteriaStructDictionaryLocation")))
                 {
-                    py.AppSettings["CriteriaStructDictionaryLocation"] = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\CriteriaStruct.xml";
+                    SetSetting("CriteriaStructDictionaryLocation", Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\CriteriaStruct.xml");
                 }
-                return py.AppSettings["CriteriaStructDictionaryLocation"];
+                return GetSetting("CriteriaStructDictionaryLocation");
             }
             set
             {
-                py.AppSettings["CriteriaStructDictionaryLocation"] = value;
+                SetSetting("CriteriaStructDictionaryLocation", value);
             }
         }
         private static string MailPort
         {
             get
             {
-                if (string.IsNullOrEmpty(py.AppSettings["MailPort"]))
+                if (string.IsNullOrEmpty(GetSetting("MailPort")))
                 {
-                    py.AppSettings["MailPort"] = "25";
+                    SetSetting("MailPort", "25");
                 }
-                return py.AppSettings["MailPort"];
+                return GetSetting("MailPort");
             }
             set
             {
-                py.AppSettings["MailPort"] = value;
+                SetSetting("MailPort", value);
             }
         }
 
@@ -120,28 +135,28 @@ namespace ralmeVio.Notifications
         {
             get
             {
-                if (string.IsNullOrEmpty(py.AppSettings["MailServer"]))
+                if (string.IsNullOrEmpty(GetSetting("MailServer")))
                 {
-                    py.AppSettings["MailServer"] = "dev1";
+                    SetSetting("MailServer", "dev1");
                 }
-                return py.AppSettings["MailServer"];
+                return GetSetting("MailServer");
             }
             set
             {
-                py.AppSettings["MailServer"] = value;
+                SetSetting("MailServer", value);
             }
         }
         private static string RETSConnectionString
         {
             get
             {
-                if (string.IsNullOrEmpty(py.AppSettings["syriVo_RETSConnectionString"]))
-                    py.AppSettings["syriVo_RETSConnectionString"] = "Data Source=dev1\\sql2008;Initial Catalog=syriVo_RETS;Persist Security Info=True;User ID=sa; Password=YOUR_PASSWORD";
-                return py.AppSettings["syriVo_RETSConnectionString"];
+                if (string.IsNullOrEmpty(GetSetting("syriVo_RETSConnectionString")))
+                    SetSetting("syriVo_RETSConnectionString", "Data Source=dev1\\sql2008;Initial Catalog=syriVo_RETS;Persist Security Info=True;User ID=sa; Password=YOUR_PASSWORD");
+                return GetSetting("syriVo_RETSConnectionString");
             }
             set
             {
-                py.AppSettings["syriVo_RETSConnectionString"] = value;
+                SetSetting("syriVo_RETSConnectionString", value);
             }
         }
         private static string StorageFile
@@ -368,18 +383,18 @@ namespace ralmeVio.Notifications
                                     }
                                     break;
                                 case "Weekly":
-                                    bool isLastDays = cn.LastSent.HasValue ? cn.FrequencyDays.Equals(dtToday.DayOfWeek.ToString()) && cn.LastSent.Value.Date < DateTime.Today.Date : false;
+                                    bool isLastDays = cn.FrequencyDays.Equals(dtToday.DayOfWeek.ToString()) && (!cn.LastSent.HasValue || cn.LastSent.Value.Date < DateTime.Today.Date);
                                     if (isLastDays) SendNotification(cn, contact);
                                     break;
                                 case "Monthly":
                                     switch (cn.FrequencyDays)
                                     {
                                         case "FirstDay":
-                                            if (cn.LastSent.HasValue && dtToday.Day.Equals(1) && cn.LastSent.Value.Date < DateTime.Today.Date)
+                                            if (dtToday.Day.Equals(1) && (!cn.LastSent.HasValue || cn.LastSent.Value.Date < DateTime.Today.Date))
                                                 SendNotification(cn, contact);
                                             break;
                                         case "MiddleOfTheMonth":
-                                            if (cn.LastSent.HasValue && dtToday.Day.Equals(15) && cn.LastSent.Value.Date < DateTime.Today.Date)
+                                            if (dtToday.Day.Equals(15) && (!cn.LastSent.HasValue || cn.LastSent.Value.Date < DateTime.Today.Date))
                                                 SendNotification(cn, contact);
                                             break;
                                     }
@@ -462,7 +477,7 @@ namespace ralmeVio.Notifications
                 GetMailServer();
                 GetMailPort();
 
-                if (string.IsNullOrEmpty(contactSite.HomeUrl))
+                if (string.IsNullOrEmpty(sHomeUrl))
                 {
                     AddNotificationErrorToSummary(nsList, cn, "No Home Url defined for website: " + contactSite.Name);
                     return;
@@ -628,7 +643,7 @@ namespace ralmeVio.Notifications
                                 detailsLink += string.Format("?{0}={1}", "CustomAgentPOC", contact.MemberSite.MemberId);
                             }
 
-                            repeaterContentListings += CreateRepeaterItem(contactSite, l, cn, detailsLink);
+                            repeaterContentListings += CreateRepeaterItem(contactSite, l, cn, detailsLink, sHomeUrl);
 
                             ContactActivitiesSentListing sent = new ContactActivitiesSentListing();
                             if (contactActivity != null)
@@ -674,7 +689,7 @@ namespace ralmeVio.Notifications
                                 priceReductionLink += string.Format("?{0}={1}", "CustomAgentPOC", contact.MemberSite.MemberId);
                             }
 
-                            priceDetailsContent += CreateRepeaterItemPriceReduction(contactSite, l, cn, priceReductionLink);
+                            priceDetailsContent += CreateRepeaterItemPriceReduction(contactSite, l, cn, priceReductionLink, sHomeUrl);
 
                             ContactActivitiesSentListing sent = new ContactActivitiesSentListing();
                             if (contactActivity != null)
@@ -720,7 +735,7 @@ namespace ralmeVio.Notifications
                                 openHouseLink += string.Format("?{0}={1}", "CustomAgentPOC", contact.MemberSite.MemberId);
                             }
 
-                            repeaterOpenHouseContent += CreateRepeaterItemOpenHouses(contactSite, l, cn, openHouseLink);
+                            repeaterOpenHouseContent += CreateRepeaterItemOpenHouses(contactSite, l, cn, openHouseLink, sHomeUrl);
 
                             ContactActivitiesSentListing sent = new ContactActivitiesSentListing();
                             if (contactActivity != null)
@@ -876,7 +891,7 @@ namespace ralmeVio.Notifications
                                     .Replace("_", "").Replace("\u00AD", "").Replace("C", "").Replace(":", "").Replace("\"", "").Replace(" ", "").Trim();
                                 string telParam = telNumber + telMain;
                                 string strEmailLink = string.Format("{0}/{1}?ContactNotificationId={2}{3}",
-                                                contactSite.HomeUrl,
+                                                sHomeUrl,
                                                 Page.GetPageByType(contactSite.Id, PageType.SavedSearches).PageAlias,
                                                 cn.Id, cn.LastSent == null ? "" : string.Format("&DateSent={0}", cn.LastSent.Value.ToString("MM/dd/yyyy"))
                                                 );
@@ -922,7 +937,7 @@ namespace ralmeVio.Notifications
 
                                         var service = new UrlshortenerService(initializer);
 
-                                        string strPageToSend = contactSite.HomeUrl + "/" + pageAlias + "?ContactId=" + contact.Id.ToString() + "&NotificationId=" + cn.Id.ToString();
+                                        string strPageToSend = sHomeUrl + "/" + pageAlias + "?ContactId=" + contact.Id.ToString() + "&NotificationId=" + cn.Id.ToString();
 
                                         var url = new Google.Apis.Urlshortener.v1.Data.Url { LongUrl = strPageToSend };
 
@@ -1184,23 +1199,24 @@ namespace ralmeVio.Notifications
             }
         }
 
-        private static string CreateRepeaterItem(Site contactSite, Listing l, ContactNotification cn, string detailsUrl)
+        private static string CreateRepeaterItem(Site contactSite, Listing l, ContactNotification cn, string detailsUrl, string homeUrl)
         {
-            return CreateRepeaterItem(contactSite, l, cn, null, detailsUrl, false, false);
+            return CreateRepeaterItem(contactSite, l, cn, null, detailsUrl, false, false, homeUrl);
         }
 
-        private static string CreateRepeaterItemPriceReduction(Site contactSite, Listing l, ContactNotification cn, string detailsUrl)
+        private static string CreateRepeaterItemPriceReduction(Site contactSite, Listing l, ContactNotification cn, string detailsUrl, string homeUrl)
         {
-            return CreateRepeaterItem(contactSite, l, cn, null, detailsUrl, true, false);
+            return CreateRepeaterItem(contactSite, l, cn, null, detailsUrl, true, false, homeUrl);
         }
 
-        private static string CreateRepeaterItemOpenHouses(Site contactSite, Listing l, ContactNotification cn, string detailsUrl)
+        private static string CreateRepeaterItemOpenHouses(Site contactSite, Listing l, ContactNotification cn, string detailsUrl, string homeUrl)
         {
-            return CreateRepeaterItem(contactSite, l, cn, null, detailsUrl, false, true);
+            return CreateRepeaterItem(contactSite, l, cn, null, detailsUrl, false, true, homeUrl);
         }
 
-        public static string CreateRepeaterItem(Site contactSite, Listing l, ContactNotification cn, Contact contact, string detailsUrl, bool isPriceReduction, bool isOpenHouse)
+        public static string CreateRepeaterItem(Site contactSite, Listing l, ContactNotification cn, Contact contact, string detailsUrl, bool isPriceReduction, bool isOpenHouse, string homeUrl = null)
         {
+            homeUrl = homeUrl ?? contactSite.HomeUrl;
             bool showAddress = false;
             bool myAccountAutoLogin = "On".Equals(Setting.SiteSettings(contactSite.Id).Key("MyAccountAutoLogin"));
 
@@ -1208,7 +1224,7 @@ namespace ralmeVio.Notifications
             int contactId = savedSearchContactId.HasValue ? savedSearchContactId.Value : 0;
             if (contactId == 0 && contact != null)
                 contactId = contact.Id;
-            detailsUrl = myAccountAutoLogin ? AutoLoginUrl(contactSite.Id, contactId, contactSite.HomeUrl, detailsUrl) : detailsUrl;
+            detailsUrl = myAccountAutoLogin ? AutoLoginUrl(contactSite.Id, contactId, homeUrl, detailsUrl) : detailsUrl;
 
             string showAddressForListings = Setting.SiteSettings(contactSite.Id).Key("ShowAddressForListings");
             string showAddressForBRSListings = Setting.SiteSettings(contactSite.Id).Key("ShowAddressForBRSListings");
@@ -1292,7 +1308,7 @@ namespace ralmeVio.Notifications
             NotificationsExtensions.ReplaceOnTarget("{LISTINGPRICE}", ref itemContent, Utils.FormatListingPrice(l.ListingPricingListPrice));
             NotificationsExtensions.ReplaceOnTarget("{BRSRLTR}", ref itemContent, l.BrsRltr);
             NotificationsExtensions.ReplaceOnTarget("{VIEWDETAILSTEXT}", ref itemContent, NotificationsResourceManager.GetString("Listing", "View_details", null));
-            NotificationsExtensions.ReplaceOnTarget("{PICTURENOTAVAILABLE}", ref itemContent, contactSite.HomeUrl + "/App_Themes/" + contactSite.Name + "/images/photo_not_available_240x180.jpg");
+            NotificationsExtensions.ReplaceOnTarget("{PICTURENOTAVAILABLE}", ref itemContent, homeUrl + "/App_Themes/" + contactSite.Name + "/images/photo_not_available_240x180.jpg");
             NotificationsExtensions.ReplaceOnTarget("{ITEMTITLE}", ref itemContent, sListingMainTitle);
 
             if (isPriceReduction || (l.ListingPricingListPrice.HasValue && l.ListingPricingOldListPrice.HasValue && l.ListingPricingListPrice.Value < l.ListingPricingOldListPrice.Value))

@@ -173,7 +173,7 @@ namespace ralmeVio.Tests
             Assert.True(Sends(n => n.LastSent = today.AddDays(-1)));
             Assert.True(Sends(n => { n.Frequency = "Weekly"; n.FrequencyDays = today.DayOfWeek.ToString(); n.LastSent = today.AddDays(-7); }));
             Assert.False(Sends(n => { n.Frequency = "Weekly"; n.FrequencyDays = today.AddDays(1).DayOfWeek.ToString(); n.LastSent = today.AddDays(-7); }));
-            Assert.False(Sends(n => { n.Frequency = "Weekly"; n.FrequencyDays = today.DayOfWeek.ToString(); }));
+            Assert.True(Sends(n => { n.Frequency = "Weekly"; n.FrequencyDays = today.DayOfWeek.ToString(); }));
             Assert.Equal(today.Day == 1, Sends(n => { n.Frequency = "Monthly"; n.FrequencyDays = "FirstDay"; n.LastSent = today.AddMonths(-1); }));
             Assert.Equal(today.Day == 15, Sends(n => { n.Frequency = "Monthly"; n.FrequencyDays = "MiddleOfTheMonth"; n.LastSent = today.AddMonths(-1); }));
             Assert.False(Sends(n => { n.DateSaved = today.AddDays(-10); n.ExpireIn = 5; }));

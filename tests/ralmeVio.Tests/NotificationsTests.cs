@@ -161,6 +161,18 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
+        public void ASiteWithoutAHomeUrlMailsFromItsAlias()
+        {
+            var site = Factory<DataCMSDataContext>.GetEntity<Site, int>(1);
+            site.HomeUrl = null;
+            site.SiteAlias.First().Url = MailStandIn.HomeUrl;
+            site.Save();
+            TestStore.CloseSessions();
+            Notifications.Notifications.SendAll();
+            Assert.Equal(3, mail.Mails().Count);
+        }
+
+        [Fact]
         public void WithoutTheSitesTemplateNothingIsMailedButTheSummaryNamesIt()
         {
             var site = Factory<DataCMSDataContext>.GetEntity<Site, int>(1);
