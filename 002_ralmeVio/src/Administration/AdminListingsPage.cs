@@ -476,9 +476,9 @@ namespace ralmeVio.Administration
             if (orderBy.Count == 0)
                 orderBy.Insert(0, new OrderByStruct("ListingDate", OrderDirection.Desc));
 
-            // Id descending is always put first, ahead of any decoded, custom or default sort
-            // field, so every query is ordered by Id before anything else.
-            orderBy.Insert(0, new OrderByStruct("Id", OrderDirection.Desc));
+            // Id descending is always put last, after any decoded, custom or default sort
+            // field, so rows that tie on those fields keep a stable order.
+            orderBy.Add(new OrderByStruct("Id", OrderDirection.Desc));
 
             string defaultCriteria = string.Empty;
             // WebsiteListings and DefaultCriteria are joined with "And" inside parentheses, for
