@@ -13,6 +13,7 @@ namespace ralmeVio.Administration
     {
         #region QueryString
 
+        [ThreadStatic]
         private static List<Criteria> criteriaList;
 
         public static string CreateQueryString(ControlCollection container)
@@ -158,7 +159,8 @@ namespace ralmeVio.Administration
                         // one applied.
                         if (child is DropDownList)
                         {
-                            ((DropDownList)child).SelectedValue = value;
+                            if (((DropDownList)child).Items.Count == 0 || ((DropDownList)child).Items.FindByValue(value) != null)
+                                ((DropDownList)child).SelectedValue = value;
                             //Hack to get the dropdownlists selectedindex to change.
                             ((IPostBackDataHandler)((DropDownList)child)).RaisePostDataChangedEvent();
                             ExpandContainer(child);
@@ -276,7 +278,8 @@ namespace ralmeVio.Administration
                         #region RadioButtonList
                         if (child is RadioButtonList)
                         {
-                            ((RadioButtonList) child).SelectedValue = value;
+                            if (((RadioButtonList) child).Items.Count == 0 || ((RadioButtonList) child).Items.FindByValue(value) != null)
+                                ((RadioButtonList) child).SelectedValue = value;
                             ExpandContainer(child);
                             continue;
                         }
