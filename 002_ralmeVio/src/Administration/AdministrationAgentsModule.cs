@@ -56,10 +56,9 @@ namespace ralmeVio.Administration
 
         protected void CheckInitialized()
         {
-            // Throws a null reference if the logged user has no member record that GetByMemberId
-            // can resolve.
+            // A logged user with no member record that GetByMemberId can resolve is refused.
             currentAgent = Member.GetByMemberId(MemberUser.GetMemberId(LoggedUser.Id));
-            if (currentAgent.MemberSites.Count == 0)
+            if (currentAgent == null || currentAgent.MemberSites.Count == 0)
                 InvalidRequestOrAccessDenied();
             else
             {
