@@ -284,8 +284,8 @@ namespace ralmeVio.Administration
                 ddlAgents.DataValueField = "Id";
                 ddlAgents.DataBind();
                 ddlAgents.Items.Insert(0, new ListItem(syriVoResourceManager.GetString("Admin_Contacts", "All"), "0"));
-                // Throws if the agent in the query string is not in the filtered list.
-                if (managingAgentID != 0) ddlAgents.SelectedValue = managingAgentID.ToString();
+                // An agent in the query string that is not in the filtered list is ignored.
+                if (managingAgentID != 0 && ddlAgents.Items.FindByValue(managingAgentID.ToString()) != null) ddlAgents.SelectedValue = managingAgentID.ToString();
 
             }
         }
