@@ -109,6 +109,9 @@ namespace ralmeVio.Administration
                 // prefix test, so a sibling folder such as "upload2" does not pass as "upload".
                 if (!uploadFullName.StartsWith(uploadFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                     return;
+                string uploadExtension = Path.GetExtension(uploadFileName).ToLowerInvariant();
+                if (uploadExtension != ".csv" && uploadExtension != ".xls" && uploadExtension != ".xlsx")
+                    return;
                 CsvFileFullName = uploadFullName;
                 // FileMode.Create overwrites any earlier upload with the same file name.
                 FileStream objfilestream = new FileStream(CsvFileFullName, FileMode.Create);
@@ -325,7 +328,8 @@ namespace ralmeVio.Administration
         }
 
         /// <summary>
-        /// Reads only the worksheet named Sheet1 through the Jet OLE DB provider. RowNumber starts
+        /// Reads only the worksheet named Sheet1 through the Jet OLE DB provider, or the ACE
+        /// provider for .xlsx files. RowNumber starts
         /// at 2 so it matches the spreadsheet row under a single header row.
         /// </summary>
         private void ImportDataXLS()
@@ -365,8 +369,9 @@ namespace ralmeVio.Administration
             dtNoImport.Columns.Add("Error", typeof (string));
             dtNoImport.Columns.Add("RowNumber", typeof (int));
 
-            string excelConnectionString =
-                "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + CsvFileFullName + ";Extended Properties=Excel 8.0;";
+            string excelConnectionString = Path.GetExtension(CsvFileFullName) == ".xlsx"
+                ? "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + CsvFileFullName + ";Extended Properties=\"Excel 12.0 Xml;\";"
+                : "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + CsvFileFullName + ";Extended Properties=Excel 8.0;";
             var cmd = new OleDbDataAdapter("SELECT * FROM [Sheet1$]", excelConnectionString);
             var ds = new DataSet();
             cmd.Fill(ds, "ExcelInfo");
@@ -380,11 +385,11 @@ namespace ralmeVio.Administration
             foreach (DataRow row in schemaTable.Rows)
             {
                 var validContact = true;
-                // The provider returns DBNull rather than null for empty cells, so these null
-                // checks do not catch blank cells.
-                if (row["First Name"] == null)
+                // The provider returns DBNull rather than null for empty cells, so blank cells
+                // are detected through their empty text.
+                if (string.IsNullOrEmpty(row["First Name"].ToString()))
                     validContact = false;
-                if (row["Last Name"] == null)
+                if (string.IsNullOrEmpty(row["Last Name"].ToString()))
                     validContact = false;
                 if (row["Email"] == null)
                     validContact = false;
@@ -426,15 +431,15 @@ namespace ralmeVio.Administration
                     nRow["City"] = row["City"];
                     nRow["State"] = row["State"];
                     nRow["Zip"] = row["Zip"];
-                    // Unlike the CSV path, the Agent column is not copied, so spreadsheet rows
-                    // never carry an agent into ImportContacts.
                     nRow["Group"] = row["Group"];
+                    // The Agent column is copied when the spreadsheet has one.
+                    if (schemaTable.Columns.Contains("Agent"))
+                        nRow["Agent"] = row["Agent"];
                     nRow["RowNumber"] = rowNumber;
                     dtImport.Rows.Add(nRow);
 
-                    // The untrimmed value is recorded here, while the duplicate test above uses
-                    // the trimmed one.
-                    emailsInFile.Add(row["Email"].ToString());
+                    // The trimmed value is recorded here, matching the duplicate test above.
+                    emailsInFile.Add(row["Email"].ToString().Trim());
 
                     SelectedRows.Add((rowNumber).ToString());
                 }
@@ -444,7 +449,7 @@ namespace ralmeVio.Administration
 
                     var nRow = dtNoImport.NewRow();
 
-                    if (row["First Name"] == null)
+                    if (string.IsNullOrEmpty(row["First Name"].ToString()))
                     {
                         nRow["First Name"] = "";
                         failMessage += " First Name is empty. ";
@@ -452,7 +457,7 @@ namespace ralmeVio.Administration
                     else
                         nRow["First Name"] = row["First Name"];
 
-                    if (row["Last Name"] == null)
+                    if (string.IsNullOrEmpty(row["Last Name"].ToString()))
                     {
                         nRow["Last Name"] = "";
                         failMessage += " Last Name is empty. ";
