@@ -286,7 +286,7 @@ namespace ralmeVio.Administration
             if (ShowInFeatured)
             {
                 rptData.HeaderTemplate = this.Page.LoadTemplate("~/administration/Modules/ItemTemplates/AgentFeaturedHeaderTemplate.ascx");
-                CheckBoxItemTemplate ht = new CheckBoxItemTemplate("~/administration/administration/Modules/ItemTemplates/AgentFeaturedTemplate.ascx");
+                CheckBoxItemTemplate ht = new CheckBoxItemTemplate("~/administration/Modules/ItemTemplates/AgentFeaturedTemplate.ascx");
                 ht.SelectItem += new EventHandler(template_SelectItem);
                 rptData.ItemTemplate = ht;
             }
