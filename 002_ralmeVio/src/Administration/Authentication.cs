@@ -48,10 +48,11 @@ namespace ralmeVio.Administration
                 defaultPersistFor = userDefinedPersistFor * 24;
             }
 
-            FormsAuthenticationTicket currentTicket = new FormsAuthenticationTicket(1, principal.Identity.Name, DateTime.Now, DateTime.Now.AddHours(defaultPersistFor), true, principal.Identity.Name, FormsAuthentication.FormsCookiePath);
+            FormsAuthenticationTicket currentTicket = new FormsAuthenticationTicket(1, principal.Identity.Name, DateTime.Now, DateTime.Now.AddHours(defaultPersistFor), persistAuthentication, principal.Identity.Name, FormsAuthentication.FormsCookiePath);
             string encryptedTicket = FormsAuthentication.Encrypt(currentTicket);
             HttpCookie authCookie = HttpContext.Current.Request.Cookies[FormsAuthentication.FormsCookieName] ?? new HttpCookie(FormsAuthentication.FormsCookieName, encryptedTicket);
-            authCookie.Expires = DateTime.Now.AddHours(defaultPersistFor);
+            authCookie.Value = encryptedTicket;
+            if (persistAuthentication) authCookie.Expires = DateTime.Now.AddHours(defaultPersistFor);
             HttpContext.Current.Response.AppendCookie(authCookie);
         }
 
@@ -121,15 +122,30 @@ namespace ralmeVio.Administration
 
             user.CurrentUser.ReinitializeRolesAndSettings();
 
-            AuthenticateUser(user, false);
+            var authCookie = HttpContext.Current.Request.Cookies[FormsAuthentication.FormsCookieName];
+            var ticket = authCookie != null ? DecryptTicket(authCookie.Value) : null;
+            AuthenticateUser(user, ticket != null && ticket.IsPersistent);
+        }
+
+        private static FormsAuthenticationTicket DecryptTicket(string value)
+        {
+            try
+            {
+                return FormsAuthentication.Decrypt(value);
+            }
+            catch (Exception ex)
+            {
+                ObjectDumper.Error(ex);
+                return null;
+            }
         }
 
         private static void AuthenticateFromCookie()
         {
             var authCookie = HttpContext.Current.Request.Cookies[FormsAuthentication.FormsCookieName];
             if (authCookie != null) {
-                var name = FormsAuthentication.Decrypt(authCookie.Value);
-                if (name.Expiration > DateTime.Now)
+                var name = DecryptTicket(authCookie.Value);
+                if (name != null && name.Expiration > DateTime.Now)
                 {
                     try
                     {
