@@ -385,7 +385,7 @@ namespace ralmeVio.Administration
                 if ((ddlActions != null) && (btnAction != null))
                 {
                     FillActions(ddlActions);
-                    btnAction.Attributes.Add("OnClick", "return RunClientScript(" + ddlActions.ClientID + ", '" + hdfId.Value + "', '" + status.ToString() + "', '" + hdfDescription.Value.Replace("\r", "\\r").Replace("\n", "\\n") + "');");
+                    btnAction.Attributes.Add("OnClick", "return RunClientScript(" + ddlActions.ClientID + ", '" + hdfId.Value + "', '" + status.ToString() + "', '" + System.Web.HttpUtility.JavaScriptStringEncode(hdfDescription.Value) + "');");
                 }
 
                 HtmlGenericControl divOtherDetails = (HtmlGenericControl)e.Item.FindControl("divOtherDetails");
@@ -422,6 +422,8 @@ namespace ralmeVio.Administration
             while (aOpenIndex > 0)
             {
                 int aCloseIndex = input.IndexOf("</a>", aOpenIndex);
+                if (aCloseIndex < 0)
+                    break;
                 int targetIndex = input.IndexOf("target", aOpenIndex, aCloseIndex - aOpenIndex);
                 if (targetIndex < 0)
                     input = input.Insert(aOpenIndex + 3, "target=\"_blank\" ");
@@ -473,7 +475,10 @@ namespace ralmeVio.Administration
                     Contact con = Contact.GetContactById(ContactId);
 
                     if (con != null)
+                    {
                         ResponseRedirectUtils.ResponseRedirect("EmailTools.aspx?SendTo=" + con.ContactEmail.Email.EmailAddres + "&ReturnUrl=ContactActivities.aspx?ContactId=" + con.Id, false);
+                        return;
+                    }
                     break;
 
                 case "Delete":
@@ -520,7 +525,7 @@ namespace ralmeVio.Administration
             OrderBy = newOrderBy;
 
             string url = string.Join("&", Request.RawUrl.Split('&').Where(qsPair => qsPair.Split('=')[0] != "SortBy").ToArray());
-            url = url + "&SortBy=" + OrderBy + "_" + OrderDir.ToString();
+            url = url + "&SortBy=" + OrderBy + "_" + (OrderDir == OrderDirection.Ascending ? "Asc" : "Desc");
             ResponseRedirectUtils.ResponseRedirect(url, false);
         }
 
@@ -533,7 +538,7 @@ namespace ralmeVio.Administration
             }
             else
             {
-                if (ddlSortBy != null)
+                if (ddlSortBy != null && ddlSortBy.Items.FindByValue(q) != null)
                     ddlSortBy.SelectedValue = q;
                 OrderBy = q.Substring(0, q.IndexOf("_"));
                 switch (q.Substring(q.IndexOf("_") + 1))
