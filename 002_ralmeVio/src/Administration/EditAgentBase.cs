@@ -474,7 +474,7 @@ namespace ralmeVio.Administration
                         ddlTitles.SelectedValue = currentAgent.Title.TitleName;
                     }
 
-                    if (!string.IsNullOrEmpty(memberSite.Website))
+                    if (memberSite != null && !string.IsNullOrEmpty(memberSite.Website))
                     {
                         Web.Extensions.SetValue<string>("txtWebsite", this, memberSite.Website);
                         lnkWebsite.NavigateUrl = memberSite.Website;
@@ -513,7 +513,7 @@ namespace ralmeVio.Administration
                         }
                     }
 
-                    Web.Extensions.SetValue<bool?>("chkUseExternalWebsite", this, memberSite.UseExternalWebsite);
+                    Web.Extensions.SetValue<bool?>("chkUseExternalWebsite", this, memberSite?.UseExternalWebsite);
 
                     CheckLanguages(currentAgent.Person.Languages);
 
@@ -569,7 +569,7 @@ namespace ralmeVio.Administration
                     if ((cmsUser != null && cmsUser.Id == AdministrationModule.LoggedUser.UserId) || AdministrationModule.LoggedUser.IsInRole(CMS.PermissionLevel.ADMINISTRATOR_LEVEL) ||
                     AdministrationModule.LoggedUser.IsInRole(CMS.PermissionLevel.EDIT_AGENT_ACCOUNTS))
                     {
-                        if (memberSite.HasAgentSubsite == true && AdministrationModule.LoggedUser.IsInRole(CMS.PermissionLevel.ADMINISTRATOR_LEVEL))
+                        if (memberSite?.HasAgentSubsite == true && AdministrationModule.LoggedUser.IsInRole(CMS.PermissionLevel.ADMINISTRATOR_LEVEL))
                         {
                             Web.Extensions.Show("pnlEnhancedBio", this);
                             Web.Extensions.Show("pnlTestimonials", this);
@@ -818,7 +818,7 @@ namespace ralmeVio.Administration
             currentAgent.MLSKey = Web.Extensions.GetValue<string>("txtAgentId", this);
             currentAgent.Person.Languages = GetLanguages();
 
-            if (Web.Extensions.GetValue<string>("txtWebsite", this) != "http://")
+            if (mSite != null && Web.Extensions.GetValue<string>("txtWebsite", this) != "http://")
             {
                 mSite.Website = Web.Extensions.GetValue<string>("txtWebsite", this);
 
