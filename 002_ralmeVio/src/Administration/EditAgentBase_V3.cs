@@ -243,7 +243,7 @@ namespace ralmeVio.Administration
                     {
                         ddlTitles.SelectedValue = currentAgent.Title.TitleName;
                     }
-                    if (!string.IsNullOrEmpty(ms.Website))
+                    if (ms != null && !string.IsNullOrEmpty(ms.Website))
                     {
                         "txtWebsite".SetValue(this, ms.Website);
                         lnkWebsite.NavigateUrl = ms.Website;
@@ -283,7 +283,7 @@ namespace ralmeVio.Administration
                         }
                     }
 
-                    "chkUseExternalWebsite".SetValue(this, ms.UseExternalWebsite);
+                    if (ms != null) "chkUseExternalWebsite".SetValue(this, ms.UseExternalWebsite);
 
                     CheckLanguages(currentAgent.Person.Languages);
 
@@ -354,7 +354,7 @@ namespace ralmeVio.Administration
                     if ((cmsUser != null && cmsUser.Id == AdministrationModule.LoggedUser.UserId) || AdministrationModule.LoggedUser.IsInRole(PermissionLevel.ManagementRights)
                         || AdministrationModule.LoggedUser.IsInRole(PermissionLevel.SiteAgentRights))
                     {
-                        if (ms.HasAgentSubsite == true && AdministrationModule.LoggedUser.IsInRole(PermissionLevel.ManagementRights))
+                        if (ms != null && ms.HasAgentSubsite == true && AdministrationModule.LoggedUser.IsInRole(PermissionLevel.ManagementRights))
                         {
                             "pnlEnhancedBio".Show(this);
                             "pnlTestimonials".Show(this);
@@ -1823,11 +1823,12 @@ namespace ralmeVio.Administration
                         if (uploadedFile.MimeType == "image/png") {
                             MemoryStream mem = new MemoryStream(submitedFile.FileContents.ToArray());
                             System.Drawing.Image png = System.Drawing.Image.FromStream(mem);
-                            mem.Close();
-                            mem.Dispose();
 
                             MemoryStream jpegToSave = new MemoryStream();
                             png.Save(jpegToSave, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            png.Dispose();
+                            mem.Close();
+                            mem.Dispose();
 
                             uploadedFile.FileContent = new Binary(jpegToSave.ToArray());
                             uploadedFile.MimeType = "image/jpeg";
