@@ -302,7 +302,7 @@ namespace ralmeVio.Administration
                             upFile.Delete();
                         }
                     }
-                    catch (Exception ex) { ex.Error(); }
+                    catch (Exception ex) { ex.Error(); throw; }
                 }
             }
         }
