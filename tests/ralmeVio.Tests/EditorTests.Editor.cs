@@ -92,6 +92,10 @@ namespace ralmeVio.Tests
             Assert.Equal(4, listing.Property.Building.Rooms.Count(r => r.RoomCategory.Name == "Bedroom"));
             Assert.Equal(8, listing.Property.Building.Rooms.Count);
             Assert.Equal("Sunny cape", listing.ListingRemarks.Single(r => r.RemarkType == RemarkType.ListingDescription).Remark.Value);
+
+            // Filling only a rent amount keeps the contract record and its rent.
+            Call(Editor(1001, PermissionLevel.Author | PermissionLevel.Write, "ddlStatus=Active", "txtListingPrice=599,000", "txtWeeklyRentAmount=1500"), "SaveListingClick", "General");
+            Assert.Equal(1500m, Stored(1001).ContractInformation.WeeklyRentAmount);
         }
 
         [Fact]

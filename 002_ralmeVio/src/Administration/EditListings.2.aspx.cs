@@ -259,8 +259,8 @@ namespace ralmeVio.Administration
 		private void SaveContractInformation()
 		{
 			// Only the fields tested here decide whether the contract record is kept. The seasonal
-			// rent, rent type and rent amount boxes are not tested. If only those are filled, the
-			// record is still removed.
+			// rent, rent type and rent amount boxes are tested as well, so filling only those
+			// keeps the record.
 			if (GetControlValue<decimal?>("txtBrokerAgencyCompensation") != null
 				|| GetControlValue<decimal?>("txtBuyerAgencyCompensation") != null
 				|| GetControlValue<decimal?>("txtSellerAgencyCompensation") != null
@@ -287,7 +287,23 @@ namespace ralmeVio.Administration
 				|| !string.IsNullOrEmpty(GetControlValue<string>("ddlOptionToBuy"))
 				|| !string.IsNullOrEmpty(GetControlValue<string>("txtPermitExpDate"))
 				|| !string.IsNullOrEmpty(GetControlValue<string>("txtPermitNumber"))
-				|| !string.IsNullOrEmpty(GetControlValue<string>("txtSecurityDeposit")))
+				|| !string.IsNullOrEmpty(GetControlValue<string>("txtSecurityDeposit"))
+				|| !string.IsNullOrEmpty(GetControlValue<string>("ddlSeasonalOrYearRoundRental"))
+				|| !string.IsNullOrEmpty(GetControlValue<string>("txtOffSeasonRentDescription"))
+				|| GetControlValue<decimal?>("txtOffSeasonRentAmount") != null
+				|| !string.IsNullOrEmpty(GetControlValue<string>("txtRentType1"))
+				|| !string.IsNullOrEmpty(GetControlValue<string>("txtRentType2"))
+				|| !string.IsNullOrEmpty(GetControlValue<string>("txtRentType3"))
+				|| !string.IsNullOrEmpty(GetControlValue<string>("txtRentType4"))
+				|| !string.IsNullOrEmpty(GetControlValue<string>("txtRentType5"))
+				|| !string.IsNullOrEmpty(GetControlValue<string>("txtRentType6"))
+				|| GetControlValue<decimal?>("txtYearRentAmount") != null
+				|| GetControlValue<decimal?>("txtWeeklyRentAmount") != null
+				|| GetControlValue<decimal?>("txtMemorialLabourRentAmount") != null
+				|| GetControlValue<decimal?>("txtJuneRentAmount") != null
+				|| GetControlValue<decimal?>("txtJulyRentAmount") != null
+				|| GetControlValue<decimal?>("txtJulyAugustRentAmount") != null
+				|| GetControlValue<decimal?>("txtAugLabourDayRentAmount") != null)
 			{
 				// The Contract entity is created only on first use and is reused after that.
 				if (CurrentListing.ContractInformation == null || CurrentListing.ContractInformation == null)
