@@ -312,9 +312,10 @@ namespace ralmeVio.Administration
                     CurrentListing.Property.Community = new ralmeVio.Data.Entities.Community();
                 }
 
-                // A new CommunitySchool is added on every save where a school district or number
-                // is given. Only the first school at index 0 is then written below.
-                CurrentListing.Property.Community.CommunitySchools.Add(new CommunitySchool());
+                // A new CommunitySchool is added when a school district or number is given and no
+                // school exists yet. Only the first school at index 0 is then written below.
+                if (CurrentListing.Property.Community.CommunitySchools.Count == 0)
+                    CurrentListing.Property.Community.CommunitySchools.Add(new CommunitySchool());
             }
 
             // The fields of the first school are overwritten each time. The senior-community flag
