@@ -449,7 +449,7 @@ namespace ralmeVio.Administration
             #endregion
 
             int count = curBuilding.Rooms.Count();
-            for (int i = 0; i < count; i++)
+            for (int i = count - 1; i >= 0; i--)
             {
                 if (curBuilding.Rooms[i] == null)
                 {
