@@ -175,7 +175,7 @@ namespace ralmeVio.Administration
                 ((DropDownList)c).Items.AddRange(statesList.Select((l) => new System.Web.UI.WebControls.ListItem(l.ToString(), l.ToString())).ToArray());
 
                 if (stateCount == 1)
-                    ((DropDownList)c).SelectedIndex = 1;
+                    ((DropDownList)c).SelectedIndex = 0;
 
                 // The state row is shown only when there is more than one region to choose from.
                 if (stateCount > 1)
@@ -469,7 +469,7 @@ namespace ralmeVio.Administration
             }
 
             // With no offices, the list is hidden and disabled, so no office value is posted back.
-            if (offices.Count < 1)
+            if (offices == null || offices.Count < 1)
             {
                 ddlToBindTo.Enabled = false;
                 ddlToBindTo.Visible = false;
