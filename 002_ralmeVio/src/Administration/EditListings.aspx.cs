@@ -249,8 +249,8 @@ namespace ralmeVio.Administration
                         SiteId = CurrentListing.SiteId
                     });
                 }
-                // Unlike the other types, this lookup also matches SiteId. The delete branch at
-                // line 231 takes the first EnhancedDescription of any site.
+                // Unlike the other types, this lookup also matches SiteId. The delete branch below
+                // likewise takes only the EnhancedDescription of this site.
                 ListingRemark lrRemark = CurrentListing.ListingRemarks.Select(lrs => lrs).Where(lrs => lrs.RemarkType == RemarkType.EnhancedDescription && lrs.SiteId == SiteId).FirstOrDefault();
                 if (lrRemark == null)
                     lrRemark = new ListingRemark { Listing = CurrentListing, Remark = new Remark(), RemarkType = RemarkType.EnhancedDescription, SiteId = SiteId };
@@ -266,7 +266,7 @@ namespace ralmeVio.Administration
                 {
                     ListingRemark lrRemark =
                         CurrentListing.ListingRemarks.Select(lrs => lrs)
-                            .Where(lrs => lrs.RemarkType == RemarkType.EnhancedDescription).FirstOrDefault();
+                            .Where(lrs => lrs.RemarkType == RemarkType.EnhancedDescription && lrs.SiteId == SiteId).FirstOrDefault();
 
                     if (lrRemark != null)
                     {
@@ -338,7 +338,7 @@ namespace ralmeVio.Administration
                     });
                 }
 
-                // Site-scoped lookup, as for EnhancedDescription. Removal at line 323 is not
+                // Site-scoped lookup, as for EnhancedDescription. Removal below is also
                 // filtered by site.
                 ListingRemark lrRemark = CurrentListing.ListingRemarks.Select(lrs => lrs).Where(lrs => lrs.RemarkType == RemarkType.AdvertisingData && lrs.SiteId == SiteId).FirstOrDefault();
 
@@ -360,7 +360,7 @@ namespace ralmeVio.Administration
             {
                 if (CurrentListing.ListingRemarks.Count != 0)
                 {
-                    ListingRemark lrRemark = CurrentListing.ListingRemarks.Select(lrs => lrs).Where(lrs => lrs.RemarkType == RemarkType.AdvertisingData).FirstOrDefault();
+                    ListingRemark lrRemark = CurrentListing.ListingRemarks.Select(lrs => lrs).Where(lrs => lrs.RemarkType == RemarkType.AdvertisingData && lrs.SiteId == SiteId).FirstOrDefault();
 
                     if (lrRemark != null)
                     {
