@@ -150,18 +150,18 @@ namespace ralmeVio.Administration
 			Extensions.SetValue("ddlTennisCourt", this, tennisvalue, ControlsEnabled);
 			// The pet checkboxes are matched by substring on the permitted-types text. They are
 			// set only when a phrase is present and are never cleared here. The value written is
-			// CanEditField rather than a constant true.
+			// a constant true.
 			if ((!string.IsNullOrEmpty(p.AnimalPolicyPermittedTypes) && (p.AnimalPolicyPermittedTypes.Contains("All Dogs") || p.AnimalPolicyPermittedTypes.Contains("Dogs OK"))))
 			{
-				SetControlValue("chkDogs", CanEditField);
+				SetControlValue("chkDogs", true);
 			}
 			if ((!string.IsNullOrEmpty(p.AnimalPolicyPermittedTypes) && p.AnimalPolicyPermittedTypes.Contains("Restricted Weight")))
 			{
-				SetControlValue("chkPetsRestrictions", CanEditField);
+				SetControlValue("chkPetsRestrictions", true);
 			}
 			if ((!string.IsNullOrEmpty(p.AnimalPolicyPermittedTypes) && (p.AnimalPolicyPermittedTypes.Contains("All Cats") || p.AnimalPolicyPermittedTypes.Contains("Cats OK"))))
 			{
-				SetControlValue("chkCats", CanEditField);
+				SetControlValue("chkCats", true);
 			}
 			SetControlValueEnable("chkPets", p, x => x.AreAnimalsPermitted, ControlsEnabled);
 			SetControlValueEnable("txtBuildingSize", b, x => x.BuildingDescriptionBuildingSize, ControlsEnabled);
@@ -191,12 +191,12 @@ namespace ralmeVio.Administration
 			SetControlValueEnable("ddlLoadingDock", b, x => x.BuildingDescriptionLoadingDock, ControlsEnabled);
 			SetControlValueEnable("txtKitchenType", b, x => x.InteriorKitchenType, ControlsEnabled);
 			SetControlValueEnable("chkPrivateEntrance", b, x => x.BuildingDescriptionPrivateEntrance, ControlsEnabled);
-			// Room counts come from the category name of each room. The Where clauses below read
-			// RoomCategory.Name without a null check, and the catch blocks around Count() leave
+			// Room counts come from the category name of each room. The Where clauses below skip
+			// rooms with no RoomCategory, and the catch blocks around Count() leave
 			// that count at 0 when enumeration throws.
 			EntitySet<Room> rs = b.Rooms;
 			Extensions.SetValue("txtTotalRooms", this, rs.Count(), ControlsEnabled);
-			IEnumerable<Room> rbd = rs.Where(r => r.RoomCategory.Name.Equals("Bedroom"));
+			IEnumerable<Room> rbd = rs.Where(r => r.RoomCategory != null && r.RoomCategory.Name.Equals("Bedroom"));
 			int rbds = 0;
 			try
 			{
@@ -206,7 +206,7 @@ namespace ralmeVio.Administration
 			{
 			}
 			Extensions.SetValue("txtBedrooms", this, rbds, ControlsEnabled);
-			IEnumerable<Room> rf = rs.Select(r => r).Where(r => r.RoomCategory.Name.Equals("FullBath"));
+			IEnumerable<Room> rf = rs.Select(r => r).Where(r => r.RoomCategory != null && r.RoomCategory.Name.Equals("FullBath"));
 			int rff = 0;
 			try
 			{
@@ -216,7 +216,7 @@ namespace ralmeVio.Administration
 			{
 			}
 			Extensions.SetValue("txtBathsFull", this, rff, ControlsEnabled);
-			IEnumerable<Room> rh = rs.Select(r => r).Where(r => r.RoomCategory.Name.Equals("HalfBath"));
+			IEnumerable<Room> rh = rs.Select(r => r).Where(r => r.RoomCategory != null && r.RoomCategory.Name.Equals("HalfBath"));
 			int rhh = 0;
 			try
 			{
@@ -226,8 +226,8 @@ namespace ralmeVio.Administration
 			{
 			}
 			Extensions.SetValue("txtBathHalf", this, rhh, ControlsEnabled);
-			IEnumerable<Room> kit = rs.Select(r => r).Where(r => r.RoomCategory.Name.Equals("Kitchen"));
-			IEnumerable<Room> eatInKit = rs.Select(r => r).Where(r => r.RoomCategory.Name.Equals("EatInKitchen"));
+			IEnumerable<Room> kit = rs.Select(r => r).Where(r => r.RoomCategory != null && r.RoomCategory.Name.Equals("Kitchen"));
+			IEnumerable<Room> eatInKit = rs.Select(r => r).Where(r => r.RoomCategory != null && r.RoomCategory.Name.Equals("EatInKitchen"));
 			int kitt = 0;
 			try
 			{
@@ -248,7 +248,7 @@ namespace ralmeVio.Administration
 			// 1 EatInKitchen show 2.
 			int kitchens = kitt + eatInKitt;
 			Extensions.SetValue("txtKitchens", this, kitchens, ControlsEnabled);
-			IEnumerable<Room> ar = rs.Select(r => r).Where(r => r.RoomCategory.Name.Equals("AuxiliaryRoom"));
+			IEnumerable<Room> ar = rs.Select(r => r).Where(r => r.RoomCategory != null && r.RoomCategory.Name.Equals("AuxiliaryRoom"));
 			int ara = 0;
 			try
 			{
