@@ -146,6 +146,8 @@ namespace ralmeVio.Handlers
                     {
                         if (!string.IsNullOrEmpty(seCurrent.Expression))
                             seCurrent.Expression = string.Format("({0}And{1})", seCurrent.Expression, seWebsiteListings.Expression);
+                        else
+                            seCurrent.Expression = seWebsiteListings.Expression;
                     }
                 }
 
