@@ -79,8 +79,8 @@ public class ItemBase : ModalPopupTriggerControl
         {
             var dataItemType = dataItem.GetType();
             // Agents with AgentId 0 pass regardless of the listing's contactable persons. The
-            // other agents pass when their id text appears inside ContactablePersons.
-            var filteredPocList = allPOC.Where(x => ((string)Utils.GetValue(dataItem, "ContactablePersons")).Contains(x.AgentId.ToString()) || x.AgentId == 0);
+            // other agents pass when their id appears as a whole number inside ContactablePersons.
+            var filteredPocList = allPOC.Where(x => ContainsWholeId((string)Utils.GetValue(dataItem, "ContactablePersons"), x.AgentId.ToString()) || x.AgentId == 0);
             
 
             // Ordering by Weight first matters, because the loop below decides by position whether
@@ -113,6 +113,19 @@ public class ItemBase : ModalPopupTriggerControl
             sortedPocList = sortedPocList.OrderBy(pl => pl.PocWeight(dataItem)).ToList();
         }
         return sortedPocList;
+    }
+
+    private static bool ContainsWholeId(string text, string id)
+    {
+        int i = text.IndexOf(id, StringComparison.Ordinal);
+        while (i >= 0)
+        {
+            int end = i + id.Length;
+            if ((i == 0 || !char.IsDigit(text[i - 1])) && (end == text.Length || !char.IsDigit(text[end])))
+                return true;
+            i = text.IndexOf(id, i + 1, StringComparison.Ordinal);
+        }
+        return false;
     }
 
     private List<ListingPoc> PocList = new List<ListingPoc>();
@@ -263,7 +276,7 @@ public class ItemBase : ModalPopupTriggerControl
         if (dataItem != null)
         {
             var dataItemType = dataItem.GetType();
-            var filteredPocList = allPoc.Where(x => dataItem.ContactablePersons.Contains(x.AgentId.ToString()) || x.AgentId == 0);
+            var filteredPocList = allPoc.Where(x => ContainsWholeId(dataItem.ContactablePersons, x.AgentId.ToString()) || x.AgentId == 0);
             List<ListingPoc> allFilteredSortedPocList = filteredPocList.Where(x => x.Expression.Evaluate(dataItem, dataItemType, true)).OrderBy(x => x.Weight).ToList();
             foreach (ListingPoc poc in allFilteredSortedPocList)
             {
