@@ -45,7 +45,7 @@ public class MyAccount : MyAccountPageBase
             message = syriVoResourceManager.GetString("Error", "Invalid_Contact");
             return false;
         }
-        if (socialLoginData == null && contact.ContactPassword == null)
+        if (socialLoginData == null && (contact.ContactPassword == null || contact.ContactPassword != password))
         {
             message = syriVoResourceManager.GetString("Error", "Invalid_credentials_provided");
             return false;
