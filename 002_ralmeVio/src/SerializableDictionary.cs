@@ -38,7 +38,9 @@ public class SerializableDictionary<TKey, TValue>
 
         try
         {
-            reader.ReadStartElement("items");
+            bool hasItems = reader.IsStartElement("items");
+            if (hasItems)
+                reader.ReadStartElement("items");
             while (reader.NodeType != XmlNodeType.EndElement)
             {
                 reader.ReadStartElement("item");
