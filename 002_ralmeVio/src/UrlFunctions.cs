@@ -92,15 +92,16 @@ public static class UrlFunctions
     }
 
     /// <summary>
-    /// Joins all item values, not just selected ones, with the separator. For items a, b, c this
-    /// gives "a" + sep + "b" + sep + "c". An empty list yields an empty string, which adds no
-    /// criterion.
+    /// Joins item values with the separator: only selected ones for listboxes that keep their
+    /// options, all of them otherwise. For items a, b, c this gives "a" + sep + "b" + sep + "c".
+    /// An empty list yields an empty string, which adds no criterion.
     /// </summary>
     private static void AddCriteria(string aspObject, ListItemCollection list, string separator, List<Criteria> criteriaList)
     {
-        string value = string.Empty;
-        foreach (ListItem item in list)
-            value += item.Value + (list.IndexOf(item) < list.Count - 1 ? separator : "");
+        IEnumerable<ListItem> items = list.Cast<ListItem>();
+        if (aspObject == "ddlMultiplePropertyStyles" || aspObject == "ddlMultipleTowns" || aspObject == "ddlBusinessType" || aspObject == "ddlTypeSale")
+            items = items.Where(i => i.Selected);
+        string value = string.Join(separator, items.Select(i => i.Value).ToArray());
 
         AddCriteria(aspObject, value, criteriaList);
     }
@@ -405,8 +406,7 @@ public static class UrlFunctions
                         if (ctrl.ID == "rbAddedDate")
                         {
                             // Normalises a date such as "1/5/2020" to "01-05-2020" so it matches
-                            // the radio list's item values. A missing match makes SelectedValue
-                            // throw.
+                            // the radio list's item values. A missing match selects nothing.
                             value = value.Replace("/", "-");
                             string[] values = value.Split(new char[] { '-' });
                             string result = string.Empty;
@@ -422,7 +422,8 @@ public static class UrlFunctions
 
                             value = result;
                         }
-                        ((RadioButtonList)ctrl).SelectedValue = value;
+                        if (((RadioButtonList)ctrl).Items.FindByValue(value) != null)
+                            ((RadioButtonList)ctrl).SelectedValue = value;
                         ExpandContainer(ctrl);
 
                     }
