@@ -170,7 +170,7 @@ namespace ralmeVio.Web
 
                     // An Office in the query string picks the matching office in the list on the
                     // first load.
-                    if (!String.IsNullOrEmpty(Office))
+                    if (!String.IsNullOrEmpty(Office) && ddlOffices.Items.FindByValue(Office) != null)
                         ddlOffices.SelectedValue = Office;
 
                 }
@@ -329,8 +329,8 @@ namespace ralmeVio.Web
                     cAgents = cAgents.Where(b => b.OfficeId == int.Parse(ddlOffices.SelectedValue)).ToList();
                 }
 
-            // orderBy is not kept across postbacks, so a sort choice applies only to the bind done
-            // by the sort drop-down's own event. Later binds fall back to the default order.
+            // orderBy is not kept across postbacks, so BindData rebuilds it from the sort
+            // drop-down on later postback binds.
             if (orderBy.FieldName != null) {
 				if (orderBy.FieldName.Equals("FullName"))
 				{
@@ -365,6 +365,16 @@ namespace ralmeVio.Web
         {
             ralmeVio.eResourceManager.ResourceProvider.SiteId = RewriteUrlHelper.SiteID;
             MultiTemplateRepeater rptData = FindControl("rptData") as MultiTemplateRepeater;
+            DropDownList ddlSortBy = Helper.FindControlRecursive(Page, "ddlSortby") as DropDownList;
+            if (Page.IsPostBack && orderBy.FieldName == null && ddlSortBy != null && ddlSortBy.SelectedValue.Contains("_"))
+            {
+                string sortValue = ddlSortBy.SelectedValue;
+                string direction = sortValue.Substring(sortValue.IndexOf("_") + 1);
+                if (direction == "ASC")
+                    orderBy = new OrderByStruct(sortValue.Substring(0, sortValue.IndexOf("_")), OrderDirection.ASC);
+                else if (direction == "DESC")
+                    orderBy = new OrderByStruct(sortValue.Substring(0, sortValue.IndexOf("_")), OrderDirection.DESC);
+            }
             CustomDataSource dataSource = ResultAgents(orderBy, SearchFor, SearchBy, rptData.PageSize, rptData.CurrentPageIndex);
             rptData.DataSource = dataSource;
             rptData.DataBind();
