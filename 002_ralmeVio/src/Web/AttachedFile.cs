@@ -34,9 +34,14 @@ namespace ralmeVio.Web
                 if (this.binaryData == null && this.FileStream != null && FileStream.Length > 0)
                 {
                     this.binaryData = new byte[FileStream.Length];
-                    // A single Read call may return fewer bytes than requested, and the read
-                    // starts at the stream's current position, not at zero.
-                    this.FileStream.Read(binaryData, 0, Convert.ToInt32(FileStream.Length));
+                    // Reads from the start of the stream, repeating until the array is filled
+                    // or the stream ends.
+                    this.FileStream.Position = 0;
+                    int offset = 0, read;
+                    while (offset < binaryData.Length && (read = this.FileStream.Read(binaryData, offset, binaryData.Length - offset)) > 0)
+                    {
+                        offset += read;
+                    }
                 }
                 return this.binaryData;
             }
