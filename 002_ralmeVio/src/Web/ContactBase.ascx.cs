@@ -169,7 +169,9 @@ namespace ralmeVio.Web
         protected string ActivityTypeDescription => syriVoResourceManager.GetContactActivityString(ActivityShortName);
         protected string EmailHtml => EmailUtilities.EmailMainHtml(BaseUrl, Message, ExtraContent, SiteId, false);
 
+        [ThreadStatic]
         protected static string emailMessage = string.Empty;
+        [ThreadStatic]
         protected static string emailSubject = string.Empty;
 
         #region virtual
@@ -224,6 +226,8 @@ namespace ralmeVio.Web
             var previewUrl = string.Empty;
             var receiver = string.Empty;
             var baseUrl = RewriterUrlUtil.GetFullBasePath();
+            emailMessage = string.Empty;
+            emailSubject = string.Empty;
 
             Member loggedIn = null;
             var loggedInId = contact.MemberSite?.Member?.Id ?? MemberUser.GetMemberId(loggedMemberSite);
