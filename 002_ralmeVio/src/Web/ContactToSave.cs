@@ -257,7 +257,7 @@ namespace ralmeVio.Web
                     Listing listing = Listing.GetByListingName(this.OtherDetails["ListingName"].ToString(), RewriteUrlHelper.DefaultMLSID);
                     // Source 0 marks the listing as the agent's own, 1 otherwise; the activity
                     // below uses the same flag.
-                    agentSite = !ListingExtenssions.EvaluateListing(this.SiteId.Settings().Key("AdminEditListings"), listing, ((object)listing).GetType(), true, this.SiteId);
+                    agentSite = listing != null && !ListingExtenssions.EvaluateListing(this.SiteId.Settings().Key("AdminEditListings"), listing, ((object)listing).GetType(), true, this.SiteId);
 
                     if (agentSite)
                         contact.Source = 0;
@@ -361,6 +361,7 @@ namespace ralmeVio.Web
 
                 // Only active, sold and pre-market listings get a link; sold and pre-market need
                 // their detail page configured.
+                if (listing != null)
                 switch (listing.Status)
                 {
                     case ListingStatus.ActiveListing:
