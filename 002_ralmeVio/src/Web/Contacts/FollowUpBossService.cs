@@ -240,6 +240,7 @@ namespace ralmeVio.Web.Contacts
                     {
                         if (!put)
                         {
+                            client.Encoding = Encoding.UTF8;
                             response = client.UploadString(submitUrl, message);
                         }
                         else
