@@ -204,8 +204,12 @@ namespace ralmeVio.Web.Contacts.elreRelServices {
                 evt.PageUrl = evt.Listing?.Url;
             }
 
+            // Details with neither a listing nor search keys carry no search.
+            if (!dictionary.ContainsKey("ListingName") && !dictionary.Keys.Any(k => k.StartsWith("Search ")))
+                return evt;
+
             // Any failure while building the search leaves Search null and is only logged. This
-            // includes a price range without '-', or a missing ListingName key.
+            // includes a price range without '-'.
             try {
                 var priceRange = dictionary.Any(od => od.Key == "Search ListingPricingListPrice") ? dictionary["Search ListingPricingListPrice"] : "";
                 var maxPrice = string.Empty;
@@ -222,7 +226,7 @@ namespace ralmeVio.Web.Contacts.elreRelServices {
                     int.TryParse(maxPrice, out int max) ? max : 0, 
                     int.TryParse(minPrice, out int min) ? min : 0,
                     dictionary.Any(od => od.Key == "Search AuxZip") ? dictionary["Search AuxZip"] : "",
-                    dictionary["ListingName"],
+                    dictionary.ContainsKey("ListingName") ? dictionary["ListingName"] : "",
                     "");
                 evt.Search = l;
             } catch (Exception ex) {
