@@ -332,6 +332,8 @@ namespace ralmeVio.Web
                     case "ddlTypeSale":
                         // Values are comma-separated and matched by item value, which is the
                         // format GetValue produces for a string.
+                        if (value == null)
+                            break;
                         string[] values = value.ToString().Split(',');
 
                         foreach (string val in values)
@@ -558,7 +560,7 @@ namespace ralmeVio.Web
         {
             // A string matches only an exact, case-sensitive member name. Anything else gives
             // UnKnown.
-            if (Enum.IsDefined(typeof(ContactType), contactTypeString))
+            if (contactTypeString is string && Enum.IsDefined(typeof(ContactType), contactTypeString))
                 return (ContactType)Enum.Parse(typeof(ContactType), (string)contactTypeString);
             else
                 return ContactType.UnKnown;
@@ -566,7 +568,7 @@ namespace ralmeVio.Web
 
         public static EmailType ToEmailType(this object emailTypeString)
         {
-            if (Enum.IsDefined(typeof(EmailType), emailTypeString))
+            if (emailTypeString is string && Enum.IsDefined(typeof(EmailType), emailTypeString))
                 return (EmailType)Enum.Parse(typeof(EmailType), (string)emailTypeString);
             else
                 return EmailType.UnKnown;
@@ -578,7 +580,7 @@ namespace ralmeVio.Web
         /// </summary>
         public static ContactActivityType ToContactActivityType(this object contactActivityTypeString)
         {
-            if (Enum.IsDefined(typeof(ContactActivityType), contactActivityTypeString))
+            if (contactActivityTypeString is string && Enum.IsDefined(typeof(ContactActivityType), contactActivityTypeString))
                 return (ContactActivityType)Enum.Parse(typeof(ContactActivityType), (string)contactActivityTypeString);
             else
                 return ContactActivityType.NoResult;
