@@ -231,9 +231,9 @@ namespace ralmeVio.Web
             ddlPages.DataValueField = "Id";
             ddlPages.DataBind();
             ddlPages.Items.Insert(0, new ListItem("Select Page", ""));
-            // SelectedValue must match a bound value; pageId 0 matches no entry, not even the ""
-            // placeholder, and throws.
-            ddlPages.SelectedValue = pageId.ToString();
+            // SelectedValue must match a bound value; pageId 0 keeps the "" placeholder selected.
+            if (pageId != 0)
+                ddlPages.SelectedValue = pageId.ToString();
         }
 
         protected void BindPageTypes(int siteId, DropDownList ddlAdditionalPageType, Dictionary<string, string> pageTypes)
