@@ -174,7 +174,7 @@ namespace ralmeVio.Web
                 UpdatedOn = p.UpdateTimeStamp,
                 HideInLeftMenu = p.HideInLeftMenu,
                 HideInRightMenu = p.HideInRightMenu,
-                HideInFooterMenu = p.HideInLeftMenu,
+                HideInFooterMenu = p.HideInFooterMenu,
                 RobotsNoFollow = p.RobotsNoFollow,
                 RobotsNoIndex = p.RobotsNoIndex,
                 HideInAggregateSites = p.HideInAggregateSites,

@@ -135,6 +135,7 @@ namespace ralmeVio.CMS.Data.Entities
         [Column] public bool OpenInNewWindow { get; set; }
         [Column] public bool HideInLeftMenu { get; set; }
         [Column] public bool HideInRightMenu { get; set; }
+        [Column] public bool HideInFooterMenu { get; set; }
         [Column] public bool RobotsNoFollow { get; set; }
         [Column] public bool RobotsNoIndex { get; set; }
         [Column] public bool HideInAggregateSites { get; set; }
