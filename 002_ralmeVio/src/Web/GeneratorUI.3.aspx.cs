@@ -78,7 +78,7 @@ namespace ralmeVio.Web
                 if (string.IsNullOrEmpty(mem.MLSKey)) siteUser.UserName = string.Format("{0}.{1}", mem.Person.FirstName, mem.Person.LastName);
                 else siteUser.UserName = string.Format("{0}", mem.MLSKey.ToString().Trim());
 
-                siteUser.Password = string.Format("{0}.{1}", mem.Person.FirstName, mem.Person.LastName);
+                if (siteUser.Id == 0) siteUser.Password = string.Format("{0}.{1}", mem.Person.FirstName, mem.Person.LastName);
 
                 string email = string.Empty;
                 if (mem.ContactablePersonForSite_OrSiteIdZero(site.Id) != null)
