@@ -361,10 +361,8 @@ namespace ralmeVio.Web
                     sectionSearchResults.Settings.Add(new Setting() { Key = "DetailsPage", Value = "189", SectionId = sectionSearchResults.Id });
                     sectionSearchResults.Settings.Add(new Setting() { Key = "DefaultOrderBy", Value = "orderBy=ListingPricingListPrice_Desc,ListingStatus_Asc", SectionId = sectionSearchResults.Id });
 
-                    // Only the Search branch treats an empty WebsiteListings id like "0" and
-                    // builds a default. The other page types test only for "0", so an empty value
-                    // (no section with module type 264 on the page) is stored as the
-                    // WebsiteListings setting unchanged.
+                    // An empty WebsiteListings id (no section with module type 264 on the page) is
+                    // treated like "0" and builds a default.
                     if (setWebsiteListingsId != "0" && !string.IsNullOrEmpty(setWebsiteListingsId))
                     {
                         sectionSearchResults.Settings.Add(new Setting() { Key = "WebsiteListings", Value = setWebsiteListingsId, SectionId = sectionSearchResults.Id });
@@ -394,10 +392,9 @@ namespace ralmeVio.Web
                 {
                     sectionSearchResults.Settings.Add(new Setting() { Key = "DetailsPage", Value = "163", SectionId = sectionSearchResults.Id });
 
-                    // Unlike the Search branch, this test does not catch an empty string. When the
-                    // page has no section with module type 264, setWebsiteListingsId stays "" and
-                    // an empty WebsiteListings setting is added.
-                    if (setWebsiteListingsId != "0")
+                    // As in the Search branch, an empty id (no section with module type 264 on the
+                    // page) is treated like "0" and a default expression is built.
+                    if (setWebsiteListingsId != "0" && !string.IsNullOrEmpty(setWebsiteListingsId))
                     {
                         sectionSearchResults.Settings.Add(new Setting() { Key = "WebsiteListings", Value = setWebsiteListingsId, SectionId = sectionSearchResults.Id });
                     }
@@ -426,7 +423,7 @@ namespace ralmeVio.Web
                 {
                     sectionSearchResults.Settings.Add(new Setting() { Key = "DetailsPage", Value = "195", SectionId = sectionSearchResults.Id });
 
-                    if (setWebsiteListingsId != "0")
+                    if (setWebsiteListingsId != "0" && !string.IsNullOrEmpty(setWebsiteListingsId))
                     {
                         sectionSearchResults.Settings.Add(new Setting() { Key = "WebsiteListings", Value = setWebsiteListingsId, SectionId = sectionSearchResults.Id });
                     }
@@ -449,7 +446,7 @@ namespace ralmeVio.Web
                 {
                     sectionSearchResults.Settings.Add(new Setting() { Key = "DetailsPage", Value = "183", SectionId = sectionSearchResults.Id });
 
-                    if (setWebsiteListingsId != "0")
+                    if (setWebsiteListingsId != "0" && !string.IsNullOrEmpty(setWebsiteListingsId))
                     {
                         sectionSearchResults.Settings.Add(new Setting() { Key = "WebsiteListings", Value = setWebsiteListingsId, SectionId = sectionSearchResults.Id });
                     }
@@ -460,9 +457,8 @@ namespace ralmeVio.Web
                         sectionSearchResults.Settings.Add(new Setting() { Key = "WebsiteListings", Value = expressionWebsiteListings.Id.ToString(), SectionId = sectionSearchResults.Id });
                     }
 
-                    // The same "0"-only test: an empty DefaultCriteria id is copied through as an
-                    // empty setting.
-                    if (setDefaultCriteriaId != "0")
+                    // An empty DefaultCriteria id is treated like "0" and a default is built.
+                    if (setDefaultCriteriaId != "0" && !string.IsNullOrEmpty(setDefaultCriteriaId))
                     {
                         sectionSearchResults.Settings.Add(new Setting() { Key = "DefaultCriteria", Value = setDefaultCriteriaId, SectionId = sectionSearchResults.Id });
                     }
@@ -480,7 +476,7 @@ namespace ralmeVio.Web
                 {
                     sectionSearchResults.Settings.Add(new Setting() { Key = "DetailsPage", Value = "160", SectionId = sectionSearchResults.Id });
 
-                    if (setWebsiteListingsId != "0")
+                    if (setWebsiteListingsId != "0" && !string.IsNullOrEmpty(setWebsiteListingsId))
                     {
                         sectionSearchResults.Settings.Add(new Setting() { Key = "WebsiteListings", Value = setWebsiteListingsId, SectionId = sectionSearchResults.Id });
                     }
@@ -491,7 +487,7 @@ namespace ralmeVio.Web
                         sectionSearchResults.Settings.Add(new Setting() { Key = "WebsiteListings", Value = expressionWebsiteListings.Id.ToString(), SectionId = sectionSearchResults.Id });
                     }
 
-                    if (setDefaultCriteriaId != "0")
+                    if (setDefaultCriteriaId != "0" && !string.IsNullOrEmpty(setDefaultCriteriaId))
                     {
                         sectionSearchResults.Settings.Add(new Setting() { Key = "DefaultCriteria", Value = setDefaultCriteriaId, SectionId = sectionSearchResults.Id });
                     }
@@ -507,7 +503,7 @@ namespace ralmeVio.Web
                 {
                     sectionSearchResults.Settings.Add(new Setting() { Key = "DetailsPage", Value = "185", SectionId = sectionSearchResults.Id });
 
-                    if (setWebsiteListingsId != "0")
+                    if (setWebsiteListingsId != "0" && !string.IsNullOrEmpty(setWebsiteListingsId))
                     {
                         sectionSearchResults.Settings.Add(new Setting() { Key = "WebsiteListings", Value = setWebsiteListingsId, SectionId = sectionSearchResults.Id });
                     }
@@ -525,7 +521,7 @@ namespace ralmeVio.Web
                 {
                     sectionSearchResults.Settings.Add(new Setting() { Key = "DetailsPage", Value = "164", SectionId = sectionSearchResults.Id });
 
-                    if (setWebsiteListingsId != "0")
+                    if (setWebsiteListingsId != "0" && !string.IsNullOrEmpty(setWebsiteListingsId))
                     {
                         sectionSearchResults.Settings.Add(new Setting() { Key = "WebsiteListings", Value = setWebsiteListingsId, SectionId = sectionSearchResults.Id });
                     }
