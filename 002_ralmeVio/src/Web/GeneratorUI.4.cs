@@ -200,7 +200,7 @@ namespace ralmeVio.Web
 
                     SearchExpression searchExpression = new SearchExpression
                     {
-                        Expression = string.Format("(((PropertyTypeName@Equal@ForSale)And(Status@In@Rented))And{0})", status)
+                        Expression = string.Format("((Status@In@Rented)And{0})", status)
                     };
                     searchExpression.Save();
 
