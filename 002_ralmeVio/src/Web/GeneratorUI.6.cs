@@ -671,11 +671,11 @@ namespace ralmeVio.Web
         protected void RecreateUnsubscribe(int siteId)
         {
             #region"UnsubscribePage"            
-            CmsPage myAccountUnsubscribe = CmsPage.GetPageByType(siteId, PageType.LinkPage);
-            // A LinkPage is taken before a BlogPage, and either one is turned into a BlogPage with
-            // the unsubscribe alias.
+            CmsPage myAccountUnsubscribe = CmsPage.GetPagesBySiteNoCache(siteId).FirstOrDefault(p => p.PageType == PageType.LinkPage && p.PageAlias == "myaccountunsubscribe");
+            // A LinkPage is taken before a BlogPage, but only when it already has the unsubscribe
+            // alias, and either one is kept as a BlogPage with the unsubscribe alias.
             if (myAccountUnsubscribe == null)
-                myAccountUnsubscribe = CmsPage.GetPageByType(siteId, PageType.BlogPage);
+                myAccountUnsubscribe = CmsPage.GetPagesBySiteNoCache(siteId).FirstOrDefault(p => p.PageType == PageType.BlogPage && p.PageAlias == "myaccountunsubscribe");
             var masterData = CurrentThemeTemplates
                 .Where(b => b.BasePath.Contains(SecondaryMaster)).FirstOrDefault();
             if (myAccountUnsubscribe != null)
