@@ -78,6 +78,8 @@ namespace ralmeVio.Web
                             // A new item links to the site's page of the given type, and that page
                             // is also moved into this group with its ShowOnGroup flag.
                             var page = Entities.Page.GetPageByType(site.Id, mi.PageType);
+                            if (page == null)
+                                continue;
                             menuItem = new Entities.MenuItem
                             {
                                 Title = mi.Title,
@@ -97,6 +99,8 @@ namespace ralmeVio.Web
                             // An existing item is relinked to the page of the given type, but the
                             // page's group and ShowOnGroup are left as they are.
                             var page = Entities.Page.GetPageByType(site.Id, mi.PageType);
+                            if (page == null)
+                                continue;
                             menuItem.Title = mi.Title;
                             menuItem.Weight = mi.Weight;
                             menuItem.ExternalLink = mi.ExternalLink;
@@ -430,9 +434,10 @@ namespace ralmeVio.Web
             {
                 if (result.Type != PageType.Custom)
                 {
-                    // No placeholder name is set on the added section here.
+                    // The added section goes into the page banner placeholder.
                     result.Sections.Add(new G_Section
                     {
+                        PlaceHolderName = "PageBanner",
                         ModuleName = "Page Title - V25",
                         Title = headTitle,
                         ShowTitle = true,
