@@ -88,7 +88,10 @@ public partial class GeneratorUI : WebsitesAdminBase
                 // generated.
                 var usingAlias = currentPages.Where(b => b.PageAlias == gp.Alias && b.PageType != gp.Type).FirstOrDefault();
                 if (usingAlias != null)
+                {
+                    currentPages.Remove(usingAlias);
                     CmsPage.DeletePage(usingAlias.Id.ToString());
+                }
 
                 try
                 {
@@ -312,7 +315,7 @@ public partial class GeneratorUI : WebsitesAdminBase
                                                                         }
                                                                     }
 
-                                                                    if (categoryEntity.Parent == null || categoryEntity.Parent.Parent == null)
+                                                                    if (categoryEntity.Parent != null && categoryEntity.Parent.Parent == null)
                                                                         settingEntity.Value = categoryEntity.Parent.Id.ToString();
                                                                 }
                                                             }
