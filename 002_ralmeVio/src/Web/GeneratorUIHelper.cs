@@ -242,7 +242,7 @@ namespace ralmeVio.Web
                 if (!string.IsNullOrEmpty(areas))
                     exp =
                         string.Format(
-                            @"(((Status@Equal@Active)And(WithPhotos@Equal@True))And({0}Or(AuxCity@In@{1}))",
+                            @"(((Status@Equal@Active)And(WithPhotos@Equal@True))And({0}Or(AuxCity@In@{1})))",
                             Setting.SiteSettings(page.SiteId).Key("AdminEditListings"), areas);
                 SearchExpression listingsExpression = new SearchExpression { Expression = exp };
                 listingsExpression.Save();
