@@ -43,11 +43,11 @@ namespace ralmeVio.Web.Handlers
 
             try
             {
-                img = new Bitmap(wc.OpenRead(ToWebUri(url)));
+                img = ReadBitmap(wc.OpenRead(ToWebUri(url)));
             }
             catch
             {
-                img = new Bitmap(wc.OpenRead(url404));
+                img = ReadBitmap(wc.OpenRead(url404));
             }
 
             wc.Dispose(); wc = null;
@@ -81,7 +81,8 @@ namespace ralmeVio.Web.Handlers
                 {
                     using (MemoryStream memory = new MemoryStream())
                     {
-                        imWatermark.Apply(img).Save(memory, DefaultFormat);
+                        using (Image marked = imWatermark.Apply(img))
+                            marked.Save(memory, DefaultFormat);
                         memory.WriteTo(context.Response.OutputStream);
                     }
                 }
@@ -102,7 +103,11 @@ namespace ralmeVio.Web.Handlers
                 {
                     var sampleStream = new System.IO.MemoryStream();
                     img.Save(sampleStream, ImageFormat.Jpeg);
-                    img = new Bitmap(Image.FromStream(sampleStream));
+                    using (Image decoded = Image.FromStream(sampleStream))
+                    {
+                        img.Dispose();
+                        img = new Bitmap(decoded);
+                    }
                     sampleStream.Close();
                     sampleStream.Dispose();
                 }
@@ -113,7 +118,8 @@ namespace ralmeVio.Web.Handlers
                 {
                     using (MemoryStream memory = new MemoryStream())
                     {
-                        imWatermark.Apply((Bitmap)jpeg).Save(memory, DefaultFormat);
+                        using (Image marked = imWatermark.Apply((Bitmap)jpeg))
+                            marked.Save(memory, DefaultFormat);
                         memory.WriteTo(context.Response.OutputStream);
                     }
                 }
@@ -125,7 +131,11 @@ namespace ralmeVio.Web.Handlers
                         memory.WriteTo(context.Response.OutputStream);
                     }
                 }
+
+                jpeg.Dispose();
             }
+
+            img.Dispose();
         }
 
         private static Uri ToWebUri(string url)
@@ -133,7 +143,51 @@ namespace ralmeVio.Web.Handlers
             Uri uri = new Uri(url, UriKind.Absolute);
             if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
                 throw new WebException("Unsupported URI scheme.");
+            foreach (IPAddress address in Dns.GetHostAddresses(uri.DnsSafeHost))
+                if (IsInternalAddress(address) && !IsSettingsHost(uri, address))
+                    throw new WebException("Unsupported host address.");
             return uri;
+        }
+
+        // The hosts that the program's own settings name (its files host, the photo hosts) are where its pages
+        // link pictures from, so they stay allowed at an internal address.
+        private static bool IsSettingsHost(Uri uri, IPAddress address)
+        {
+            foreach (string key in System.Configuration.ConfigurationManager.AppSettings.AllKeys)
+            {
+                Uri named;
+                IPAddress namedAddress;
+                if (Uri.TryCreate(System.Configuration.ConfigurationManager.AppSettings[key], UriKind.Absolute, out named) && named.Port == uri.Port
+                    && (string.Equals(named.DnsSafeHost, uri.DnsSafeHost, StringComparison.OrdinalIgnoreCase)
+                        || (IPAddress.TryParse(named.DnsSafeHost, out namedAddress) && namedAddress.Equals(address))))
+                    return true;
+            }
+            return false;
+        }
+
+        private static bool IsInternalAddress(IPAddress ip)
+        {
+            if (ip.IsIPv4MappedToIPv6) ip = ip.MapToIPv4();
+            if (IPAddress.IsLoopback(ip)) return true;
+            byte[] b = ip.GetAddressBytes();
+            if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6)
+                return ip.IsIPv6LinkLocal || ip.IsIPv6SiteLocal || (b[0] & 0xFE) == 0xFC || ip.Equals(IPAddress.IPv6Any);
+            return b[0] == 0 || b[0] == 10 || b[0] == 127
+                || (b[0] == 100 && b[1] >= 64 && b[1] <= 127)
+                || (b[0] == 169 && b[1] == 254)
+                || (b[0] == 172 && b[1] >= 16 && b[1] <= 31)
+                || (b[0] == 192 && b[1] == 168);
+        }
+
+        private static Bitmap ReadBitmap(Stream source)
+        {
+            using (source)
+            {
+                var buffer = new MemoryStream();
+                source.CopyTo(buffer);
+                buffer.Position = 0;
+                return new Bitmap(buffer);
+            }
         }
 
         public bool IsReusable
