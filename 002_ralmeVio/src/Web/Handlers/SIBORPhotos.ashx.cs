@@ -27,7 +27,8 @@ namespace ralmeVio.Web.Handlers
             rawURL = Regex.Replace(rawURL, "/v=.*", "", RegexOptions.IgnoreCase);
             string url = string.Format((System.Configuration.ConfigurationManager.AppSettings["SIBORPhotosUrl"] ?? "http://mls.sibor.com") + "/{0}", rawURL);           
             System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            var response = (HttpWebResponse)request.GetResponse();
+            using (var response = (HttpWebResponse)request.GetResponse())
+            {
 
             context.Response.Headers.Add("Last-Modified", string.Format("{0:F}", DateTime.Now));
             context.Response.ContentType = response.ContentType;
@@ -44,6 +45,7 @@ namespace ralmeVio.Web.Handlers
                     context.Response.OutputStream.Write(buffer, 0, bytesRead);
                 }
             } while (bytesRead > 0);
+            }
 
             context.Response.Flush();
             context.Response.End();

@@ -28,7 +28,8 @@ namespace ralmeVio.Web.Handlers
             string url = string.Format((System.Configuration.ConfigurationManager.AppSettings["YGLPhotosUrl"] ?? "http://ygl-photos.s3.amazonaws.com") + "{0}", rawURL).Replace("ygl-photos/", "");           
 
             var request = WebRequest.Create(url);
-            var response = (HttpWebResponse)request.GetResponse();
+            using (var response = (HttpWebResponse)request.GetResponse())
+            {
 
             context.Response.Headers.Add("Last-Modified", string.Format("{0:F}", DateTime.Now));
             context.Response.ContentType = response.ContentType;
@@ -45,6 +46,7 @@ namespace ralmeVio.Web.Handlers
                     context.Response.OutputStream.Write(buffer, 0, bytesRead);
                 }
             } while (bytesRead > 0);
+            }
 
             context.Response.Flush();
             context.Response.End();
