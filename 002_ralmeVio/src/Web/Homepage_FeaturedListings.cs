@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ralmeVio.CMS;
 using ralmeVio.Components;
 using ralmeVio.Data.Entities;
@@ -37,12 +38,13 @@ namespace ralmeVio.Web
 			// results.
 			CacheUtil cache = new CacheUtil(Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["CountListingsDependencyFile"]));
 			CustomDataSource dataSource = null;
-			// The key is built from site, criteria, expression and section, but not from page
-			// index or page size, so other pages reuse the first page cached.
+			// The key is built from site, criteria, expression, section, page index and ordering,
+			// so each page and order is cached separately.
 			string key =
 					string.Format(
-					"Homepage_FeaturedListings_DataSource_SiteId:{0}_searchCriteria:{1}_defaultExpression:{2}_SectionId:{3}",
-					RewriteUrlHelper.SiteID, searchCriteria.CacheKey(), defaultExpression, SectionId);
+					"Homepage_FeaturedListings_DataSource_SiteId:{0}_searchCriteria:{1}_defaultExpression:{2}_SectionId:{3}_PageIndex:{4}_customOrder:{5}_orderBy:{6}",
+					RewriteUrlHelper.SiteID, searchCriteria.CacheKey(), defaultExpression, SectionId, rptData.CurrentPageIndex, customOrderString,
+					orderBy == null ? string.Empty : string.Join("|", orderBy.Select(o => o.FieldName + "_" + o.Direction).ToArray()));
 
 			dataSource =
 				cache.GetFromCache(
