@@ -118,12 +118,12 @@ namespace ralmeVio.Web
 
         /// <summary>
         /// Stores a new token and clears the expired flag. Returns false, writing nothing, for the
-        /// "email-sent" sentinel or when no InstagramAccessToken setting exists yet, since this
-        /// only updates and never creates.
+        /// "email-sent" sentinel, for no token (a failed exchange) or when no InstagramAccessToken
+        /// setting exists yet, since this only updates and never creates.
         /// </summary>
         public bool UpdateAccessToken(string accessToken, int siteId, int? sectionId = null)
         {
-            if (accessToken != "email-sent")
+            if (accessToken != null && accessToken != "email-sent")
             {
                 var setting = GetSetting("InstagramAccessToken", siteId, sectionId);
                 if (setting != null)
@@ -181,9 +181,8 @@ namespace ralmeVio.Web
 
             var response = client.Execute<InstagramAccessToken>(request);
 
-            // Throws if the response had no body to deserialise, because Data is not null-checked
-            // here.
-            if (response.Data.Code == 400)
+            // A response with no body to deserialise yields a null token instead of an error.
+            if (response.Data?.Code == 400)
             {
                 ObjectDumper.Debug("InstagramAccessToken Error: " + response.Data.ErrorMessage);
 
@@ -195,7 +194,7 @@ namespace ralmeVio.Web
                 return "email-sent";
             }
             else
-               return response.Data.AccessToken;
+               return response.Data?.AccessToken;
         }
 
         /// <summary>
