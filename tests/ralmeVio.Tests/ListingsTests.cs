@@ -144,6 +144,9 @@ namespace ralmeVio.Tests
             Assert.Equal(3, XElement.Parse(zillow).Elements("Listing").Single(l => l.Descendants("MlsId").First().Value == "710001").Element("Pictures").Elements().Count());
             TestStore.CloseSessions();
             Assert.Equal(zillow, Feed.GetFeedBySiteIdFeedType(1, FeedType.ZillowFeed).FeedContent);
+
+            // The Xpressdocs feed lists the sold listing under JustSold.
+            Assert.Contains("710005", XDocument.Parse(ralmeVio.Web.ListingFeeds.FeedContent(1, FeedType.Xpressdocs)).Root.Element("JustSold").ToString());
         }
     }
 }

@@ -64,6 +64,8 @@ namespace ralmeVio.Web
 						break;
 					case FeedType.Xpressdocs:
 						pageType = CMS.PageType.XpressdocsListingsExport;
+						// The Xpressdocs feed adds its own status filter per section.
+						searchCriteria = filters;
 						break;
 				}
 
