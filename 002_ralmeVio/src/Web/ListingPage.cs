@@ -243,9 +243,8 @@ namespace ralmeVio.Web
         orderBy = new List<OrderByStruct>();
       
       orderBy.CombineWith(OrderBy);
-      // Id DESC goes in before the default sort is added in front, so it follows the default and
-      // acts as a tie-breaker.
-      orderBy.Insert(0, new OrderByStruct("Id", OrderDirection.DESC));
+      // Id DESC goes last, after every other sort field, and acts as a tie-breaker.
+      orderBy.Add(new OrderByStruct("Id", OrderDirection.DESC));
       orderBy.AddFirst(DefaultOrderByList);
 
       // SearchFor gives the fixed page criteria, passed apart from the criteria taken from the
@@ -326,7 +325,8 @@ namespace ralmeVio.Web
                   }
                   else
                   {
-                      defaultSearchCriteria = SearchType;
+                      if (string.IsNullOrEmpty(defaultSearchCriteria))
+                          defaultSearchCriteria = SearchType;
                   }
               }
           }
