@@ -114,6 +114,7 @@ namespace ralmeVio.Web
                                     responseFromServer = MakeWebRequest(SiteSettings(SiteId).Key("GoogleAccessUrl") + AccessToken.AccessToken, "GET");
                                     GoogleInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<GoogleInfo>(responseFromServer);
                                     SocialLoginData = CreateLoginData(AccessToken, GoogleInfo);
+                                    SocialLoginData.Service = provider;
                                 }
                             }
                         }
@@ -134,6 +135,7 @@ namespace ralmeVio.Web
                                 var responseFromFbServer = MakeWebRequest(SiteSettings(SiteId).Key("FacebookAccessUrl") + AccessToken.AccessToken, "GET");
                                 FacebookInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<FacebookInfo>(responseFromFbServer);
                                 SocialLoginData = CreateLoginData(AccessToken, FacebookInfo);
+                                SocialLoginData.Service = provider;
                             }
 
                         }
