@@ -49,16 +49,18 @@ namespace ralmeVio.Web
 			CacheUtil cache = new CacheUtil(Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["CountListingsDependencyFile"]));
 
 			CustomDataSource dataSource = null;
+			// This override happens before the cache key is built, so the key holds the
+			// development expression and each development gets its own cached entry.
+			if (!string.IsNullOrEmpty(Development)) defaultExpression = string.Format(@"((Development@In@{0})And(PropertyTypeName@In@ForRent,ForSale,Commercial))", Development);
+
 			//get from cache
 			string key =
 					string.Format(
-						"Homepage_NewToMarketListings_DataSource_SiteId:{0}_searchCriteria:{1}_defaultExpression:{2}_SectionId:{3}",
-						RewriteUrlHelper.SiteID, searchCriteria.CacheKey(), defaultExpression, SectionId);
-
-			// This override happens after the cache key is built, so the key holds the caller's
-			// expression rather than the development one; two developments in the same section
-			// share one cached entry.
-			if (!string.IsNullOrEmpty(Development)) defaultExpression = string.Format(@"((Development@In@{0})And(PropertyTypeName@In@ForRent,ForSale,Commercial))", Development);
+						"Homepage_NewToMarketListings_DataSource_SiteId:{0}_searchCriteria:{1}_defaultExpression:{2}_SectionId:{3}_Page:{4}_PageSize:{5}_OrderBy:{6}_CustomOrder:{7}",
+						RewriteUrlHelper.SiteID, searchCriteria.CacheKey(), defaultExpression, SectionId,
+						rptData.CurrentPageIndex, FeaturedListingsNumber,
+						orderBy == null ? string.Empty : string.Join("|", orderBy.Select(o => o.FieldName + "_" + o.Direction).ToArray()),
+						customOrderString);
 
 			dataSource =
 				cache.GetFromCache(
