@@ -279,6 +279,15 @@ namespace ralmeVio.Tests
             var moved = site.Get("127.0.0.1", "/about.aspx");
             Assert.Equal("301", moved[0]);
             Assert.EndsWith("/about-us", moved[1]);
+
+            // A site without a syriVo_RETSConnectionString value serves its pages too.
+            site.InRequest("127.0.0.1", "/", _ =>
+            {
+                Setting.SiteSettings(1).Single(s => s.Key == "syriVo_RETSConnectionString").Value = null;
+                Factory<DataCMSDataContext>.SubmitChanges();
+                return null;
+            }, null);
+            Assert.Equal("200", site.Get("127.0.0.1", "/about-us")[0]);
         }
 
         [Fact]

@@ -189,10 +189,13 @@ namespace ralmeVio.Web
             }
 
             var ret = ralmeVio.CMS.SiteExtensions.Key(ralmeVio.CMS.Data.Entities.Setting.SiteSettings(CurrentSite.Id), "syriVo_RETSConnectionString");
-            // The connection string is rewritten on every request and written into the
+            // The connection string, when set, is rewritten on every request and written into the
             // process-wide AppSettings. All requests in the app domain see the last value written.
-            ret = ret.Replace("Application Name=", "Application Name=Development_");
-            ConfigurationManager.AppSettings["syriVo_RETSConnectionString"] = ret;
+            if (ret != null)
+            {
+                ret = ret.Replace("Application Name=", "Application Name=Development_");
+                ConfigurationManager.AppSettings["syriVo_RETSConnectionString"] = ret;
+            }
 
             var rewriteU = ralmeVio.CMS.SiteExtensions.Key(ralmeVio.CMS.Data.Entities.Setting.SiteSettings(CurrentSite.Id), "RewriteUrl");
             // Link rewriting is on by default; only a RewriteUrl setting of exactly "0" turns it
@@ -660,7 +663,7 @@ namespace ralmeVio.Web
             var pageCssPath =
                 string.Format("{0}.style?v={1}", string.IsNullOrEmpty(CurrentSiteAlias.PageCssFiles) ? pageCssSetting?.Id : CurrentSiteAlias.Id,
                     string.IsNullOrEmpty(CurrentSiteAlias.PageCssFiles)
-                        ? TimestampToString(pageCssSetting?.LastUpdated)
+                        ? (pageCssSetting?.LastUpdated != null ? TimestampToString(pageCssSetting.LastUpdated) : string.Empty)
                         : TimestampToString(CurrentSiteAlias.LastUpdated));
 
             // The script list may be separated by commas or semicolons, and empty entries are
@@ -1258,6 +1261,30 @@ namespace ralmeVio.Web
             }
         }
 
+        private static string[] SplitDelta(string delta)
+        {
+            var parts = new List<string>();
+            int pos = 0;
+            while (pos < delta.Length)
+            {
+                int p1 = delta.IndexOf('|', pos);
+                int p2 = p1 < 0 ? -1 : delta.IndexOf('|', p1 + 1);
+                int p3 = p2 < 0 ? -1 : delta.IndexOf('|', p2 + 1);
+                int len;
+                if (p3 < 0 || !int.TryParse(delta.Substring(pos, p1 - pos), out len) || len < 0 || p3 + 1 + len > delta.Length)
+                {
+                    parts.AddRange(delta.Substring(pos).Split('|'));
+                    break;
+                }
+                parts.Add(delta.Substring(pos, p1 - pos));
+                parts.Add(delta.Substring(p1 + 1, p2 - p1 - 1));
+                parts.Add(delta.Substring(p2 + 1, p3 - p2 - 1));
+                parts.Add(delta.Substring(p3 + 1, len));
+                pos = p3 + 1 + len + 1;
+            }
+            return parts.ToArray();
+        }
+
         //LOGIC TO CHECK AND REWRITE THE ASYN CALLBACK
         private string FilterAllResponse(string htmlToRewrite)
         {
@@ -1271,10 +1298,10 @@ namespace ralmeVio.Web
                 HtmlTextWriter writer =
                     new HtmlTextWriter(new StringWriter(CultureInfo.CurrentCulture));
 
-                // An async postback answer is a run of "length|type|id|content|" blocks split on
-                // '|'. This expression contains a '|' of its own, so its "||" is swapped for "&&"
-                // before the split and swapped back after, or the split would land inside it.
-                string[] lsArrPara = rtnHtml.Replace("window.__ExtendedControlCssLoaded == null || typeof window.__ExtendedControlCssLoaded", "window.__ExtendedControlCssLoaded == null && typeof window.__ExtendedControlCssLoaded").Split('|');
+                // An async postback answer is a run of "length|type|id|content|" blocks read by
+                // their length headers. This expression contains a '|' of its own, so its "||" is
+                // swapped for "&&" before the split and swapped back after.
+                string[] lsArrPara = SplitDelta(rtnHtml.Replace("window.__ExtendedControlCssLoaded == null || typeof window.__ExtendedControlCssLoaded", "window.__ExtendedControlCssLoaded == null && typeof window.__ExtendedControlCssLoaded"));
                 // Each block takes four entries: l is the length, l+1 the type, l+2 the id and l+3
                 // the content.
                 for (int l = 0; l < lsArrPara.Length; l = l + 4)
