@@ -143,7 +143,7 @@ namespace ralmeVio.Tests
             var resized = Run(new GetResizedImage(), "GetResizedImage.ashx", "Width=200&url=" + Photos + "house-640x480.jpg");
             Assert.Equal("image/jpeg", resized.Headers["Content-Type"]);
             Assert.Equal(new Size(200, 150), resized.Picture.Size);
-            Assert.Equal(new Size(200, 150), Run(new GetResizedImage(), "GetResizedImage.ashx", "Width=200&height=100&url=" + Photos + "house-800x600.png").Picture.Size);
+            Assert.Equal(new Size(133, 100), Run(new GetResizedImage(), "GetResizedImage.ashx", "Width=200&height=100&url=" + Photos + "house-800x600.png").Picture.Size);
 
             // A URL that does not answer gives the grey "photo not available" picture of PhotoNotAvailableUrl.
             var missing = Run(new GetResizedImage(), "GetResizedImage.ashx", "Width=120&url=" + Photos + "nothere.jpg").Picture;
@@ -177,15 +177,16 @@ namespace ralmeVio.Tests
         }
 
         [Fact]
-        public void APictureIsScaledDownOnlyWhenNeitherSideFitsTheBox()
+        public void APictureIsScaledDownUntilBothSidesFitTheBox()
         {
             var photo = new Bitmap(640, 480);
-            Assert.Same(photo, ResizeImageUtils.ResizeImage(800, 100, photo));
-            Assert.Same(photo, ResizeImageUtils.ResizeImage(100, 480, photo));
-            // A wide box fixes the width, a tall or square one the height.
+            Assert.Same(photo, ResizeImageUtils.ResizeImage(800, 0, photo));
+            Assert.Equal(new Size(133, 100), ResizeImageUtils.ResizeImage(800, 100, photo).Size);
+            Assert.Equal(new Size(100, 75), ResizeImageUtils.ResizeImage(100, 480, photo).Size);
+            // A side of 0 is not set.
             Assert.Equal(new Size(200, 150), ResizeImageUtils.ResizeImage(200, 0, photo).Size);
             Assert.Equal(new Size(160, 120), ResizeImageUtils.ResizeImage(0, 120, photo).Size);
-            Assert.Equal(new Size(133, 100), ResizeImageUtils.ResizeImage(100, 100, photo).Size);
+            Assert.Equal(new Size(100, 75), ResizeImageUtils.ResizeImage(100, 100, photo).Size);
         }
     }
 

@@ -25,17 +25,16 @@ namespace ralmeVio.Web
             float nPercentW = 0;
             float nPercentH = 0;
 
-            // If either side already fits, the original image is returned as it is, not a copy.
-            if (sourceWidth <= Width)
-                return imgPhoto;
-            else if (sourceHeight <= Height)
+            // If both sides already fit, the original image is returned as it is, not a copy. A side of
+            // 0 is not set, and any length fits it.
+            if ((Width == 0 || sourceWidth <= Width) && (Height == 0 || sourceHeight <= Height))
                 return imgPhoto;
             else
             {
 
-                // A wide box fixes the width, and a tall or square one fixes the height. Resizing
-                // 2000x1500 into 800x600 scales by 0.4, giving 800x600.
-                if (Width > Height)
+                // The side needing the smaller scale factor is fixed to the box, so the other side
+                // also fits. Resizing 2000x1500 into 800x600 scales by 0.4, giving 800x600.
+                if (Height == 0 || (Width != 0 && (float)Width / (float)sourceWidth <= (float)Height / (float)sourceHeight))
                 {
                     destX = Width;
                     nPercentW = ((float)Width / (float)sourceWidth);
