@@ -1192,7 +1192,7 @@ namespace ralmeVio.Web
 
         /// <summary>
         /// Works on the raw text of the request's query, which has no leading "?", and returns text
-        /// without a "?" prefix unless the branch that handles an empty query adds one. Values are
+        /// without a "?" prefix. Values are
         /// matched as regex patterns, so characters that have meaning in a regex inside the old key
         /// or value change what gets matched.
         /// </summary>
@@ -1224,9 +1224,8 @@ namespace ralmeVio.Web
             {
                 if (httpRequest.QueryString.Count == 0)
                 {
-                    // When the request has no query, the pair is added with a leading "?". Callers
-                    // that then format "{0}?{1}" get "Default.aspx??PageId=n".
-                    query += string.Format("?{0}={1}", queryStringKey, newQueryStringValue);
+                    // When the request has no query, the pair is added with no leading separator.
+                    query += string.Format("{0}={1}", queryStringKey, newQueryStringValue);
                 }
                 else
                 {
