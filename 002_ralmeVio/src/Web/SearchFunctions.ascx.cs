@@ -310,7 +310,8 @@ namespace ralmeVio.Web
                 // The query string "orderby" has the form "<field>_<direction>". Only the part
                 // before the last underscore is used here. A value with no underscore does not
                 // match and falls through to the configured defaults.
-                if (!string.IsNullOrEmpty(GetPattern(Request.QueryString["orderby"], "(.*)_.*")))
+                if (!string.IsNullOrEmpty(GetPattern(Request.QueryString["orderby"], "(.*)_.*"))
+                    && ((System.Web.UI.WebControls.DropDownList)aspControl).Items.FindByValue(GetPattern(Request.QueryString["orderby"], "(.*)_.*")) != null)
                 {
                     ((System.Web.UI.WebControls.DropDownList)aspControl).SelectedValue = GetPattern(Request.QueryString["orderby"], "(.*)_.*");
                     UrlFunctions.ExpandContainer(aspControl);
@@ -346,7 +347,8 @@ namespace ralmeVio.Web
                 ((System.Web.UI.WebControls.DropDownList)aspControl).Items.Add(new System.Web.UI.WebControls.ListItem(syriVoResourceManager.GetString("Listing", "Descending"), "Desc"));
                 // The direction is the part after the last underscore of "orderby". The query
                 // string wins over the configured defaults.
-                if (!string.IsNullOrEmpty(GetPattern(Request.QueryString["orderby"], ".*_(.*)")))
+                if (!string.IsNullOrEmpty(GetPattern(Request.QueryString["orderby"], ".*_(.*)"))
+                    && ((System.Web.UI.WebControls.DropDownList)aspControl).Items.FindByValue(GetPattern(Request.QueryString["orderby"], ".*_(.*)")) != null)
                 {
                     ((System.Web.UI.WebControls.DropDownList)aspControl).SelectedValue = GetPattern(Request.QueryString["orderby"], ".*_(.*)");
                     UrlFunctions.ExpandContainer(aspControl);
