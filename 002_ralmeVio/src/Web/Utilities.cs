@@ -234,9 +234,8 @@ namespace ralmeVio.Web
                 if (!providedFullAddress) validUrl = baseUrl.Trim() + "/" + RewriteUrlHelper.EmailTemplate(siteId);
                 byte[] bResult = c.DownloadData(validUrl);
 
-                // The bytes are decoded as ASCII, so any non-ASCII character in the template
-                // becomes '?'.
-                string strResult = System.Text.Encoding.ASCII.GetString(bResult);
+                // The bytes are decoded as UTF-8.
+                string strResult = System.Text.Encoding.UTF8.GetString(bResult);
                 // We may be provided the new templated html
                 if (!string.IsNullOrEmpty(message))
                 {
