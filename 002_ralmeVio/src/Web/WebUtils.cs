@@ -53,7 +53,7 @@ namespace ralmeVio.Web
             ArrayList floorPlansCollection = new ArrayList();
             if (!String.IsNullOrEmpty(floorPlans))
             {
-                string[] splitTwo = floorPlans.Split(new char[] {'|'});
+                string[] splitTwo = floorPlans.Split(new char[] {'|'}, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string floorPlan in splitTwo)
                 {
                     // With empty entries removed, an entry with no "####" or with an empty side
