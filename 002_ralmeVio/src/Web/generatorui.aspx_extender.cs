@@ -49,7 +49,7 @@ namespace ralmeVio.Web
                                 // "First.Last" is used, and the same rule sets UserName below, so
                                 // the lookup finds the user this code creates.
                                 if (!string.IsNullOrEmpty(mem.MLSKey))
-                                    user = ralmeVio.CMS.Data.Entities.User.GetUserByUserName(mem.MLSKey, string.Empty);
+                                    user = ralmeVio.CMS.Data.Entities.User.GetUserByUserName(mem.MLSKey.Trim(), string.Empty);
                                 else
                                     user = ralmeVio.CMS.Data.Entities.User.GetUserByUserName($"{mem.Person.FirstName}.{mem.Person.LastName}", string.Empty);
 
