@@ -26,7 +26,7 @@ namespace ralmeVio.Web
                 {
                     found = FindControl<T>(activeControl, id);
                 } else if(String.Compare(id, found.ID, true) != 0) {
-                    found = default(T);
+                    found = FindControl<T>(activeControl, id);
                 }
 
                 if (found != null)
