@@ -81,7 +81,7 @@ namespace ralmeVio.Web
             {
                 Media tourMedia = ListingVirtualTours.FirstOrDefault();
                 if (tourMedia != null)
-                    virtualTourUrl = string.Format("{0}", tourMedia.MediaUrl);
+                    virtualTourUrl = global::System.Web.HttpUtility.JavaScriptStringEncode(string.Format("{0}", tourMedia.MediaUrl));
             }
 
             this.Page.ClientScript.RegisterStartupScript(GetType(), "propertyFloorplan",
