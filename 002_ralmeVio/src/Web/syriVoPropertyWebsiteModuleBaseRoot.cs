@@ -223,9 +223,9 @@ namespace ralmeVio.Web
         public List<ListingPoc> GetPocList(object dataItem)
         {
             List<ListingPoc> baseItems = ItemBase.CreatePocList(dataItem, WebsitePOCs);
-            // The query-string owner takes priority over the stored owner; PropertyWebsite is
-            // dereferenced here with no null check.
-            int? ownerid = OwnerMemberId > 0 ? (int?)OwnerMemberId : PropertyWebsite.OwnerMemberId;
+            // The query-string owner takes priority over the stored owner; with no PropertyWebsite
+            // there is no stored owner.
+            int? ownerid = OwnerMemberId > 0 ? (int?)OwnerMemberId : PropertyWebsite?.OwnerMemberId;
             if (ownerid != null)
                 baseItems = baseItems.OrderBy(poc => poc.AgentId != ownerid).ThenBy(poc => poc.PocWeight(dataItem)).ToList();
             return baseItems;
