@@ -2,6 +2,7 @@ namespace ralmeVio.Notifications
 {
     using System;
     using System.Collections.Generic;
+    using System.Configuration;
     using System.Data;
     using System.Data.SqlClient;
     using System.Globalization;
@@ -12,8 +13,6 @@ namespace ralmeVio.Notifications
     using System.Text;
     using System.Web;
     using System.Web.Configuration;
-
-    using py = System.Configuration.ConfigurationManager;
 
     using Google;
     using Google.Apis.Urlshortener.v1;
@@ -30,7 +29,7 @@ namespace ralmeVio.Notifications
     {
         private static void GetRETSConnectionString()
         {
-            if (string.IsNullOrEmpty(py.AppSettings["syriVo_RETSConnectionString"]))
+            if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["syriVo_RETSConnectionString"]))
             {
                 RETSConnectionString = "Data Source=dev1\\sql2008;Initial Catalog=syriVo_RETS;Persist Security Info=True;User ID=sa; Password=YOUR_PASSWORD";
             }
@@ -38,13 +37,13 @@ namespace ralmeVio.Notifications
 
         private static void GetCMSConnectionString()
         {
-            if (string.IsNullOrEmpty(py.AppSettings["syriVo_CMSConnectionString"]))
+            if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["syriVo_CMSConnectionString"]))
                 CMSConnectionString = "Data Source=dev1\\sql2008;Initial Catalog=syriVo_CMS;Persist Security Info=True;User ID=sa; Password=YOUR_PASSWORD";
         }
 
         private static void GetCriteriaStructDictionaryLocation()
         {
-            if (string.IsNullOrEmpty(py.AppSettings["CriteriaStructDictionaryLocation"]))
+            if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["CriteriaStructDictionaryLocation"]))
             {
                 CriteriaStructDictionaryLocation = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\CriteriaStruct.xml";
             }
@@ -52,7 +51,7 @@ namespace ralmeVio.Notifications
 
         private static void GetMailPort()
         {
-            if (string.IsNullOrEmpty(py.AppSettings["MailPort"]))
+            if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["MailPort"]))
             {
                 MailPort = "25";
             }
@@ -60,7 +59,7 @@ namespace ralmeVio.Notifications
 
         private static void GetMailServer()
         {
-            if (string.IsNullOrEmpty(py.AppSettings["MailServer"]))
+            if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["MailServer"]))
             {
                 MailServer = "dev1";
             }
@@ -79,7 +78,7 @@ namespace ralmeVio.Notifications
             string value;
             if (settingOverrides.TryGetValue(key, out value) && !string.IsNullOrEmpty(value))
                 return value;
-            return py.AppSettings[key];
+            return ConfigurationManager.AppSettings[key];
         }
 
         private static void SetSetting(string key, string value)
@@ -163,7 +162,7 @@ namespace ralmeVio.Notifications
         {
             get
             {
-                return py.AppSettings["CriteriaStructDictionaryLocation"];
+                return ConfigurationManager.AppSettings["CriteriaStructDictionaryLocation"];
             }
         }
         private static string ShowWebsiteListingsFirst
@@ -1175,16 +1174,16 @@ namespace ralmeVio.Notifications
 
         private static bool SendNotificationEmail(string emailFrom, string emailTo, string subject, string body, CultureInfo contactSiteCulture, Contact contact, string emailBCC = "")
         {
-            if (!string.IsNullOrEmpty(py.AppSettings["syriVoV2_NotificationsSendEmailFrom"]))
-                emailFrom = py.AppSettings["syriVoV2_NotificationsSendEmailFrom"];
+            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailFrom"]))
+                emailFrom = ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailFrom"];
 
-            if (!string.IsNullOrEmpty(py.AppSettings["syriVoV2_NotificationsSendEmailTo"]))
-                emailTo = py.AppSettings["syriVoV2_NotificationsSendEmailTo"];
+            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailTo"]))
+                emailTo = ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailTo"];
 
-            if (py.AppSettings["syriVoV2_NotificationsSendEmailBCC"] != null)
+            if (ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailBCC"] != null)
             {
-                if (!string.IsNullOrEmpty(py.AppSettings["syriVoV2_NotificationsSendEmailBCC"]))
-                    emailBCC = py.AppSettings["syriVoV2_NotificationsSendEmailBCC"];
+                if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailBCC"]))
+                    emailBCC = ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailBCC"];
             }
 
             try
@@ -1777,10 +1776,10 @@ namespace ralmeVio.Notifications
             string syriVo_NotificationsSendEmailFrom_Value = string.Empty;
             string syriVo_NotificationsSummarySendEmailTo_Value = string.Empty;
 
-            if (!string.IsNullOrEmpty(py.AppSettings["syriVoV2_NotificationsSendEmailFrom"]))
-                syriVo_NotificationsSendEmailFrom_Value = py.AppSettings["syriVoV2_NotificationsSendEmailFrom"];
-            if (!string.IsNullOrEmpty(py.AppSettings["syriVoV2_NotificationsSummarySendEmailTo"]))
-                syriVo_NotificationsSummarySendEmailTo_Value = py.AppSettings["syriVoV2_NotificationsSummarySendEmailTo"];
+            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailFrom"]))
+                syriVo_NotificationsSendEmailFrom_Value = ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailFrom"];
+            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["syriVoV2_NotificationsSummarySendEmailTo"]))
+                syriVo_NotificationsSummarySendEmailTo_Value = ConfigurationManager.AppSettings["syriVoV2_NotificationsSummarySendEmailTo"];
 
             string emailSubject = "Automated Notifications - Summary";
             string emailContent = string.Empty;
@@ -1820,8 +1819,8 @@ namespace ralmeVio.Notifications
             try
             {
                 string sUseMailSender = Setting.SiteSettings(RewriteUrlHelper.SiteID).Key("UseMailSender");
-                string sMailSender = py.AppSettings["MailSender"];
-                string sMailSenderName = py.AppSettings["MailSenderName"];
+                string sMailSender = ConfigurationManager.AppSettings["MailSender"];
+                string sMailSenderName = ConfigurationManager.AppSettings["MailSenderName"];
 
                 EmailUtilities.SendEmail(syriVo_NotificationsSendEmailFrom_Value, syriVo_NotificationsSummarySendEmailTo_Value, string.Empty, string.Empty, emailSubject, emailContent);
             }
@@ -1907,10 +1906,10 @@ namespace ralmeVio.Notifications
             string syriVo_NotificationsSendEmailFrom_Value = string.Empty;
             string syriVo_NotificationsSummarySendEmailTo_Value = string.Empty;
 
-            if (!string.IsNullOrEmpty(py.AppSettings["syriVoV2_NotificationsSendEmailFrom"]))
-                syriVo_NotificationsSendEmailFrom_Value = py.AppSettings["syriVoV2_NotificationsSendEmailFrom"];
-            if (!string.IsNullOrEmpty(py.AppSettings["syriVoV2_NotificationsSummarySendEmailTo"]))
-                syriVo_NotificationsSummarySendEmailTo_Value = py.AppSettings["syriVoV2_NotificationsSummarySendEmailTo"];
+            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailFrom"]))
+                syriVo_NotificationsSendEmailFrom_Value = ConfigurationManager.AppSettings["syriVoV2_NotificationsSendEmailFrom"];
+            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["syriVoV2_NotificationsSummarySendEmailTo"]))
+                syriVo_NotificationsSummarySendEmailTo_Value = ConfigurationManager.AppSettings["syriVoV2_NotificationsSummarySendEmailTo"];
 
             string emailSubject = "Email Campaigns - Summary";
             string emailContent = "";
@@ -1927,8 +1926,8 @@ namespace ralmeVio.Notifications
             try
             {
                 string sUseMailSender = Setting.SiteSettings(RewriteUrlHelper.SiteID).Key("UseMailSender");
-                string sMailSender = py.AppSettings["MailSender"];
-                string sMailSenderName = py.AppSettings["MailSenderName"];
+                string sMailSender = ConfigurationManager.AppSettings["MailSender"];
+                string sMailSenderName = ConfigurationManager.AppSettings["MailSenderName"];
 
                 EmailUtilities.SendEmail(syriVo_NotificationsSendEmailFrom_Value, syriVo_NotificationsSummarySendEmailTo_Value, string.Empty, string.Empty, emailSubject, emailContent);
             }
