@@ -1,7 +1,7 @@
 namespace ralmeVio.CMS.Data.Entities
 {
     /// <summary>
-    /// The CMS type GeneratorUI.4.aspx.cs names in place of System.Web.UI.WebControls.Unit (its alias "Unit");
+    /// The CMS type GeneratorUI.Data.cs names in place of System.Web.UI.WebControls.Unit (its alias "Unit");
     /// the file uses no member of it.
     /// </summary>
     public partial class Unit
