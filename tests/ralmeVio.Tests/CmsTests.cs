@@ -16,7 +16,7 @@ using Xunit;
 namespace ralmeVio.Tests
 {
     /// <summary>
-    /// The web program in an ASP.NET application domain of its own, over a copy of 002_ralmeVio/web (with this test
+    /// The web program in an ASP.NET application domain of its own, over a copy of ralmeVio/web (with this test
     /// assembly in its bin and a store filled from the seed): requests go through Global, the rewriting and PageBase as
     /// on the site.
     /// </summary>
@@ -26,7 +26,7 @@ namespace ralmeVio.Tests
 
         public static SiteHost Start()
         {
-            string web = Path.Combine(TestStore.RepoRoot, "002_ralmeVio", "web");
+            string web = Path.Combine(TestStore.RepoRoot, "ralmeVio", "web");
             string copy = Path.Combine(Path.GetTempPath(), "ralmeVio-site-" + Guid.NewGuid().ToString("N"));
             Copy(web, copy, Path.Combine(web, "App_Data", "live"));
             File.Copy(typeof(SiteHost).Assembly.Location, Path.Combine(copy, "bin", Path.GetFileName(typeof(SiteHost).Assembly.Location)), true);

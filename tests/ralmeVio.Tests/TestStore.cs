@@ -23,7 +23,7 @@ namespace System.Runtime.CompilerServices
 namespace ralmeVio.Tests
 {
     /// <summary>
-    /// Gives each test a fresh copy of the shipped seed store (002_ralmeVio/web/App_Data/seed) in the folder the
+    /// Gives each test a fresh copy of the shipped seed store (ralmeVio/web/App_Data/seed) in the folder the
     /// tests' App.config names, and new sessions.
     /// </summary>
     public static class TestStore
@@ -59,7 +59,7 @@ namespace ralmeVio.Tests
             get
             {
                 var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!Directory.Exists(Path.Combine(dir.FullName, "002_ralmeVio")))
+                while (!Directory.Exists(Path.Combine(dir.FullName, "ralmeVio")))
                     dir = dir.Parent;
                 return dir.FullName;
             }
@@ -71,7 +71,7 @@ namespace ralmeVio.Tests
             string store = DataContextBase.StoreFolder;
             if (Directory.Exists(store))
                 Directory.Delete(store, true);
-            Copy(Path.Combine(RepoRoot, "002_ralmeVio", "web", "App_Data", "seed"), store);
+            Copy(Path.Combine(RepoRoot, "ralmeVio", "web", "App_Data", "seed"), store);
         }
 
         public static void CloseSessions()
