@@ -503,14 +503,13 @@ namespace ralmeVio.Administration
             // case.
             Extensions.ShowHide("lnkExportListings", this, Setting.SiteSettings(SiteId).Key("AllowExportListingsToExcel") == "On");
             Extensions.ShowHide("lnkExportListingsPDF", this, Setting.SiteSettings(SiteId).Key("AllowExportListingsToPDF") == "On");
-            // Bug #8193
             HideSaveSearchButtonForFeaturedView();
             // The panel is refreshed explicitly so that partial postbacks show the new results.
             if (FindControl("up1") is UpdatePanel up1)
                 up1.Update();
         }
 
-        // Bug #8193 - Hide save search button on featured view page
+        // Hide save search button on featured view page
         private void HideSaveSearchButtonForFeaturedView()
         {
             var currentPageId = 0;
