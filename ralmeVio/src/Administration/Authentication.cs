@@ -144,14 +144,14 @@ namespace ralmeVio.Administration
         {
             var authCookie = HttpContext.Current.Request.Cookies[FormsAuthentication.FormsCookieName];
             if (authCookie != null) {
-                var name = DecryptTicket(authCookie.Value);
-                if (name != null && name.Expiration > DateTime.Now)
+                var ticket = DecryptTicket(authCookie.Value);
+                if (ticket != null && ticket.Expiration > DateTime.Now)
                 {
                     try
                     {
                         int id;
-                        var user = ralmeVio.CMS.Authentication.AuthenticateUser(int.TryParse(name.Name, out id) ? id : 0);
-                        AuthenticateUser(user, name.IsPersistent);
+                        var user = ralmeVio.CMS.Authentication.AuthenticateUser(int.TryParse(ticket.Name, out id) ? id : 0);
+                        AuthenticateUser(user, ticket.IsPersistent);
                     }
                     catch (Exception ex)
                     {
