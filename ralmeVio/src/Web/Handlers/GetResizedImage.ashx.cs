@@ -150,8 +150,8 @@ namespace ralmeVio.Web.Handlers
         }
 
         // The hosts that the program's own settings name (its files host, the photo hosts) are where its pages
-        // link pictures from, so they stay allowed at an internal address.
-        private static bool IsSettingsHost(Uri uri, IPAddress address)
+        // link pictures from, so they stay allowed at an internal address (here and in ImageProxy).
+        internal static bool IsSettingsHost(Uri uri, IPAddress address)
         {
             foreach (string key in System.Configuration.ConfigurationManager.AppSettings.AllKeys)
             {
@@ -165,7 +165,7 @@ namespace ralmeVio.Web.Handlers
             return false;
         }
 
-        private static bool IsInternalAddress(IPAddress ip)
+        internal static bool IsInternalAddress(IPAddress ip)
         {
             if (ip.IsIPv4MappedToIPv6) ip = ip.MapToIPv4();
             if (IPAddress.IsLoopback(ip)) return true;

@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.IO.Compression;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using ralmeVio.DataCore;
 
 namespace ralmeVio.Web.Handlers
@@ -85,49 +84,10 @@ namespace ralmeVio.Web.Handlers
                 throw new WebException("Unsupported URI scheme.");
             foreach (IPAddress address in Dns.GetHostAddresses(uri.DnsSafeHost))
             {
-                if (IsInternalAddress(address) && !IsSettingsHost(uri, address))
+                if (GetResizedImage.IsInternalAddress(address) && !GetResizedImage.IsSettingsHost(uri, address))
                     throw new WebException("Unsupported host.");
             }
             return uri;
-        }
-
-        // The hosts that the program's own settings name (its files host, the photo hosts) are where its pages
-        // link pictures from, so they stay allowed at an internal address.
-        private static bool IsSettingsHost(Uri uri, IPAddress address)
-        {
-            foreach (string key in System.Configuration.ConfigurationManager.AppSettings.AllKeys)
-            {
-                Uri named;
-                IPAddress namedAddress;
-                if (Uri.TryCreate(System.Configuration.ConfigurationManager.AppSettings[key], UriKind.Absolute, out named) && named.Port == uri.Port
-                    && (string.Equals(named.DnsSafeHost, uri.DnsSafeHost, StringComparison.OrdinalIgnoreCase)
-                        || (IPAddress.TryParse(named.DnsSafeHost, out namedAddress) && namedAddress.Equals(address))))
-                    return true;
-            }
-            return false;
-        }
-
-        private static bool IsInternalAddress(IPAddress address)
-        {
-            if (IPAddress.IsLoopback(address))
-                return true;
-            byte[] b = address.GetAddressBytes();
-            if (address.AddressFamily == AddressFamily.InterNetworkV6)
-            {
-                if (address.IsIPv6LinkLocal || address.IsIPv6SiteLocal || (b[0] & 0xfe) == 0xfc || address.Equals(IPAddress.IPv6Any))
-                    return true;
-                for (int i = 0; i < 10; i++)
-                    if (b[i] != 0)
-                        return false;
-                if (b[10] != 0xff || b[11] != 0xff)
-                    return false;
-                b = new byte[] { b[12], b[13], b[14], b[15] };
-            }
-            return b[0] == 0 || b[0] == 10 || b[0] == 127
-                || (b[0] == 172 && b[1] >= 16 && b[1] <= 31)
-                || (b[0] == 192 && b[1] == 168)
-                || (b[0] == 169 && b[1] == 254)
-                || (b[0] == 100 && b[1] >= 64 && b[1] <= 127);
         }
 
         public bool IsReusable
