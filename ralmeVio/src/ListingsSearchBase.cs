@@ -645,6 +645,8 @@ public class ListingsSearchBase : SearchFunctions, ICallbackEventHandler, ITitle
                 #region Update ContactSaveSearch Criteria
 
                 Entities.ContactSavedSearch savedSearch = Entities.ContactSavedSearch.GetSavedSearchById(ContactSavedSearchId);
+                // Only the signed-in contact's own search is changed; another's is not saved.
+                if (CurrentContact == null || savedSearch.ContactId != CurrentContact.Id) throw new UnauthorizedAccessException();
                 savedSearch.SearchCriteria = returnUrl;
                 savedSearch.UserSiteSavedSearchId = null;
                 savedSearch.SaveOrUpdate();

@@ -135,6 +135,18 @@ namespace ralmeVio.Tests
             Assert.Contains("alert('Your search was saved.');window.location.href = '/myaccounthome';", saved[3]);
             Assert.StartsWith("&PropertyTypeName=forsale&AuxCity=marblehead&", site.InRequest("127.0.0.1", "/", _ =>
                 ralmeVio.Data.Entities.ContactSavedSearch.GetSavedSearchById(10001).SearchCriteria, null));
+
+            // Another contact's search is not the buyer's to change.
+            string other = site.InRequest("127.0.0.1", "/", _ =>
+            {
+                var search = new ralmeVio.Data.Entities.ContactSavedSearch { ContactId = 2, SearchName = "Rentals", SearchCriteria = "PropertyTypeName=ForRent" };
+                search.Save();
+                return search.Id.ToString();
+            }, null);
+            saved = PostBack(site, edit.Replace("ContactSavedSearchId=10001", "ContactSavedSearchId=" + other), cookies, "__EVENTTARGET", form + "lnkSaveBuyersSearch", form + "ddlTowns", "marblehead", form + "hidTowns", "marblehead");
+            Assert.Contains("alert('Your search could not be saved.')", saved[3]);
+            Assert.Equal("PropertyTypeName=ForRent", site.InRequest("127.0.0.1", "/", id =>
+                ralmeVio.Data.Entities.ContactSavedSearch.GetSavedSearchById(int.Parse(id)).SearchCriteria, other));
         }
 
         [Fact]
