@@ -68,6 +68,8 @@ namespace ralmeVio.Tests
             Assert.Equal(new[] { "$2,400", "$415,000", "$529,000" }, Prices(site.Get("127.0.0.1", "/results?orderby=ListingPricingListPrice_ASC")[2]));
             Assert.Contains("Showing results 1 - 3 of 7", site.Get("127.0.0.1", "/results?orderby=ListingPricingListPrice_ASC")[2]);
             Assert.Contains("No listings match your search.", site.Get("127.0.0.1", "/results?AuxCity=Lynn")[2]);
+            // An encoded "&" stays in its value: the keyword is searched whole.
+            Assert.Contains("var MySearch='StreetAddress=Essex Street & Derby Street'", site.Get("127.0.0.1", "/results?Keyword=Essex%20Street%20%26%20Derby%20Street")[2]);
         }
 
         [Fact]

@@ -54,9 +54,10 @@ namespace ralmeVio.Web
     /// </summary>
     protected void BindData(MultiTemplateRepeater rptData)
     {
-        // The whole query string is URL-decoded before it is split, so an encoded "&" or "="
-        // inside a value is also split.
-        string queryString = Server.UrlDecode(HttpContext.Current.Request.QueryString.ToString() ?? "");
+        // Each value is encoded again while the query string is split, so an encoded "&" or "="
+        // stays inside its value; HandleCriteria decodes each value.
+        var query = HttpContext.Current.Request.QueryString;
+        string queryString = string.Join("&", query.AllKeys.Select(k => k + "=" + HttpUtility.UrlEncode(query[k])));
         string queryStringTemp = string.Empty;
         string[] ignoredParameters = IgnoredQSParams.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -82,7 +83,7 @@ namespace ralmeVio.Web
     protected void BindData(MultiTemplateRepeater rptData, string qs)
     {
 
-        string queryString = Server.UrlDecode(qs ?? "");
+        string queryString = qs ?? "";
 
         BindData(queryString, rptData);
        
@@ -590,6 +591,7 @@ namespace ralmeVio.Web
 
     protected Action<Criteria> HandleCriteria = cs =>
     {
+      cs.Value = HttpUtility.UrlDecode(cs.Value.ToString());
       if (cs.ObjectKey.QSValue == "Keyword")
       {
         // Find out what type of search we are performing
