@@ -187,6 +187,17 @@ namespace ralmeVio.Tests
             var listings = xml.Root.Elements("thumb").Select(t => (string)t.Element("linkURL")).ToList();
             Assert.Contains(listings, l => l.EndsWith("ListingName=710001&"));
             Assert.DoesNotContain(listings, l => l.EndsWith("ListingName=710002&"));
+
+            // Slideshow parameters that are not XML leave the speed at its default.
+            site.InRequest("127.0.0.1", "/", _ =>
+            {
+                var setting = ralmeVio.CMS.Data.Entities.Setting.SectionSettingsNoCache(8006).Single(s => s.Key == "SlideShowParams");
+                setting.Value = "<slideshow>";
+                setting.Save();
+                return null;
+            }, null);
+            page = site.Get("127.0.0.1", "/agent-site?CustomAgentPOC=2001")[2];
+            Assert.Contains("simplyScroll({ horizontal: true, speed: 1, autoMode: 'loop' })", page);
         }
 
         [Fact]

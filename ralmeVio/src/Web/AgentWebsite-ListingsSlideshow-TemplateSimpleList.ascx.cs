@@ -51,11 +51,10 @@ namespace ralmeVio.Web
             SettingModel setting = sectionSettings.FirstOrDefault(i => i.Key == "SlideShowParams");
             if (setting != null)
             {
-                // Parsing runs before the try, so malformed XML in SlideShowParams throws instead
-                // of being swallowed.
-                var doc = XDocument.Parse(setting.Value);
+                // Malformed XML in SlideShowParams is swallowed, and the speed stays "1".
                 try
                 {
+                    var doc = XDocument.Parse(setting.Value);
                     if (doc != null)
                     {
                         var element = doc.Element("slideshow");
