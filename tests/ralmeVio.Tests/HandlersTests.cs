@@ -295,6 +295,22 @@ namespace ralmeVio.Tests
             Assert.StartsWith("L1008|Active|885000|Single Family|3|1.5|27 Hale Street|Beverly|MA|01915|", listings[1]);
             Assert.Contains("2001|Jane|Doe|2001|", site.Get("127.0.0.1", "/NYStateFeedAgentsHandler.ashx")[2]);
             Assert.Contains("2001|Salem Office|12 Washington St|Salem|MA|01970|", site.Get("127.0.0.1", "/NYStateFeedOfficesHandler.ashx")[2]);
+
+            // A state feed page whose section names a saved search: the feed lists that search's listings.
+            site.InRequest("127.0.0.1", "/", _ =>
+            {
+                var search = new SearchExpression { Expression = "(ListingName@Equal@710002)" };
+                search.Save();
+                var section = new Section { ModuleTypeId = 252 };
+                section.Settings.Add(new Setting { Key = "WebsiteListings", Value = search.Id.ToString() });
+                var page = new Page { SiteId = 1, PageType = ralmeVio.CMS.PageType.NYStateFeed, PageAlias = "ny-state-feed", TemplateId = 2 };
+                page.PageSections.Add(section);
+                page.Save();
+                return null;
+            }, null);
+            listings = site.Get("127.0.0.1", "/NYStateFeedHandler.ashx")[2].Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(2, listings.Length);
+            Assert.StartsWith("710002|", listings[1]);
         }
 
         [Fact]

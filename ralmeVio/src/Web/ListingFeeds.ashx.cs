@@ -292,9 +292,11 @@ namespace ralmeVio.Web
 						string listings = setting.Key("WebsiteListings");
 						if (!string.IsNullOrEmpty(listings))
 						{
-							// Here WebsiteListings is used directly as the criteria string, not as
-							// a SearchExpression id as in FeedContent.
-							searchCriteria = listings;
+							// WebsiteListings holds the id of a saved SearchExpression, as in
+							// FeedContent.
+							SearchExpression se = SearchExpression.GetSearchExpressionById(int.Parse(listings));
+							if (se != null)
+								searchCriteria = se.Expression;
 						}
 					}
 				}
@@ -329,7 +331,9 @@ namespace ralmeVio.Web
 						string listings = setting.Key("WebsiteListings");
 						if (!string.IsNullOrEmpty(listings))
 						{
-							searchCriteria = listings;
+							SearchExpression se = SearchExpression.GetSearchExpressionById(int.Parse(listings));
+							if (se != null)
+								searchCriteria = se.Expression;
 						}
 					}
 				}
@@ -366,7 +370,9 @@ namespace ralmeVio.Web
 						string listings = setting.Key("WebsiteListings");
 						if (!string.IsNullOrEmpty(listings))
 						{
-							searchCriteria = listings;
+							SearchExpression se = SearchExpression.GetSearchExpressionById(int.Parse(listings));
+							if (se != null)
+								searchCriteria = se.Expression;
 						}
 					}
 				}
