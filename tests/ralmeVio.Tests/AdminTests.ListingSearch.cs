@@ -43,6 +43,12 @@ namespace ralmeVio.Tests
             Assert.Contains("<option value=\"BulkPDF\">", list);
             // the page PDFService prints: printproperty/<ML#>
             Assert.Contains("MLS# 710001", site.Get("localhost", "/printproperty/710001")[2]);
+
+            // Listings ticked on two postbacks are counted together.
+            const string rows = "ctl00$Content$control_7002$rptData$";
+            var ticked = AdminPostBack("/administration/WebsiteListings.aspx", ref cookie, new[] { "__EVENTTARGET", rows + "ctl01$cbListing", rows + "ctl01$cbListing", "on" });
+            ticked = AdminPostBack("/administration/WebsiteListings.aspx", ref cookie, new[] { "__EVENTTARGET", rows + "ctl02$cbListing", rows + "ctl01$cbListing", "on", rows + "ctl02$cbListing", "on" }, null, ticked);
+            Assert.Contains("litTotalListingsSelected\">2<", ticked);
         }
 
         [Fact]

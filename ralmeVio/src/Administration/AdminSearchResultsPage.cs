@@ -423,14 +423,12 @@ namespace ralmeVio.Administration
         }
 
         /// <summary>
-        /// Counts only the changes made in the current request, because the field is not in
-        /// ViewState. It is not the total selection size, so the labels written from it reflect
-        /// this request alone.
+        /// Kept in ViewState, so it counts the selection made over every request.
         /// </summary>
-        private int countSelected = 0;
         public int CountSelected
         {
-            get { return countSelected; }
+            get { if (ViewState["CountSelected"] == null) ViewState["CountSelected"] = 0; return (int)ViewState["CountSelected"]; }
+            set { ViewState["CountSelected"] = value; }
         }
 
         public void AddSelected(string listingId)
@@ -444,12 +442,12 @@ namespace ralmeVio.Administration
             // enter the selection.
             if (listingId.Equals("-1")) return;
 
-            // The duplicate check keeps the list free of repeats and stops countSelected from
+            // The duplicate check keeps the list free of repeats and stops CountSelected from
             // rising twice for the same id.
             if (!SelectedListings.Exists(s => s.Equals(listingId)))
             {
                 SelectedListings.Add(listingId);
-                countSelected++;
+                CountSelected++;
                 // UI counters and hidden fields are touched only for user-initiated selection.
                 // Programmatic calls leave SelectFromClick false and update the list alone.
                 if (SelectFromClick)
@@ -494,10 +492,9 @@ namespace ralmeVio.Administration
             if (SelectedListings.Exists(s => s.Equals(listingId)))
             {
                 SelectedListings.Remove(listingId);
-                countSelected--;
-                // Clamps at zero, because removals in this request can outnumber additions made in
-                // the same request.
-                countSelected = countSelected < 0 ? 0 : countSelected;
+                CountSelected--;
+                // Clamps at zero.
+                CountSelected = CountSelected < 0 ? 0 : CountSelected;
                 if (SelectFromClick)
                 {
                     SelectedListings.Remove(listingId);
