@@ -330,6 +330,24 @@ namespace ralmeVio.Tests
 
             Assert.Equal("/about-us/residential?Zip=01970&", ToSeoUrl("Default.aspx?SiteId=1&PageId=2&PropertyType=1&Zip=01970"));
             Assert.Equal("/about-us/OpenHouse", ToSeoUrl("Default.aspx?SiteId=1&PageId=2&OpenHouse=True"));
+
+            // A fixed folder of the rules file holds for every site: its pair is written as the folder.
+            Func<string, string> rules = text =>
+            {
+                string file = HttpContext.Current.Server.MapPath("~/App_Data/RewriteRules.xml"), given = File.ReadAllText(file);
+                File.WriteAllText(file, text ?? given.Replace("</RewriteRules>", "<StaticRule Folder=\"waterfront\" Pair=\"Keyword=Water Street\" /></RewriteRules>"));
+                HttpRuntime.Cache.Remove("ralmeVio.DataCore.StoreWritten");
+                return given;
+            };
+            string shipped = site.InRequest("127.0.0.1", "/", rules, null);
+            try
+            {
+                Assert.Equal("/about-us/waterfront", ToSeoUrl("Default.aspx?SiteId=1&PageId=2&Keyword=Water Street"));
+            }
+            finally
+            {
+                site.InRequest("127.0.0.1", "/", rules, shipped);
+            }
         }
 
         [Fact]

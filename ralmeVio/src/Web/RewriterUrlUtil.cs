@@ -678,13 +678,13 @@ namespace ralmeVio.Web
         #region RewriteRules
 
         /// <summary>
-        /// Used when building readable addresses. A pair matches when this site's static rule has
-        /// exactly "key=value", or a regex rule with that key accepts the value through its
-        /// toSeoRule pattern.
+        /// Used when building readable addresses. A pair matches when a static rule of this site or
+        /// of every site has exactly "key=value", or a regex rule with that key accepts the value
+        /// through its toSeoRule pattern.
         /// </summary>
         private static bool MatchRules(string qsKey, string qsValue, int siteId)
         {
-            if (StaticRules.Any(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && sr.SiteId == siteId))
+            if (StaticRules.Any(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0)))
                 return true;
 
             foreach (Rule r in RewriteRules)
@@ -729,10 +729,10 @@ namespace ralmeVio.Web
         /// </summary>
         private static string DecodeRule(string qsValue, int siteId, List<Rule> rewriteRules)
         {
-            if (StaticRules.Any(sr => sr.Folder.Equals(qsValue, StringComparison.CurrentCultureIgnoreCase) && sr.SiteId == siteId))
+            if (StaticRules.Any(sr => sr.Folder.Equals(qsValue, StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0)))
             {
                 var retRule = StaticRules
-                    .FirstOrDefault(sr => sr.Folder.Equals(qsValue, StringComparison.CurrentCultureIgnoreCase) && sr.SiteId == siteId);
+                    .FirstOrDefault(sr => sr.Folder.Equals(qsValue, StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0));
 
                 string toDecode = retRule.Pair;
                 var isAgent = Setting.SiteSettings(siteId)
@@ -782,8 +782,8 @@ namespace ralmeVio.Web
         {
             string retVal = qsValue;
 
-            if (StaticRules.Any(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && sr.SiteId == siteId))
-                return StaticRules.FirstOrDefault(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && sr.SiteId == siteId)?.Folder;
+            if (StaticRules.Any(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0)))
+                return StaticRules.FirstOrDefault(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0))?.Folder;
 
             // This loops over the shared cached list, not the list passed in.
             foreach (Rule r in RewriteRules)
@@ -952,7 +952,7 @@ namespace ralmeVio.Web
 
         /// <summary>
         /// A fixed folder mapped to one query pair. Page, when set, is a "PageId=n" pair added when
-        /// decoding. Site id 0 is used for rules read from the file.
+        /// decoding. Site id 0 is used for rules read from the file, which hold for every site.
         /// </summary>
         private class StaticRule
         {
