@@ -1324,7 +1324,7 @@ namespace ralmeVio.Web
             HtmlGenericControl result = new HtmlGenericControl("script");
             result.Attributes.Add("type", "text/javascript");
             if (!string.IsNullOrEmpty(src)) result.Attributes.Add("src", src);
-            if (!string.IsNullOrEmpty(content)) result.InnerText = content;
+            if (!string.IsNullOrEmpty(content)) result.InnerHtml = content;
             if (async) result.Attributes.Add("async", "");
             if (defer) result.Attributes.Add("defer", "");
             return result;

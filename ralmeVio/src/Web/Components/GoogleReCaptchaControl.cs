@@ -102,7 +102,7 @@ namespace ralmeVio.Web.Components
             if (!string.IsNullOrEmpty(src))
                 script.Attributes.Add("src", src);
             if (!string.IsNullOrEmpty(content))
-                script.InnerText = content;
+                script.InnerHtml = content;
             if (async)
                 script.Attributes.Add("async", "");
             if (defer)
