@@ -367,6 +367,7 @@ public partial class GeneratorUI : WebsitesAdminBase
                                                             else
                                                             {
                                                                 var eCategories = Category.GetCategories().Where(_ => _.SiteID == site.Id).ToList();
+                                                                var newIds = new Dictionary<string, string>();
 
                                                                 foreach (var c in categories)
                                                                 {
@@ -379,10 +380,8 @@ public partial class GeneratorUI : WebsitesAdminBase
                                                                         var categoryEntity = eCategories.Find(b => b.Name == c.Name && b.Weight == c.Weight) ?? new Category { Name = c.Name, Weight = c.Weight, SiteID = site.Id, ParentCategoryID = c.ParentCategory.CategoryId };
                                                                         categoryEntity.SaveOrUpdate();
                                                                         // The generator category id is swapped for the new
-                                                                        // id of the saved category anywhere it appears in
-                                                                        // the expression text. This is a plain substring
-                                                                        // replace.
-                                                                        gSett.Expression = gSett.Expression.Replace(c.CategoryId.ToString(), categoryEntity.Id.ToString());
+                                                                        // id of the saved category after the loop.
+                                                                        newIds[c.CategoryId.ToString()] = categoryEntity.Id.ToString();
                                                                         foreach (var i in c.Items)
                                                                         {
                                                                             var itemEntity = categoryEntity.Items.Where(b => b.Name == i.Name && b.Weight == i.Weight).FirstOrDefault() ?? new Eritem();
@@ -409,6 +408,9 @@ public partial class GeneratorUI : WebsitesAdminBase
                                                                         }
                                                                     }
                                                                 }
+                                                                // One pass over whole numbers: digits inside a longer
+                                                                // number and ids already swapped are left alone.
+                                                                gSett.Expression = System.Text.RegularExpressions.Regex.Replace(gSett.Expression, @"\b\d+\b", m => newIds.ContainsKey(m.Value) ? newIds[m.Value] : m.Value);
                                                             }
                                                         }
 
