@@ -212,13 +212,13 @@ namespace ralmeVio.Web
                         }
 
 
-                        // Each generator setting becomes a new Setting attached to sp. Settings
-                        // already on a reused section are not removed here.
+                        // Each generator setting is set on sp: a setting of that key already on a
+                        // reused section is updated, else a new Setting is attached.
                         List<Generator_SectionSetting> settings = gSection.Generator_SectionSettings.ToList();
 
                         foreach (var setting in settings)
                         {
-                            var s = new Setting
+                            var s = sp.Settings.FirstOrDefault(b => b.Key == setting.SettingsKey) ?? new Setting
                             {
                                 Key = setting.SettingsKey
                             };
