@@ -684,7 +684,7 @@ namespace ralmeVio.Web
         /// </summary>
         private static bool MatchRules(string qsKey, string qsValue, int siteId)
         {
-            if (StaticRules.Any(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0)))
+            if (StaticRules.Any(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && sr.HoldsFor(siteId)))
                 return true;
 
             foreach (Rule r in RewriteRules)
@@ -729,10 +729,10 @@ namespace ralmeVio.Web
         /// </summary>
         private static string DecodeRule(string qsValue, int siteId, List<Rule> rewriteRules)
         {
-            if (StaticRules.Any(sr => sr.Folder.Equals(qsValue, StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0)))
+            if (StaticRules.Any(sr => sr.Folder.Equals(qsValue, StringComparison.CurrentCultureIgnoreCase) && sr.HoldsFor(siteId)))
             {
                 var retRule = StaticRules
-                    .FirstOrDefault(sr => sr.Folder.Equals(qsValue, StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0));
+                    .FirstOrDefault(sr => sr.Folder.Equals(qsValue, StringComparison.CurrentCultureIgnoreCase) && sr.HoldsFor(siteId));
 
                 string toDecode = retRule.Pair;
                 var isAgent = Setting.SiteSettings(siteId)
@@ -782,8 +782,8 @@ namespace ralmeVio.Web
         {
             string retVal = qsValue;
 
-            if (StaticRules.Any(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0)))
-                return StaticRules.FirstOrDefault(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && (sr.SiteId == siteId || sr.SiteId == 0))?.Folder;
+            if (StaticRules.Any(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && sr.HoldsFor(siteId)))
+                return StaticRules.FirstOrDefault(sr => sr.Pair.Equals((qsKey + "=" + qsValue), StringComparison.CurrentCultureIgnoreCase) && sr.HoldsFor(siteId))?.Folder;
 
             // This loops over the shared cached list, not the list passed in.
             foreach (Rule r in RewriteRules)
@@ -974,6 +974,11 @@ namespace ralmeVio.Web
             public string Pair { get; private set; }
 
             public int SiteId { get; private set; }
+
+            public bool HoldsFor(int siteId)
+            {
+                return SiteId == siteId || SiteId == 0;
+            }
         }
 
         private class StaticFile
